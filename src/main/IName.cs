@@ -1,0 +1,8 @@
+namespace main
+{
+    public interface IName
+    {
+        string GetName();
+        int GetNameWidth();
+    }
+}
