@@ -2,7 +2,7 @@
  * Joins path segments with slashes and sends them as one page view, with a property id, to the
  * library tracker; TrackPageView always uses the class's own fixed id.
  */
-using bririlin.unity.analytics;
+using kairo.unity.analytics;
 
 namespace   analytics{
 
@@ -33,7 +33,7 @@ namespace   analytics{
 				str+=(p[i]);
 			}
 
-			bririlin.unity.analytics.AnalyticsTracker.TrackPageView(packageName, id, str);
+			kairo.unity.analytics.AnalyticsTracker.TrackPageView(packageName, id, str);
 		}
 		
 		public static void DispatchPageView(){

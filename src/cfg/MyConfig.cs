@@ -4,7 +4,7 @@
  * flags are computed from DEBUG and PTW once, when the class's statics initialize, so setting
  * DEBUG at run time leaves them unchanged.
  */
-using bririlin.common.cfg;
+using kairo.common.cfg;
 
 namespace cfg
 {

@@ -8,7 +8,7 @@ using System;
 using main;
 using java.lang;
 using java.io;
-using bririlin.unity.util;
+using kairo.unity.util;
 
 namespace data
 {
@@ -77,7 +77,7 @@ public class AubBonusData : BaseData
 					// Each band is cut into four eased steps, and each entry stores only the gain
 					// over the previous step. It adds 0.01 and truncates to one decimal, so a
 					// float like 2.9999 becomes 3.0.
-					float cur = bririlin.unity.graph.Graph.Easing( min, max, levelDiv, j + 1,0);
+					float cur = kairo.unity.graph.Graph.Easing( min, max, levelDiv, j + 1,0);
 					
 					power_[pos] = (int)((cur-prev + 0.01f)*10)/10f;
 					prev = cur;

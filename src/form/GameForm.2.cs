@@ -1,14 +1,14 @@
-using bririlin.unity.ui;
-using bririlin.unity.util;
+using kairo.unity.ui;
+using kairo.unity.util;
 using main;
 using java.lang;
-using bririlin.unity.graph;
+using kairo.unity.graph;
 using game.map;
 using java.util;
 using data;
 namespace form
 {
-    public class GameForm : MyFormBase, JRunnable
+    public partial class GameForm : MyFormBase, JRunnable
     {
         public int state_;
         private int frame_;

@@ -11,11 +11,10 @@
 using System;
 using game;
 using game.map;
-using bririlin.common.paint;
-using bririlin.unity.graph;
-using bririlin.unity.surface;
-using bririlin.unity.ui;
-using bririlin.unity.util;
+using kairo.unity.graph;
+using kairo.unity.surface;
+using kairo.unity.ui;
+using kairo.unity.util;
 using data;
 using surface;
 using main;
@@ -32,7 +31,7 @@ namespace form
 		/// </summary>
 		public void InsertGameObject(int zlistBits, int type, int id, int depth, int seb, int frame, int x, int y, int flag = 0, MapChip chip = null)
 		{
-			bririlin.unity.ui.Seb layeredSeb = null;
+			kairo.unity.ui.Seb layeredSeb = null;
 			if (type == 6)
 			{
 				layeredSeb = apdat_.resCom_.seb[seb];
@@ -71,14 +70,14 @@ namespace form
 			}
 		}
 
-		public override void Draw(bririlin.unity.ui.Graphics g)
+		public override void Draw(kairo.unity.ui.Graphics g)
 		{
 			base.Draw(g);
 			// Any open form with id 5 is cast to SubForm. If it is type 97 in a mode other than 0
 			// or 99, this form draws nothing more this frame, though base.Draw has already run.
 			for (int i = 0; i < this.formMan_.GetFormsNum(); i++)
 			{
-				bririlin.unity.form.FormBase form = this.formMan_.GetForm(i);
+				kairo.unity.form.FormBase form = this.formMan_.GetForm(i);
 				if (form.GetId() == 5)
 				{
 					SubForm subForm = (SubForm)form;
@@ -107,7 +106,7 @@ namespace form
 			}
 			catch (global::System.Exception ex)
 			{
-				if (bririlin.common.cfg.Config.PRINT)
+				if (kairo.common.cfg.Config.PRINT)
 				{
 					Log.Info("errLine=" + this.errLine_, null);
 				}
@@ -123,7 +122,7 @@ namespace form
 			this.errFunc_ = -1;
 		}
 
-		public void _draw(bririlin.unity.ui.Graphics g)
+		public void _draw(kairo.unity.ui.Graphics g)
 		{
 			// When save slot 117 is 1, nothing is drawn and the counters below are not advanced.
 			if (this.apdat_.save_.ints[117] == 1)
@@ -221,7 +220,7 @@ namespace form
 						alpha = Graph.Easing(255, 0, 9, this.movingFrame_, 0);
 					}
 					g.SetRenderMode(1, alpha, 255 - alpha);
-					g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(0, 0, 0));
+					g.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(0, 0, 0));
 					g.FillRect(0f, 0f, (float)this.view_.GetGameWidth(), (float)this.view_.GetGameHeight());
 					g.SetRenderMode(0, 255, 0);
 				}
@@ -232,7 +231,7 @@ namespace form
 				// The main view is dimmed with half-alpha black before the chart is drawn on top.
 				int shadeAlpha = 128;
 				g.SetRenderMode(1, shadeAlpha, 255 - shadeAlpha);
-				g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(0, 0, 0));
+				g.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(0, 0, 0));
 				g.FillRect(0f, 0f, (float)this.view_.GetGameWidth(), (float)this.view_.GetGameHeight());
 				g.SetRenderMode(0, 255, 0);
 				this.SetCenterOrigin(g, false);
@@ -265,7 +264,7 @@ namespace form
 				this.apdat_.resChart_.DrawSeb(g, (float)posX, (float)posY, 0, chartPos, 0);
 				this.apdat_.resChart_.DrawSeb(g, 0f, 0f, 1, 0, 0);
 				string entryName = entryData.GetName(false, -1);
-				g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(255, 255, 255));
+				g.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(255, 255, 255));
 				g.DrawString(entryName, 120f, 6f, 2);
 				// Later checks override earlier ones: slot 16 equal to 2 beats IsWorld, and
 				// IsWorld beats slot 16 equal to 1.
@@ -298,7 +297,7 @@ namespace form
 					// is drawn.
 					if (5 <= this.transportFrame_ && this.transportFrame_ < 10)
 					{
-						g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(255, 0, 0));
+						g.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(255, 0, 0));
 						int rectSize = Graph.Easing(50, 6, 4, this.transportFrame_ - 5, 0);
 						g.DrawRect((float)(posX + sprite[6] - rectSize / 2 + 2), (float)(posY + sprite[7] - rectSize / 2 + 2), (float)(rectSize - 1), (float)(rectSize - 1));
 					}
@@ -350,7 +349,7 @@ namespace form
 						this.apdat_.resChart_.DrawSeb(g, 181f, (float)(26 + 19 * j), 2, 0, 0);
 					}
 					this.apdat_.DrawCircuitIcon(g, 200, 26 + 19 * j + 3, entryData, rowCircuit, false);
-					g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(23, 59, 199));
+					g.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(23, 59, 199));
 					g.DrawString("R" + (j + 1), 223f, (float)(26 + 19 * j + 3), 0);
 					if (entryData.nextCircuit_ == j)
 					{
@@ -413,13 +412,13 @@ namespace form
 				// A WEATHERICONS entry of -1 draws no icon.
 				if (weatherIcon != -1)
 				{
-					g.PushMatrix(bririlin.unity.ui.Matrix.ScaleTemporary(0.78f, 0.78f, 0f, 0f));
+					g.PushMatrix(kairo.unity.ui.Matrix.ScaleTemporary(0.78f, 0.78f, 0f, 0f));
 					this.apdat_.resCom_.DrawSebAnchor(g, (float)(mapX + 2), (float)(mapY + mapH - 1 - 1), 134, weatherIcon, 64, 0, 0);
 					g.PopMatrix();
 				}
 				posX = 132;
 				posY = 203;
-				g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(23, 59, 199));
+				g.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(23, 59, 199));
 				// Entry types 1 and 7 label the round as selectCircuit_+1, with the last row given
 				// its own label. Other types use a single venue label.
 				if (entryData.type_ == 1 || entryData.type_ == 7)
@@ -481,7 +480,7 @@ namespace form
 						int road = entryData.GetRoad(this.selectCircuit_);
 						int laps = entryData.GetCircuitParam(this.selectCircuit_)[5];
 						g.DrawString(MyFormBase.LT("コース", new object[0]), (float)(posX - 6), (float)posY, 4);
-						g.PushMatrix(bririlin.unity.ui.Matrix.ScaleTemporary(0.78f, 0.78f, 0f, 0f));
+						g.PushMatrix(kairo.unity.ui.Matrix.ScaleTemporary(0.78f, 0.78f, 0f, 0f));
 						this.apdat_.resCom_.DrawSeb(g, (float)(posX + 6), (float)(posY + 1), 131, road, 0, 0, 0);
 						g.PopMatrix();
 						g.SetColor(ChipModel.ROADTYPECOLORS[road]);

@@ -1,28 +1,23 @@
 using System;
 using UnityEngine;
-using bririlin.unity.ui;
-using bririlin.unity.io;
-using bririlin.unity.form;
+using kairo.unity.ui;
+using kairo.unity.io;
+using kairo.unity.form;
 using game.multiplay;
 using main;
 using game;
 using game.ui;
 using game.map;
 using data;
-using bririlin.unity.surface;
+using kairo.unity.surface;
 using java.lang;
 using java.util;
-using Tapjoy;
-using BririlinJar;
-using bririlin.unity.graphics;
-using bririlin.unity;
+using kairo.unity.graphics;
+using kairo.unity;
 using java;
-using game.cmd;
 using kfw.bsp;
-using bririlin.unity.tween;
-using bririlin.unity.graph;
-using bririlin.unity.test;
-using Graphics = bririlin.unity.ui.Graphics;
+using kairo.unity.graph;
+using Graphics = kairo.unity.ui.Graphics;
 
 namespace form
 {

@@ -8,9 +8,9 @@
  * StaticRender fills it.
  */
 using System;
-using bririlin.unity.ui;
-using bririlin.unity.surface;
-using bririlin.unity.graphics;
+using kairo.unity.ui;
+using kairo.unity.surface;
+using kairo.unity.graphics;
 using game;
 using game.ui;
 using main;

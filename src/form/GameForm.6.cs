@@ -13,11 +13,8 @@ using System;
 using kairo;
 using kairo.common;
 using kairo.common.cfg;
-using kairo.common.data;
 using kairo.unity.m3d4;
-using kairo.common.form;
 using kairo.unity.io;
-using kairo.unity.jio;
 using kairo.unity.math;
 using kairo.unity.ui;
 using kairo.unity.util;
@@ -29,15 +26,9 @@ using java.lang;
 using main;
 using game;
 using game.map;
-using kairo.common.util;
 using kairo.unity.graphics;
 using form;
 using data;
-using kairo.common.device;
-using kairo.unity.device;
-using kairo.common.stream;
-using kairo.unity.stream;
-using game.map.building;
 
 namespace form
 {

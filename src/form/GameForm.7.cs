@@ -16,8 +16,7 @@ namespace form
 	using game;
 	using main;
 	using game.map;
-	using bririlin.unity.math;
-	using bririlin.unity.sebased;
+	using kairo.unity.math;
 	using java.util;
 
 	using Object = System.Object;
@@ -219,7 +218,7 @@ namespace form
 			{
 				this.buildRotate_ = false;
 			}
-			if (bririlin.unity.util.BitUtil.Check(chipModel_.flag_, 2097152L))
+			if (kairo.unity.util.BitUtil.Check(chipModel_.flag_, 2097152L))
 			{
 				this.ChangeState(7);
 			}
@@ -596,9 +595,9 @@ namespace form
 			}
 			catch (Exception e)
 			{
-				if (bririlin.common.cfg.Config.PRINT)
+				if (kairo.common.cfg.Config.PRINT)
 				{
-					bririlin.unity.util.Log.Info(e);
+					kairo.unity.util.Log.Info(e);
 				}
 			}
 			if (0 < this.apdat_.mapFactory_.invalidBuildings_.Size())
@@ -680,7 +679,7 @@ namespace form
 			topView = this.apdat_.TransormTopView(array[0], array[1] + 30 + sub_h);
 			int right = topView[0];
 			int bottom = topView[1];
-			return BririlinMath.CheckHitPointRect(tx, ty, left, top, right - left, bottom - top);
+			return KairoMath.CheckHitPointRect(tx, ty, left, top, right - left, bottom - top);
 		}
 
 		/// <summary>

@@ -3,7 +3,6 @@ using java.lang;
 using java.util;
 using kairo.common.cfg;
 using kairo.unity.graph;
-using kairo.unity.sound;
 using kairo.unity.ui;
 using kairo.unity.util;
 using System.Collections.Generic;

@@ -16,7 +16,6 @@ using data;
 using @record;
 using game;
 using game.map;
-using game.race;
 using Character = data.Character;
 
 namespace form {
@@ -220,7 +219,7 @@ namespace form {
 							}
 
 							List<int[]> list2 = new List<int[]>();
-							using( var enumerator = this.apdat_.carData_.GetEnumerator() ) {
+							using( var enumerator = ((IEnumerable<CarData>)this.apdat_.carData_).GetEnumerator() ) {
 								while( enumerator.MoveNext() ) {
 									CarData carData = enumerator.Current;
 									if( carData != null && carData.Check(128L) ) {

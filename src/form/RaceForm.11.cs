@@ -1,23 +1,18 @@
 using System.Collections.Generic;
 using java.lang;
 using form;
-using bririlin.unity.ui;
-using bririlin.unity.graph;
-using bririlin.unity.surface;
+using kairo.unity.ui;
+using kairo.unity.graph;
+using kairo.unity.surface;
+using kairo.unity.form;
 using main;
-using biz;
 using data;
 using game;
-using bririlin.common.bind;
 using surface;
 using game.paint;
 using system;
 using game.ui;
-using sound;
-using com.brarolio;
-using bririlin.common.util;
-using bririlin.common.cfg;
-using bririlin.common.data.xml;
+using kairo.common.cfg;
 using system.form;
 namespace form {
 	public partial class RaceForm : MyFormBase {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 using java.util;
 using kairo.unity.form;
@@ -9,9 +10,7 @@ using main;
 using data;
 using game;
 using game.map;
-using game.race;
 using cfg;
-using task;
 
 using int2 = java.lang.JInteger;
 using num = System.Single;

@@ -7,7 +7,6 @@
  * Draw refreshes the view size and picks the fast-forward overview, the ceremony or the normal
  * draw. It then lays a black fade on top and restores VIEW_H.
  */
-using Gma.DataStructures;
 using main;
 using kairo.unity;
 using kairo.unity.graph;
@@ -15,19 +14,15 @@ using kairo.unity.graphics;
 using kairo.unity.io;
 using kairo.unity.math;
 using kairo.unity.ui;
-using kairo.unity.ui.menu;
 using kairo.unity.util;
 
-using kairo.unity.sound;
 
 using java.util;
 using kairo.common.cfg;
 using surface;
 using game;
 using game.map;
-using game.race;
 using cfg;
-using kairo.unity.anm;
 using data;
 using game.paint;
 

@@ -1,44 +1,37 @@
 using java.lang;
 using java.util;
-using bririlin.common;
-using bririlin.common.cfg;
-using bririlin.unity.graph;
-using bririlin.unity.graphics;
-using bririlin.unity.m3d4.util3d;
-using bririlin.unity.math;
-using bririlin.unity.surface;
-using bririlin.unity.ui;
+using kairo.common;
+using kairo.common.cfg;
+using kairo.unity.graph;
+using kairo.unity.graphics;
+using kairo.unity.m3d4.util3d;
+using kairo.unity.math;
+using kairo.unity.surface;
+using kairo.unity.ui;
 using main;
-using bririlin.unity.form;
+using kairo.unity.form;
 using data;
 using game;
 using game.map;
 
 namespace form
 {
-	public class RaceForm : MyFormBase
+	public partial class RaceForm : MyFormBase
 	{
-		public const int BOTTOM_INFO_BAR = 0x22;
 
-		public const int MODE_CELEMONY = 14;
 
 		public const int MODE_SCENE_CHANGE = 17;
 
-		public const int MODE_WAIT = 18;
 
-		public const int MODE_RESULT_RIVAL = 20;
 
 		public const int MODE_RESULT_LICENSE = 22;
 
-		public int state_;
 
 		public int camX_;
 
 		public int camY_;
 
-		public EntryData entry_;
 
-		public CircuitData circuit_;
 
 		public int stage_;
 
@@ -48,11 +41,8 @@ namespace form
 
 		public static int errLine_;
 
-		public int signalMode_;
 
-		public int signalFrame_;
 
-		public int signalTime_;
 
 		public System.Collections.Generic.List<AttentionEffect> attentionEffects_;
 
@@ -70,7 +60,6 @@ namespace form
 
 		private int focusIndex_;
 
-		private Offscreen offScreen_;
 
 		internal int select_;
 
@@ -211,8 +200,8 @@ namespace form
 					g.DrawLine((float)((int)prevCheckPoint.targetPos_.GetX() + offsetX), (float)((int)prevCheckPoint.targetPos_.GetZ() + offsetY), (float)((int)(prevCheckPoint.targetPos_.GetX() + prevCheckPoint.targetVec_.GetX() * nextCheckPoint.dist_) + offsetX), (float)((int)(prevCheckPoint.targetPos_.GetZ() + prevCheckPoint.targetVec_.GetZ() * nextCheckPoint.dist_) + offsetY), 1f);
 					float perpX = -prevCheckPoint.targetVec_.GetZ() * 2f;
 					float perpZ = prevCheckPoint.targetVec_.GetX() / 2f;
-					Vector3D crossLine = BririlinMath.GetCrossLine(prevCheckPoint.targetPos_.GetX(), prevCheckPoint.targetPos_.GetZ(), prevCheckPoint.targetPos_.GetX() + prevCheckPoint.targetVec_.GetX(), prevCheckPoint.targetPos_.GetZ() + prevCheckPoint.targetVec_.GetZ(), (float)focusHuman.x_, (float)focusHuman.y_, (float)focusHuman.x_ + perpX, (float)focusHuman.y_ + perpZ);
-					float dot = BririlinMath.DotProduct(prevCheckPoint.targetPos_.GetX(), prevCheckPoint.targetPos_.GetZ(), prevCheckPoint.targetPos_.GetX() + prevCheckPoint.targetVec_.GetX(), prevCheckPoint.targetPos_.GetZ() + prevCheckPoint.targetVec_.GetZ(), crossLine.GetX(), crossLine.GetZ());
+					Vector3D crossLine = KairoMath.GetCrossLine(prevCheckPoint.targetPos_.GetX(), prevCheckPoint.targetPos_.GetZ(), prevCheckPoint.targetPos_.GetX() + prevCheckPoint.targetVec_.GetX(), prevCheckPoint.targetPos_.GetZ() + prevCheckPoint.targetVec_.GetZ(), (float)focusHuman.x_, (float)focusHuman.y_, (float)focusHuman.x_ + perpX, (float)focusHuman.y_ + perpZ);
+					float dot = KairoMath.DotProduct(prevCheckPoint.targetPos_.GetX(), prevCheckPoint.targetPos_.GetZ(), prevCheckPoint.targetPos_.GetX() + prevCheckPoint.targetVec_.GetX(), prevCheckPoint.targetPos_.GetZ() + prevCheckPoint.targetVec_.GetZ(), crossLine.GetX(), crossLine.GetZ());
 					crossLine.SetX(prevCheckPoint.targetPos_.GetX() + prevCheckPoint.targetVec_.GetX() * dot);
 					crossLine.SetZ(prevCheckPoint.targetPos_.GetZ() + prevCheckPoint.targetVec_.GetZ() * dot);
 					g.DrawLine((float)((int)focusHuman.x_ + offsetX), (float)((int)focusHuman.y_ + offsetY), (float)((int)crossLine.GetX() + offsetX), (float)((int)crossLine.GetZ() + offsetY), 1f);

@@ -1,12 +1,12 @@
 using java.util;
 using java.lang;
-using bririlin.unity.ui;
+using kairo.unity.ui;
 using game;
 using data;
 
 namespace form
 {
-	public class RaceForm : MyFormBase
+	public partial class RaceForm : MyFormBase
 	{
 		public const int BOTTOM_INFO_BAR = 34;
 		public const int MODE_SIGNAL = 13;
@@ -59,7 +59,7 @@ namespace form
 		int retryFrame_;
 
 
-		bririlin.unity.graphics.Offscreen offScreen_;
+		kairo.unity.graphics.Offscreen offScreen_;
 		int backupOpenRace_ = -1;
 
 
@@ -317,7 +317,7 @@ namespace form
 							g.SetColor(Graphics.GetColorOfRGB(255, 255, 255));
 							g.SetRenderMode(1, 128, 128);
 
-							var barLen = bririlin.unity.graph.Graph.Easing(0, ex - 2 - 7, 80, deltaY + 40, 0);
+							var barLen = kairo.unity.graph.Graph.Easing(0, ex - 2 - 7, 80, deltaY + 40, 0);
 
 							if (barLen > 0)
 							{
@@ -762,7 +762,7 @@ namespace form
 
 				if (retryMode_ == 2)
 				{
-					var n = bririlin.unity.graph.Graph.Easing(0, 255, 5, retryFrame_, 0);
+					var n = kairo.unity.graph.Graph.Easing(0, 255, 5, retryFrame_, 0);
 					g.SetRenderMode(1, n, 255 - n);
                     g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
                     g.FillRect(0, 0, view_.GetGameWidth(), view_.GetGameHeight());
@@ -927,12 +927,12 @@ namespace form
 
 					if (h.dataRank_ != -1)
 					{
-						h.gridDashRatio_ = bririlin.unity.graph.Graph.Easing(
+						h.gridDashRatio_ = kairo.unity.graph.Graph.Easing(
 							100f, 0f, emptyCount, h.dataRank_, 0f);
 					}
 				}
 
-				var defaultAfter = (100f - bririlin.unity.graph.Graph.Easing(100f, 0f, emptyCount, 1f, 0f)) / 2f;
+				var defaultAfter = (100f - kairo.unity.graph.Graph.Easing(100f, 0f, emptyCount, 1f, 0f)) / 2f;
 
 				for (int i = 1; i < humanTable.Length; i++)
 				{

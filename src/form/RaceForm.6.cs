@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using kairo;
 using kairo.unity;
 using kairo.unity.form;
-using kairo.unity.gather;
 using kairo.unity.ui;
 using game.map;
 using java.lang;
@@ -541,9 +540,9 @@ public void Goal(bool retire = false) {
 	for (int index = 0; index < players_.Length; index++) {
 		players_[index].driver_.AddRaceRecord(entry_.id_, entry_.nextCircuit_, players_[index].rank_);
 	}
-	int tmp = main.AppData.ClampMax(3, this.racerInfo_.Length);
-	this.winners_ = new int[tmp][];
-	this.winnersFrame_ = new int[tmp];
+	int count = main.AppData.ClampMax(3, this.racerInfo_.Length);
+	this.winners_ = new int[count][];
+	this.winnersFrame_ = new int[count];
 	this.bestPlayer_ = -1;
 	for (int index = 0; index < winners_.Length; index++) {
 		winners_[index] = this.racerInfo_[index];

@@ -11,7 +11,6 @@ using kairo.unity.ui;
 using kairo.unity.m3d4.util3d;
 using kairo.unity.math;
 using kairo.unity.graph;
-using game.race;
 
 namespace form
 {

@@ -17,7 +17,6 @@ using kairo.unity.util;
 using kairo.unity.m3d4.util3d;
 using kairo.unity.math;
 using kairo.unity.io;
-using java.text;
 using main;
 
 namespace form

@@ -4,12 +4,12 @@ namespace form {
 	using game.paint;
 	using java.lang;
 	using java.util;
-	using bririlin.common.cfg;
-	using bririlin.unity.form;
-	using bririlin.unity.graph;
-	using bririlin.unity.graphics;
-	using bririlin.unity.ui;
-	using bririlin.unity.util;
+	using kairo.common.cfg;
+	using kairo.unity.form;
+	using kairo.unity.graph;
+	using kairo.unity.graphics;
+	using kairo.unity.ui;
+	using kairo.unity.util;
 	using surface;
 
 	public partial class RaceForm : MyFormBase {

@@ -13,10 +13,10 @@ using game;
 using game.map;
 using main;
 using data;
-using bririlin.common.cfg;
-using bririlin.unity.graph;
-using bririlin.unity.form;
-using bririlin.unity.ui;
+using kairo.common.cfg;
+using kairo.unity.graph;
+using kairo.unity.form;
+using kairo.unity.ui;
 
 namespace form
 {

@@ -5,12 +5,12 @@ namespace form
 	using game.map;
 	using game.paint;
 	using java.lang;
-	using bririlin.unity.graph;
-	using bririlin.unity.graphics;
-	using bririlin.unity.native;
-	using bririlin.unity.surface;
-	using bririlin.unity.ui;
-	using bririlin.unity.util;
+	using kairo.unity.graph;
+	using kairo.unity.graphics;
+	using kairo.unity.native;
+	using kairo.unity.surface;
+	using kairo.unity.ui;
+	using kairo.unity.util;
 	using main;
 	using surface;
 	using System;
@@ -91,7 +91,7 @@ namespace form
 		public static void DrawDotLine(Graphics g, int x1, int y1, int x2, int y2, int color)
 		{
 			g.SetColor(color);
-			if (BririlinPlugin.IsWeakDrawDevice())
+			if (KairoPlugin.IsWeakDrawDevice())
 			{
 				g.DrawLine(x1, y1, x2, y2, 1);
 				return;
@@ -308,7 +308,7 @@ namespace form
 			int nitroTank = car.GetNitroTankNum();
 
 			// メーター全体の幅を計算して、括弧分足す
-			float[] pos = bririlin.unity.ui.Graphics.GetAnchorPositionF(x, y, 10 + (nitroTank - 1) * interval, 16, 0);
+			float[] pos = kairo.unity.ui.Graphics.GetAnchorPositionF(x, y, 10 + (nitroTank - 1) * interval, 16, 0);
 			int barWidth = (nitroTank - 1) * interval + 10;
 			int barHeight = 16;
 
@@ -414,7 +414,7 @@ namespace form
 			for (int i = 0;i < captions.Length;i++)
 			{
 				int[] p2 = apdat_.GetEvenlyDivisionArea(width + 5, t1[7] + 3, 0, i, captions.Length, true);
-				g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(TYPE_OFFER, 100, 200));
+				g.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(TYPE_OFFER, 100, 200));
 				g.DrawString(captions[i], p2[0] + (p2[1] - p2[0]) / 2, h2, 2);
 			}
 
@@ -500,7 +500,7 @@ namespace form
 
 				if (car == null && driverId == -1)
 				{
-					g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(TYPE_OFFER, 100, 200));
+					g.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(TYPE_OFFER, 100, 200));
 					g.DrawString(LT("<0>台目の出場枠", (long)(i + 1)), width + (t1[7] - width) / 2, h2, 2);
 				}
 				else
@@ -527,7 +527,7 @@ namespace form
 				}
 				h2 += 20;
 
-				g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(TYPE_FRIENDAUB_EDIT, TYPE_FRIENDAUB_EDIT, TYPE_FRIENDAUB_EDIT));
+				g.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(TYPE_FRIENDAUB_EDIT, TYPE_FRIENDAUB_EDIT, TYPE_FRIENDAUB_EDIT));
 				g.DrawLine(width, h2 - 5, t1[7] - 3, h2 - 5, 1);
 				h2 += 2;
 
@@ -595,16 +595,16 @@ namespace form
 					surface.GameView.AddTouch(g, 2, px2, py2, bw, bh, touchId);
 					if (qlist1_[i][j] == -1)
 					{
-						g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(TYPE_MATCHRACE_RESULT, TYPE_MATCHRACE_RESULT, TYPE_MATCHRACE_RESULT));
+						g.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(TYPE_MATCHRACE_RESULT, TYPE_MATCHRACE_RESULT, TYPE_MATCHRACE_RESULT));
 					}
 					else
 					{
-						g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(30, 30, 30));
+						g.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(30, 30, 30));
 					}
 
 					h2 += 20;
 				}
-				g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(TYPE_FRIENDAUB_EDIT, TYPE_FRIENDAUB_EDIT, TYPE_FRIENDAUB_EDIT));
+				g.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(TYPE_FRIENDAUB_EDIT, TYPE_FRIENDAUB_EDIT, TYPE_FRIENDAUB_EDIT));
 				g.DrawLine(t1[9] + 2, h2, t1[7] - 3, h2, 1);
 				if (i != qlist1_.Length - 1)
 				{
@@ -612,7 +612,7 @@ namespace form
 				}
 			}
 
-			g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(TYPE_FRIENDAUB_EDIT, TYPE_FRIENDAUB_EDIT, TYPE_FRIENDAUB_EDIT));
+			g.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(TYPE_FRIENDAUB_EDIT, TYPE_FRIENDAUB_EDIT, TYPE_FRIENDAUB_EDIT));
 			g.DrawLine(width, t1[6] + 2, width, h2, 1);
 
 			t1[6] = bottomLine;
@@ -775,7 +775,7 @@ namespace form
 				commandX += 10;
 			}
 
-			g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(30, 30, 30));
+			g.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(30, 30, 30));
 			bool flag2 = false;
 			for (int i = 0;i < qlist1_.Length;i++)
 			{
@@ -786,7 +786,7 @@ namespace form
 			}
 			if (!flag2)
 			{
-				g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(TYPE_MATCHRACE_RESULT, TYPE_MATCHRACE_RESULT, TYPE_MATCHRACE_RESULT));
+				g.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(TYPE_MATCHRACE_RESULT, TYPE_MATCHRACE_RESULT, TYPE_MATCHRACE_RESULT));
 			}
 			if (type_ == TYPE_RACE_READY_RETRY)
 			{

@@ -13,6 +13,7 @@ using UnityEngine;
 using KairoLibrary;
 
 using java.lang;
+using Graphics = kairo.unity.ui.Graphics;
 
 namespace form {
 	/// <summary>

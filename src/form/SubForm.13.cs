@@ -1,9 +1,9 @@
 using form;
 using main;
 using surface;
-using bririlin.unity.ui;
-using bririlin.unity.graph;
-using bririlin.unity.surface;
+using kairo.unity.ui;
+using kairo.unity.graph;
+using kairo.unity.surface;
 using data;
 using game;
 using game.multiplay;

@@ -8,6 +8,7 @@ using game.ui;
 using kairo.unity;
 using kairo.unity.graph;
 using kairo.unity.surface;
+using surface;
 using kairo.unity.ui;
 using kairo.unity.util;
 using main;

@@ -1,7 +1,7 @@
 namespace form {
-	using bririlin;
-	using bririlin.unity.ui;
-	using bririlin.unity.graph;
+	using kairo;
+	using kairo.unity.ui;
+	using kairo.unity.graph;
 	using surface;
 	using data;
 	using main;
@@ -338,7 +338,7 @@ namespace form {
 						}
 					}
 					surface.GameView.AddTouch(g, 3, (int)textX, (int)textY, w, sprite[5],
-						1310720, bririlin.unity.surface.TouchOption.Create(1024).Keys(33554432));
+						1310720, kairo.unity.surface.TouchOption.Create(1024).Keys(33554432));
 				}
 			}
 		}

@@ -1,6 +1,6 @@
 namespace form
 {
-    public class SubForm : MyFormBase, java.lang.JRunnable
+    public partial class SubForm : MyFormBase, java.lang.JRunnable
     {
         // プレイヤーキャラオファー
         private void TYPE_OFFER_Draw(kairo.unity.ui.Graphics g)

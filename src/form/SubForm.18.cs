@@ -1,27 +1,20 @@
 using UnityEngine;
 
 using KairoLibrary;
-using KairoLibrary.Unity;
 using kairo.unity;
 using kairo.unity.form;
 using kairo.unity.graph;
 using kairo.unity.m3d4;
-using kairo.unity.m3d4.composer;
-using kairo.unity.m3d4.raster;
 using kairo.unity.m3d4.util3d;
 using kairo.unity.math;
-using kairo.unity.mesh;
-using kairo.unity.render;
 using kairo.unity.ui;
 
 using game;
 using game.paint;
-using event2d;
 using data;
 using main;
 using surface;
 
-using javax.microedition.khronos.opengles;
 using System;
 using java.util;
 using Graphics = kairo.unity.ui.Graphics;

@@ -1,19 +1,16 @@
-using bririlin;
+using kairo;
 using main;
 using data;
-using forms;
 using form;
 using game;
-using game.hp;
 using game.paint;
-using game.effect;
 using surface;
 using system;
-using bririlin.unity.ui;
-using bririlin.unity.graph;
-using bririlin.unity.form;
-using bririlin.unity.util;
-using bririlin.unity.surface;
+using kairo.unity.ui;
+using kairo.unity.graph;
+using kairo.unity.form;
+using kairo.unity.util;
+using kairo.unity.surface;
 using java.lang;
 using System.IO;
 using System.Collections.Generic;
@@ -180,7 +177,7 @@ namespace form
 		private void TYPE_MARKET_RIREKI_Draw(Graphics g)
 		{
 			string caption = (page_ == 0 ? LT("メダルの購入履歴") : LT("メダルの増減状況"));
-			int[] rect = DrawWindow(g, 218, 197, BririlinText.LT(caption), 9, 24, 21, 4, page_, 2, 0, 0);
+			int[] rect = DrawWindow(g, 218, 197, KairoText.LT(caption), 9, 24, 21, 4, page_, 2, 0, 0);
 			int offsetLeft = rect[9] + 10;
 			int footerY = GetBoxHeaderY(rect[6]);
 			g.SetColor(Graphics.GetColorOfRGB(TYPE_OFFER, 100, 200));
@@ -200,7 +197,7 @@ namespace form
 					g.DrawString((long)value1_, rect[9] + TYPE_TRAINING, footerY);
 				}
 				g.SetColor(Graphics.GetColorOfRGB(TYPE_OFFER, 100, 200));
-				g.DrawString(BririlinText.LT("購入日"), rect[7] - 10, footerY, 4);
+				g.DrawString(KairoText.LT("購入日"), rect[7] - 10, footerY, 4);
 				loopCnt = ary1_.Size();
 			}
 			else
@@ -366,7 +363,7 @@ namespace form
 		
 		private void TYPE_RECEIVED_MARKET_Draw(Graphics g)
 		{
-			string caption = BririlinText.LT("報告");
+			string caption = KairoText.LT("報告");
 			int lineHeight = 4;
 			int[] rect = DrawWindow(g, 214, TYPE_LVUP_SKILL, caption, 6, 4, 7, lineHeight);
 			
@@ -459,13 +456,13 @@ namespace form
 					}
 					else
 					{
-						g.DrawString(BririlinText.LT(artySantFeedback[0])+applyTask_.provisionValueI_.ToString()+BririlinText.LT(artySantFeedback[1]), TYPE_CHINDON + ofsTmp, offset_y, 2);
+						g.DrawString(KairoText.LT(artySantFeedback[0])+applyTask_.provisionValueI_.ToString()+KairoText.LT(artySantFeedback[1]), TYPE_CHINDON + ofsTmp, offset_y, 2);
 					}
 				}
 			}
 			else
 			{
-				g.DrawString(apdat_.itemData_[2].name_ + value1_ + BririlinText.LT("枚"), TYPE_CHINDON + ofsTmp, offset_y, 2);
+				g.DrawString(apdat_.itemData_[2].name_ + value1_ + KairoText.LT("枚"), TYPE_CHINDON + ofsTmp, offset_y, 2);
 			}
 			g.ClearClip();
 			
@@ -473,19 +470,19 @@ namespace form
 			int zure = 0;
 			if(frame_ >= 25)
 			{
-				string str = BririlinText.LT("アイテムが無事に\n届きました");
+				string str = KairoText.LT("アイテムが無事に\n届きました");
 				if(applyTask_ != null && applyTask_.item_!=null)
 				{					
 					string provisionType = SecureString.ToString(applyTask_.provisionType_);
 					int coinNum = applyTask_.provisionValueI_.Get();
 					if(provisionType.Equals("bonus")) {
-						str = BririlinText.LT("メダル<0>枚が\n無事に届きました", (coinNum + 100 * 4));
+						str = KairoText.LT("メダル<0>枚が\n無事に届きました", (coinNum + 100 * 4));
 					}
 					if(provisionType.Equals("pack")) {
 						ItemData idat = apdat_.SearchProductItem(applyTask_.item_.productId_);
 						DataPack[] gift = idat.GetBillingGift();
 						if(gift.Length == 0) {
-							str = BririlinText.LT("メダル<0>枚が\n無事に届きました", coinNum);
+							str = KairoText.LT("メダル<0>枚が\n無事に届きました", coinNum);
 						}
 						else {
 							DataPack medalGift = gift[0];
@@ -493,7 +490,7 @@ namespace form
 							if(medalGift.num_ > 1) {
 								itemname += medalGift.Get<ItemData>().GetNumText(medalGift.num_);
 							}
-							str = BririlinText.LT(LT("<pic=medal>メダル<0>枚\n<pic=icon,@><1>\n無事に届きました").Replace("@", "" + medalGift.Get<ItemData>().GetIcon()), coinNum+"\t"+itemname);
+							str = KairoText.LT(LT("<pic=medal>メダル<0>枚\n<pic=icon,@><1>\n無事に届きました").Replace("@", "" + medalGift.Get<ItemData>().GetIcon()), coinNum+"\t"+itemname);
 							textHeight = TYPE_TALENT_MENU;
 							zure = 14;
 						}
@@ -501,7 +498,7 @@ namespace form
 				}
 				if(type_ == TYPE_RECEIVED_MARKET && mode_ == 1)
 				{
-					str = BririlinText.LT("ﾌﾟｯｼｭ通知により\nﾎﾞｰﾅｽが届きました");
+					str = KairoText.LT("ﾌﾟｯｼｭ通知により\nﾎﾞｰﾅｽが届きました");
 				}
 				offset_y = rect[6] + TYPE_LEVELUP - (textHeight - 30) / 2;
 				int hg = frame_ - 25;
@@ -523,10 +520,10 @@ namespace form
 		
 		private void TYPE_BUY_BILLING_ITEM_Draw(Graphics g)
 		{
-			int[] rect = DrawWindow(g, 222, 191, BririlinText.LT("アイテムの購入"), 9, 21, 25, 4);
+			int[] rect = DrawWindow(g, 222, 191, KairoText.LT("アイテムの購入"), 9, 21, 25, 4);
 			g.SetColor(Graphics.GetColorOfRGB(TYPE_SALE_CAR, TYPE_SALE_CAR, TYPE_SALE_CAR));
 			int py = rect[0] + 5;
-			int[] cm = DrawCommand(g, BririlinText.LT("利用規約を読む(必読)"), TYPE_PARTS_INFO, py, 2, select_ == 0, 10, select_ == 0);
+			int[] cm = DrawCommand(g, KairoText.LT("利用規約を読む(必読)"), TYPE_PARTS_INFO, py, 2, select_ == 0, 10, select_ == 0);
 			surface.GameView.AddTouch(g, 3, cm[0], cm[1], cm[2], cm[3], 131072, TouchOption.Create(256).Arg(new int[]{cm[0], cm[1], cm[2], cm[3]}).Margin(20, 20, 20, 20));
 			
 			py = rect[6] + 4 + 8;
@@ -576,14 +573,14 @@ namespace form
 			px = 23;
 			height = TYPE_DEVCAR_GROUP;
 			FillRect3(g, px, py, width, height, Graphics.GetColorOfRGB(7, TYPE_MEMBER, TYPE_COMPENSATION), Graphics.GetColorOfRGB(206, 217, TYPE_FRIENDAUB_GET), Graphics.GetColorOfRGB(TYPE_MEC_TRAINING_RESULT, TYPE_EVOLUTION_WINDOW, TYPE_ASSIGN_CHANGE));
-			string s = BririlinText.LT("規約に同意してﾏｰｹｯﾄへ移動");
+			string s = KairoText.LT("規約に同意してﾏｰｹｯﾄへ移動");
 			g.SetColor(Graphics.GetColorOfRGB(255, 251, 240));
 			py += 8;
 			g.DrawString(LF("10,,+1"), s, 120, py + 14, 2);
 			
 			g.SetColor(Graphics.GetColorOfRGB(TYPE_SALE_CAR, TYPE_SALE_CAR, TYPE_SALE_CAR));
 			py = GetBoxFooterY(rect[8]);
-			cm = DrawCommand(g, skipUpdateBillingSales_ ? BririlinText.LT("買いに行く") : BririlinText.LT("規約に同意して買いに行く"), TYPE_PARTS_INFO, py + 2, 2, select_ == 1, 10, select_ == 1);
+			cm = DrawCommand(g, skipUpdateBillingSales_ ? KairoText.LT("買いに行く") : KairoText.LT("規約に同意して買いに行く"), TYPE_PARTS_INFO, py + 2, 2, select_ == 1, 10, select_ == 1);
 			surface.GameView.AddTouch(g, 3, cm[0], cm[1], cm[2], cm[3], 131073, TouchOption.Create(256).Arg(new int[]{cm[0], cm[1], cm[2], cm[3]}).Margin(20, 20, 20, 20));
 		}
 	}

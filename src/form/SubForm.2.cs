@@ -10,8 +10,6 @@ using kairo.unity.form;
 using kairo.unity.surface;
 using kairo.unity.ui;
 using kairo.unity.util;
-using system.iface;
-using Crypto;
 using kairo;
 
 namespace form

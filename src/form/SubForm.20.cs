@@ -1,7 +1,7 @@
-using bririlin.unity.graph;
-using bririlin.unity.surface;
-using bririlin.unity.ui;
-using bririlin.unity.util;
+using kairo.unity.graph;
+using kairo.unity.surface;
+using kairo.unity.ui;
+using kairo.unity.util;
 using main;
 using system;
 using system.friend;
@@ -15,17 +15,17 @@ namespace form
 		{
 			int num = 190;
 			int num2 = 180;
-			apdat_.DrawWindow(g, num, num2, 0, BririlinText.LT("メッセージ"), 0, 0);
+			apdat_.DrawWindow(g, num, num2, 0, KairoText.LT("メッセージ"), 0, 0);
 			apdat_.DrawBox(g, 34, 54, 206, 181);
 			textLay_.Draw(g, 40f, 68f);
-			DrawCommand(g, BririlinText.LT("了解"), 120, 189, 2, true, true);
+			DrawCommand(g, KairoText.LT("了解"), 120, 189, 2, true, true);
 			surface.GameView.AddTouch(4);
 		}
 
 		private void TYPE_MARKET_NOTES_Draw(Graphics g)
 		{
 			int num = 3;
-			DrawWindow(g, 180, 180, BririlinText.LT("購入の注意点") + " " + (page_ + 1) + "/" + marketNotes_.Length, 7, 25, 9, num);
+			DrawWindow(g, 180, 180, KairoText.LT("購入の注意点") + " " + (page_ + 1) + "/" + marketNotes_.Length, 7, 25, 9, num);
 			apdat_.DrawBox(g, 37, 55, 203, 202);
 			textLay_.Draw(g, 48f, 70f);
 		}

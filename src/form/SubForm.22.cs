@@ -8,10 +8,8 @@
  * GameView.AddTouch, with row tags built as 131072 | index so the handler can recover the row. All
  * labels pass through MyFormBase.LT.
  */
-using com;
 using form;
 using game;
-using game.comment;
 using game.map;
 using game.paint;
 using kairo.unity.form;
@@ -22,12 +20,8 @@ using surface;
 using java.lang;
 using java.util;
 using kairo.unity;
-using kairo.unity.conn;
 using kairo.unity.graph;
-using kairo.unity.surface.graph;
-using talk;
 using data;
-using kairo.unity.anim;
 
 namespace form
 {

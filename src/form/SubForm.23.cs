@@ -12,19 +12,18 @@ using game.multiplay;
 using game.paint;
 using game;
 using java.lang;
-using bririlin.unity.form;
-using bririlin.unity.ui;
-using bririlin.unity.surface;
-using bririlin.unity.resource;
+using kairo.unity.form;
+using kairo.unity.ui;
+using kairo.unity.surface;
 using data;
-using bririlin.unity.io;
+using kairo.unity.io;
 using main;
 using surface;
 
 namespace form
 {
 //  レース選択共通クラス
-    public class SubForm : MyFormBase, JRunnable
+    public partial class SubForm : MyFormBase, JRunnable
     {
         /// <summary>
         /// Runs every frame, so all of its state is read from fields and none is kept between

@@ -22,7 +22,6 @@ namespace form
 
 	using TouchOption = kairo.unity.surface.TouchOption;
 
-	using form.sub;
 	using kairo.unity.graph;
 	using surface;
 

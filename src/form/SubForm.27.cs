@@ -16,20 +16,17 @@ using main;
 using java.lang;
 using java.util;
 using kairo.common;
-using kairo.unity.data;
 using kairo.unity.surface;
 using kairo.unity.ui;
 using kairo.unity.util;
 using system.billing;
 using system.billing.ui;
 using system.form;
-using system.util;
 using Object = java.lang.Object;
 using StringBuilder = java.lang.StringBuilder;
 using kairo.unity;
 using kairo.common.cfg;
 using kairo.unity.io;
-using kairo.unity.launch;
 using system;
 namespace form {
 	public partial class SubForm : MyFormBase, JRunnable {
@@ -139,7 +136,7 @@ namespace form {
 
 				// The row index is ORed into the touch id so the handler can tell which row was
 				// hit.
-				this.surface.GameView.AddTouch (g, 11, x + 20 - 1, y - 1, rx2 - (x + 20) + 2, 14, 131072 | i, bItem ? TouchOption.Create (16) : null);
+				surface.GameView.AddTouch (g, 11, x + 20 - 1, y - 1, rx2 - (x + 20) + 2, 14, 131072 | i, bItem ? TouchOption.Create (16) : null);
 				long p = 0;
 				int m = 0;
 				int f = 0;

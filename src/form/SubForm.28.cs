@@ -5,7 +5,6 @@ using kairo.unity.util;
 using kairo.unity.ui;
 using kairo.unity.graph;
 
-using format;
 using main;
 using surface;
 
@@ -13,26 +12,14 @@ using game;
 using game.multiplay;
 
 using data;
-using data.offer;
-using data.evolution;
-using data.research;
-using data.employ;
-using data.gamble;
-using data.race;
-using data.rival;
-using data.talent;
-using data.matrix;
-using data.club;
 
 using system.friend;
 using system.friend.ui;
 
-using com.tapjoy;
 
 using java.util;
 using java.io;
 
-using net.gree.asdk.core.store;
 
 namespace form{
 	public partial class SubForm : MyFormBase, java.lang.JRunnable {

@@ -1,15 +1,13 @@
 using System;
 using system;
 using data;
-using data.annual;
 using form;
 using game;
-using game.menu;
 using game.paint;
-using bririlin.unity.form;
-using bririlin.unity.graph;
-using bririlin.unity.ui;
-using bririlin.unity.util;
+using kairo.unity.form;
+using kairo.unity.graph;
+using kairo.unity.ui;
+using kairo.unity.util;
 using main;
 using surface;
 
@@ -286,7 +284,7 @@ namespace form {
 				int num6 = 30;
 				g.DrawString(MyFormBase.LT("ﾗﾝｸ"), (float)num5, (float)num6);
 				apdat_.DrawNumImage(g, TYPE_GIFT, (long)apdat_.save_.ints[TYPE_GARAGE], (float)(num5 + 20), (float)num6 - 0.5f, 0, 0);
-				g.DrawString("ID " + MyFormBase.Comma(BririlinService.GetInstance().GetFriendIdInt()), 80f, (float)num6);
+				g.DrawString("ID " + MyFormBase.Comma(KairoService.GetInstance().GetFriendIdInt()), 80f, (float)num6);
 				g.PopFont();
 				sprite = seb.GetSprite(7, 0);
 				g.DrawScaledImage(apdat_.resShare_.img[sprite[1]], 0f, (float)num3, (float)view_.GetGameWidth(), (float)(view_.GetGameHeight() - num3 - num4), 0, 0, sprite[4], sprite[5]);

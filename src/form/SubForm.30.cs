@@ -11,7 +11,7 @@ using surface;
 
 namespace form
 {
-    public class SubForm : MyFormBase, java.lang.JRunnable
+    public partial class SubForm : MyFormBase, java.lang.JRunnable
     {
         // 建築物情報
         private void TYPE_BUILD_INFO_Draw(Graphics g)

@@ -9,30 +9,22 @@
 using System;
 using kairo;
 using kairo.unity;
-using kairo.unity.eleminate;
 using kairo.unity.surface;
 using kairo.unity.ui;
 using java;
-using java.applet;
-using java.awt;
-using java.awt.@event;
 using java.lang;
-using java.net;
 using java.util;
-using @base;
 using data;
 using game;
-using game.cs;
 using game.map;
 using main;
 
 namespace form
 {
-	public class SubForm : MyFormBase, JRunnable
+	public partial class SubForm : MyFormBase, JRunnable
 	{
 		public const int TYPE_TUNE_MACHINE = 37;
 
-		public const int TYPE_TRAINING = 40;
 
 		public const int TYPE_GROUPINFO = 42;
 
@@ -40,28 +32,19 @@ namespace form
 
 		public const int TYPE_MEMBER_MENU = 58;
 
-		public const int TYPE_OFFER = 60;
 
 		public const int TYPE_DUMMY6 = 63;
 
-		public const int TYPE_DUMMY1 = 66;
 
-		public const int TYPE_TUNEUPD_MACHINE = 70;
 
 		public const int TYPE_DUMMY3 = 81;
 
-		public const int TYPE_PARTS_INFO = 120;
 
 		public const int TYPE_MATCHRACE_ENTRY = 127;
 
-		public const int TYPE_EVOLUTION_SELECT = 139;
 
 		public const int TYPE_FRIENDAUB_EDIT = 153;
 
-		/// <summary>
-		/// Compared against 27 and 28 in the sponsor draw to choose the title and footer command.
-		/// </summary>
-		public int type_;
 
 		/// <summary>
 		/// In the lab list this is the first visible row; in the sponsor window 0 shows rewards and
@@ -69,21 +52,12 @@ namespace form
 		/// </summary>
 		private int scrollValue_;
 
-		public int select_;
 
-		public int page_;
 
-		public ItemData itemData_;
 
-		public CarData carData_;
 
 		public Building building_;
 
-		/// <summary>
-		/// Lab: indices into `apdat_.itemData_`, with -1 meaning the car-improvement entry.
-		/// Sponsor: indices into `apdat_.sponsorData_`.
-		/// </summary>
-		public int[] list1_;
 
 		/// <summary>
 		/// Per-id counters that the draw methods increment on every draw call; they must be long

@@ -7,20 +7,13 @@ using kairo;
 using form;
 using java.lang;
 using java.util;
-using app;
 using surface;
-using audio;
 using main;
-using net;
 using game.paint;
-using game.match;
 using kairo.unity.ui;
-using share.share_auth;
 using kairo.unity.util;
-using kairo.common.res;
 using kairo.unity.surface;
 using kairo.common.cfg;
-using kairo.unity.audio;
 using UiButton = kairo.unity.ui.Button; // ButtonクラスだとUNITYのボタン扱いになる
 using UiGraphics = kairo.unity.ui.Graphics;
 

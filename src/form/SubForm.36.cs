@@ -1,10 +1,10 @@
 using System;
 using java.lang;
 using java.util;
-using bririlin.common;
-using bririlin.unity.io;
-using bririlin.unity.ui;
-using bririlin.unity.surface;
+using kairo.common;
+using kairo.unity.io;
+using kairo.unity.ui;
+using kairo.unity.surface;
 
 namespace form
 {	
@@ -83,7 +83,7 @@ namespace form
 				{
 					baseText = dat.text_;
 				}
-				string[] texts = bririlin.unity.util.StringUtil.Split(baseText, "<br>");
+				string[] texts = kairo.unity.util.StringUtil.Split(baseText, "<br>");
 				if (texts.Length == 1)
 				{
 					string text = MyFormBase.LT(texts[0], carNames);
@@ -91,8 +91,8 @@ namespace form
 					int fontSize2 = fontSize - 16;
 					int width2 = TYPE_LOGIN_BONUS;
 					int height = TYPE_TALENT_MENU;
-					bririlin.unity.ui.TextLayout.Draw(g, text, (float)(flierLeft + 2), (float)(flierDescY - 5 + 1), (float)width2, (float)height, Graphics.GetColorOfRGB(0, 0, 0), fontSize2, 32);
-					bririlin.unity.ui.TextLayout.Draw(g, text, (float)(flierLeft + 2), (float)(flierDescY - 5), (float)width2, (float)height, Graphics.GetColorOfRGB(230, 0, 18), fontSize2, 32);
+					kairo.unity.ui.TextLayout.Draw(g, text, (float)(flierLeft + 2), (float)(flierDescY - 5 + 1), (float)width2, (float)height, Graphics.GetColorOfRGB(0, 0, 0), fontSize2, 32);
+					kairo.unity.ui.TextLayout.Draw(g, text, (float)(flierLeft + 2), (float)(flierDescY - 5), (float)width2, (float)height, Graphics.GetColorOfRGB(230, 0, 18), fontSize2, 32);
 					g.PopFont();
 				}
 				else
@@ -363,22 +363,22 @@ namespace form
 		
 		private static void TYPE_BUY_BILLING_ITEM_Init()
 		{
-			system.BririlinService service = system.BririlinService.GetInstance();
+			system.KairoService service = system.KairoService.GetInstance();
 			system.billing.MyBilling billing = system.billing.MyBilling.GetInstance();
 		}
 		
 		private void TYPE_BILLING_ERR_Init()
 		{
 			string text;
-			if (bririlin.common.cfg.Config.APPLI_TYPE == 0)
+			if (kairo.common.cfg.Config.APPLI_TYPE == 0)
 			{
 				text = MyFormBase.LT("通信を許可し電波を確認して再起動してください。") + "\n" + MyFormBase.LT("おまかせロック等をご利用の方は解除をご確認ください。") + "\n" + MyFormBase.LT("ｷｯｽﾞiﾓｰﾄﾞﾌｨﾙﾀ設定中は一部機能がご利用頂けません。");
 			}
 			else
 			{
-				text = system.BririlinText.LT("通信を許可し電波を確認して再起動してください。\n通信OFFの場合は一部の機能がご利用頂けない場合がございます。");
+				text = system.KairoText.LT("通信を許可し電波を確認して再起動してください。\n通信OFFの場合は一部の機能がご利用頂けない場合がございます。");
 			}
-			this.textLay_ = new bririlin.unity.ui.TextLayout();
+			this.textLay_ = new kairo.unity.ui.TextLayout();
 			this.textLay_.SetSize(166f, 124f);
 			this.textLay_.SetLineSpace(6);
 			this.textLay_.SetColor(Graphics.GetColorOfRGB(30, 30, 30));
@@ -388,33 +388,33 @@ namespace form
 		
 		private bool TYPE_MARKET_NOTES_Init()
 		{
-			string text = bririlin.common.cfg.Config.DEBUG ? "http://test.gamesite.example/" : "http://gamesite.example/";
+			string text = kairo.common.cfg.Config.DEBUG ? "http://test.gamesite.example/" : "http://gamesite.example/";
 			if (main.AppData.GetPlatform() == 3)
 			{
-				if (bririlin.unity.util.Language.Japanese())
+				if (kairo.unity.util.Language.Japanese())
 				{
-					text = text + "iphone/policy/app_gm" + bririlin.common.cfg.Config.PID + "_kiyaku.html";
+					text = text + "iphone/policy/app_gm" + kairo.common.cfg.Config.PID + "_kiyaku.html";
 				}
 				else
 				{
-					text = text + "iphone/en/policy/app_gm" + bririlin.common.cfg.Config.PID + "_kiyaku.html";
+					text = text + "iphone/en/policy/app_gm" + kairo.common.cfg.Config.PID + "_kiyaku.html";
 				}
 			}
 			else
 			{
-				if (bririlin.unity.util.Language.Japanese())
+				if (kairo.unity.util.Language.Japanese())
 				{
-					text = text + "android/policy/app_gm" + bririlin.common.cfg.Config.PID + "_kiyaku.html";
+					text = text + "android/policy/app_gm" + kairo.common.cfg.Config.PID + "_kiyaku.html";
 				}
 				else
 				{
-					text = text + "android/en/policy/app_gm" + bririlin.common.cfg.Config.PID + "_kiyaku.html";
+					text = text + "android/en/policy/app_gm" + kairo.common.cfg.Config.PID + "_kiyaku.html";
 				}
 			}
 			
-			if (!bririlin.unity.ui.Canvas.OpenBrowser(text))
+			if (!kairo.unity.ui.Canvas.OpenBrowser(text))
 			{
-				base.Push(MakeDialog(system.BririlinText.LT("通信に失敗しました")));
+				base.Push(MakeDialog(system.KairoText.LT("通信に失敗しました")));
 			}
 			return base.Pop();
 		}
@@ -427,12 +427,12 @@ namespace form
 		private void TYPE_NEW_ENTRY_Init()
 		{
 			this.circuit_ = this.entry_.GetCircuit(-1);
-			this.imgCircuits_ = new bririlin.unity.ui.Image[1][];
-			this.imgCircuits_[0] = new bririlin.unity.ui.Image[]
+			this.imgCircuits_ = new kairo.unity.ui.Image[1][];
+			this.imgCircuits_[0] = new kairo.unity.ui.Image[]
 			{
 				this.circuit_.GetChart(false)
 			};
-			this.resEvents_ = new bririlin.unity.ui.ResourceManager[6];
+			this.resEvents_ = new kairo.unity.ui.ResourceManager[6];
 			this.eventIds_ = new int[]
 			{
 				2
@@ -481,7 +481,7 @@ namespace form
 		
 		private void TYPE_FRIENDAUB_GET_Init()
 		{
-			this.resEvents_ = new bririlin.unity.ui.ResourceManager[6];
+			this.resEvents_ = new kairo.unity.ui.ResourceManager[6];
 			this.eventIds_ = new int[]
 			{
 				2
@@ -494,15 +494,15 @@ namespace form
 		{
 			if (this.license_.Check(2L))
 			{
-				apdat_.resSociety_ = new bririlin.unity.ui.ResourceManager("img0.inf", (string)null, (string)null, (string)null, (string)null, (string)null, (string)null);
+				apdat_.resSociety_ = new kairo.unity.ui.ResourceManager("img0.inf", (string)null, (string)null, (string)null, (string)null, (string)null, (string)null);
 				apdat_.resSociety_.SetRecordNameBits(0);
-				apdat_.resSociety_.Load(bririlin.unity.io.RecordStore.ReadRecord(1, 28), 3);
+				apdat_.resSociety_.Load(kairo.unity.io.RecordStore.ReadRecord(1, 28), 3);
 			}
 			else
 			{
-				apdat_.resSociety_ = new bririlin.unity.ui.ResourceManager("img1.inf", (string)null, (string)null, (string)null, (string)null, (string)null, (string)null);
+				apdat_.resSociety_ = new kairo.unity.ui.ResourceManager("img1.inf", (string)null, (string)null, (string)null, (string)null, (string)null, (string)null);
 				apdat_.resSociety_.SetRecordNameBits(0);
-				apdat_.resSociety_.Load(bririlin.unity.io.RecordStore.ReadRecord(1, 28), 3);
+				apdat_.resSociety_.Load(kairo.unity.io.RecordStore.ReadRecord(1, 28), 3);
 			}
 			apdat_.PlayJingle(5, 20);
 		}
@@ -603,7 +603,7 @@ namespace form
 		
 		private void TYPE_OWNER_SKILL_Init()
 		{
-			this.resEvents_ = new bririlin.unity.ui.ResourceManager[6];
+			this.resEvents_ = new kairo.unity.ui.ResourceManager[6];
 			this.eventIds_ = new int[]
 			{
 				2
@@ -829,9 +829,9 @@ namespace form
 			}
 			if (this.qc == null)
 			{
-				this.qc = new bririlin.unity.util.ArrayUtil.CompareMethod<int[]>(qp);
+				this.qc = new kairo.unity.util.ArrayUtil.CompareMethod<int[]>(qp);
 			}
-			bririlin.unity.util.ArrayUtil.Sort<int[]>(positions, this.qc, null);
+			kairo.unity.util.ArrayUtil.Sort<int[]>(positions, this.qc, null);
 			System.Collections.Generic.List<object[]> entries = new System.Collections.Generic.List<object[]>();
 			for (int k = 0; k < owners.Count && k < positions.Count; k++)
 			{
@@ -845,9 +845,9 @@ namespace form
 			}
 			if (this.qd == null)
 			{
-				this.qd = new bririlin.unity.util.ArrayUtil.CompareMethod<object[]>(qq);
+				this.qd = new kairo.unity.util.ArrayUtil.CompareMethod<object[]>(qq);
 			}
-			bririlin.unity.util.ArrayUtil.Sort<object[]>(entries, this.qd, null);
+			kairo.unity.util.ArrayUtil.Sort<object[]>(entries, this.qd, null);
 			this.ary1_ = new java.util.Vector();
 			for (int l = 0; l < entries.Count; l++)
 			{
@@ -926,7 +926,7 @@ namespace form
 		
 		private void TYPE_EVOLUTION_Init()
 		{
-			this.resEvents_ = new bririlin.unity.ui.ResourceManager[6];
+			this.resEvents_ = new kairo.unity.ui.ResourceManager[6];
 			this.eventIds_ = new int[]
 			{
 				2

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using bririlin.unity.ui;
-using bririlin.unity.util;
+using kairo.unity.ui;
+using kairo.unity.util;
 using main;
 using system.coin.ui;
 using game;

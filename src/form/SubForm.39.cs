@@ -6,14 +6,11 @@ using game;
 using data;
 using game.ui;
 using game.map;
-using game.map.ui;
 using kairo.unity;
 using kairo.unity.ui;
 using kairo.unity.util;
 using kairo.unity.graphics;
-using kairo.unity.ui.term;
 using main;
-using game.ui.garage.list;
 
 namespace form
 {

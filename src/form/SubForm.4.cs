@@ -1,28 +1,23 @@
 using System;
 using UnityEngine;
 
-using bririlin.unity;
-using bririlin.unity.ui;
-using bririlin.unity.surface;
-using bririlin.unity.form;
-using bririlin.unity.file;
+using kairo.unity;
+using kairo.unity.ui;
+using kairo.unity.surface;
+using surface;
+using kairo.unity.form;
 
-using main = data.main;
 using data;
 using game;
 using system.form;
 using java.lang;
 using java.util;
 using Random = java.util.Random;
-using android.app;
-using system.controls;
-using bririlin.unity.system;
-using bririlin;
-using bririlin.unity.file.save;
+using kairo.unity.system;
+using kairo;
 using system.tapjoy;
 using system.tapjoy.ui;
 using analytics;
-using ext.util;
 
 namespace form
 {
@@ -574,7 +569,7 @@ namespace form
 				}
 				
 				if ( frame_ == 10 ) {
-					SNSShareUtil.ShareScreenshot(LT("「開幕!!パドックGP2」\nhttps://app.example/?gid=132&r=share\nでレースチームを運営しているよ。一緒に参戦しませんか～\nフレンドID: <0>\n#ゲームスタジオ", bririlin.unity.system.BririlinBase.GetInstance().GetFriendIdInt()), "", () => {
+					SNSShareUtil.ShareScreenshot(LT("「開幕!!パドックGP2」\nhttps://app.example/?gid=132&r=share\nでレースチームを運営しているよ。一緒に参戦しませんか～\nフレンドID: <0>\n#ゲームスタジオ", kairo.unity.system.KairoBase.GetInstance().GetFriendIdInt()), "", () => {
 						switch1_ = true;
 					});
 				}
@@ -879,7 +874,7 @@ namespace form
 					
 				//analytics
 				if( item.analytics_ != null && item.analytics_.Length > 0 ){
-					system.BririlinService ks = system.BririlinService.GetInstance();
+					system.KairoService ks = system.KairoService.GetInstance();
 					if (ks != null && !ks.IsCheater()) {
 						AnalyticsTracker.TrackPageView(
 							 true,

@@ -2,12 +2,9 @@ using System;
 using java.lang;
 using java.util;
 using kairo.common.cfg;
-using kairo.@object;
-using kairo.oldhm;
 using kairo.unity;
 using kairo.unity.form;
 using kairo.unity.graph;
-using kairo.unity.object01;
 using kairo.unity.util;
 
 namespace form{

@@ -14,7 +14,7 @@ using java.lang;
 using java.util;
 
 using main;
-using panel;
+using kfw.panel;
 
 namespace form {
 	/// <summary>
@@ -311,14 +311,14 @@ namespace form {
 							}
 						} else {
 							// 「はい」を押した場合のダイアログ	
-							dialog_ = this.MakeDialog(LT("<0>に\nｴﾝﾄﾘｰします", selEntry.name_), BUTTONSTR_HAI_IIE);
+							dialog_ = MakeDialog(LT("<0>に\nｴﾝﾄﾘｰします", selEntry.name_), BUTTONSTR_HAI_IIE);
 						}
 					} else if (this.type_ == TYPE_LVUP_RACE) {
 						// 必要アイテム
 						ItemData item2 = apdat_.itemData_[TYPE_RIVALRACE_RESULT];
 						// 再挑戦大会の場合は
 						if (selEntry.levelupPossible_ && item2.GetStock() > 0) {
-							dialog_ = this.MakeDialog(LT("<0>を使い、\n上位ﾚｰｽへ挑戦します", item2.name_), LT(BUTTONSTR_HAI_IIE));
+							dialog_ = MakeDialog(LT("<0>を使い、\n上位ﾚｰｽへ挑戦します", item2.name_), LT(BUTTONSTR_HAI_IIE));
 							dialog_.dialogId_ = 110;
 							return base.Push(dialog_);
 						}
@@ -593,7 +593,7 @@ namespace form {
 								// ダイアログ表示
 								return this.Push(LT("燃料がありません"), 3, fuelcost);
 							} else {
-								dialog_ = this.MakeDialog(LT("燃料不足の影響で、\n最高速度が下がります"), LT("出走する\t戻る"), 1);
+								dialog_ = MakeDialog(LT("燃料不足の影響で、\n最高速度が下がります"), LT("出走する\t戻る"), 1);
 								dialog_.dialogId_ = 108;
 								return base.Push(dialog_);
 							}
@@ -622,7 +622,7 @@ namespace form {
 				}
 
 				if (apdat_.GetFuel() < apdat_.GetFuelMax()) {
-					dialog_ = this.MakeDialog(LT("燃料を購入しに行きますか？"), LT(BUTTONSTR_HAI_IIE));
+					dialog_ = MakeDialog(LT("燃料を購入しに行きますか？"), LT(BUTTONSTR_HAI_IIE));
 					dialog_.dialogId_ = SubForm.DLGID_ITEMSHOP;
 					return base.Push(dialog_);
 				}
@@ -638,9 +638,9 @@ namespace form {
 
 				if (apdat_.IsPushSoftLabel(18)) {		//棄権
 					if (this.entry_.type_ == 1 || this.entry_.type_ == 7) {
-						this.dialog_ = this.MakeDialog(LT("<0>の途中ですが、\n参加を中止しますか？", this.entry_.GetName(false, -1)), BUTTONSTR_HAI_IIE, 1);
+						this.dialog_ = MakeDialog(LT("<0>の途中ですが、\n参加を中止しますか？", this.entry_.GetName(false, -1)), BUTTONSTR_HAI_IIE, 1);
 					} else {
-						this.dialog_ = this.MakeDialog(LT("<0>への出場\nを棄権しますか？", circuit.name_), SubForm.BUTTONSTR_HAI_IIE, 1);
+						this.dialog_ = MakeDialog(LT("<0>への出場\nを棄権しますか？", circuit.name_), SubForm.BUTTONSTR_HAI_IIE, 1);
 					}
 					return base.Push(dialog_);
 				} else if (this.apdat_.IsPushSoftLabel(3)) {

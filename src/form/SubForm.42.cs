@@ -8,12 +8,9 @@ using kairo;
 using kairo.unity;
 using kairo.unity.form;
 using kairo.unity.ui;
-using kairo.unity.sound;
-using kairo.unity.devdata;
 using game;
 using game.map;
 using java.lang;
-using task;
 
 using JString = System.String;
 
@@ -308,7 +305,7 @@ namespace form
 			// マシン名の変更
 			if(canvas_.CheckKeyPulse(67108864)){
 				if(car != null){
-					panel.MainPanel namePanel = new panel.MainPanel(LT("マシンの名前"), car.name_);
+					kfw.panel.MainPanel namePanel = new kfw.panel.MainPanel(LT("マシンの名前"), car.name_);
 					namePanel.Show(canvas_, (JString name)=>{
 						if(name != null){
 							car.name_ = name;

@@ -11,7 +11,7 @@ using game;
 using data;
 
 namespace form {
-	public class SubForm : MyFormBase, JRunnable {
+	public partial class SubForm : MyFormBase, JRunnable {
 		
 		private bool TYPE_MEMBERLIST_Update() {
 			int scrollNumMax = 7;

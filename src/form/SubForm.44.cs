@@ -1,12 +1,9 @@
 using System;
 using System.Collections.Generic;
 
-using kairo.common.media;
-using kairo.common.@string;
 using kairo.common.cfg;
 
 using kairo.unity.ui;
-using kairo.unity.view;
 using kairo.unity.graph;
 using kairo.unity.io;
 

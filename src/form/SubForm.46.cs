@@ -12,20 +12,13 @@ using game.map;
 using main;
 using system;
 using system.panel;
-using type.tutorial;
 using java.lang;
 using java.util;
 using java.io;
 using kfw=kairo.common;
 using cfg=kairo.common.cfg;
-using scn=scene;
-using obj=kairo.unity.@object;
-using utility;
-using effect;
 using surface;
 using kairo.unity.graph;
-using kairo.unity.anima;
-using kairo.unity.tweener;
 
 namespace form
 {
@@ -56,7 +49,7 @@ namespace form
                 string content;
                 subject = MyFormBase.LT("フレンド紹介 パドックGP2");
                 content = MyFormBase.LT("", text);
-                native.AppPlugin.LaunchMailer(subject, content);
+                kairo.unity.native.AppPlugin.LaunchMailer(subject, content);
                 apdat_.save_.ints[8] = chara_.id_;
                 apdat_.ExecEvent(275);
                 if (apdat_.save_.ints[TYPE_MEMBER_MENU] == 0)
@@ -905,7 +898,7 @@ namespace form
                             List<int> list6 = new List<int>();
                             if (itemData.useType_ == 0)
                             {
-                                using (List<Group>.Enumerator enumerator5 = this.apdat_.groups_.GetEnumerator())
+                                using (List<Group>.Enumerator enumerator5 = new List<Group>(this.apdat_.groups_).GetEnumerator())
                                 {
                                     while (enumerator5.MoveNext())
                                     {
@@ -919,7 +912,7 @@ namespace form
                             }
                             else if (itemData.useType_ == 2)
                             {
-                                using (List<Group>.Enumerator enumerator6 = this.apdat_.groups_.GetEnumerator())
+                                using (List<Group>.Enumerator enumerator6 = new List<Group>(this.apdat_.groups_).GetEnumerator())
                                 {
                                     while (enumerator6.MoveNext())
                                     {

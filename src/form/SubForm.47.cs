@@ -9,7 +9,6 @@
  */
 using java.lang;
 using java.util;
-using kairo.core;
 using kairo.unity.form;
 using kairo.unity.ui;
 

@@ -19,7 +19,6 @@ using java.lang;
 using java.util;
 
 using main;
-using ui;
 
 namespace form
 {

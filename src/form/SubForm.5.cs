@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
-using bririlin.unity.form;
-using bririlin.unity.io;
-using bririlin.unity.surface;
-using bririlin.unity.system;
-using bririlin.unity.ui;
-using bririlin.unity.util;
+using kairo.unity.form;
+using kairo.unity.io;
+using kairo.unity.surface;
+using kairo.unity.system;
+using kairo.unity.ui;
+using kairo.unity.util;
 
 namespace form {
 
@@ -246,11 +246,11 @@ namespace form {
 			return configData_[type_][3] == 1;
 		}
 
-		public static int GetBoxHeaderY(int boxTop) {
+		public int GetBoxHeaderY(int boxTop) {
 			return boxTop - 16;
 		}
 
-		public static int GetBoxFooterY(int boxBottom) {
+		public int GetBoxFooterY(int boxBottom) {
 			return boxBottom + 4;
 		}
 
@@ -810,13 +810,13 @@ namespace form {
 			}
 			if (e.component.id == TYPE_OFFERLIST && e.type == 5) {
 				int value = e.component.value;
-				BririlinBase bririlin = BririlinBase.GetInstance();
+				KairoBase kairo = KairoBase.GetInstance();
 				if (value == 1000) {
 					string url = "http://studio.example";
 					Canvas.OpenBrowser(url);
 				} else {
 					string tag = null;
-					foreach (var app in bririlin.GetAppList(true, true)) {
+					foreach (var app in kairo.GetAppList(true, true)) {
 						if (app.Pid == value) {
 							tag = app.AndPkg;
 							break;

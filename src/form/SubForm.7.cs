@@ -11,7 +11,6 @@ using java.util;
 
 using kairo;
 using kairo.unity;
-using kairo.unity.adv;
 using kairo.unity.form;
 using kairo.unity.graph;
 using kairo.unity.surface;
@@ -24,18 +23,10 @@ using game.paint;
 using form;
 using game.ui;
 using system;
-using types;
 using main;
-using graph;
-using Cute;
 using data;
 using system.form;
-using form.story;
-using form.twitter;
-using system.context;
 
-using VarType = system.AppData.Flags.VarType;
-using FlagType = system.AppData.Flags.FlagType;
 using Graphics = kairo.unity.ui.Graphics;
 
 namespace form
@@ -117,16 +108,6 @@ namespace form
 	
 		public List<DataTable> dataTable_ = new List<DataTable>();
 
-		/** メニュー階層. */
-		private readonly static int[][] MENU_HIERARCHY = new int[][] {
-			new int[] { Form.MAIN_MENU, Form.TUNE_MENU, Form.DONE_MENU_RETRY, Form.DONE_MENU_NEXT, Form.COMPOSE_MENU, Form.EVOLVE_MENU, Form.SKILL_MENU, Form.HISTORY_MENU, Form.SHOP_MENU },
-			new int[] { Form.TUNE_MENU, Form.PLATE_MENU, Form.UPGRADE_MENU, Form.ACCSORY_MENU, Form.UPDATE_MENU, Form.TUNE_COLOR_MENU, Form.TUNE_MENU_BASIC, Form.INSTALLMENT_MENU },
-			new int[] { Form.TUNE_MENU, Form.TUNE_MENU_AERO, Form.BODYSTYLE_MENU },
-			new int[] { Form.HISTORY_MENU, Form.HISTORY_RACE_MENU },
-			new int[] { Form.GRANDPRIX_READY_MENU, Form.TOURNAMENT_READY_MENU },
-			new int[] { Form.GRANDPRIX_READY_MENU, Form.MILEAGE_READY_MENU, Form.LEGEND_READY_MENU, Form.PEMANIA_READY_MENU },
-			new int[] { Form.CARPLATE_MENU, Form.CARPLATE_DESIGN_MENU, Form.CARPLATE_PAINT_MENU },
-		};
 		
 		private void ShopProcess(bool free = false)
 		{

@@ -1,24 +1,16 @@
 using System;
 using System.Collections.Generic;
-using bririlin;
+using kairo;
 using UnityEngine;
-using bririlin.unity.form;
+using kairo.unity.form;
 using system;
 using system.friend.ui;
 using data;
 using main;
 using game;
-using game.net;
-using game.net.body;
 using UnityEngine.Purchasing;
-using system.drive;
-using system.race;
 using game.ui;
-using game.race.action;
-using game.race.body;
 using game.map;
-using game.billing;
-using game.ui.block;
 
 namespace form
 {

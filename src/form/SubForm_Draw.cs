@@ -12,16 +12,12 @@ namespace form
 	using data;
 	using game;
 	using game.paint;
-	using icon;
 	using java.lang;
 	using java.util;
-	using bririlin.unity;
-	using bririlin.unity.graph;
-	using bririlin.unity.serial;
-	using bririlin.unity.surface;
-	using bririlin.unity.sound;
-	using bririlin.unity.ui;
-	using bririlin.unity.user;
+	using kairo.unity;
+	using kairo.unity.graph;
+	using kairo.unity.surface;
+	using kairo.unity.ui;
 	using main;
 	using surface;
 

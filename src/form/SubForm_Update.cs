@@ -1,17 +1,13 @@
-using bririlin.unity.form;
+using kairo.unity.form;
 using System;
-using bririlin.unity.ui;
-using bririlin.unity.graphics;
-using bririlin.unity.graphics.animation;
-using bririlin.unity.util;
-using bririlin.common.data;
+using kairo.unity.ui;
+using kairo.unity.graphics;
+using kairo.unity.util;
 using main;
 using data;
-using bririlin.common.cfg;
-using bririlin.common.comm;
+using kairo.common.cfg;
 using game;
 using game.factory;
-using bririlin.unity.form.link;
 
 namespace form
 {

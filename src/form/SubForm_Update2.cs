@@ -1,19 +1,14 @@
-using bririlin.unity.form;
+using kairo.unity.form;
 using System;
-using bririlin.unity.ui;
-using bririlin.unity.graphics;
-using bririlin.unity.graphics.animation;
-using bririlin.unity.util;
-using bririlin.common.data;
+using kairo.unity.ui;
+using kairo.unity.graphics;
+using kairo.unity.util;
 using main;
 using data;
-using bririlin.common.cfg;
+using kairo.common.cfg;
 using System.Collections.Generic;
-using bririlin.common.comm;
 using game;
 using game.factory;
-using bririlin.unity.form.util;
-using bririlin.unity.form.link;
 
 namespace form
 {

@@ -6,14 +6,13 @@
  * spawns terrain and drift effects, pops passed route nodes and counts lap time at the start line.
  * Velocity is split into vx_/vy_ and the extra exVX_/exVY_, and every step is scaled by mul.
  */
-using kairo.common.rand;
 
 using kairo.unity;
 using kairo.unity.math;
 using kairo.unity.m3d4.util3d;
 using UnityEngine;
 
-using game.data;
+using data;
 using game.map;
 using kairo.unity.graph;
 using kairo.unity.util;

@@ -5,7 +5,6 @@ using kairo.unity.graph;
 using kairo.unity.math;
 using kairo.unity.m3d4;
 using kairo.unity.m3d4.util3d;
-using kairo.unity.m3d4.animation;
 using kairo.unity.ui;
 using main;
 using game.map;
@@ -877,7 +876,7 @@ namespace game
             {
                 passed = (KairoMath.DotProduct(node.posture_[0], node.posture_[1], node.posture_[0] + node.vec_[0] / 2f, node.posture_[1] + node.vec_[1] * 2f, x, y) >= 0f);
             }
-            else if (node != null && node.Check(8L) && Human.apdat_.mapRace_.course_[this.GetThisSection()].GetNodeType() == 1)
+            else if (node != null && node.Check(8) && Human.apdat_.mapRace_.course_[this.GetThisSection()].GetNodeType() == 1)
             {
                 StraightNode prevStraight = (StraightNode)Human.apdat_.mapRace_.course_[(this.GetThisSection() - 1 + Human.apdat_.mapRace_.course_.Length) % Human.apdat_.mapRace_.course_.Length];
                 CornerNode thisCorner = (CornerNode)Human.apdat_.mapRace_.course_[this.GetThisSection()];

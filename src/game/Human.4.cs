@@ -13,19 +13,14 @@ using System;
 using System.Collections.Generic;
 
 using main;
-using game.data;
+using data;
 using game.map;
 using form;
-using file;
 
 using java.util;
 using java.lang;
 
 using kairo.unity.graph;
-using kairo.unity.graph.bitmap3d;
-using kairo.unity.graph.camera;
-using kairo.unity.graph.model3d;
-using kairo.unity.graph.tween;
 using kairo.unity.m3d4.util3d;
 using kairo.unity.math;
 using kairo.unity.util;

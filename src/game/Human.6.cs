@@ -11,9 +11,6 @@ using kairo.unity.util;
 using kairo.unity.math;
 using kfw.bsp;
 using kairo.unity.graph;
-using kairo.unity.game;
-using kairo.unity.file;
-using kairo.unity.stream;
 
 using java.lang;
 using java.io;

@@ -1,6 +1,6 @@
-using bririlin.unity.m3d4.util3d;
-using bririlin.unity.util;
-using bririlin.unity.math;
+using kairo.unity.m3d4.util3d;
+using kairo.unity.util;
+using kairo.unity.math;
 
 namespace game
 {
@@ -55,7 +55,7 @@ public partial class Human : kfw.bsp.IBspObject
 	
 			//交点を求める
 	        Vector3D a = new Vector3D(p10[0].GetX() + vOut0.GetX(), 0,p10[0].GetZ() + vOut0.GetZ());
-	        Vector3D b = BririlinMath.GetCrossLine(
+	        Vector3D b = KairoMath.GetCrossLine(
 				a
 				,new Vector3D(p10[1].GetX() + vOut0.GetX() +main.AppData.ROTATE8VECTOR[thisSn.rotate_][0] * 1000.0f, 0 ,p10[1].GetZ() + vOut0.GetZ() +main.AppData.ROTATE8VECTOR[thisSn.rotate_][1] * 1000.0f)
 				,new Vector3D(p12[1].GetX() + vOut1.GetX(), 0 ,p12[1].GetZ() + vOut1.GetZ())
@@ -75,8 +75,8 @@ public partial class Human : kfw.bsp.IBspObject
 	        Vector3D c = new Vector3D(a0.GetX() - vec1.GetX() * 1000, 0 ,a0.GetZ() - vec1.GetZ() * 1000);
 	        Vector3D d = new Vector3D(a0.GetX() + vec1.GetX() * 1000, 0 ,a0.GetZ() + vec1.GetZ() * 1000);
 			
-			a = BririlinMath.GetCrossLine(a,b,c,d);
-			Vector3D c1 = BririlinMath.GetCrossLine(b, new Vector3D(p12[1].GetX() + vOut1.GetX(), 0 ,p12[1].GetZ() + vOut1.GetZ()), c, d);
+			a = KairoMath.GetCrossLine(a,b,c,d);
+			Vector3D c1 = KairoMath.GetCrossLine(b, new Vector3D(p12[1].GetX() + vOut1.GetX(), 0 ,p12[1].GetZ() + vOut1.GetZ()), c, d);
 			
 			
 			
@@ -96,7 +96,7 @@ public partial class Human : kfw.bsp.IBspObject
 			thisCircle_[1] = centerY;
 			thisCircle_[2] = radius;
 			
-			float crossFt = BririlinMath.DotProduct(
+			float crossFt = KairoMath.DotProduct(
    				b.GetX() ,b.GetZ()
    				,b.GetX()-main.AppData.ROTATE8VECTOR[thisSn.rotate_][0]
    				,b.GetZ()-main.AppData.ROTATE8VECTOR[thisSn.rotate_][1]
@@ -140,7 +140,7 @@ public partial class Human : kfw.bsp.IBspObject
 	    	//次の次の区画の直線
 			game.map.CornerNode nextnextSn = (game.map.CornerNode)map.course_[(targetSection_ + 1) % map.course_.Length];
 	    	//最後の区画からの到達する点
-	    	Vector3D inX = BririlinMath.GetCrossPlane(lastSn.outside_[0], lastSn.outside_[1], new Vector3D(x_,0,y_));
+	    	Vector3D inX = KairoMath.GetCrossPlane(lastSn.outside_[0], lastSn.outside_[1], new Vector3D(x_,0,y_));
 	    	float crsdx = inX.GetX() - x_;
 	    	float crsdz = inX.GetZ() - y_;
 			float dist2 = FastMath.Sqrt( (crsdx*crsdx) + (crsdz*crsdz));
@@ -186,7 +186,7 @@ public partial class Human : kfw.bsp.IBspObject
 	      
 	    	//交点を求める
 	        Vector3D a = new Vector3D(p21[0].GetX() + vOut0.GetX(), 0,p21[0].GetZ() + vOut0.GetZ());
-	        Vector3D b = BririlinMath.GetCrossLine(
+	        Vector3D b = KairoMath.GetCrossLine(
 				a
 				,new Vector3D(p21[1].GetX() + vOut0.GetX() +main.AppData.ROTATE8VECTOR[lastSn.rotate_][0] * 1000.0f, 0 ,p21[1].GetZ() + vOut0.GetZ() +main.AppData.ROTATE8VECTOR[lastSn.rotate_][1] * 1000.0f)
 				,new Vector3D(p23[1].GetX() + vOut1.GetX(), 0 ,p23[1].GetZ() + vOut1.GetZ())
@@ -208,8 +208,8 @@ public partial class Human : kfw.bsp.IBspObject
 	        Vector3D c = new Vector3D(a1.GetX() - vec1.GetX() * 1000, 0 ,a1.GetZ() - vec1.GetZ() * 1000);
 	        Vector3D d = new Vector3D(a1.GetX() + vec1.GetX() * 1000, 0 ,a1.GetZ() + vec1.GetZ() * 1000);
 			
-			a = BririlinMath.GetCrossLine(a,b,c,d);
-			Vector3D c1 = BririlinMath.GetCrossLine(b, new Vector3D(p23[1].GetX() + vOut1.GetX(), 0 ,p23[1].GetZ() + vOut1.GetZ()), c, d);
+			a = KairoMath.GetCrossLine(a,b,c,d);
+			Vector3D c1 = KairoMath.GetCrossLine(b, new Vector3D(p23[1].GetX() + vOut1.GetX(), 0 ,p23[1].GetZ() + vOut1.GetZ()), c, d);
 			//距離の計算
 			float[] tmp0 = main.AppData.GetInscribedCircle(a.GetX(), a.GetZ(), b.GetX(), b.GetZ(), c1.GetX(), c1.GetZ());
 	    	if(tmp0[2] < 1.0f)
@@ -229,19 +229,19 @@ public partial class Human : kfw.bsp.IBspObject
 			float centerX = tmp1[0] + (tmp0[0] - tmp1[0]) * targetSectionClipLine_ / 100;
 			float centerY = tmp1[1] + (tmp0[1] - tmp1[1]) * targetSectionClipLine_ / 100;
 			float radius = tmp1[2] + (tmp0[2] - tmp1[2]) * targetSectionClipLine_ / 100;
-			float t = BririlinMath.DotProduct(
+			float t = KairoMath.DotProduct(
    					x_ ,y_
    					,x_+main.AppData.ROTATE8VECTOR[lastSn.rotate_][0]
    					,y_+main.AppData.ROTATE8VECTOR[lastSn.rotate_][1]
    					, centerX, centerY);
 			if(t < 0)
 			{
-   					float cent0 = BririlinMath.DotProduct(
+   					float cent0 = KairoMath.DotProduct(
 		   					x_ ,y_
 		   					,x_+main.AppData.ROTATE8VECTOR[lastSn.rotate_][0]
 		   					,y_+main.AppData.ROTATE8VECTOR[lastSn.rotate_][1]
 		   					, tmp0[0], tmp0[1]);
-   					float cent1 = BririlinMath.DotProduct(
+   					float cent1 = KairoMath.DotProduct(
 		   					x_ ,y_
 		   					,x_+main.AppData.ROTATE8VECTOR[lastSn.rotate_][0]
 		   					,y_+main.AppData.ROTATE8VECTOR[lastSn.rotate_][1]
@@ -259,7 +259,7 @@ public partial class Human : kfw.bsp.IBspObject
 					centerX = tmp1[0] + (tmp0[0] - tmp1[0]) * intoCorner / 100;
 					centerY = tmp1[1] + (tmp0[1] - tmp1[1]) * intoCorner / 100;
 					radius = tmp1[2] + (tmp0[2] - tmp1[2]) * intoCorner / 100;
-					t = BririlinMath.DotProduct(
+					t = KairoMath.DotProduct(
    					x_ ,y_
    					,x_+main.AppData.ROTATE8VECTOR[lastSn.rotate_][0]
    					,y_+main.AppData.ROTATE8VECTOR[lastSn.rotate_][1]
@@ -278,7 +278,7 @@ public partial class Human : kfw.bsp.IBspObject
 		    
 		    //内積を計算し、最後のルートノードまで内外線に対して垂直に進めるように交点を生成
 	    	//最初のノードの位置調整
-			float crossFt = BririlinMath.DotProduct(
+			float crossFt = KairoMath.DotProduct(
    				b.GetX() ,b.GetZ()
    				,b.GetX()-main.AppData.ROTATE8VECTOR[lastSn.rotate_][0]
    				,b.GetZ()-main.AppData.ROTATE8VECTOR[lastSn.rotate_][1]
@@ -300,7 +300,7 @@ public partial class Human : kfw.bsp.IBspObject
 			rn.cornerSection_ = GetThisSection();
 	    	rn.cornerRadius_ = radius;
 			rn.cornerSteering_ = GetSteering();
-			crossFt = BririlinMath.DotProduct(
+			crossFt = KairoMath.DotProduct(
    				b.GetX() ,b.GetZ()
    				,b.GetX()+main.AppData.ROTATE8VECTOR[nextSn.rotate_][0]
    				,b.GetZ()+main.AppData.ROTATE8VECTOR[nextSn.rotate_][1]
@@ -391,7 +391,7 @@ public partial class Human : kfw.bsp.IBspObject
 
 		//交点を求める
         Vector3D a = new Vector3D(p10[0].GetX() + vOut0.GetX(), 0,p10[0].GetZ() + vOut0.GetZ());
-        Vector3D b = BririlinMath.GetCrossLine(
+        Vector3D b = KairoMath.GetCrossLine(
 			a
 			,new Vector3D(p10[1].GetX() + vOut0.GetX() +main.AppData.ROTATE8VECTOR[thisSn.rotate_][0] * 1000.0f, 0 ,p10[1].GetZ() + vOut0.GetZ() +main.AppData.ROTATE8VECTOR[thisSn.rotate_][1] * 1000.0f)
 			,new Vector3D(p12[1].GetX() + vOut1.GetX(), 0 ,p12[1].GetZ() + vOut1.GetZ())
@@ -411,8 +411,8 @@ public partial class Human : kfw.bsp.IBspObject
         Vector3D c = new Vector3D(a0.GetX() - vec1.GetX() * 1000, 0 ,a0.GetZ() - vec1.GetZ() * 1000);
         Vector3D d = new Vector3D(a0.GetX() + vec1.GetX() * 1000, 0 ,a0.GetZ() + vec1.GetZ() * 1000);
 		
-		a = BririlinMath.GetCrossLine(a,b,c,d);
-		Vector3D c1 = BririlinMath.GetCrossLine(b, new Vector3D(p12[1].GetX() + vOut1.GetX(), 0 ,p12[1].GetZ() + vOut1.GetZ()), c, d);
+		a = KairoMath.GetCrossLine(a,b,c,d);
+		Vector3D c1 = KairoMath.GetCrossLine(b, new Vector3D(p12[1].GetX() + vOut1.GetX(), 0 ,p12[1].GetZ() + vOut1.GetZ()), c, d);
 		
 		//距離の計算
 		float[] tmp0 = main.AppData.GetInscribedCircle(a.GetX(), a.GetZ(), b.GetX(), b.GetZ(), c1.GetX(), c1.GetZ());
@@ -430,7 +430,7 @@ public partial class Human : kfw.bsp.IBspObject
 		thisCircle_[1] = centerY;
 		thisCircle_[2] = radius;
 		
-		float crossFt = BririlinMath.DotProduct(
+		float crossFt = KairoMath.DotProduct(
 				b.GetX() ,b.GetZ()
 				,b.GetX()-main.AppData.ROTATE8VECTOR[thisSn.rotate_][0]
 				,b.GetZ()-main.AppData.ROTATE8VECTOR[thisSn.rotate_][1]

@@ -282,7 +282,7 @@ namespace game
 					// The corner speed comes from the circle radius and the current steering,
 					// capped by this corner node's maximum speed.
 					float steering = this.GetSteering();
-					float ret = this.CalcSpeed(radius, steering);
+					float ret = CalcSpeed(radius, steering);
 
 					ret = AppData.ClampMax(ret, this.GetCornerNodeMaxSpeed(this.GetThisSection()));
 

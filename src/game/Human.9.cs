@@ -8,14 +8,10 @@
  * Smooth prunes a path point list in place, and the gear, corner-speed and direction helpers read
  * the shared rapid_, x_, y_ and race data in apdat_.
  */
-using kairo.phys2d;
-using kairo.unity.effect;
 using kairo.unity.graph;
 using kairo.unity.math;
 using System;
 using kfw.bsp;
-using dat;
-using dat.protocol;
 using game.map;
 using java.lang;
 using main;
@@ -23,15 +19,7 @@ using form;
 using kairo.unity;
 using java.util;
 using data;
-using game.map.polygon;
-using dat.security;
-using game.kart;
 using UnityEngine;
-using game.city;
-using kairo.integer;
-using kairo.enm;
-using game.show;
-using dat.rank;
 
 namespace game
 {

@@ -5,12 +5,13 @@ using java.lang;
 using java.util;
 using data;
 using form;
+using main;
 using map;
-using bririlin.unity.graph;
-using bririlin.unity.m3d4.util3d;
-using bririlin.unity.math;
-using bririlin.unity.ui;
-using bririlin.unity.util;
+using kairo.unity.graph;
+using kairo.unity.m3d4.util3d;
+using kairo.unity.math;
+using kairo.unity.ui;
+using kairo.unity.util;
 using kfw.bsp;
 
 public partial class Human : IBspObject {
@@ -535,7 +536,7 @@ public partial class Human : IBspObject {
 								float mawariY = nextY - nowY;
 								float mawariLen = FastMath.Sqrt(mawariX * mawariX + mawariY * mawariY);
 								float[] rv = AppData.ROTATE8VECTOR[snN1.rotate_];
-								float dp = BririlinMath.DotProduct(nowX, nowY, nowX + rv[0], nowY + rv[1], nextX, nextY);
+								float dp = KairoMath.DotProduct(nowX, nowY, nowX + rv[0], nowY + rv[1], nextX, nextY);
 								if (dp < 0) {
 									float speedDp = CalcSpeed(cnN.bestCircleRad_ + dp, maxSteering);
 									if (speedDp >= 10f) {

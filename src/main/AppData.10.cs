@@ -15,8 +15,6 @@ using System.Collections.Generic;
 using kairo.unity;
 using kairo.unity.io;
 using kairo.unity.ui;
-using kairo.unity.game;
-using kairo.unity.bussiness;
 using kairo.unity.graph;
 using kairo.unity.util;
 using form;

@@ -11,19 +11,14 @@ using java.lang;
 using kairo.unity.ui;
 using kairo.unity.util;
 using kairo.unity.system;
-using kairo.unity.sound;
 using kairo.unity.graph;
 using kairo.unity.native;
-using commons;
-using billing;
-using config;
 using data;
 using system;
 using game;
 using game.map;
 using game.multiplay;
 using java.util;
-using java.net;
 
 namespace main
 {	

@@ -10,11 +10,11 @@ using system.billing;
 using java.util;
 using java.lang;
 
-using bririlin.common.cfg;
-using bririlin.unity.ui;
-using bririlin.unity.util;
-using bririlin.unity.math;
-using bririlin.unity.surface;
+using kairo.common.cfg;
+using kairo.unity.ui;
+using kairo.unity.util;
+using kairo.unity.math;
+using kairo.unity.surface;
 
 using data;
 
@@ -27,7 +27,7 @@ public partial class AppData : SaveRecorder {
 
 	public void CheckStatus() {
 		// チートを確認
-		BririlinService			instance	= BririlinService.GetInstance();
+		KairoService			instance	= KairoService.GetInstance();
 		if (instance.IsCheater()) {
 			return;
 		}
@@ -167,7 +167,7 @@ public partial class AppData : SaveRecorder {
 			}
 		}
 		int[]			clip	= g.GetClip();
-		SurfaceBase		surface	= bririlin.unity.surface.SurfaceManagerBase.CurrentSurface;
+		SurfaceBase		surface	= kairo.unity.surface.SurfaceManagerBase.CurrentSurface;
 		// 真っ黒で塗りつぶす
 		g.SetColor(0,0,0);
 		g.FillRect(0,0,surface.GetGameWidth(),surface.GetGameHeight());
@@ -190,7 +190,7 @@ public partial class AppData : SaveRecorder {
 			g.PopFont();
 			top	+= 26;
 			g.SetColor(238,238,238);
-			bririlin.unity.ui.TextLayout.Draw(g, loadingHint_.text_, x + 5, top, width - 10, rowHeight+space+rowHeight, Graphics.GetColorOfRGB(255,255,255), space, 2);
+			kairo.unity.ui.TextLayout.Draw(g, loadingHint_.text_, x + 5, top, width - 10, rowHeight+space+rowHeight, Graphics.GetColorOfRGB(255,255,255), space, 2);
 			Font.PopLocalizeSetting();
 		}
 		// ロード中文字
@@ -777,7 +777,7 @@ public partial class AppData : SaveRecorder {
 	private static string GetMeasurementSystemString(float v, int decimalFig = 0) {
 		string	ret	= "";
 		int		i	= (int) v;
-		int		mul	= BririlinMath.Pow(10, decimalFig);
+		int		mul	= KairoMath.Pow(10, decimalFig);
 		int		dig	= decimalFig;
 		for (int ii = 0; ii < 3; ++ii) {
 			int	f	= 0;
@@ -795,7 +795,7 @@ public partial class AppData : SaveRecorder {
 		}
 		// それでもゼロだった場合はゼロを返す
 		if (decimalFig > 0) {
-			mul = BririlinMath.Pow(10, decimalFig);
+			mul = KairoMath.Pow(10, decimalFig);
 			return CommaSeparate(i) + "." + Format((int) (v * mul) % mul, decimalFig, '0');
 		}
 		return CommaSeparate(i);

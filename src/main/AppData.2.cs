@@ -21,11 +21,7 @@ using kairo.unity.util;
 using data;
 using form;
 using game;
-using game.race;
-using game.min;
 using game.map;
-using product;
-using product.newitem;
 using cfg;
 using game.paint;
 

@@ -4,20 +4,13 @@ namespace main
 	using surface;
 	using data;
 	using game;
-	using scheme;
-	using flash;
-	using flash.net;
-	using flash.utils;
 	using java.lang;
 	using java.util;
-	using bririlin.common.cfg;
-	using bririlin.unity.graph;
-	using bririlin.unity.math;
-	using bririlin.unity.ui;
-	using bririlin.unity.util;
-	using bririlin.unity.util.backup;
-	using bririlin.unity.res;
-	using bririlin.unity.util.webapi;
+	using kairo.common.cfg;
+	using kairo.unity.graph;
+	using kairo.unity.math;
+	using kairo.unity.ui;
+	using kairo.unity.util;
 	using paint = game.paint;
 
 	/// <summary>
@@ -217,7 +210,7 @@ namespace main
 							int frame = car.Shots[cnt] / 2;
 							if (frame < resRace_.seb[82].GetMaxFrame())
 							{
-								int angle = (int)BririlinMath.VecToAngle(ROTATE8VECTOR[car.Dir][0], -ROTATE8VECTOR[car.Dir][1]) - 180;
+								int angle = (int)KairoMath.VecToAngle(ROTATE8VECTOR[car.Dir][0], -ROTATE8VECTOR[car.Dir][1]) - 180;
 								g.PushMatrix(Matrix.RotateTemporary(90 + angle, 0, 0));
 								resRace_.DrawSeb(g, x + _x, y + _y - 1, 82, frame);
 								g.PopMatrix();
@@ -229,7 +222,7 @@ namespace main
 					{
 						continue;
 					}
-					bririlin.unity.ui.Image image = null;
+					kairo.unity.ui.Image image = null;
 					if (50 <= i1 && i1 < 200)
 					{
 						image = car.Data.GetImage(car.Color, car.Grade, car.Damaged);
@@ -467,7 +460,7 @@ namespace main
 				bool isResBody = layerType >= 10;
 				bool isResHead = layerType <= 1;
 				bool isResCaps = layerType == 3;
-				bririlin.unity.ui.Image image = null;
+				kairo.unity.ui.Image image = null;
 				if (isResHead)
 				{
 					layerType = owner.head_;
@@ -608,7 +601,7 @@ namespace main
 			return s;
 		}
 
-		public int[] GetBRectSeb(bririlin.unity.ui.Seb seb, int x, int y, int frame)
+		public int[] GetBRectSeb(kairo.unity.ui.Seb seb, int x, int y, int frame)
 		{
 			short[] rect = seb.GetBoundingRect(frame);
 			getBRectSeb_tmp[0] = x + rect[0];

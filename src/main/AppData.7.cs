@@ -13,17 +13,12 @@ using System.Linq;
 using java.util;
 using kairo.unity.ui;
 using kairo.unity.util;
-using kairo.unity.net;
 
-using form.parts;
 using game.paint;
 using data;
 using form;
-using util.logic;
 using game.map;
 using game;
-using db;
-using kairo.unity.resource;
 
 namespace main
 {

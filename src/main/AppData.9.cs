@@ -389,14 +389,17 @@ namespace main
 			{
 				bodyStyleData_ = (BodyStyleData[])data;
 			}
-			else if (dataListId == 19)
+			else if (dataListId == 20)
 			{
 				rankBonusData_ = (RankBonusData[])data;
 			}
-			else if (dataListId == 20)
+			else if (dataListId == 21)
 			{
 				aubBonusData_ = (AubBonusData[])data;
 			}
+			else if (dataListId == 19) partsFeatureData_ = (PartsFeatureData[])data;
+			else if (dataListId == 22) lotData_ = (LotData[])data;
+			else if (dataListId == 23) hintData_ = (HintData[])data;
 			else if (dataListId == 24)
 			{
 				limitedLotData_ = (LimitedLotteryData[])data;

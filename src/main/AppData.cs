@@ -11,23 +11,14 @@ using System.Linq;
 using java.io;
 using java.lang;
 using java.util;
-using bririlin.common.cfg;
-using bririlin.common.util;
-using bririlin.unity.ui;
-using bririlin.unity.util;
+using kairo.common.cfg;
+using kairo.unity.ui;
+using kairo.unity.util;
 using game;
-using game.ability;
-using game.ball.buff;
-using game.ball.skill;
-using game.competition.cup;
 using game.multiplay;
 using game.map;
-using game.member;
-using game.popup;
-using game.popup.script;
 using system;
 using data;
-using state;
 
 namespace main
 {
@@ -231,7 +222,7 @@ namespace main
                 case 0:
                     // Block 0 comes entirely from the service's WriteGame, so the local stream is
                     // not used.
-                    return system.BririlinService.GetInstance().WriteGame();
+                    return system.KairoService.GetInstance().WriteGame();
                 default:
                     // A scratch stream for each table element, so its byte length can be known
                     // before it is written.

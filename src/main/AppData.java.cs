@@ -13,7 +13,6 @@ using kairo.unity.util;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Tapjoy;
 using UnityEngine.Purchasing;
 
 namespace main

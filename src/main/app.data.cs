@@ -6,18 +6,11 @@ using kairo.unity.util;
 using java.util;
 using system.coin;
 using system.billing.ui;
-using kairo.unity.sound;
 using java.io;
-using kairo.unity.form.component;
 using kairo.unity;
-using system.screen;
-using java.util.zip;
 using data;
 using game;
 using game.map;
-using game.d3d;
-using game.effect;
-using game.item;
 using main;
 
 namespace main

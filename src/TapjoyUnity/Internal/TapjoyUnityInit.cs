@@ -1,5 +1,4 @@
 using UnityEngine;
-using Tapjoy;
 
 namespace TapjoyUnity.Internal
 {

@@ -1,4 +1,3 @@
-using game.save;
 using java.io;
 using kairo.common.cfg;
 using kairo.unity.system;

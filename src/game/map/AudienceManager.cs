@@ -592,7 +592,7 @@ namespace game.map
       car.lastAttentionPosition_ = num4;
       if (num3 <= 0 || !focus)
         return;
-      this.apdat_.frmRace_.PlaySe(51, (AudioSource) null);
+      this.apdat_.frmRace_.PlaySe(51, (Human) null);
     }
 
     private bool CheckPass(AudienceSpot spot, float begin, float end)

@@ -12,7 +12,6 @@ using kairo.unity.util;
 
 using form;
 using main;
-using form.menu;
 using surface;
 using data;
 using game.paint;

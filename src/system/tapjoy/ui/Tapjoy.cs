@@ -17,6 +17,7 @@ namespace system.tapjoy.ui
       Start = 1,
       Failed = 2,
       Disp = 3,
+      Completed = 4,
     }
 
     const string PREFS_KEY = "_Tapjoy";
@@ -284,7 +285,7 @@ namespace system.tapjoy.ui
     {
       Print("[Tapjoy] HandlePlacementContentDismiss");
       contentIsReadyForPlacement_ = false;
-      offerState_ = OfferState.None;
+      offerState_ = (offerState_ == OfferState.Completed) ? OfferState.Completed : OfferState.None;
       
       if (movieOnly_) {
         return;
@@ -365,6 +366,7 @@ namespace system.tapjoy.ui
     protected virtual void HandleVideoComplete()
     {
       Print("[Tapjoy] HandleVideoComplete");
+      offerState_ = OfferState.Completed;
     }
 
 

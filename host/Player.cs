@@ -1,0 +1,67 @@
+// The engine's part: builds the stand-in scene and runs the player loop (Awake, Start, then one Update a frame).
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using kairo.unity;
+using UnityEngine;
+
+namespace host
+{
+	public class Player
+	{
+		private readonly List<MonoBehaviour> components_ = new List<MonoBehaviour>();
+		public int frame_;
+
+		public Player(string saveDir)
+		{
+			HostBridge.saveDir_ = saveDir;
+			GameObject tapjoy = new GameObject("TapjoyUnity");
+			tapjoy.AddComponent<TapjoyUnity.TapjoyComponent>();
+			tapjoy.AddComponent<TapjoyUnity.Internal.TapjoyUnityInit>();
+			tapjoy.AddComponent<system.tapjoy.MyTapjoy>();
+			GameObject main = new GameObject("Main");
+			main.AddComponent<main.Main>();
+			foreach (GameObject o in GameObject.scene_)
+			{
+				components_.AddRange(o.components_);
+			}
+			UnityEngine.SceneManagement.SceneManager.NotifyLoaded();
+			Call("Awake");
+			Call("Start");
+		}
+
+		/** Runs one frame with the given input and returns the strings drawn in it. */
+		public List<string> Frame()
+		{
+			HostBridge.BeginFrame();
+			Call("Update");
+			frame_++;
+			return HostBridge.drawn_;
+		}
+
+		private void Call(string name)
+		{
+			foreach (MonoBehaviour c in components_)
+			{
+				for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+				{
+					MethodInfo m = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
+					if (m == null)
+					{
+						continue;
+					}
+					try
+					{
+						m.Invoke(c, null);
+					}
+					catch (TargetInvocationException e)
+					{
+						// As the engine does, an exception is logged and the loop goes on.
+						Console.WriteLine("Exception: " + e.InnerException);
+					}
+					break;
+				}
+			}
+		}
+	}
+}

@@ -1,0 +1,278 @@
+// The game's server, as a local stand-in: player records, match race logs and service flags kept in the save folder; no network.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.RegularExpressions;
+using game.multiplay;
+using java.io;
+using kairo.unity;
+using kairo.unity.system;
+using kairo.unity.util;
+
+namespace system
+{
+	public class KairoService
+	{
+		/** The version of this build; the local server reports it as the latest. */
+		public const int APP_VERSION = 1;
+		private const string FILE = "server.dat";
+
+		private static KairoService instance_;
+		private static readonly object lock_ = new object();
+
+		private readonly Dictionary<int, Dictionary<string, string>> records_ = new Dictionary<int, Dictionary<string, string>>();
+		/** Each attack with its attacker's friend id. */
+		private readonly List<KeyValuePair<int, BattleLog>> arenaLogs_ = new List<KeyValuePair<int, BattleLog>>();
+		private int flags_;
+		private bool cheater_;
+		private int latestVersion_;
+
+		public static KairoService GetInstance()
+		{
+			lock (lock_)
+			{
+				if (instance_ == null)
+				{
+					instance_ = new KairoService();
+					instance_.Load();
+				}
+				return instance_;
+			}
+		}
+
+		private sealed class Connection : IDisposable
+		{
+			public void Dispose() { }
+		}
+
+		/** Opens a connection for a series of requests; the local server needs none. */
+		public IDisposable ReadyConnection() { return new Connection(); }
+
+		public int GetFriendIdInt() { return KairoBase.GetInstance().GetFriendIdInt(); }
+
+		// ---- service flags (kept by the server for this player)
+
+		public bool Check(int flag) { return (flags_ & flag) == flag; }
+		public void On(int flag) { flags_ |= flag; }
+		public void Off(int flag) { flags_ &= ~flag; }
+
+		public bool IsCheater() { return cheater_; }
+		public void SetCheater(bool cheater) { cheater_ = cheater; Save(); }
+
+		// ---- the block the game keeps in its own save
+
+		public byte[] WriteGame()
+		{
+			ByteArrayOutputStream os = new ByteArrayOutputStream();
+			StreamUtil.WriteInt(os, flags_);
+			StreamUtil.WriteBoolean(os, cheater_);
+			return os.ToByteArray();
+		}
+
+		public void ReadGame(byte[] data)
+		{
+			if (data == null || data.Length < 5) return;
+			ByteArrayInputStream s = new ByteArrayInputStream(data);
+			flags_ |= StreamUtil.ReadInt(s);
+			cheater_ |= StreamUtil.ReadBoolean(s);
+		}
+
+		// ---- version
+
+		public void ConnectVersion() { latestVersion_ = APP_VERSION; }
+		public int GetLatestVersion() { return latestVersion_; }
+
+		// ---- player records
+
+		/**
+		 * Answers each record with the player's values (Exist() is false for an unknown player). A field
+		 * added with an expression is updated first: "v0+20" / "money / 2" (the field itself, an operator
+		 * and a number) or a plain value. Only this player's own record is made when missing.
+		 */
+		public GameDataRecord[] ConnectGameData(GameDataRecord[] records)
+		{
+			lock (lock_)
+			{
+				bool changed = false;
+				foreach (GameDataRecord r in records) changed |= Answer(r);
+				if (changed) Save();
+				return records;
+			}
+		}
+
+		public GameDataRecord ConnectGameData(GameDataRecord record)
+		{
+			return ConnectGameData(new GameDataRecord[] { record })[0];
+		}
+
+		private bool Answer(GameDataRecord r)
+		{
+			Dictionary<string, string> rec;
+			bool changed = false;
+			records_.TryGetValue(r.GetFriendId(), out rec);
+			foreach (KeyValuePair<string, string> f in r.GetFields())
+			{
+				if (f.Value == null) continue;
+				if (rec == null)
+				{
+					if (r.GetFriendId() != GetFriendIdInt()) break;
+					records_[r.GetFriendId()] = rec = new Dictionary<string, string>();
+				}
+				string old;
+				rec.TryGetValue(f.Key, out old);
+				rec[f.Key] = Evaluate(f.Key, old, f.Value);
+				changed = true;
+			}
+			if (rec == null) { r.SetValues(null); return changed; }
+			var values = new Dictionary<string, string>();
+			foreach (KeyValuePair<string, string> f in r.GetFields())
+			{
+				string v;
+				values[f.Key] = rec.TryGetValue(f.Key, out v) ? v : "0";
+			}
+			r.SetValues(values);
+			return changed;
+		}
+
+		private static string Evaluate(string field, string old, string expression)
+		{
+			Match m = Regex.Match(expression, @"^\s*" + Regex.Escape(field) + @"\s*([-+*/])\s*(-?\d+)\s*$");
+			if (!m.Success) return expression;
+			long a;
+			long.TryParse(old, out a);
+			long b = long.Parse(m.Groups[2].Value);
+			switch (m.Groups[1].Value)
+			{
+				case "+": a += b; break;
+				case "-": a -= b; break;
+				case "*": a *= b; break;
+				default: a = b == 0 ? a : a / b; break;
+			}
+			return a.ToString();
+		}
+
+		/** The players with a value in field, highest first, at most count of them. */
+		public GameDataRecord[] ConnectRanking(string field, int count, string fields)
+		{
+			lock (lock_)
+			{
+				var ids = new List<int>();
+				foreach (KeyValuePair<int, Dictionary<string, string>> kv in records_)
+					if (kv.Value.ContainsKey(field)) ids.Add(kv.Key);
+				ids.Sort((x, y) => Value(y, field).CompareTo(Value(x, field)));
+				if (ids.Count > count) ids.RemoveRange(count, ids.Count - count);
+				var result = new GameDataRecord[ids.Count];
+				for (int i = 0; i < ids.Count; i++)
+				{
+					result[i] = new GameDataRecord(ids[i], 0, field + "," + fields, false);
+					Answer(result[i]);
+				}
+				return result;
+			}
+		}
+
+		private long Value(int id, string field)
+		{
+			long v;
+			long.TryParse(records_[id][field], out v);
+			return v;
+		}
+
+		// ---- match race logs
+
+		public void ConnectArenaLogInsert(BattleLog log)
+		{
+			lock (lock_)
+			{
+				int me = GetFriendIdInt();
+				arenaLogs_.RemoveAll(kv => kv.Key == me && kv.Value.key_ == log.key_ && kv.Value.vsFriendid_ == log.vsFriendid_);
+				arenaLogs_.Add(new KeyValuePair<int, BattleLog>(me, Copy(log)));
+				Save();
+			}
+		}
+
+		/** The attacks made on this player after since, oldest first, as Defence logs. */
+		public BattleLog[] ConnectArenaLogList(long since)
+		{
+			lock (lock_)
+			{
+				var list = new List<BattleLog>();
+				int me = GetFriendIdInt();
+				foreach (KeyValuePair<int, BattleLog> kv in arenaLogs_)
+					if (kv.Value.vsFriendid_ == me && kv.Value.timestamp_ > since) list.Add(kv.Value.ToDefence(kv.Key));
+				list.Sort((x, y) => x.timestamp_.CompareTo(y.timestamp_));
+				return list.ToArray();
+			}
+		}
+
+		private static BattleLog Copy(BattleLog log)
+		{
+			ByteArrayOutputStream os = new ByteArrayOutputStream();
+			log.Serialize(os);
+			BattleLog c = new BattleLog();
+			c.Deserialize(new ByteArrayInputStream(os.ToByteArray()));
+			return c;
+		}
+
+		// ---- the server's file
+
+		public void Save()
+		{
+			lock (lock_)
+			{
+				ByteArrayOutputStream os = new ByteArrayOutputStream();
+				StreamUtil.WriteInt(os, flags_);
+				StreamUtil.WriteBoolean(os, cheater_);
+				StreamUtil.WriteInt(os, records_.Count);
+				foreach (KeyValuePair<int, Dictionary<string, string>> kv in records_)
+				{
+					StreamUtil.WriteInt(os, kv.Key);
+					StreamUtil.WriteInt(os, kv.Value.Count);
+					foreach (KeyValuePair<string, string> f in kv.Value)
+					{
+						StreamUtil.WriteString(os, f.Key);
+						StreamUtil.WriteString(os, f.Value);
+					}
+				}
+				StreamUtil.WriteInt(os, arenaLogs_.Count);
+				foreach (KeyValuePair<int, BattleLog> kv in arenaLogs_)
+				{
+					StreamUtil.WriteInt(os, kv.Key);
+					kv.Value.Serialize(os);
+				}
+				Directory.CreateDirectory(HostBridge.saveDir_);
+				File.WriteAllBytes(Path.Combine(HostBridge.saveDir_, FILE), os.ToByteArray());
+			}
+		}
+
+		private void Load()
+		{
+			string path = Path.Combine(HostBridge.saveDir_, FILE);
+			if (!File.Exists(path)) return;
+			try
+			{
+				ByteArrayInputStream s = new ByteArrayInputStream(File.ReadAllBytes(path));
+				flags_ = StreamUtil.ReadInt(s);
+				cheater_ = StreamUtil.ReadBoolean(s);
+				for (int n = StreamUtil.ReadInt(s); n > 0; n--)
+				{
+					int id = StreamUtil.ReadInt(s);
+					var rec = new Dictionary<string, string>();
+					for (int m = StreamUtil.ReadInt(s); m > 0; m--) rec[StreamUtil.ReadString(s)] = StreamUtil.ReadString(s);
+					records_[id] = rec;
+				}
+				for (int n = StreamUtil.ReadInt(s); n > 0; n--)
+				{
+					int attacker = StreamUtil.ReadInt(s);
+					BattleLog l = new BattleLog();
+					l.Deserialize(s);
+					arenaLogs_.Add(new KeyValuePair<int, BattleLog>(attacker, l));
+				}
+			}
+			catch (Exception e)
+			{
+				Log.Info("server data unreadable: " + e.Message);
+			}
+		}
+	}
+}

@@ -1,0 +1,12 @@
+// One change of the medal balance.
+namespace system.coin
+{
+	public class CoinLogRecord
+	{
+		/** Index into MyCoin.LOGTYPENAMES. */
+		public int Type;
+		public int Before;
+		public int After;
+		public long Time;
+	}
+}

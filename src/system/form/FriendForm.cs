@@ -1,0 +1,53 @@
+// The friend screens: the friend list with this player's friend id, and the friend bonus (medals from friends' ranks).
+using kairo.unity.ui;
+
+namespace system.form
+{
+	public class FriendForm : InfoForm
+	{
+		public const int TYPE_LIST = 0;
+		public const int TYPE_PLAY_BONUS1 = 1;
+		public const int RESFRIEND_SEB_FOUNDATION = 0;
+		/** The friend screens' art (blank placeholders on this machine). */
+		public static ResourceManager resFriend_ = new ResourceManager("friend.inf", null, null, null, null, null, null);
+
+		private readonly int type_;
+		private int bonus_;
+
+		public FriendForm(int type) { type_ = type; }
+
+		public override bool Init()
+		{
+			base.Init();
+			if (type_ == TYPE_PLAY_BONUS1)
+			{
+				title_ = LT("フレンドボーナス");
+				bonus_ = apdat_.save_.ints[104];
+				lines_.Add(LT("フレンドのランクアップで"));
+				lines_.Add(LT("メダル<0>枚をもらいました", bonus_));
+				button_ = LT("受け取る");
+				return true;
+			}
+			title_ = LT("フレンド");
+			lines_.Add(LT("フレンドID <0>", Comma(KairoService.GetInstance().GetFriendIdInt())));
+			java.util.Vector list = system.friend.MyFriend.GetInstance().CgiGetFriendList();
+			for (int i = 0; i < list.Size(); i++)
+			{
+				system.friend.ui.Friend f = (system.friend.ui.Friend)list.ElementAt(i);
+				lines_.Add((string)f.name_ + " (" + f.friendId_.Get() + ")");
+			}
+			if (list.Size() == 0) lines_.Add(LT("フレンドはいません"));
+			system.friend.ui.FriendData.GetInstance().SetShown();
+			return true;
+		}
+
+		protected override void OnClose()
+		{
+			if (type_ != TYPE_PLAY_BONUS1 || bonus_ <= 0) return;
+			apdat_.AddMedal(bonus_, 1);
+			apdat_.save_.ints[104] = 0;
+			apdat_.save_.strs[1] = string.Empty;
+			apdat_.AutoSave();
+		}
+	}
+}
