@@ -5,15 +5,16 @@ namespace tests
 	public class StartTest
 	{
 		[Fact]
-		public void StartRunsFrames()
+		public void StartShowsTermsThenTitle()
 		{
-			string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-start-" + System.Guid.NewGuid());
-			host.Player player = new host.Player(dir);
-			for (int i = 0; i < 30; i++)
+			using (Play play = new Play())
 			{
-				player.Frame();
+				string screen = play.Run("wait 30");
+				Assert.Contains("同意してスタート", screen);
+				screen = play.Run("tap 118 222", "wait 5");
+				Assert.Contains("はじめから", screen);
+				Assert.Equal(1, (int)play.AppData.sysSave_.ints[23]);
 			}
-			Assert.Equal(30, player.frame_);
 		}
 	}
 }

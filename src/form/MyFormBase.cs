@@ -39,7 +39,6 @@ namespace form
 		public bool resetOffscreen_ = true;
 		public bool frameRateHigh_;
 		public kairo.unity.ui.Image[][] imgCircuits_;
-		public string[] softLabelTexts_ = new string[4];
 
 		// Camera/cursor touch state shared by the factory and the race screens.
 		public int catchFrame_;
@@ -113,10 +112,6 @@ namespace form
 		#region soft labels, frame rate, offscreen
 		public void SetSoftLabel(string left, string right, string soft3 = null, string soft4 = null)
 		{
-			softLabelTexts_[0] = left;
-			softLabelTexts_[1] = right;
-			softLabelTexts_[2] = soft3;
-			softLabelTexts_[3] = soft4;
 			canvas_.SetSoftLabel(left, right, soft3, soft4);
 		}
 

@@ -298,6 +298,7 @@ namespace form
 					h.type_ = 1;
 					h.characterIndex_ = 1000 + FirstCarDataIndex();
 					h.color_ = i;
+					h.belong_ = -1;
 					ary1_.AddElement(h);
 				}
 			}

@@ -55,6 +55,7 @@ namespace kairo.unity.ui
 			while (fonts_.Count > 1) fonts_.Pop();
 			renderMode_ = new int[] { 0, 255, 0 };
 			clip_ = new float[] { 0, 0, width_, height_ };
+			clipEnable_ = true;
 			color_ = unchecked((int)0xFF000000);
 		}
 
@@ -116,18 +117,21 @@ namespace kairo.unity.ui
 				float lx = p[0], ly = p[1] + i * f.GetHeight();
 				if ((anchor & HCENTER) != 0) lx = x - f.StringWidthF(line) / 2;
 				else if ((anchor & RIGHT) != 0) lx = x - f.StringWidthF(line);
-				float sx = lx, sy = ly;
+				float sx = lx, sy = ly, ex = lx + f.StringWidthF(line), ey = ly + f.GetHeight();
 				ToScreen(ref sx, ref sy);
-				if (!IsVisible(sx, sy)) continue;
+				ToScreen(ref ex, ref ey);
+				if (!IsVisible(System.Math.Min(sx, ex), System.Math.Min(sy, ey), System.Math.Max(sx, ex), System.Math.Max(sy, ey))) continue;
 				HostBridge.drawn_.Add("(" + (int)System.Math.Round(sx) + "," + (int)System.Math.Round(sy) + ") " + line);
 			}
 		}
 
-		private bool IsVisible(float sx, float sy)
+		/** Whether the screen rectangle (x1, y1)-(x2, y2) shows: its centre inside the screen and the clip. */
+		private bool IsVisible(float x1, float y1, float x2, float y2)
 		{
-			if (sx < -1 || sy < -1 || sx >= width_ || sy >= height_) return false;
+			float cx = (x1 + x2) / 2, cy = (y1 + y2) / 2;
+			if (cx < 0 || cy < 0 || cx >= width_ || cy >= height_) return false;
 			if (!clipEnable_) return true;
-			return sx >= clip_[0] - 1 && sy >= clip_[1] - 1 && sx < clip_[0] + clip_[2] && sy < clip_[1] + clip_[3];
+			return cx >= clip_[0] && cy >= clip_[1] && cx < clip_[0] + clip_[2] && cy < clip_[1] + clip_[3];
 		}
 
 		public void DrawString(string s, float x, float y, int anchor = 0) { Record(s, x, y, anchor); }

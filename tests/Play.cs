@@ -1,0 +1,75 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Runtime.Loader;
+
+namespace tests
+{
+	/// <summary>
+	/// One run of the game as the host runs it: its own copy of the program (fresh singletons), its own save
+	/// folder, the host's player loop and input script. AppData is reached through dynamic.
+	/// </summary>
+	public sealed class Play : IDisposable
+	{
+		private static readonly string Dir = AppContext.BaseDirectory;
+		private readonly GameContext context_;
+		private readonly object player_;
+		public readonly string save_;
+		public readonly StringWriter screen_ = new StringWriter();
+
+		public Play(string save = null)
+		{
+			save_ = save ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid());
+			context_ = new GameContext();
+			player_ = Activator.CreateInstance(Type("host.Player"), save_);
+		}
+
+		public Type Type(string name)
+		{
+			foreach (string dll in new[] { "Game", "Stubs", "Host" })
+			{
+				Type t = context_.LoadFromAssemblyName(new AssemblyName(dll)).GetType(name);
+				if (t != null) return t;
+			}
+			throw new ArgumentException(name);
+		}
+
+		/// <summary>Runs the script lines; returns what the host printed for them.</summary>
+		public string Run(params string[] lines)
+		{
+			StringWriter w = new StringWriter();
+			object script = Activator.CreateInstance(Type("host.Script"), player_, w, -1);
+			script.GetType().GetMethod("Run").Invoke(script, new object[] { lines });
+			screen_.Write(w.ToString());
+			return w.ToString();
+		}
+
+		public dynamic AppData
+		{
+			get { return Type("main.AppData").GetMethod("GetInstance").Invoke(null, null); }
+		}
+
+		/// <summary>Accepts the terms and makes a team named name: the common start of the jobs.</summary>
+		public string NewGame(string name = "Test Racing")
+		{
+			return Run("wait 5", "tap 118 222", "wait 5", "tap 120 128", "wait 5");
+		}
+
+		public void Dispose()
+		{
+			context_.Unload();
+		}
+
+		private sealed class GameContext : AssemblyLoadContext
+		{
+			public GameContext() : base(true) { }
+
+			protected override Assembly Load(AssemblyName name)
+			{
+				string path = Path.Combine(Dir, name.Name + ".dll");
+				if (name.Name == "Game" || name.Name == "Stubs" || name.Name == "Host") return LoadFromAssemblyPath(path);
+				return null;
+			}
+		}
+	}
+}
