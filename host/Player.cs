@@ -34,6 +34,7 @@ namespace host
 		public List<string> Frame()
 		{
 			HostBridge.BeginFrame();
+			java.lang.JThread.WaitIdle(5000);
 			Call("Update");
 			frame_++;
 			return HostBridge.drawn_;

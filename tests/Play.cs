@@ -52,7 +52,8 @@ namespace tests
 		/// <summary>Accepts the terms and makes a team named name: the common start of the jobs.</summary>
 		public string NewGame(string name = "Test Racing")
 		{
-			return Run("wait 5", "tap 118 222", "wait 5", "tap 120 128", "wait 5");
+			return Run("wait 5", "tap 118 222", "wait 5", "tap 120 128", "wait 5", "text " + name, "tap 120 274", "wait 3",
+				"tap 120 274", "wait 5", "tap 120 301", "wait 30");
 		}
 
 		public void Dispose()

@@ -16,5 +16,18 @@ namespace tests
 				Assert.Equal(1, (int)play.AppData.sysSave_.ints[23]);
 			}
 		}
+	
+		[Fact]
+		public void NewGameMakesTeamAndOpensFactory()
+		{
+			using (Play play = new Play())
+			{
+				string screen = play.NewGame("Test Racing");
+				Assert.Contains("100,000円", screen);
+				Assert.Equal("Test Racing", (string)play.AppData.save_.strs[0]);
+				Assert.Equal(1, (int)play.AppData.garage_.Count);
+				Assert.True(System.IO.File.Exists(System.IO.Path.Combine(play.save_, "game.sav")));
+			}
+		}
 	}
 }

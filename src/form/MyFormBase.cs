@@ -54,6 +54,25 @@ namespace form
 
 		public virtual bool CheckMainWindow() { return false; }
 
+		/// <summary>A settings value (SubForm.GetConfigValue) before the framework's own.</summary>
+		public override int GetTouchValue(int type, int index)
+		{
+			int value;
+			if (SubForm.GetConfigValue(type, out value)) return value;
+			return base.GetTouchValue(type, index);
+		}
+
+		/// <summary>A direct value (Event.MASK_DIRECT) is the selection itself; a settings value is stored.</summary>
+		public override void SetTouchValue(int type, int value)
+		{
+			if (type == KairoLibrary.Event.MASK_DIRECT)
+			{
+				SetTouchValue(0x0002 << 16, value);
+				return;
+			}
+			if (!SubForm.SetConfigValue(type, value)) base.SetTouchValue(type, value);
+		}
+
 		/// <summary>True when this form is the top of the form stack (it gets the input).</summary>
 		public bool Active()
 		{

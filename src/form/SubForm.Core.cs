@@ -339,6 +339,11 @@ namespace form
 			return _update();
 		}
 
+		public override int GetId()
+		{
+			return 5;
+		}
+
 		public override bool Resume()
 		{
 			if (Active())

@@ -475,7 +475,7 @@ namespace main
 		public List<int[]> objects_ = new List<int[]>();
 		public List<int[]> objectPool_ = new List<int[]>();
 		public int objectPoolSize_;
-		public int[][][] gameObjects_ = new int[ZLIST_MAX][][];
+		public int[][][] gameObjects_ = java.util.JTool.MakeArray<int[][][]>(new int[] { ZLIST_MAX, 0, 12 });
 		public int[] gameObjectSize_ = new int[ZLIST_MAX];
 		public List<int[]>[] gameObjectColors_ = MakeColorLists();
 		public int[] gameObjectColorSize_ = new int[ZLIST_MAX];

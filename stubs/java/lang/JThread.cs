@@ -6,6 +6,8 @@ namespace java.lang
 		private readonly System.Action run_;
 		private System.Threading.Thread thread_;
 		private volatile bool interrupted_;
+		private static int running_;
+		private static readonly object lock_ = new object();
 
 		public JThread(JRunnable runnable) { run_ = runnable.Run; }
 		public JThread(System.Action run) { run_ = run; }
@@ -13,6 +15,7 @@ namespace java.lang
 		public void Start()
 		{
 			thread_ = new System.Threading.Thread(Body) { IsBackground = true };
+			lock (lock_) running_++;
 			thread_.Start();
 		}
 
@@ -21,6 +24,24 @@ namespace java.lang
 			try { run_(); }
 			catch (System.Threading.ThreadInterruptedException) { }
 			catch (System.Exception e) { System.Console.Error.WriteLine("[log] uncaught in thread: " + e); }
+			finally
+			{
+				lock (lock_)
+				{
+					running_--;
+					System.Threading.Monitor.PulseAll(lock_);
+				}
+			}
+		}
+
+		/** For the host's player loop: waits up to millis for the running threads to end, so a frame sees their results. */
+		public static void WaitIdle(int millis)
+		{
+			System.DateTime end = System.DateTime.Now.AddMilliseconds(millis);
+			lock (lock_)
+			{
+				while (running_ > 0 && System.DateTime.Now < end) System.Threading.Monitor.Wait(lock_, 10);
+			}
 		}
 
 		public void Interrupt()
