@@ -59,14 +59,7 @@ namespace main
 			booted_ = true;
 			LoadSystem();
 			LoadDataTables();
-			try
-			{
-				LoadLanguage(new JarInflater("lang"));
-			}
-			catch (System.Exception e)
-			{
-				if (Config.PRINT) Log.Info(e);
-			}
+			LoadLanguage(JarInflater.Pack("lang"));
 			LoadTextTables();
 			BuildDerivedTables();
 			LoadResources();
@@ -74,32 +67,6 @@ namespace main
 			frmTitle_ = new TitleForm();
 			frmGame_ = new GameForm();
 			frmRace_ = new RaceForm();
-		}
-
-		/// <summary>The language tables from a folder or zip archive named "lang" (softkey.txt, text.txt).</summary>
-		public void LoadLanguage(JarInflater inl)
-		{
-			string[] table = StringUtil.LoadStringArray(inl, "softkey.txt");
-			if (table != null)
-			{
-				Language.SetSoftLabelTable(SplitRows(table));
-			}
-			table = StringUtil.LoadStringArray(inl, "text.txt");
-			if (table != null)
-			{
-				Language.SetTextTable(SplitRows(table));
-			}
-			inl.Close();
-		}
-
-		private static string[][] SplitRows(string[] table)
-		{
-			string[][] res = new string[table.Length][];
-			for (int i = 0; i < res.Length; i++)
-			{
-				res[i] = StringUtil.Split(table[i], "\t", false, false, false);
-			}
-			return res;
 		}
 
 		/// <summary>The lines of res/data/&lt;name&gt;.txt, empty lines skipped (none when the file is missing).</summary>
