@@ -34,7 +34,7 @@ namespace host
 		public List<string> Frame()
 		{
 			HostBridge.BeginFrame();
-			java.lang.JThread.WaitIdle(5000);
+			java.lang.JThread.WaitIdle(1000);
 			Call("Update");
 			frame_++;
 			return HostBridge.drawn_;

@@ -1,6 +1,6 @@
 /*
  * A limited-time lottery. Row: id, name, ratio, start day, last day (YYYYMMDD or MMDD, -1 none), contents
- * ("car,..;..."), banners ("type,contents,chara,scale,x,y;..."), balloon text, text, flag.
+ * ("car,weight;..."), banners ("type,contents,chara,scale,x,y;..."), balloon text, text, flag.
  */
 namespace data
 {

@@ -1,6 +1,6 @@
 /*
  * A lottery kind. Row: id, category (0 car, 1 parts, 2 item), coin (medals), num (prizes per draw),
- * ratios (premium chance % ...), free (1 free), ticket item (-1 none), explain, flag (2 = shown apart).
+ * ratios (weights of the car, parts and item prizes), free (1 free), ticket item (-1 none), explain, flag (2 = shown apart).
  */
 namespace data
 {

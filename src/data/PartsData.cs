@@ -11,12 +11,15 @@ namespace data
 {
 	public class PartsData : BaseData
 	{
-		public static readonly string[] PERNAMES = { "耐久", "重量", "エンジン", "トルク", "スラスト", "グリップ", "ブースト", "ニトロ" };
+		public static readonly string[] PERNAMES = { "耐久", "重量", "エンジン", "トルク", "スラスト", "グリップ", "ブースト", "ニトロ", "空力", "冷却", "ターボ", "過給" };
 		/** per performance: min, max, car speck (-1 none), -, 1 = also for AI teams, 1 = good when higher */
 		public static readonly int[][] PERPARAMS = {
 			new int[] { 0, 999, 0, 0, 1, 1 }, new int[] { 0, 999, 26, 0, 1, 0 }, new int[] { 0, 999, 1, 0, 1, 1 },
 			new int[] { 0, 999, 2, 0, 1, 1 }, new int[] { 0, 999, 3, 0, 1, 1 }, new int[] { 0, 999, 14, 0, 0, 1 },
-			new int[] { 0, 999, 9, 0, 0, 1 }, new int[] { 0, 999, 8, 0, 0, 1 } };
+			new int[] { 0, 999, 9, 0, 0, 1 }, new int[] { 0, 999, 8, 0, 0, 1 },
+			// 8..11 have no car speck; the race reads 10 and 11 as the turbo boosts (Human.Control)
+			new int[] { 0, 999, -1, 0, 0, 1 }, new int[] { 0, 999, -1, 0, 0, 1 }, new int[] { 0, 999, -1, 0, 0, 1 },
+			new int[] { 0, 999, -1, 0, 0, 1 } };
 
 		private static AppData apdat_;
 

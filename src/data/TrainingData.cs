@@ -44,7 +44,8 @@ namespace data
 			offset_ = t.Ints();
 			findScript_ = t.Ints2();
 			flag_ = t.Long();
-			if (offset_.Length < 2) offset_ = new int[] { 0, 0 };
+			// x, y and a y lift: the training screens read three values.
+			if (offset_.Length < 3) System.Array.Resize(ref offset_, 3);
 		}
 
 		public override void NewGame()

@@ -16,9 +16,13 @@ namespace form
 			return fm ?? new FormManager();
 		}
 
-		/// <summary>Replaces the whole stack with form; the flag (fade in the original) changes nothing here.</summary>
+		/** Set by a change with a fade (factory <-> race): the next frame shows the loading screen with a hint. */
+		private bool loading_;
+
+		/// <summary>Replaces the whole stack with form; with fade, that frame shows the loading screen instead of the forms.</summary>
 		public bool ChangeCurrentForm(FormBase form, bool fade)
 		{
+			loading_ = fade;
 			return ChangeCurrentForm(form);
 		}
 
@@ -37,6 +41,12 @@ namespace form
 		public void RunFrame(Graphics g)
 		{
 			Update();
+			if (loading_)
+			{
+				loading_ = false;
+				main.AppData.GetInstance().DrawLoadingScreen(g, 0);
+				return;
+			}
 			Draw(g);
 		}
 	}

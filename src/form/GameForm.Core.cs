@@ -145,6 +145,10 @@ namespace form
 			state_ = 0;
 			drawMapChips_ = new List<MapChip>();
 			gameObjects_ = new List<GameObject>();
+			// Menus drawn over the title (the save menu) draw the factory's shop panel and bar.
+			shopPanel_ = new ShopPanel();
+			popupPanel_ = new PopupPanel();
+			store_ = Store.GetInstance();
 		}
 
 		public override int GetId() { return 3; }
@@ -214,7 +218,9 @@ namespace form
 			if (backRace_)
 			{
 				// Coming back from a race: settle the results, then fade in (state 4, mode 1).
+				// The race's 3D effects are dropped: their art left with the race.
 				backRace_ = false;
+				apdat_.objects_.Clear();
 				RaceResult();
 				BackgroundRepair();
 				movingMode_ = 1;
@@ -295,6 +301,8 @@ namespace form
 				result = _update(i);
 				if (!result) break;
 			}
+			// Humans added or removed by this frame's update are drawn from a fresh BSP.
+			RebuildHumanBsp();
 
 			if (state_ == 0)
 			{
@@ -573,11 +581,12 @@ namespace form
 			{
 				selectCircuit_ = entry.nextCircuit_;
 			}
-			InitMapView();
 			transportFrame_ = 0;
 			transportFade_ = 0;
 			apdat_.RemoveAllMenuForms();
 			ChangeState(3);
+			// after the change: InitMapView reads the chart entry of state 3
+			InitMapView();
 		}
 
 		private data.EntryData GetChartEntry(int state)

@@ -54,6 +54,15 @@ namespace form
 
 		public virtual bool CheckMainWindow() { return false; }
 
+		public override bool Init()
+		{
+			PrepareInit();
+			return base.Init();
+		}
+
+		/// <summary>Set-up a sub-screen needs before its type's own Init runs (see SubForm.Core).</summary>
+		protected virtual void PrepareInit() { }
+
 		/// <summary>A settings value (SubForm.GetConfigValue) before the framework's own.</summary>
 		public override int GetTouchValue(int type, int index)
 		{
@@ -216,7 +225,7 @@ namespace form
 			int[] r = new int[14];
 			r[0] = topY + WINDOW_TITLE_H;
 			r[1] = left + w;
-			r[2] = topY;
+			r[2] = topY + h;
 			r[3] = left;
 			r[4] = w;
 			r[5] = h;

@@ -69,7 +69,7 @@ namespace form
 		static readonly int[][] softLabels_ = {
 			new int[] {1, 0},
 			null,
-			null,
+			new int[] {8, 7},
 			new int[] {8, 24},
 			null,
 			null,
@@ -108,7 +108,9 @@ namespace form
 			1,
 			1,
 			1,
-			0
+			0,
+			// 19 retry, 20-23 the rival, match, licence and fame results (the modes reach 23)
+			0, 1, 1, 1, 1
 		};
 
 		//ウインドウを描写

@@ -154,11 +154,18 @@ namespace form
 		}
 
 		/// <summary>
-		/// The race camera: the arrow keys (or a drag) move it freely for a while; otherwise it
-		/// follows the focused racer, easing a quarter of the way each step.
+		/// One step of the race, then the race camera. Every car drives (Control), is kept off the
+		/// walls and the other cars, moves and updates; the places follow the distance run, with the
+		/// finished cars first in the order they finished. When every car of the team has finished
+		/// or is out, the race ends (Goal). The camera: the arrow keys (or a drag) move it freely
+		/// for a while; otherwise it follows the focused racer, easing a quarter of the way each step.
 		/// </summary>
 		public void RaceUpdate()
 		{
+			if (state_ == 2 || state_ == 3)
+			{
+				StepRacers();
+			}
 			if (MoveCursor() || touchDragCamera_ && view_.IsTouch())
 			{
 				cursorHideWait_ = 40;
@@ -183,6 +190,48 @@ namespace form
 				return;
 			}
 			SetCursor(cx + (System.Math.Abs(dx) < 4 ? dx : dx / 4), cy + (System.Math.Abs(dy) < 4 ? dy : dy / 4));
+		}
+
+		private void StepRacers()
+		{
+			Vector cars = apdat_.humans_[1];
+			int n = cars.Size();
+			for (int i = 0; i < n; i++) ((Human)cars.ElementAt(i)).Control(i, 1f);
+			for (int i = 0; i < n; i++)
+			{
+				Human h = (Human)cars.ElementAt(i);
+				if (h.destroy_) continue;
+				h.CollisionWall(1f);
+				h.CollisionCar(1f);
+			}
+			for (int i = 0; i < n; i++)
+			{
+				Human h = (Human)cars.ElementAt(i);
+				if (!h.destroy_) h.Move(1f);
+			}
+			for (int i = 0; i < n; i++) ((Human)cars.ElementAt(i)).Update(i);
+			for (int i = 0; i < n; i++) ((Human)cars.ElementAt(i)).RecordPosition();
+			if (calcRankBuf_ == null || calcRankBuf_.Length != n) calcRankBuf_ = new long[n][];
+			for (int i = 0; i < n; i++)
+			{
+				Human h = (Human)cars.ElementAt(i);
+				// { group (finished, finishing now, running, out), order in the group, index }
+				long key = h.goal_ ? h.rank_ : h.goalReserve_ ? n + h.goalTime_ : h.destroy_ ? long.MaxValue / 2 : 1000000000L - (long)h.movingTotalPosition_;
+				calcRankBuf_[i] = new long[] { h.goal_ ? 0 : h.goalReserve_ ? 1 : h.destroy_ ? 3 : 2, key, i };
+			}
+			System.Array.Sort(calcRankBuf_, (a, b) => a[0] != b[0] ? a[0].CompareTo(b[0]) : a[1] != b[1] ? a[1].CompareTo(b[1]) : a[2].CompareTo(b[2]));
+			for (int r = 0; r < n; r++)
+			{
+				Human h = (Human)cars.ElementAt((int)calcRankBuf_[r][2]);
+				h.rank_ = r;
+				if (h.goalReserve_ && !h.goal_) h.goal_ = true;
+			}
+			if (state_ != 2 || players_ == null) return;
+			foreach (Human p in players_)
+			{
+				if (p != null && !p.goal_ && !p.destroy_) return;
+			}
+			Goal();
 		}
 
 		/// <summary>Orders cars by score, highest first.</summary>

@@ -336,12 +336,35 @@ namespace form
 					return true;
 				}
 			}
+			// Only the top form reads the keys: a form under a dialog would take the same decide
+			// again (the garage list pushing a second car page under the sell dialog); it reads the
+			// dialog's result once it is on top again.
+			if (!Active())
+			{
+				return true;
+			}
 			return _update();
 		}
 
 		public override int GetId()
 		{
 			return 5;
+		}
+
+		/// <summary>The layoff screen opened from the popup (no list given) lists every team member,
+		/// group by group (driver first), starting at the first member of group_.</summary>
+		protected override void PrepareInit()
+		{
+			if (type_ != TYPE_LAYOFF || list1_ != null) return;
+			List<int> list = new List<int>();
+			foreach (game.Group g in apdat_.groups_)
+			{
+				if (g == null) continue;
+				if (g == group_ && list.Count > 0) page_ = list.Count;
+				foreach (data.Character c in g.GetMembers()) list.Add(c.id_);
+			}
+			list1_ = list.ToArray();
+			page_ = AppData.Clamp(page_, 0, AppData.ClampMin(list1_.Length - 1, 0));
 		}
 
 		public override bool Resume()
@@ -372,6 +395,24 @@ namespace form
 						human_ = (Human)ary1_.ElementAt(value1_);
 					}
 					qz();
+				}
+				if (thMode_ == 4)
+				{
+					thArgument_ = system.KairoService.GetInstance().ConnectRanking("v0", 100, "t_user.name");
+				}
+				if (thMode_ == 7 || thMode_ == 11)
+				{
+					int ownerCar = 0;
+					if (apdat_.garage_.Count > 0)
+					{
+						game.Car car = apdat_.garage_[0];
+						ownerCar = car.GetData().id_ % 100 + car.color_ * 100 + car.grade_ * 1000;
+					}
+					game.ServerData.GetInstance().Send(apdat_.save_.ints[AppData.SLOT_RANK], ownerCar);
+				}
+				if (thMode_ == 9 && frame_ > 1)
+				{
+					thArgument_ = system.billing.MyBilling.GetInstance().Purchase(billingItem_);
 				}
 			}
 			catch (System.Exception e)
@@ -426,7 +467,11 @@ namespace form
 				}
 				return true;
 			case 9:
-				return Push(MakeDialog(LT("購入はキャンセルされました")));
+				if (false.Equals(thArgument_))
+				{
+					return Push(new SubForm(TYPE_BILLING_ERR));
+				}
+				return true;
 			case 11:
 				return Push(MakeDialog(LT("スコアを登録しました")));
 			default:
@@ -567,7 +612,27 @@ namespace form
 			me.teamName_ = apdat_.save_.strs[0];
 			me.score_ = apdat_.save_.ints[82];
 			me.owner_ = apdat_.owner_;
-			MatchRankingRecord[] mine = new MatchRankingRecord[] { me };
+			// The league ranking from the server (thread mode 4), with this team placed by its own points.
+			List<MatchRankingRecord> list = new List<MatchRankingRecord>();
+			foreach (kairo.unity.system.GameDataRecord r in (kairo.unity.system.GameDataRecord[])thArgument_ ?? new kairo.unity.system.GameDataRecord[0])
+			{
+				if (r.GetFriendId() == me.friendId_)
+				{
+					continue;
+				}
+				MatchRankingRecord other = new MatchRankingRecord();
+				other.friendId_ = r.GetFriendId();
+				other.teamName_ = r.GetString("t_user.name");
+				other.score_ = r.GetInteger("v0");
+				list.Add(other);
+			}
+			int at = list.FindIndex(o => o.score_ < me.score_);
+			list.Insert(at < 0 ? list.Count : at, me);
+			for (int i = 0; i < list.Count; i++)
+			{
+				list[i].rank_ = i + 1;
+			}
+			MatchRankingRecord[] mine = list.ToArray();
 			for (int i = 0; i < matchRanking_.Length; i++)
 			{
 				matchRankingNew_[i] = matchRanking_[i];

@@ -73,7 +73,12 @@ namespace form
 					}
 					return formMan_.ChangeCurrentForm(apdat_.frmGame_, false);
 				}
-				return PushSub(apdat_.ExistGame() ? SubForm.TYPE_SAVE_MENU : SubForm.TYPE_MAKE_TEAM);
+				// The save menu shows over the saved game (its menus draw the factory's bar).
+				if (apdat_.ExistGame() && apdat_.ContinueGame())
+				{
+					return PushSub(SubForm.TYPE_SAVE_MENU);
+				}
+				return PushSub(SubForm.TYPE_MAKE_TEAM);
 			}
 			return true;
 		}
@@ -88,13 +93,14 @@ namespace form
 			for (int i = 0; i < commands.Length; i++)
 			{
 				int[] r = DrawCommand(g, commands[i], w / 2, h / 2 + i * (COMMAND_H + 8), 120, 2, true, select_ == i);
-				surface.GameView.AddTouch(g, ID_COMMAND, r[0], r[1], r[2], r[3], i);
+				surface.GameView.AddTouch(g, ID_COMMAND, r[0], r[1], r[2], r[3], (ID_COMMAND << 16) | i);
 			}
 		}
 
 		public override void SetTouchValue(int type, int value)
 		{
-			if (type == ID_COMMAND)
+			// The view passes the upper half of the area's value as the type.
+			if (type == ID_COMMAND << 16)
 			{
 				select_ = value;
 			}

@@ -55,7 +55,7 @@ namespace game
 		public int drive_ = -1;
 		public int analyzeData_;
 		public int[] speck_ = new int[SPECK_NUM];
-		public int[] driveBonus_ = new int[4];
+		public int[] driveBonus_ = new int[SPECK_NUM];
 		public Parts[] parts_ = new Parts[PARTS_NUM];
 		public CarKit devKit_;
 		public bool lock_;

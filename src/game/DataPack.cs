@@ -82,6 +82,8 @@ namespace game
 		public T Get<T>()
 		{
 			if (data_ is T) return (T)data_;
+			// An unpacked car (type 3) is also read as its car data (SubForm2 TECH_UPGRADE sales).
+			if (data_ is Car && typeof(T) == typeof(CarData)) return (T)(object)((Car)data_).GetData();
 			return default(T);
 		}
 

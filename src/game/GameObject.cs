@@ -66,7 +66,8 @@ namespace game
 		public bool IsTouchEnable()
 		{
 			if (state_ != 0) return false;
-			if (type_ == TYPE_HUMAN) return GetHuman() != null && GetHuman().GetCharacter() != null;
+			// The parade troupe is tapped as a whole (GameForm.CheckTouchChindon), not as a member.
+			if (type_ == TYPE_HUMAN) return GetHuman() != null && GetHuman().type_ != Human.TYPE_CHINDON && GetHuman().GetCharacter() != null;
 			return true;
 		}
 

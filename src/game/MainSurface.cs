@@ -1,6 +1,6 @@
 /*
  * The game's main surface: owns the canvas, the view and the screen, and runs one frame: input (keys, then the
- * touch against the last frame's areas), the form manager (update, then draw), the soft keys, end of frame.
+ * touch against the last frame's areas), the form manager (update, then draw), the toasts, the soft keys, end of frame.
  */
 using kairo.unity.surface;
 using kairo.unity.ui;
@@ -45,6 +45,8 @@ namespace game
 			view_.ProcessInput();
 			screen_.Reset();
 			form.FormManager.GetInstance().RunFrame(screen_);
+			// The short messages (Toast.Add) rise over the forms.
+			ui.Toast.Draw(screen_);
 			surface.GameFront.GetInstance().Update();
 			screen_.Reset();
 			DrawSoftLabels(screen_);

@@ -41,7 +41,8 @@ namespace game
 			if (item == null || num <= 0) return;
 			item.AddStock(num);
 			item.storeNew_ = true;
-			for (int i = 0; i < num; i++) stock_.Add(new DataPack(item));
+			// Each pack is one piece (num_ 1): the store screens count a row's packs up from the first.
+			for (int i = 0; i < num; i++) stock_.Add(new DataPack(item).SetNum(1));
 		}
 
 		public void Add(Parts parts, bool isNew = true)
@@ -142,6 +143,13 @@ namespace game
 				have.TryGetValue(item, out n);
 				have[item] = ++n;
 				if (n > item.GetStock()) stock_.RemoveAt(i);
+			}
+			// Items given elsewhere (gifts, AddStock) come into the store too.
+			foreach (ItemData item in AppData.GetInstance().itemData_ ?? new ItemData[0]) {
+				if (item == null) continue;
+				int n;
+				have.TryGetValue(item, out n);
+				for (; n < item.GetStock(); n++) stock_.Add(new DataPack(item).SetNum(1));
 			}
 			if (GetTotal() <= GetMax()) {
 				collectTime_ = 0;

@@ -57,6 +57,8 @@ namespace main
 				return;
 			}
 			booted_ = true;
+			// A blank game until one is made or loaded: the menus over the title read it.
+			save_ = NewSaveData();
 			LoadSystem();
 			LoadDataTables();
 			LoadLanguage(JarInflater.Pack("lang"));
@@ -667,10 +669,11 @@ namespace main
 		/** Chart positions by course and stage: { x, y, laps }. */
 		private static int[][][] MakeMapInfo()
 		{
+			// per course and stage: { map scale (1/1000 of a world unit per pixel), chart x, y, width, height }
 			int[][][] res = new int[16][][];
 			for (int i = 0; i < res.Length; i++)
 			{
-				res[i] = MakeRows(8, 40 + i * 10, 60, 3);
+				res[i] = MakeRows(8, 100, 0, 0, 128, 128);
 			}
 			return res;
 		}
@@ -756,6 +759,11 @@ namespace main
 			history_ = new History();
 			save_.ints[NEXT_CAR_ID] = 1;
 			save_.ints[SLOT_RANK] = RANK_START;
+			// no race entered, no grand prix running, no group/car entered, no finish place yet
+			save_.ints[17] = save_.ints[22] = save_.ints[23] = save_.ints[24] = -1;
+			save_.ints[25] = save_.ints[26] = save_.ints[27] = save_.ints[28] = -1;
+			// the factory's own fuel tank starts full, for the first races
+			SetFactoryTankTotal(206, GetFactoryTankMax(206));
 			try
 			{
 				mapFactory_ = LoadMap("factory00.mab", true, null);
@@ -823,8 +831,14 @@ namespace main
 			if (save_ != null)
 			{
 				save_.lngs[LNG_LAST_TIME] = ClockTime.GetTime();
+				// The run counts of the events (first-boot talk and the like) go with the save.
+				save_.bins[BIN_EVENT_NUM] = new byte[eventNum_.Length * 4];
+				System.Buffer.BlockCopy(eventNum_, 0, save_.bins[BIN_EVENT_NUM], 0, eventNum_.Length * 4);
 			}
 		}
+
+		/** save_.bins slot of the event run counts (eventNum_). */
+		public const int BIN_EVENT_NUM = 0;
 
 		private void PostSaveGame()
 		{
@@ -869,6 +883,7 @@ namespace main
 				save_ = old;
 				return false;
 			}
+			System.Buffer.BlockCopy(save_.bins[BIN_EVENT_NUM], 0, eventNum_, 0, System.Math.Min(save_.bins[BIN_EVENT_NUM].Length, eventNum_.Length * 4));
 			if (mapFactory_ != null)
 			{
 				try
@@ -1165,6 +1180,11 @@ namespace main
 				return null;
 			}
 			List<SubForm> forms = new List<SubForm>();
+			// A number given to the event (a reward count) fills the talk's <0> in place of the team name.
+			if (argi != null && argi.Length > 0)
+			{
+				args = argi[0].ToString();
+			}
 			for (int i = line ?? 0; i < script.Length; i++)
 			{
 				int[] c = script[i];
@@ -1223,16 +1243,11 @@ namespace main
 					break;
 				}
 				case EventData.SCR_BUILD:
-					if (itemData_ != null)
+					// A building goes to the stock of its chip model (the build menu), as a building gift does.
+					if (chipModels_ != null && a >= 0 && a < chipModels_.Length && chipModels_[a] != null)
 					{
-						foreach (ItemData item in itemData_)
-						{
-							if (item != null && item.execsScript_ != null && item.execsScript_.Length > 0 && item.execsScript_[0][0] == EventData.SCR_BUILD && item.execsScript_[0][1] == a)
-							{
-								Store.GetInstance().Add(item, b == 0 ? 1 : b);
-								break;
-							}
-						}
+						for (int k = 0; k < (b == 0 ? 1 : b); k++) chipModels_[a].PushStock(0, 0L, string.Empty);
+						if (chipModels_[a].state_ == 0) chipModels_[a].ChangeState(1);
 					}
 					break;
 				case EventData.SCR_EXTEND:
@@ -1807,6 +1822,8 @@ namespace main
 			allHumans_.RemoveElement(h);
 			foreach (Vector v in humans_) v.RemoveElement(h);
 			updateResourceHumans_.RemoveElement(h);
+			// A figure removed after the factory's update (by a screen over it) must not be drawn.
+			if (frmGame_ != null && frmGame_.bspHuman_ != null) frmGame_.bspHuman_.Remove(h);
 		}
 
 		/// <summary>Removes every figure; with all false the kept parade figures stay in keepChindons_.</summary>

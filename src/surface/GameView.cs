@@ -97,7 +97,9 @@ namespace surface
 		private void Register(TouchComponent c, bool background)
 		{
 			if (!registTouch) return;
-			c.background = background;
+			// Flag 2 marks an area that lies behind the others drawn with it (a popup's back strip).
+			c.background = background || c.option.Check(2);
+			c.owner = form.FormManager.GetInstance().GetCurrentForm();
 			areas_.Add(c);
 			HostBridge.touches_.Add("[touch " + c.id + " " + c.value + "] " + c.x + "," + c.y + " " + c.width + "*" + c.height);
 		}
@@ -145,12 +147,14 @@ namespace surface
 
 		private TouchComponent Hit(int x, int y)
 		{
-			for (int pass = 0; pass < 2; pass++)
+			// The areas of the top form come first: those of the forms beneath it are covered.
+			FormBase top = TopForm();
+			for (int pass = 0; pass < 4; pass++)
 			{
 				for (int i = prevAreas_.Count - 1; i >= 0; i--)
 				{
 					TouchComponent c = prevAreas_[i];
-					if (c.background == (pass == 1) && c.Contains(x, y)) return c;
+					if ((c.owner == top) == (pass < 2) && c.background == (pass % 2 == 1) && c.Contains(x, y)) return c;
 				}
 			}
 			return null;

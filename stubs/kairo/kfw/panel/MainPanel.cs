@@ -33,6 +33,7 @@ namespace kfw.panel
 				if (maxLength_ > 0 && text.Length > maxLength_) text = text.Substring(0, maxLength_);
 			}
 			if (canvas != null) canvas.DecideKeyState();
+			System.Console.Error.WriteLine("[panel] " + label_ + ": " + text);
 			return text;
 		}
 

@@ -1,4 +1,4 @@
-// Stand-in for the maker's framework: the form stack. Index 0 is the current (bottom) form, the last one is the top
+// Stand-in for the maker's framework: the form stack. Index 0 is the bottom form, the last one is the top
 // form, which gets the input. A pushed form is initialised at once; a removed one is finished.
 using System.Collections.Generic;
 
@@ -20,7 +20,9 @@ namespace kairo.unity.form
 		public virtual FormBase GetForm(int index) { return index >= 0 && index < stack_.Count ? stack_[index] : null; }
 		public virtual int GetFormIndex(FormBase form) { return stack_.IndexOf(form); }
 		public virtual FormBase GetTopForm() { return stack_.Count > 0 ? stack_[stack_.Count - 1] : null; }
-		public virtual FormBase GetCurrentForm() { return stack_.Count > 0 ? stack_[0] : null; }
+		/** The form being updated or drawn; outside the frame loop, the bottom form. */
+		public virtual FormBase GetCurrentForm() { return running_ ?? (stack_.Count > 0 ? stack_[0] : null); }
+		private FormBase running_;
 
 		public virtual bool Push(FormBase form)
 		{
@@ -48,13 +50,18 @@ namespace kairo.unity.form
 		/** Replaces the whole stack with form. */
 		public virtual bool ChangeCurrentForm(FormBase form)
 		{
+			// A form already on the stack stays as it is (no second Init): only the others go.
+			bool kept = form != null && stack_.Contains(form);
 			for (int i = stack_.Count - 1; i >= 0; i--)
 			{
 				FormBase f = stack_[i];
 				stack_.RemoveAt(i);
 				if (f != form) Finish(f);
 			}
-			return Push(form);
+			if (!kept) return Push(form);
+			stack_.Add(form);
+			form.Resume();
+			return true;
 		}
 
 		public virtual bool RemoveAllForms()
@@ -89,8 +96,10 @@ namespace kairo.unity.form
 			loopCounter_++;
 			foreach (FormBase f in stack_.ToArray())
 			{
+				running_ = f;
 				if (stack_.Contains(f)) f.Update();
 			}
+			running_ = null;
 		}
 
 		/** Draws every form, bottom to top. */
@@ -98,8 +107,10 @@ namespace kairo.unity.form
 		{
 			foreach (FormBase f in stack_.ToArray())
 			{
+				running_ = f;
 				if (stack_.Contains(f)) f.Draw(g);
 			}
+			running_ = null;
 			drawAll_ = false;
 		}
 

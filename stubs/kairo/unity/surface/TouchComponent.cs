@@ -10,6 +10,8 @@ namespace kairo.unity.surface
 		public int paintX, paintY;
 		/** A whole-screen area: every other area wins against it. */
 		public bool background;
+		/** The form that was being drawn when the area was registered. */
+		public object owner;
 
 		public TouchComponent(int id, int x, int y, int width, int height, int value, TouchOption option)
 		{

@@ -36,9 +36,9 @@ namespace kairo.unity.ui
 			return t.GetHeight();
 		}
 
-		public void SetText(string text) { text_ = text ?? string.Empty; }
+		public void SetText(string text) { text_ = text ?? string.Empty; Flush(); }
 		public string GetText() { return text_; }
-		public void SetSize(float w, float h) { width_ = w; height_ = h; }
+		public void SetSize(float w, float h) { width_ = w; height_ = h; Flush(); }
 		public void SetColor(int color) { color_ = color; }
 		public void SetLineSpace(int space) { lineSpace_ = space; }
 		public void SetFontSize(int size) { if (size > 0) fontSize_ = size; }

@@ -1,0 +1,154 @@
+using System;
+using System.Linq;
+using Xunit;
+
+namespace tests
+{
+	/// <summary>The car jobs: design and build a car, the garage (sell, nitro, repair), analysis.</summary>
+	public class JobsCarTest
+	{
+		// The first-boot talk (four pages), then the factory.
+		static readonly string[] Talk = Enumerable.Repeat(new[] { "key ENTER", "wait 5" }, 4).SelectMany(a => a).ToArray();
+		// Garage bar -> the first car's page.
+		static readonly string[] FirstCar = { "tap 24 385", "wait 10", "tap 100 130", "wait 3", "tap 100 130", "wait 10" };
+
+		static Play Start(bool staff = false)
+		{
+			Play play = new Play();
+			play.NewGame("Test Racing");
+			play.Run(Talk);
+			// Group 1 needs a member for the work (hiring is another job's): a free driver joins it.
+			if (staff && (int)play.AppData.groups_[0].GetMemberNum() == 0)
+			{
+				dynamic app = play.AppData;
+				for (int i = 1; i < (int)app.characters_.Length; i++)
+				{
+					dynamic c = app.characters_[i];
+					if (c == null || !(bool)c.Check(4L) || c.team_ != null) continue;
+					app.groups_[0].Emproy(c);
+					app.ResetRoomObjects(0);
+					break;
+				}
+			}
+			if (staff) Assert.True((int)play.AppData.groups_[0].GetMemberNum() > 0);
+			return play;
+		}
+
+		static long Money(Play play) { return (long)play.AppData.save_.lngs[0]; }
+		static int Cars(Play play) { return (int)play.AppData.garage_.Count; }
+
+		// Garage -> develop a new car -> second model, second drive -> group 1 -> designer -> design.
+		static string Develop(Play play)
+		{
+			return play.Run("tap 24 385", "wait 10", "tap 100 190", "wait 3", "tap 100 190", "wait 10",
+				"tap 75 250", "wait 5", "tap 75 250", "wait 10", "tap 95 250", "wait 5", "tap 95 250", "wait 10",
+				"tap 120 235", "wait 10");
+		}
+
+		[Fact]
+		public void DesignAndBuildCar()
+		{
+			using (Play play = Start(true))
+			{
+				long money = Money(play);
+				string design = Develop(play);
+				Assert.Contains("駆動方式の選択", design);
+				string screen = play.Run("tap 120 280", "wait 200", "tap 120 200", "wait 20");
+				Assert.Contains("車体設計中", screen);
+				Assert.DoesNotContain("Exception", screen);
+				Assert.Equal(2, Cars(play));
+				// The price paid is the one the drive choice showed.
+				Assert.Contains(string.Format("{0:N0}円", money - Money(play)), design);
+				Assert.True(Money(play) < money);
+				Assert.Equal("スプリンター", (string)play.AppData.garage_[1].GetData().name_);
+			}
+		}
+
+		[Fact]
+		public void DevelopWithTooLittleMoneyIsRefused()
+		{
+			using (Play play = Start())
+			{
+				play.AppData.save_.lngs[0] = 1000L;
+				string screen = Develop(play);
+				// The game's shortage dialog (the money missing), and no design starts.
+				Assert.Contains("メッセージ", screen);
+				Assert.Matches(@"\) 39\n", screen);
+				Assert.DoesNotContain("駆動方式の選択", screen);
+				Assert.Equal(1, Cars(play));
+				Assert.Equal(1000L, Money(play));
+			}
+		}
+
+		[Fact]
+		public void SellCarAddsPriceAndRemovesCar()
+		{
+			using (Play play = Start())
+			{
+				long money = Money(play);
+				play.Run(FirstCar);
+				string screen = play.Run("tap 191 285", "wait 10");
+				Assert.Contains("ルーキー号を13,333円で", screen);
+				play.Run("tap 80 240", "wait 3", "tap 80 240", "wait 10");
+				Assert.Equal(0, Cars(play));
+				Assert.Contains("13,333円", screen);
+				Assert.Equal(money + 13333L, Money(play));
+			}
+		}
+
+		[Fact]
+		public void RepairWithNothingToRepairShowsMessage()
+		{
+			using (Play play = Start())
+			{
+				// Group 1's repair order: refused with the game's reason (no member, or no damaged car).
+				bool staffed = (int)play.AppData.groups_[0].GetMemberNum() > 0;
+				string screen = play.Run("tap 40 385", "wait 10", "tap 170 225", "wait 10");
+				Assert.Contains(staffed ? "修理可能な車がありません" : "所属している人がいません", screen);
+				Assert.Equal(0, (int)play.AppData.groups_[0].mecWork_);
+			}
+		}
+
+		[Fact]
+		public void NitroChargeMovesStockToCar()
+		{
+			using (Play play = Start())
+			{
+				// A team that has found nitro: the flag and a stock of 50 (as an analysis gives).
+				play.AppData.On(0x80000);
+				play.AppData.AddNitro(50, false);
+				play.Run(FirstCar);
+				string screen = play.Run("tap 23 285", "wait 10");
+				Assert.Contains("ナイトロの補充", screen);
+				play.Run("tap 185 245", "wait 3", "tap 185 245", "wait 3", "tap 120 295", "wait 10");
+				int add = 2 * ((int)play.AppData.garage_[0].GetNitroMax() / 10);
+				Assert.True(add > 0);
+				Assert.Equal(add, (int)play.AppData.garage_[0].nitro_);
+				Assert.Equal(50 - add, (int)play.AppData.GetNitro());
+			}
+		}
+
+		[Fact]
+		public void AnalyseCarGivesResearchPoints()
+		{
+			using (Play play = Start(true))
+			{
+				// Analysis opened and the car has raced (its analyse data).
+				play.AppData.On(0x20000);
+				play.AppData.garage_[0].analyzeData_ = 300;
+				play.Run(FirstCar);
+				play.Run("tap 149 285", "wait 10", "tap 120 244", "wait 10", "tap 200 410", "wait 10");
+				Assert.Equal(6, (int)play.AppData.groups_[0].mecWork_);
+				// An hour passes.
+				play.AppData.groups_[0].mecLastTime_ -= 3600000L;
+				string screen = play.Run("wait 150");
+				Assert.Contains("マシンの解析", screen);
+				int points = (int)play.AppData.GetPoint();
+				screen = play.Run("tap 120 200", "wait 20");
+				Assert.DoesNotContain("Exception", screen);
+				Assert.Equal(0, Cars(play));
+				Assert.True((int)play.AppData.GetPoint() > points);
+			}
+		}
+	}
+}

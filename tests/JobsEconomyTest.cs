@@ -1,0 +1,137 @@
+using Xunit;
+
+namespace tests
+{
+	/// <summary>Lab, technology, store, shops, lottery and the daily bonus, driven as a player.</summary>
+	public class JobsEconomyTest
+	{
+		// The first-boot talk closed; then the shop panel's tab at the right edge opened.
+		private static readonly string[] Factory = { "key ENTER", "wait 3", "key ENTER", "wait 3", "key ENTER", "wait 3", "key ENTER", "wait 10" };
+		private static readonly string[] ShopPanel = { "tap 244 180", "wait 30" };
+
+		private static Play Start()
+		{
+			Play play = new Play();
+			play.NewGame("Test Racing");
+			play.Run(Factory);
+			return play;
+		}
+
+		// Key presses, each followed by a few frames: ("DOWN", 4, "ENTER", 1) presses DOWN four times, then ENTER.
+		private static string[] Keys(params object[] presses)
+		{
+			System.Collections.Generic.List<string> lines = new System.Collections.Generic.List<string>();
+			for (int i = 0; i < presses.Length; i += 2)
+			{
+				for (int n = 0; n < (int)presses[i + 1]; n++) { lines.Add("key " + presses[i]); lines.Add("wait 10"); }
+			}
+			return lines.ToArray();
+		}
+
+		private static dynamic Top(Play play)
+		{
+			dynamic man = play.Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null);
+			return man.GetTopForm();
+		}
+
+		[Fact]
+		public void CarShopSellsItemsAndABuildingIntoStoreAndBuildStock()
+		{
+			using (Play play = Start())
+			{
+				play.Run(ShopPanel);
+				string screen = play.Run("tap 225 100", "wait 20");
+				Assert.Contains("カーショップ", screen);
+				// Drink (1,000); the full fuel tank leaves the list, so the textbook (1,500) moves up under the cursor.
+				play.Run(Keys("DOWN", 4, "ENTER", 2));
+				Assert.Equal(97500L, (long)play.AppData.save_.lngs[0]);
+				Assert.Equal(1, (int)play.AppData.itemData_[10].stock_);
+				Assert.Equal(1, (int)play.AppData.itemData_[11].stock_);
+				// Five rows down the advertising tower (8,000): a building for the build menu.
+				play.Run(Keys("DOWN", 5, "ENTER", 1));
+				Assert.Equal(89500L, (long)play.AppData.save_.lngs[0]);
+				Assert.Equal(1, (int)play.AppData.chipModels_[221].stocks_.Count);
+				// The store on the bottom bar (id 47 value 0) lists them.
+				screen = play.Run("key BACK", "wait 10", "tap 8 385", "wait 20");
+				Assert.Contains("持ち物", screen);
+				Assert.Contains("ドリンク", screen);
+				Assert.Contains("教本", screen);
+				Assert.Contains("x1", screen);
+				Assert.DoesNotContain("x-1", screen);
+			}
+		}
+
+		[Fact]
+		public void LotteryDrawsFreeItemLotAndRefusesPaidCarLotWithoutMedals()
+		{
+			using (Play play = Start())
+			{
+				play.Run(ShopPanel);
+				play.Run("tap 225 235", "wait 40");
+				int before = (int)play.AppData.store_.GetStocks().Count;
+				// Item lottery (free): choose the category, the lot, then cut.
+				play.Run("tap 40 140", "wait 30", "tap 120 237", "wait 30", "key ENTER", "wait 400");
+				Assert.Equal(before + 1, (int)play.AppData.store_.GetStocks().Count);
+				Assert.False((bool)play.AppData.lotData_[2].free_);
+				// Car lottery costs 30 medals: none held.
+				string screen = play.Run("key ENTER", "wait 40", "tap 120 140", "wait 30", "tap 120 237", "wait 30");
+				Assert.Contains("GPメダルが足りません", screen);
+				Assert.Equal(0, (int)play.AppData.GetMedal());
+			}
+		}
+
+		[Fact]
+		public void LabResearchesAndWantsResearchData()
+		{
+			using (Play play = Start())
+			{
+				string screen = play.Run("tap 30 410", "wait 10", "tap 30 70", "wait 20");
+				Assert.Contains("基礎研究", screen);
+				Assert.Contains("空力研究", screen);
+				Assert.DoesNotContain("メダル100枚", screen);
+				// The aero research costs 100 research data: none held, the shortage dialog (kind 1, 100) opens.
+				play.Run("tap 100 174", "wait 3", "tap 100 174", "wait 20");
+				dynamic top = Top(play);
+				Assert.Equal(new[] { 1, 100 }, (int[])top.dialogExtension_);
+				// The basic research is free: group 0 starts it (a new team has no staff: the free driver joins).
+				play.AppData.groups_[0].Emproy(play.AppData.characters_[1]);
+				play.Run("tap 168 234", "wait 10", "tap 100 156", "wait 3", "tap 100 156", "wait 10", "tap 120 240", "wait 10");
+				Assert.Equal(2, (int)play.AppData.itemData_[70].state_);
+				Assert.Equal(2, (int)play.AppData.groups_[0].mecWork_);
+				// A day later it is done: its script puts two textbooks in the store.
+				play.AppData.save_.lngs[3] += 86400000L;
+				play.Run("wait 60", "key ENTER", "wait 20", "key ENTER", "wait 20", "key ENTER", "wait 20");
+				Assert.Equal(3, (int)play.AppData.itemData_[70].state_);
+				Assert.Equal(2, (int)play.AppData.itemData_[11].stock_);
+			}
+		}
+
+		[Fact]
+		public void TechnologyLevelUpWantsGpMedals()
+		{
+			using (Play play = Start())
+			{
+				string screen = play.Run("tap 30 410", "wait 10", "tap 30 98", "wait 20", "tap 110 182", "wait 30");
+				Assert.Contains("GT技術", screen);
+				screen = play.Run("tap 100 150", "wait 3", "tap 100 150", "wait 20");
+				Assert.Contains("を入荷", screen);
+				screen = play.Run("tap 118 270", "wait 20");
+				Assert.Contains("GPメダルが不足しています", screen);
+				Assert.Equal(0, (int)play.AppData.technologyData_[0].level_);
+			}
+		}
+
+		[Fact]
+		public void NextDayGivesLoginBonus()
+		{
+			using (Play play = Start())
+			{
+				// The game's own clock offset moves on by a day: the next boot day.
+				play.AppData.save_.lngs[3] += 86400000L;
+				string screen = play.Run("wait 60", "key ENTER", "wait 40", "key ENTER", "wait 40", "key ENTER", "wait 20");
+				Assert.Equal(2, (int)play.AppData.save_.ints[77]);
+				Assert.Equal(10, (int)play.AppData.GetMedal());
+			}
+		}
+	}
+}

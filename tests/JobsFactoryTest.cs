@@ -1,0 +1,191 @@
+using Xunit;
+
+namespace tests
+{
+	/// <summary>The factory jobs: build, facility info, staff hire / fire / training.</summary>
+	public class JobsFactoryTest
+	{
+		// Main menu "建築", then a tab of the build list (環境 70, 貯蔵 120, 施設 170) and a cell (twice: select, decide).
+		private static readonly string[] BuildMenu = { "tap 30 410", "wait 5", "tap 30 15", "wait 5" };
+
+		private static Play Start()
+		{
+			Play play = new Play();
+			play.NewGame();
+			play.Run("key ENTER", "wait 5", "key ENTER", "wait 5", "key ENTER", "wait 5", "key ENTER", "wait 10");
+			return play;
+		}
+
+		private static string Build(Play play, int tabX, int cellX, int cellY)
+		{
+			play.Run(BuildMenu);
+			return play.Run("tap " + tabX + " 122", "wait 3", "tap " + tabX + " 122", "wait 5",
+				"tap " + cellX + " " + cellY, "wait 3", "tap " + cellX + " " + cellY, "wait 10");
+		}
+
+		/// <summary>A tap moves the build cursor to a cell, a second tap on it decides.</summary>
+		private static string Place(Play play, int x, int y)
+		{
+			return play.Run("tap " + x + " " + y, "wait 10", "tap " + x + " " + y, "wait 10");
+		}
+
+		/// <summary>Bottom bar "groups" (group 1), then the popup icon at x (Employ 105, Layoff 165) while it
+		/// slides in; the slide runs by the clock, so the tap is tried again after a miss.</summary>
+		private static string Popup(Play play, int x, string expect)
+		{
+			string screen = "";
+			for (int i = 0; i < 8 && !screen.Contains(expect); i++)
+			{
+				if (i > 0) play.Run("key BACK", "wait 5", "key BACK", "wait 5");
+				play.Run("tap 40 385", "wait " + (1 + i * 2));
+				screen = play.Run("tap " + x + " 352", "wait 10");
+			}
+			return screen;
+		}
+
+		private static int Driver(Play play) { return (int)play.AppData.groups_[0].driver_; }
+
+		private static long Money(Play play) { return (long)play.AppData.save_.lngs[0]; }
+
+		private static int Count(Play play, int model) { return (int)play.AppData.mapFactory_.modelBuildings_[model].Count; }
+
+		private static int Chips(Play play, int model)
+		{
+			dynamic chips = play.AppData.mapFactory_.mapchips_;
+			int n = 0;
+			for (int y = 0; y < chips.Length; y++)
+				for (int x = 0; x < chips[y].Length; x++)
+					if (chips[y][x][0] != null && (int)chips[y][x][0].GetModelId() == model) n++;
+			return n;
+		}
+
+		/// <summary>Group 1, popup Layoff, the first member, "解雇する", yes.</summary>
+		private static string Fire(Play play)
+		{
+			Popup(play, 165, "解雇");
+			string screen = play.Run("tap 110 290", "wait 10");
+			play.Run("tap 80 240", "wait 3", "tap 80 240", "wait 10", "key BACK", "wait 10");
+			return screen;
+		}
+
+		/// <summary>Group 1, popup Employ, the first offered person, "雇用する"; returns that person's id.</summary>
+		private static int Hire(Play play)
+		{
+			Popup(play, 105, "契約可能な人材");
+			int id = -1;
+			dynamic chars = play.AppData.characters_;
+			for (int i = 0; i < chars.Length; i++)
+				if (chars[i] != null && (bool)chars[i].CheckOfferList()) id = i;
+			play.Run("tap 100 165", "wait 3", "tap 100 165", "wait 10", "tap 110 290", "wait 10", "key BACK", "wait 10");
+			return id;
+		}
+
+		[Fact]
+		public void BuildTreesFacilityAndDemolish()
+		{
+			using (Play play = Start())
+			{
+				Build(play, 120, 60, 150);                  // tree, 50
+				Place(play, 150, 106);
+				Place(play, 60, 91);
+				string screen = play.Run("tap 60 91", "wait 10");   // the same cell again
+				Assert.Contains("施設と重なっています", screen);
+				play.Run("key BACK", "wait 5", "key BACK", "wait 5");
+				Assert.Equal(2, Chips(play, 8));
+				Build(play, 170, 60, 150);                  // 回収所, 500, built by the carpenter
+				Place(play, 180, 151);
+				play.Run("key BACK", "wait 5");
+				Assert.Equal(1, Count(play, 202));
+				Assert.True((bool)play.AppData.mapFactory_.modelBuildings_[202][0].IsConstructing());
+				screen = Build(play, 170, 150, 150);        // a second site: no free carpenter
+				Assert.Contains("全ての大工小屋が作業中です", screen);
+				play.Run("key BACK", "wait 5", "key BACK", "wait 5");
+				Build(play, 70, 150, 150);                  // demolish (removal 10)
+				Place(play, 150, 106);
+				play.Run("key BACK", "wait 5");
+				Assert.Equal(1, Chips(play, 8));
+				Assert.Equal(100000 - 50 - 50 - 500 - 10, Money(play));
+			}
+		}
+
+		[Fact]
+		public void FacilityInfoWantsMedalsThenSiteFinishes()
+		{
+			using (Play play = Start())
+			{
+				Build(play, 170, 60, 150);
+				Place(play, 180, 151);
+				play.Run("key BACK", "wait 5");
+				string screen = play.Run("tap 180 151", "wait 10");
+				Assert.Contains("回収所 完成まで", screen);
+				screen = play.Run("tap 60 280", "wait 10");        // いますぐ完了 without medals
+				Assert.Contains("GPメダルが足りません", screen);
+				play.Run("key BACK", "wait 5", "key BACK", "wait 5");
+				play.AppData.save_.lngs[3] += 31000L;               // the build time passes
+				screen = play.Run("wait 10", "tap 180 151", "wait 10");
+				Assert.Contains("部品を回収してお金にします。", screen);
+				Assert.False((bool)play.AppData.mapFactory_.modelBuildings_[202][0].IsConstructing());
+				Assert.Equal(1, (int)play.AppData.GetIdleCarpenters());
+			}
+		}
+
+		[Fact]
+		public void HireDriverThenNoMoreApplicants()
+		{
+			using (Play play = Start())
+			{
+				if (Driver(play) != -1) Fire(play);         // no driver: the game offers one
+				long start = Money(play);
+				int id = Hire(play);
+				Assert.True(id >= 0);
+				long cost = (long)play.AppData.characters_[id].GetContractCost();
+				Assert.Equal(id, (int)play.AppData.groups_[0].driver_);
+				Assert.Equal(start - cost, Money(play));
+				Assert.Contains("応募が一件もありません", Popup(play, 105, "契約可能な人材"));
+			}
+		}
+
+		[Fact]
+		public void FireDriverFromGroupPopup()
+		{
+			using (Play play = Start())
+			{
+				if (Driver(play) == -1) Hire(play);
+				int id = Driver(play);
+				Assert.True(id >= 0);
+				Assert.Contains("解雇しますか", Fire(play));
+				Assert.Equal(-1, (int)play.AppData.groups_[0].driver_);
+				Assert.Null(play.AppData.characters_[id].team_);
+			}
+		}
+
+		[Fact]
+		public void TrainDriverNeedsAMember()
+		{
+			using (Play play = Start())
+			{
+				if (Driver(play) != -1) Fire(play);
+				string screen = play.Run("tap 40 385", "wait 5", "tap 70 222", "wait 10");
+				Assert.Contains("訓練可能なメンバーがいません", screen);
+				play.Run("key BACK", "wait 5", "key BACK", "wait 10");
+				Hire(play);
+				long money = Money(play);
+				screen = play.Run("tap 40 385", "wait 5", "tap 70 222", "wait 10", "tap 120 175", "wait 3", "tap 120 175", "wait 30");
+				Assert.Contains("ランニング中", screen);
+				Assert.True(Money(play) < money);          // the training's fee
+			}
+		}
+
+		[Fact]
+		public void MechanicTrainingWantsAMechanic()
+		{
+			using (Play play = Start())
+			{
+				string screen = play.Run("tap 205 300", "wait 10");  // the training room (208)
+				Assert.Contains("トレーニング室", screen);
+				screen = play.Run("key ENTER", "wait 10");
+				Assert.Contains("メカニックがいません", screen);
+			}
+		}
+	}
+}

@@ -1,0 +1,143 @@
+using Xunit;
+
+namespace tests
+{
+	/// <summary>J23-J27: entering a race, the race, its results, team info and licences, as the player drives them.</summary>
+	public class JobsRaceTest
+	{
+		// main menu: soft key 1, then "ﾚｰｽ"; the entry list's rows; the race-ready screen's depart button
+		private static readonly string[] ToEntryList = { "tap 30 410", "wait 10", "tap 30 40", "wait 10" };
+		private static readonly string[] BeginnerCup = { "tap 100 231", "wait 3", "tap 100 231", "wait 10", "tap 120 303", "wait 10" };
+		private static readonly string[] Depart = { "tap 120 269", "wait 5", "tap 120 269", "wait 200" };
+
+		private static Play Factory()
+		{
+			Play play = new Play();
+			play.NewGame("Test Racing");
+			for (int i = 0; i < 10 && play.Run("key ENTER", "wait 3").Contains("会話ウィンドウ"); i++) { }
+			play.Run("wait 20");
+			// a new team has no staff: the free driver joins group 1 (hiring itself is the factory's job)
+			play.AppData.groups_[0].Emproy(play.AppData.characters_[1]);
+			return play;
+		}
+
+		/// <summary>Presses on through the setup, the race and the result pages until the factory settled the race.</summary>
+		private static string RunToFactory(Play play, params string[] first)
+		{
+			string screen = play.Run(first);
+			dynamic forms = play.Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null);
+			for (int i = 0; i < 40 && (int)forms.GetCurrentForm().GetId() != 3; i++)
+			{
+				screen += play.Run("key ENTER", "wait 60");
+			}
+			return screen + play.Run("wait 30");
+		}
+
+		[Fact]
+		public void RaceFromEntryListRunsToResultsAndBackToFactory()
+		{
+			using (Play play = Factory())
+			{
+				play.Run(ToEntryList);
+				string ready = play.Run(BeginnerCup);
+				Assert.Contains("出場者の登録", ready);
+				Assert.Contains("赤井 ショウ", ready);
+				string screen = RunToFactory(play, Depart);
+				Assert.Contains("公式予選", screen);
+				Assert.Contains("決勝ﾚｰｽ結果", screen);
+				Assert.Contains("経験値の取得", screen);
+				Assert.Equal(485, (int)play.AppData.GetFuel());
+				Assert.Equal(1, (int)play.AppData.characters_[1].entryCount_);
+				Assert.Equal(1, (int)play.AppData.save_.ints[50]);
+				Assert.Equal(-1, (int)play.AppData.save_.ints[24]);
+			}
+		}
+
+		[Fact]
+		public void RetireFromRaceMenuEndsTheRaceAsRetired()
+		{
+			using (Play play = Factory())
+			{
+				play.Run(ToEntryList);
+				play.Run(BeginnerCup);
+				play.Run(Depart);
+				for (int i = 0; i < 5; i++) play.Run("key ENTER", "wait 60");
+				string menu = play.Run("wait 100", "tap 30 410", "wait 10");
+				Assert.Contains("リタイア", menu);
+				Assert.Contains("レースを棄権します", play.Run("tap 40 95", "wait 10"));
+				string screen = RunToFactory(play, "tap 80 240", "wait 3", "tap 80 240", "wait 150");
+				Assert.Contains("ﾘﾀｲｱ", screen);
+				Assert.Equal(485, (int)play.AppData.GetFuel());
+			}
+		}
+
+		[Fact]
+		public void RetryAfterALossNeedsMedals()
+		{
+			using (Play play = Factory())
+			{
+				play.Run(ToEntryList);
+				play.Run(BeginnerCup);
+				play.Run(Depart);
+				// retire: last place, so the results offer a retry
+				for (int i = 0; i < 5; i++) play.Run("key ENTER", "wait 60");
+				play.Run("wait 100", "tap 30 410", "wait 10", "tap 40 95", "wait 10", "tap 80 240", "wait 3", "tap 80 240", "wait 150");
+				string screen = play.Run("key ENTER", "wait 60");
+				Assert.Contains("やり直す？", screen);
+				Assert.Contains("GPメダルが足りません", play.Run("tap 120 375", "wait 10"));
+				Assert.Equal(0, (int)play.AppData.GetMedal());
+				Assert.Equal(485, (int)play.AppData.GetFuel());
+			}
+		}
+
+		[Fact]
+		public void DepartureNeedsADriverAndFuel()
+		{
+			using (Play play = Factory())
+			{
+				dynamic driver = play.AppData.characters_[1];
+				play.AppData.groups_[0].Layoff(driver);
+				play.Run(ToEntryList);
+				play.Run(BeginnerCup);
+				string screen = play.Run("tap 120 269", "wait 5", "tap 120 269", "wait 10");
+				Assert.Contains("出場するレーサーが", screen);
+				play.Run("key ENTER", "wait 5", "key BACK", "wait 5", "key BACK", "wait 5", "key BACK", "wait 5");
+				play.AppData.groups_[0].Emproy(driver);
+				play.AppData.SetFactoryTankTotal(206, 0);
+				play.Run(ToEntryList);
+				play.Run(BeginnerCup);
+				screen = play.Run(Depart);
+				Assert.DoesNotContain("公式予選", screen);
+				Assert.Equal(0, (int)play.AppData.GetFuel());
+				Assert.Equal(0, (int)play.AppData.save_.ints[50]);
+			}
+		}
+
+		[Fact]
+		public void LicenceCourseChargesTheFeeAndGrantsTheLicence()
+		{
+			using (Play play = Factory())
+			{
+				play.Run(ToEntryList);
+				string screen = play.Run("tap 100 174", "wait 3", "tap 100 174", "wait 10");
+				Assert.Contains("C級ライセンス", screen);
+				Assert.Contains("5,000円", screen);
+				screen = RunToFactory(play, "tap 120 264", "wait 10", "tap 120 269", "wait 5", "tap 120 269", "wait 200");
+				Assert.Contains("C級ライセンスを取得しました", screen);
+				Assert.Equal(95000L, (long)play.AppData.save_.lngs[0]);
+			}
+		}
+
+		[Fact]
+		public void TeamInfoShowsTheTeamAndItsRecord()
+		{
+			using (Play play = Factory())
+			{
+				string screen = play.Run("tap 30 410", "wait 10", "tap 30 100", "wait 10", "tap 110 155", "wait 10");
+				Assert.Contains("ﾁｰﾑ情報", screen);
+				Assert.Contains("Test Racing", screen);
+				Assert.Contains("0戦0勝", screen);
+			}
+		}
+	}
+}
