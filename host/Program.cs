@@ -10,14 +10,17 @@ namespace host
 		{
 			string script = null;
 			string save = "save";
+			string server = null;
 			int frames = -1;
 			for (int i = 0; i + 1 < args.Length; i += 2)
 			{
 				if (args[i] == "--script") script = args[i + 1];
 				else if (args[i] == "--frames") frames = int.Parse(args[i + 1]);
 				else if (args[i] == "--save") save = args[i + 1];
+				else if (args[i] == "--server") server = args[i + 1];
 			}
 			string[] lines = script != null ? File.ReadAllLines(script) : new string[] { "wait " + (frames < 0 ? 60 : frames) };
+			kairo.unity.HostBridge.serverDir_ = server;
 			new Script(new Player(save), Console.Out, frames).Run(lines);
 			return 0;
 		}

@@ -66,7 +66,7 @@ namespace host
 		{
 			if (frames_ >= 0 && player_.frame_ >= frames_) return false;
 			List<string> drawn = player_.Frame();
-			if (last_ == null || !Same(last_, drawn))
+			if (last_ == null || !Same(last_, drawn) || !Same(lastTouches_, HostBridge.touches_))
 			{
 				last_ = new List<string>(drawn);
 				lastTouches_ = new List<string>(HostBridge.touches_);

@@ -60,12 +60,18 @@ namespace tests
 				play.Run("wait 2");
 				dynamic form = app.frmGame_;
 				dynamic truck = app.humans_[4].ElementAt(0);
-				// The camera is turned to it, as a drag would.
-				form.camX_ = (int)truck.x_ - 120;
-				form.camY_ = (int)truck.y_ - 180;
-				int x = ((int)truck.x_ - (int)form.camX_) * (int)form.scale_ / 100;
-				int y = ((int)truck.y_ - 15 - (int)form.camY_) * (int)form.scale_ / 100 + 30;
-				string screen = play.Run("tap " + x + " " + y, "wait 10", "key ENTER", "wait 10");
+				// The camera is turned to it, as a drag would; the truck drives on, so a missed tap is tried again.
+				int forms = (int)form.formMan_.GetFormsNum();
+				string screen = "";
+				for (int i = 0; i < 3 && (int)form.formMan_.GetFormsNum() == forms; i++)
+				{
+					form.camX_ = (int)truck.x_ - 120;
+					form.camY_ = (int)truck.y_ - 180;
+					int x = ((int)truck.x_ - (int)form.camX_) * (int)form.scale_ / 100;
+					int y = ((int)truck.y_ - 15 - (int)form.camY_) * (int)form.scale_ / 100 + 30;
+					screen += play.Run("tap " + x + " " + y, "wait 10");
+				}
+				screen += play.Run("key ENTER", "wait 10");
 				Assert.Contains("広告を見てメダルをGET!!", screen);
 				screen = play.Run("key ENTER", "wait 30", "key ENTER", "wait 10", "key ENTER", "wait 10");
 				Assert.True((bool)app.CheckAlreadyEvent(466) || (bool)app.CheckAlreadyEvent(467));
@@ -86,7 +92,8 @@ namespace tests
 		{
 			using (Play play = Start())
 			{
-				// A new team has no play points yet: the game refuses to register them.
+				// With no car type acquired yet a new team has no play points: the game refuses to register them.
+				foreach (dynamic c in play.AppData.carData_) if (c != null) c.acquired_ = false;
 				string screen = Menu(play, 3, 5);
 				Assert.Contains("ﾌﾟﾚｲﾎﾟｲﾝﾄ", screen);
 				screen = play.Run("key ENTER", "wait 10");
@@ -126,15 +133,200 @@ namespace tests
 			}
 		}
 
-		[Fact]
-		public void FriendsShowOwnIdAndNoFriends()
+		/// <summary>Start with the free driver in group 1, then the entry list's match tab (the first search is free).</summary>
+		private static Play MatchTab()
 		{
-			using (Play play = Start())
+			Play play = Start();
+			play.AppData.groups_[0].Emproy(play.AppData.characters_[1]);
+			play.Run("tap 30 410", "wait 10", "tap 30 40", "wait 10", "tap 180 149", "wait 20");
+			return play;
+		}
+
+		[Fact]
+		public void MatchRaceWinAddsLeaguePointsLogAndRanking()
+		{
+			using (Play play = MatchTab())
 			{
-				string screen = Menu(play, 4, 3);
-				Assert.Contains("フレンドID 100,000,001", screen);
-				Assert.Contains("フレンドはいません", screen);
+				// The first found team, its entry form, the race-ready screen; the car is made fast enough to win.
+				string screen = play.Run("tap 120 203", "wait 3", "tap 120 203", "wait 30");
+				Assert.Contains("ﾏｯﾁﾚｰｽ ｴﾝﾄﾘｰ", screen);
+				Assert.Contains("出場者の登録", play.Run("key ENTER", "wait 20"));
+				for (int i = 1; i < 4; i++) play.AppData.garage_[0].speck_[i] *= 4;
+				play.Run("tap 120 269", "wait 5", "tap 120 269", "wait 200");
+				dynamic forms = play.Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null);
+				for (int i = 0; i < 60 && (int)forms.GetCurrentForm().GetId() != 3; i++) screen += play.Run("key ENTER", "wait 60");
+				Assert.Contains("勝利しました", screen);
+				int points = (int)play.AppData.save_.ints[82];
+				Assert.True(points > 0);
+				Assert.Equal(1, (int)play.AppData.matchLog_[1].Count);
+				Assert.Equal(points, (int)play.AppData.matchLog_[1][0].myScore_);
+				// The league bar opens the match log, then its ranking page.
+				for (int i = 0; i < 10 && play.Run("key ENTER", "wait 10").Contains("会話ウィンドウ"); i++) { }
+				screen = play.Run("wait 30", "tap 25 37", "wait 40");
+				Assert.Contains("+" + points + "pt", screen);
+				screen = play.Run("key RIGHT", "wait 20");
+				Assert.Contains("Test Racing", screen);
+				Assert.Contains(points + "pt", screen);
 			}
 		}
-	}
+
+		[Fact]
+		public void RivalRaceWinClosesItsResultAndEndsTheRival()
+		{
+			using (Play play = MatchTab())
+			{
+				// The rival entry (first row of the match tab), won with a fast car; the result screen 150 closes on enter.
+				play.Run("tap 120 163", "wait 3", "tap 120 163", "wait 30", "key ENTER", "wait 20");
+				for (int i = 1; i < 4; i++) play.AppData.garage_[0].speck_[i] *= 4;
+				string screen = play.Run("tap 120 269", "wait 5", "tap 120 269", "wait 200");
+				dynamic forms = play.Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null);
+				for (int i = 0; i < 60 && (int)forms.GetCurrentForm().GetId() != 3; i++) screen += play.Run("key ENTER", "wait 60");
+				Assert.Contains("勝利しました!!", screen);
+				Assert.Equal(4, (int)play.AppData.entryData_[15].state_);
+				for (int i = 0; i < forms.GetFormsNum(); i++) Assert.NotEqual(150, (int)(forms.GetForm(i).GetId() == 5 ? forms.GetForm(i).type_ : -1));
+			}
+		}
+
+		[Fact]
+		public void NewMatchSearchCostsMoney()
+		{
+			using (Play play = MatchTab())
+			{
+				long money = (long)play.AppData.save_.lngs[0];
+				// The last row searches again for 500.
+				string screen = play.Run("key DOWN", "wait 3", "key DOWN", "wait 3", "key DOWN", "wait 3", "key DOWN", "wait 3", "key ENTER", "wait 20");
+				Assert.Equal(money - 500, (long)play.AppData.save_.lngs[0]);
+				Assert.Equal(3, (int)play.AppData.frmGame_.formMan_.GetTopForm().matchRaceTeams_.Count);
+				play.AppData.save_.lngs[0] = 100L;
+				screen = play.Run("key DOWN", "wait 3", "key DOWN", "wait 3", "key DOWN", "wait 3", "key DOWN", "wait 3", "key ENTER", "wait 20");
+				// The shortage dialog (item 0, 500) instead of a search.
+				Assert.Contains("メッセージ", screen);
+				Assert.Equal(500, (int)play.AppData.frmGame_.formMan_.GetTopForm().dialogExtension_[1]);
+				Assert.Equal(100L, (long)play.AppData.save_.lngs[0]);
+			}
+		}
+
+		/// <summary>A new team on the machine-local server folder server (shared with other save folders).</summary>
+		private static Play StartOn(string server, string name)
+		{
+			Play play = new Play();
+			play.Type("kairo.unity.HostBridge").GetField("serverDir_").SetValue(null, server);
+			play.NewGame(name);
+			play.Run("key ENTER", "wait 5", "key ENTER", "wait 5", "key ENTER", "wait 5", "key ENTER", "wait 10");
+			return play;
+		}
+
+		[Fact]
+		public void FriendIsAnotherPlayerOnTheLocalServer()
+		{
+			string server = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-server-" + System.Guid.NewGuid());
+			int other;
+			string otherSave;
+			using (Play play = StartOn(server, "Rival Team"))
+			{
+				// The other player registers its team (play points) on the server.
+				play.AppData.save_.ints[53] = 3;
+				Menu(play, 3, 5);
+				Assert.Contains("スコアを登録しました", play.Run("key ENTER", "wait 20"));
+				other = (int)((dynamic)play.Type("system.KairoService").GetMethod("GetInstance").Invoke(null, null)).GetFriendIdInt();
+				otherSave = play.save_;
+			}
+			using (Play play = StartOn(server, "Test Racing"))
+			{
+				string screen = Menu(play, 4, 3);
+				Assert.Contains("フレンドID 100,000,002", screen);
+				Assert.Contains("フレンドはいません", screen);
+				// An id no player has is refused with the game's message; the other player's id is added.
+				Assert.Contains("フレンドIDが見つかりません", play.Run("text 100000099", "key ENTER", "wait 10"));
+				play.Run("key ENTER", "wait 10");
+				screen = play.Run("text " + other, "key ENTER", "wait 10");
+				Assert.Contains("Rival Team (" + other + ")", screen);
+				Assert.DoesNotContain("フレンドはいません", screen);
+				Assert.Equal("Rival Team", (string)((dynamic)play.Type("game.friend.GameFriendManager").GetMethod("GetInstance").Invoke(null, null)).Get(other).name_);
+			}
+			// The friendship is both ways: the other player's list shows this team.
+			using (Play play = new Play(otherSave))
+			{
+				play.Type("kairo.unity.HostBridge").GetField("serverDir_").SetValue(null, server);
+				Assert.Equal(1, (int)((dynamic)play.Type("system.friend.MyFriend").GetMethod("GetInstance").Invoke(null, null)).CgiGetFriendList().Size());
+			}
+		}
+		[Fact]
+		public void MatchSearchFindsAPlayerWhoSeesTheAttackAfterASync()
+		{
+			string server = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-server-" + System.Guid.NewGuid());
+			string otherSave;
+			using (Play play = StartOn(server, "Rival Team"))
+			{
+				play.AppData.save_.ints[53] = 3;
+				Menu(play, 3, 5);
+				Assert.Contains("スコアを登録しました", play.Run("key ENTER", "wait 20"));
+				otherSave = play.save_;
+			}
+			int me;
+			using (Play play = StartOn(server, "Test Racing"))
+			{
+				me = (int)((dynamic)play.Type("system.KairoService").GetMethod("GetInstance").Invoke(null, null)).GetFriendIdInt();
+				// The match tab's first search: the other player comes first after the rival (money 1000 + 0 points).
+				play.AppData.groups_[0].Emproy(play.AppData.characters_[1]);
+				string screen = play.Run("tap 30 410", "wait 10", "tap 30 40", "wait 10", "tap 180 149", "wait 20");
+				Assert.Contains("(134,206) 1,000円", screen);
+				Assert.Contains("Rival Team", play.Run("tap 120 203", "wait 3", "tap 120 203", "wait 30"));
+				play.Run("key ENTER", "wait 20");
+				for (int i = 1; i < 4; i++) play.AppData.garage_[0].speck_[i] *= 4;
+				play.Run("tap 120 269", "wait 5", "tap 120 269", "wait 200");
+				dynamic forms = play.Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null);
+				for (int i = 0; i < 60 && (int)forms.GetCurrentForm().GetId() != 3; i++) screen += play.Run("key ENTER", "wait 60");
+				Assert.Contains("勝利しました", screen);
+				// Back in the factory the sync thread sends the result.
+				for (int i = 0; i < 10 && play.Run("key ENTER", "wait 10").Contains("会話ウィンドウ"); i++) { }
+				Assert.False((bool)play.AppData.IsSendMatch());
+			}
+			// The attacked player continues its game: the first sync fetches the attack as a defence log.
+			using (Play play = new Play(otherSave))
+			{
+				play.Type("kairo.unity.HostBridge").GetField("serverDir_").SetValue(null, server);
+				play.Run("wait 5", "tap 120 126", "wait 40");
+				Assert.Equal(1, (int)play.AppData.matchLog_[0].Count);
+				Assert.Equal(me, (int)play.AppData.matchLog_[0][0].vsFriendid_);
+			}
+		}
+	
+		[Fact]
+		public void NewFriendGivesAnOrbForTheOrbBonus()
+		{
+			string server = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-server-" + System.Guid.NewGuid());
+			int other;
+			using (Play play = StartOn(server, "Rival Team"))
+			{
+				play.AppData.save_.ints[53] = 3;
+				Menu(play, 3, 5);
+				Assert.Contains("スコアを登録しました", play.Run("key ENTER", "wait 20"));
+				other = (int)((dynamic)play.Type("system.KairoService").GetMethod("GetInstance").Invoke(null, null)).GetFriendIdInt();
+			}
+			using (Play play = StartOn(server, "Test Racing"))
+			{
+				dynamic app = play.AppData;
+				// Office menu, orb bonus (its talk first): with no orb the hole can't be filled.
+				Menu(play, 3, 4);
+				string screen = play.Run("key ENTER", "wait 10", "key ENTER", "wait 10", "key ENTER", "wait 10");
+				Assert.Contains("オーブAがありません", screen);
+				play.Run("tap 210 410", "wait 10");
+				// A new friend (added as on the friend screen): in the factory its orb (10 points of one kind) is shown and kept.
+				((dynamic)play.Type("system.friend.MyFriend").GetMethod("GetInstance").Invoke(null, null)).CgiAddFriend(other);
+				Assert.Contains("オーブを1個", play.Run("wait 40"));
+				int kind = 0;
+				while ((int)app.save_.ints[101 + kind] != 10) kind++;
+				play.Run("tap 120 350", "wait 10");
+				// The orb goes into a hole of its kind: the speed bonus goes up.
+				Menu(play, 3, 4);
+				int hole = System.Array.IndexOf((int[])app.aubBonusData_[0].aubs_, kind);
+				app.frmGame_.formMan_.GetTopForm().selects_[1] = hole;
+				screen = play.Run("key ENTER", "wait 10");
+				Assert.True((bool)app.aubBonusData_[0].setup_[hole]);
+				Assert.Equal(0, (int)app.save_.ints[101 + kind]);
+				Assert.DoesNotContain("最高速</co> + 0.0%", screen);
+			}
+		}
+}
 }

@@ -10,7 +10,7 @@ using main;
 
 namespace data
 {
-	public class CarData : BaseData
+	public class CarData : FindData
 	{
 		public static readonly string[] SPECKNAMES = {
 			"耐久", "最高速", "加速", "旋回", "重量感", "燃費", "ブレーキ", "燃料", "ニトロ", "ブースト",
@@ -27,7 +27,6 @@ namespace data
 
 		private static AppData apdat_;
 
-		public string name_;
 		public int bodyStyle_;
 		public int rank_;
 		public int rare_;
@@ -48,23 +47,18 @@ namespace data
 		public int[] specks_;
 		public int tuneMax_;
 		public string explain_;
-		public int[][] findScript_;
-		public int[][] termScript_;
 		public int[][] slipstreamOffset_ = { new int[] { 0, 8 }, new int[] { -8, 0 }, new int[] { 0, -8 }, new int[] { 8, 0 },
 			new int[] { 0, 8 }, new int[] { -8, 0 }, new int[] { 0, -8 }, new int[] { 8, 0 } };
 		public int[][] boostOffset_ = new int[0][];
 		public bool isLottery_;
 
 		// state
-		public int state_;
-		public bool new_;
 		public bool read_;
 		public bool acquired_;
 		public bool shopNew_;
 		public bool shopSale_;
 		public bool tuneNew_;
 		public bool tunePossible_;
-		public bool isAppearTerm_;
 		public int tuneBonus_;
 		public int devcnt_;
 		public long acquireDate_;
@@ -146,42 +140,15 @@ namespace data
 			return apdat_.resVehicle_.seb[sebId_];
 		}
 
-		public override int GetTiming()
-		{
-			return 2;
-		}
-
-		public override bool CheckNotFind()
-		{
-			return state_ == 0;
-		}
-
-		public override bool CheckTerm()
-		{
-			return CheckAppearTerm();
-		}
-
-		public bool CheckAppearTerm()
-		{
-			return termScript_.Length > 0 && apdat_.CheckTermScript(termScript_);
-		}
-
 		public bool CheckSpecialLotteryTerm()
 		{
 			return Check(1024L) && state_ != 0;
 		}
 
-		public void Find(bool popup)
+		protected override void OnFind(bool popup)
 		{
-			if (state_ == 0)
-			{
-				state_ = 1;
-				new_ = true;
-			}
-			isAppearTerm_ = false;
 			shopSale_ = shopSale_ || Check(128L);
 			shopNew_ = shopSale_;
-			apdat_.ExecuteScript(findScript_, popup, name_, null, 0);
 		}
 
 		public string GetName(int grade)
@@ -216,7 +183,7 @@ namespace data
 			{
 				for (int i = 0; i < TUNESTATUS.Length; i++)
 				{
-					if (TUNESTATUS[i] == speck) v += v * tuneCount_[i] * GetTuneRatio() / 1000;
+					if (TUNESTATUS[i] == speck) v += v * tuneCount_[i] / 20;	// 5% a tune-up of that status
 				}
 			}
 			return v;

@@ -42,7 +42,7 @@ namespace data
 		};
 		public static readonly int[][] PARKING_OFFSET = { new int[] { 0, 0 }, new int[] { 0, 0 }, new int[] { 0, 0 }, new int[] { 0, 0 } };
 		public static readonly int[][] POWERUPLABO_EFFECT = { new int[] { 10, -40 }, new int[] { -10, -40 } };
-		public static readonly int[][] TVICON_POS = { new int[] { 8, -50 }, new int[] { -8, -50 } };
+		public static readonly int[][] TVICON_POS = { new int[] { 8, -50, 0 }, new int[] { -8, -50, 0 } };  // x, y, first sign frame
 		public static readonly int[] ROADTYPECOLORS = { 0x808080, 0xc08040, 0x40a040, 0xe0e0ff, 0x4060ff };
 
 		private static readonly int[][] ONE_LAYER = { new int[] { 0, 0 } };

@@ -163,6 +163,9 @@ namespace data
 			icon_ = -1;
 			team_ = team;
 			circuits_ = new int[][] { Util.ArrayCopy(circuit) };
+			// The match circuit carries the weather and temperature at [2] and [3]; an entry's row keeps the money at [2].
+			baseWeathers_ = new int[] { circuit.Length > 2 ? circuit[2] : -1 };
+			baseTemperatures_ = new int[] { circuit.Length > 3 ? circuit[3] : -100 };
 			if (circuits_[0].Length < 6)
 			{
 				int[] c = new int[] { 0, 0, money, 0, 0, 3 };
@@ -180,7 +183,7 @@ namespace data
 			explain_ = string.Empty;
 			entryStart_ = entryLast_ = -1;
 			staff_ = president_ = -1;
-			audiences_ = baseWeathers_ = baseTemperatures_ = promoGpTerms_ = rankPoints_ = new int[0];
+			audiences_ = promoGpTerms_ = rankPoints_ = new int[0];
 			findScript_ = termScript_ = champScriptTerm_ = champScriptTrue_ = champScriptFalse_ = new int[0][];
 			state_ = 1;
 			NewRecord();
@@ -199,7 +202,9 @@ namespace data
 			entryStartDate_ = entryLastDate_ = -1;
 			winningRecord_ = null;
 			winningRecords_ = new CarRecord[circuits_.Length];
-			fameCar_ = rivalCar_ = null;
+			fameCar_ = null;
+			// A rival race (type 6) is run against the first racer's car, which the entry screens draw.
+			rivalCar_ = type_ == 6 ? MakeCar(0, null) : null;
 			oldRecord_ = null;
 			prizeItemFirst_ = new int[winPrizes_.Length][];
 			for (int i = 0; i < winPrizes_.Length; i++)
@@ -288,7 +293,8 @@ namespace data
 
 		public bool CheckQualification(Car car)
 		{
-			return car != null && (qualification_ <= 0 || car.GetRank() <= qualification_);
+			// A fame event takes no car whose model is in the hall already ("この車種は殿堂入り済みです", SF.14).
+			return car != null && (qualification_ <= 0 || car.GetRank() <= qualification_) && !(Check(128L) && car.GetData().fameRecord_ != null);
 		}
 
 		public void Entry()
@@ -297,15 +303,18 @@ namespace data
 			entryCount_++;
 			nextCircuit_ = 0;
 			speckUp_ = 0;
-			lastRaceTime_ = 0;
+			// A grand prix's rounds are counted from the entry (its countdown, GameForm.StartGrandPrixRound).
+			lastRaceTime_ = AppData.GetTimeMillis();
+			if (type_ == 1) apdat_.save_.ints[23] = id_;
 			NewRecord();
 			ResetWeather();
 		}
 
+		/** The entry's state stays: a rival beaten during the race (state 4) is not made available again. */
 		public void EntryFinish()
 		{
-			state_ = 1;
 			nextCircuit_ = 0;
+			if (apdat_.save_.ints[23] == id_) apdat_.save_.ints[23] = -1;
 		}
 
 		public void Retire()
@@ -485,8 +494,13 @@ namespace data
 			return matchPrizes_ != null ? matchPrizes_.Length : (prizes_ == null ? 0 : prizes_.Length);
 		}
 
+		/** null past the last prize (a rival race may have none; the entry list checks). */
 		public DataPack GetPrizeItem(int index)
 		{
+			if (index >= GetPrizeItemNum())
+			{
+				return null;
+			}
 			if (matchPrizes_ != null)
 			{
 				return matchPrizes_[index];

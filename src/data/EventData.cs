@@ -20,11 +20,13 @@ namespace data
 		public const int SCR_EVENT = 6;		// 6,eventId       : run another event
 		public const int SCR_FIND = 7;		// 7,table,id      : Find() record id of GetDataList table (2 item, 3 parts, 7 car, 9 entry ...)
 		public const int SCR_SAVE = 8;		// 8,index,value   : save_.ints[index] = value
-		public const int SCR_PACK = 9;		// 9,packed        : add the element packed by PackElements
+		public const int SCR_PACK = 9;		// 9,packed        : add the element packed by PackElements (-1: each packed,count pair of argi, the prizes)
 		public const int SCR_BUILD = 10;	// 10,chipModelId,n: building item (n buildings)
 		public const int SCR_WAIT = 11;		// 11,frames       : wait form
 		public const int SCR_EXTEND = 12;	// 12,cells        : factory extension (mapFactory_.Extention)
 		public const int SCR_FLAG = 13;		// 13,bits         : switch on game progress flags (AppData.Check(bits))
+		public const int SCR_TECHNOLOGY = 14;	// 14,0,n          : level-up screen of technologyData_[n] (TECHNOLOGY_LVUP)
+		public const int SCR_MOVE = 15;		// 15,level        : the team moves to the factory of room level `level` (RoomLevelUp), when below it
 		// terms (CheckTermScript: true when every command holds)
 		public const int TRM_RANK = 100;	// 100,n           : team rank (0 = top) <= n
 		public const int TRM_MONEY = 101;	// 101,n           : money >= n

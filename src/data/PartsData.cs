@@ -9,7 +9,7 @@ using main;
 
 namespace data
 {
-	public class PartsData : BaseData
+	public class PartsData : FindData
 	{
 		public static readonly string[] PERNAMES = { "耐久", "重量", "エンジン", "トルク", "スラスト", "グリップ", "ブースト", "ニトロ", "空力", "冷却", "ターボ", "過給" };
 		/** per performance: min, max, car speck (-1 none), -, 1 = also for AI teams, 1 = good when higher */
@@ -23,7 +23,6 @@ namespace data
 
 		private static AppData apdat_;
 
-		public string name_;
 		public int type_;
 		public int rare_;
 		public int value_;
@@ -44,16 +43,11 @@ namespace data
 		public int[] displayPerformances_;
 		public int fuelCost_;
 		public string explain_;
-		public int[][] findScript_;
-		public int[][] termScript_;
 		public bool isLottery_;
 
-		public int state_;
-		public bool new_;
 		public bool read_;
 		public bool acquired_;
 		public long acquireDate_;
-		public bool isAppearTerm_;
 
 		public PartsData(string row)
 		{
@@ -88,7 +82,7 @@ namespace data
 			isLottery_ = Check(32L);
 			evolItems_ = new ItemData[0];
 			displayPerformances_ = new int[performance_.Length];
-			for (int i = 0; i < performance_.Length; i++) displayPerformances_[i] = performance_[i][0];
+			for (int i = 0; i < performance_.Length; i++) displayPerformances_[i] = i;	// indices into performance_ (SF.31 reads performance_[displayPerformances_[i]])
 		}
 
 		public override void NewGame()
@@ -155,37 +149,6 @@ namespace data
 		public int GetValue(int grade)
 		{
 			return AppData.Clamp(value_ + grade, 0, 10);
-		}
-
-		public override int GetTiming()
-		{
-			return 2;
-		}
-
-		public override bool CheckNotFind()
-		{
-			return state_ == 0;
-		}
-
-		public override bool CheckTerm()
-		{
-			return CheckAppearTerm();
-		}
-
-		public bool CheckAppearTerm()
-		{
-			return termScript_.Length > 0 && apdat_.CheckTermScript(termScript_);
-		}
-
-		public void Find(bool popup)
-		{
-			if (state_ == 0)
-			{
-				state_ = 1;
-				new_ = true;
-			}
-			isAppearTerm_ = false;
-			apdat_.ExecuteScript(findScript_, popup, name_, null, 0);
 		}
 
 		public override void Serialize(OutputStream os)

@@ -26,6 +26,22 @@ namespace form
 			return ChangeCurrentForm(form);
 		}
 
+		/** Forms pushed during this frame's update: they have had no Update yet, so they are drawn from the next frame. */
+		private readonly System.Collections.Generic.List<FormBase> fresh_ = new System.Collections.Generic.List<FormBase>();
+		private bool updating_;
+
+		public override bool Push(FormBase form)
+		{
+			if (updating_ && form != null) fresh_.Add(form);
+			return base.Push(form);
+		}
+
+		/** Moves form to the top of the stack (the counterpart of MoveToDown), without a new Init. */
+		public void MoveToUp(FormBase form)
+		{
+			if (stack_.Remove(form)) stack_.Add(form);
+		}
+
 		public override void Update()
 		{
 			// Sub-screens animate from their own loop counter (the factory and the race keep theirs).
@@ -34,7 +50,43 @@ namespace form
 				SubForm sf = f as SubForm;
 				if (sf != null) sf.loopCounter_ = (sf.loopCounter_ + 1) % int.MaxValue;
 			}
-			base.Update();
+			fresh_.Clear();
+			updating_ = true;
+			FormBase top = GetTopForm();
+			try
+			{
+				base.Update();
+				// A form that is on top again after a pop in this update reads its dialog's result before it is drawn.
+				for (FormBase now = GetTopForm(); now != null && now != top && !fresh_.Contains(now) && !stack_.Contains(top); now = GetTopForm())
+				{
+					kairo.unity.ui.Canvas.GetInstance().DecideKeyState();
+					top = now;
+					now.Update();
+				}
+			}
+			finally { updating_ = false; }
+		}
+
+		private FormBase drawing_;
+
+		public override FormBase GetCurrentForm()
+		{
+			return drawing_ ?? base.GetCurrentForm();
+		}
+
+		/** Draws every form bottom to top, but those pushed during this frame's update. */
+		public override void Draw(Graphics g)
+		{
+			try
+			{
+				foreach (FormBase f in stack_.ToArray())
+				{
+					drawing_ = f;
+					if (stack_.Contains(f) && !fresh_.Contains(f)) f.Draw(g);
+				}
+			}
+			finally { drawing_ = null; }
+			drawAll_ = false;
 		}
 
 		/// <summary>One frame: update, then draw.</summary>

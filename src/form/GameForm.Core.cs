@@ -53,6 +53,7 @@ namespace form
 		public int bootDayCheckFrame_;
 		public int eventWait_;
 		private bool wasActive_;
+		private SubForm raceReady_;	// the entered grand prix's round due (RACE_READY 20), till it closes
 
 		public ShopPanel shopPanel_;
 		public Offscreen offGameScreen_;
@@ -222,6 +223,17 @@ namespace form
 				backRace_ = false;
 				apdat_.objects_.Clear();
 				RaceResult();
+				// A won fame event (RaceResult keeps a grand prix champion's entry in ints[141]): the hall
+				// of fame ceremony of the car it was entered with, the only writer of a car's fame record.
+				data.EntryData fame = apdat_.entryData_[apdat_.save_.ints[141]];
+				if (fame.Check(128L) && fame.fameCar_ != null)
+				{
+					SubForm ceremony = new SubForm(SubForm.TYPE_FAME_EVENT);
+					ceremony.car_ = fame.fameCar_;
+					ceremony.chara_ = apdat_.groups_[0].GetDriver();
+					fame.fameCar_ = null;
+					apdat_.Push(ceremony);
+				}
 				BackgroundRepair();
 				movingMode_ = 1;
 				movingFrame_ = 0;
@@ -291,6 +303,14 @@ namespace form
 				ReserveAutoSave = false;
 				apdat_.AutoSave();
 			}
+			// The match race sync (Run mode 2): the attacks on this team are fetched once after each start or
+			// return from the background (initialMatchUpdate_), the results still unsent go whenever the factory is on top.
+			if (thState_ >= 2)
+			{
+				thState_ = 0;
+				SetStateSoftLabel(state_);
+			}
+			if (state_ == 1 && thState_ == 0 && Active() && (!initialMatchUpdate_ || apdat_.IsSendMatch())) ThreadStart(2);
 
 			// The factory catches up one extra step on a skipped frame, but only while it is on top.
 			int steps = 1;
@@ -313,6 +333,7 @@ namespace form
 				if (frame_ >= 5) ChangeState(1);
 			}
 			bool active = Active();
+			if (active && state_ == 1 && StartGrandPrixRound()) return result;
 			if (active && !wasActive_) SetStateSoftLabel(state_);
 			wasActive_ = active;
 			if (!active || dialog_ != null) return result;
@@ -559,6 +580,51 @@ namespace form
 		}
 
 		/// <summary>Shows the grand-prix programme (circuit chart, state 2).</summary>
+		/// <summary>
+		/// Starts the factory extension (state 11): the camera goes to the first new row over the lot,
+		/// the rows join it one by one, then event 354 tells of it. The factory comes on top for it and
+		/// goes back under the forms it was under at the end (GameForm.cs).
+		/// </summary>
+		public void StartExtention(int lines)
+		{
+			int[] lot = apdat_.mapFactory_.lot_;
+			extentionRange_ = new int[] { lot[0], System.Math.Max(0, lot[1] - 1), lot[2] };
+			extentionLines_ = lines;
+			catchFrame_ = 0;
+			catchStartCursorX_ = apdat_.save_.ints[4];
+			catchStartCursorY_ = apdat_.save_.ints[5];
+			ChangeState(11);
+			((FormManager)formMan_).MoveToUp(this);
+		}
+
+		/// <summary>
+		/// The entered grand prix's round (ints[23]) whose countdown ran out: its race-ready screen (20), which
+		/// enters the cars or retires; a decided entry goes to the circuit (TransportMode).
+		/// </summary>
+		private bool StartGrandPrixRound()
+		{
+			if (raceReady_ != null)
+			{
+				SubForm ready = raceReady_;
+				raceReady_ = null;
+				if (ready.result_ == 1)
+				{
+					TransportMode();
+					return true;
+				}
+				apdat_.save_.ints[24] = -1;
+			}
+			int gp = apdat_.save_.ints[23];
+			if (gp == -1 || apdat_.save_.ints[24] != -1) return false;
+			data.EntryData entry = apdat_.entryData_[gp];
+			if (entry.nextCircuit_ >= entry.circuits_.Length) return false;
+			if (entry.circuits_[entry.nextCircuit_][4] - (AppData.GetTimeMillis() - entry.lastRaceTime_) > 0) return false;
+			apdat_.save_.ints[24] = gp;
+			raceReady_ = new SubForm(SubForm.TYPE_RACE_READY);
+			Push(raceReady_);
+			return true;
+		}
+
 		public void ProgramMode()
 		{
 			data.EntryData entry = GetChartEntry(2);

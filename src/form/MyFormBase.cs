@@ -169,6 +169,8 @@ namespace form
 		{
 			string s = LT(text);
 			if (args == null || args.Length == 0) return s;
+			// An empty text shows its argument as it is (LT("", count) draws a number).
+			if (s.Length == 0 && args.Length == 1) return args[0] == null ? string.Empty : args[0].ToString();
 			List<string> parts = new List<string>();
 			foreach (object a in args)
 			{

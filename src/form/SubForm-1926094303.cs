@@ -515,7 +515,7 @@ namespace form
 		private void  TYPE_ENTRY_RACE_Init()
 		{
 			list2_ = new int[apdat_.entryData_.Length];
-			// When list1_ already exists, its negative entries are removed and page_ moves to the
+			// When list1_ already exists, its -1/-2 rows are removed (match rows, -100 and below, stay) and page_ moves to the
 			// new position of the entry shown before. num must be read before list1_ is replaced.
 			if (list1_ != null)
 			{
@@ -523,7 +523,7 @@ namespace form
 				System.Collections.Generic.List<int> list = new System.Collections.Generic.List<int>();
 				for (int i = 0; i < list1_.Length; i++)
 				{
-					if (list1_[i] >= 0)
+					if (list1_[i] >= 0 || list1_[i] <= -100)
 						list.Add(list1_[i]);
 				}
 

@@ -23,7 +23,7 @@ namespace form
 		public const int TYPE_NEWS = 12;
 		public const int TYPE_WAIT = 13;
 		public const int TYPE_CLEARPOINT = 14;
-		public const int TYPE_REPAIR_CAR = 15;
+		public const int TYPE_REPAIR_CAR = 78;	// not 15: the draw dispatch gives 15 an empty branch before the garage one
 		public const int TYPE_SAVE_MENU = 17;
 		public const int TYPE_MAKE_TEAM = 18;
 		public const int TYPE_CIRCUIT_INFO = 19;
@@ -36,7 +36,7 @@ namespace form
 		public const int TYPE_SPONSOR_INFO = 28;
 		public const int TYPE_LABORATORY = 29;
 		public const int TYPE_CREATE_CAR = 30;
-		public const int TYPE_SCRAP = 31;
+		public const int TYPE_SCRAP = 26;	// a touch id too (the flier SF.36, SF.5): 31 is the compose add button (SF.32)
 		public const int TYPE_LVUP_RACE = 32;
 		public const int TYPE_RIVALRACE_ENTRY = 33;
 		public const int TYPE_TUNE_PARTS_LIST = 34;
@@ -396,6 +396,11 @@ namespace form
 					}
 					qz();
 				}
+				if (thMode_ == 2 || thMode_ == 3)
+				{
+					// The other players' teams on the server come first in a search.
+					thArgument_ = system.KairoService.GetInstance().ConnectMatchSearch(3, "t_user.name,v0,owner_gender,owner_head,owner_career,owner_car");
+				}
 				if (thMode_ == 4)
 				{
 					thArgument_ = system.KairoService.GetInstance().ConnectRanking("v0", 100, "t_user.name");
@@ -463,6 +468,11 @@ namespace form
 			case 7:
 				if (DecideRaceEntry(true))
 				{
+					if (mode == 5)
+					{
+						// The match race is logged as an attack on the other team before it runs (a loss until won).
+						apdat_.AddMatchOffenceLog(team_, apdat_.SearchGarage(apdat_.save_.ints[26]), apdat_.characters_[apdat_.groups_[apdat_.save_.ints[25]].driver_]);
+					}
 					return Pop();
 				}
 				return true;
@@ -480,8 +490,8 @@ namespace form
 		}
 
 		/// <summary>
-		/// Other players' teams come from the server. The stand-in on this machine has none, so it
-		/// answers with the stock rivals of the online team table (onlineTeamData_): three at a
+		/// Other players' teams come from the server (thread modes 2/3); the places left are taken by
+		/// the stock rivals of the online team table (onlineTeamData_): three at a
 		/// time, each with a random circuit. A new search from the entry list replaces the rivals
 		/// (500 after the first); the match entry form appends and moves on to the next one.
 		/// </summary>
@@ -582,6 +592,7 @@ namespace form
 					circuits.Add(i);
 				}
 			}
+			kairo.unity.system.GameDataRecord[] players = thArgument_ as kairo.unity.system.GameDataRecord[] ?? new kairo.unity.system.GameDataRecord[0];
 			for (int n = 0; n < count && pool.Count > 0 && circuits.Count > 0; n++)
 			{
 				int r = main.Util.Random(pool.Count);
@@ -592,15 +603,29 @@ namespace form
 				team.name_ = d.name_;
 				team.leaguePoint_ = d.leaguePoint_;
 				team.car_ = new game.Car(-1, -1, d.car_);
+				// A player on the server (its record has no driver: the stock row's stays), attacked by friend id.
+				kairo.unity.system.GameDataRecord p = n < players.Length && players[n].Exist() ? players[n] : null;
+				if (p != null)
+				{
+					int car = p.GetInteger("owner_car") % 100;
+					team.friendId_ = p.GetFriendId();
+					team.name_ = p.GetString("t_user.name");
+					team.leaguePoint_ = p.GetInteger("v0");
+					if (car < apdat_.carData_.Length && apdat_.carData_[car] != null) team.car_ = new game.Car(-1, p.GetInteger("owner_car") / 100 % 10, car);
+				}
+				team.carSpeck_ = (int[])team.car_.speck_.Clone();
+				team.simulator_ = new int[4];
 				team.driver_ = apdat_.characters_[d.driver_];
 				int gender = main.Util.Random(2);
-				team.owner_ = new game.Owner(gender, OWNER_HEADS[gender][main.Util.Random(OWNER_HEADS[gender].Length)], main.Util.Random(apdat_.careerData_.Length));
-				int money = 1000 + d.leaguePoint_ * 2;
+				team.owner_ = p != null ? new game.Owner(p.GetInteger("owner_gender"), p.GetInteger("owner_head"), p.GetInteger("owner_career")) : new game.Owner(gender, OWNER_HEADS[gender][main.Util.Random(OWNER_HEADS[gender].Length)], main.Util.Random(apdat_.careerData_.Length));
+				int money = 1000 + team.leaguePoint_ * 2;
 				matchRaceTeams_.Add(team);
-				matchRaceCircuits_.Add(new int[] { circuits[main.Util.Random(circuits.Count)], 0, money, 0, 0, 3 });
+				// A match circuit: circuit, time zone, weather, temperature, -, course (the entry screen's layout).
+				matchRaceCircuits_.Add(new int[] { circuits[main.Util.Random(circuits.Count)], 0, main.Util.RandomChoice(new int[] { 60, 25, 15, 0 }), 5 + main.Util.Random(30), 0, 3 });
 				matchRaceMonies_.Add(money);
-				matchRacePrizes_.Add(new DataPack[0]);
-				matchWinningPer_.Add(AppData.Clamp(50 + (apdat_.GetLeaguePoint() - d.leaguePoint_) / 10, 5, 95));
+				// The prize of a match race is grain (item 5), shared out by the finishing rank (GameForm.RaceResult).
+				matchRacePrizes_.Add(new DataPack[] { new DataPack(apdat_.itemData_[5]).SetOption(100 + team.leaguePoint_ / 10) });
+				matchWinningPer_.Add(AppData.Clamp(50 + (apdat_.GetLeaguePoint() - team.leaguePoint_) / 10, 5, 95));
 			}
 		}
 

@@ -117,6 +117,7 @@ namespace game
 			case TYPE_BODYSTYLE: return Get<BodyStyleData>().name_;
 			case TYPE_PARTSTYPE: return Get<PartsTypeData>().name_;
 			}
+			if (data_ is LimitedLotteryData) return ((LimitedLotteryData)data_).name_;
 			return data_ == null ? "" : data_.ToString();
 		}
 

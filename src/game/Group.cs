@@ -430,7 +430,10 @@ namespace game
 						car_.speck_[t[1]] += t[2];
 					}
 					car_.ChangeState(Car.OWN);
+					car_.GetData().UpdateAcquireDate(car_.grade_);
 					car_.durability_ = car_.GetSpeck(Car.SP_MAX_DURABILITY, true, true);
+					// A model the team has developed can be tuned (the tune lists show tunePossible_ models, new ones marked).
+					if (!car_.GetData().tunePossible_) car_.GetData().tunePossible_ = car_.GetData().tuneNew_ = true;
 					if (Ap.history_ != null) Ap.history_.Add(History.RecordType.MakeCar, new int[] { car_.base_ });
 					result = new form.SubForm(form.SubForm.TYPE_DEVELOPED_MACHINE);
 					result.arg1_ = id_;

@@ -83,9 +83,13 @@ namespace game
 			Add(RecordType.Friend, new int[] { friendId }, name);
 		}
 
+		// Recorded even while stop_ holds: RoomLevelUp stops the history for the rebuild just before it records the move.
 		public void Moving(int level)
 		{
+			bool stop = stop_;
+			stop_ = false;
 			Add(RecordType.Moving, new int[] { level });
+			stop_ = stop;
 		}
 
 		public void Sponsor(SponsorData sponsor)

@@ -16,6 +16,9 @@ namespace game
 		public Vector workTask_ = new Vector();
 		public long startTime_;
 		public long totalTime_;
+		public game.map.Building building_;
+		// {character id, training amount} of the trainees finished so far, shown together once all are done.
+		private readonly System.Collections.Generic.List<int[]> trained_ = new System.Collections.Generic.List<int[]>();
 
 		public long passageTime_
 		{
@@ -47,8 +50,11 @@ namespace game
 			workTask_.AddElement(new int[] { 1, time, -1, 0, 0, 0, 0, 0, chara.id_ });
 		}
 
+		// A technology's work is paid on starting with its level-up cost in GP medals (itemData_[200]).
 		public void Start()
 		{
+			TechnologyData t = type_ == 0 && target_ != null ? target_.Get<TechnologyData>() : null;
+			if (t != null && t.GetLevelUpCost() > 0) Store.GetInstance().Sub(AppData.GetInstance().itemData_[200], t.GetLevelUpCost());
 			startTime_ = AppData.GetTimeMillis();
 			totalTime_ = 0;
 			foreach (object o in workTask_) totalTime_ = Math.Max(totalTime_, ((int[])o)[1]);
@@ -59,7 +65,9 @@ namespace game
 			return type_ == -1 ? 0 : totalTime_ - passageTime_;
 		}
 
-		// Finishes the first work task: the technology goes up a level, the trainee levels up.
+		// Finishes the first work task: the technology goes up a level; a trainee gets the room's training
+		// amount (its value plus environment bonus) as experience through the training result screen,
+		// shown when the last trainee is done.
 		public void EndWorkTask()
 		{
 			if (workTask_.Size() == 0) return;
@@ -70,7 +78,13 @@ namespace game
 				TechnologyData t = ap.technologyData_[w[2]];
 				if (t.levelMax_ <= 0 || t.level_ < t.levelMax_) t.level_++;
 			} else if (w[0] == 1 && w[8] >= 0) {
-				ap.characters_[w[8]].LevelUp();
+				trained_.Add(new int[] { w[8], building_ == null ? 0 : building_.GetValue(false) + building_.GetEnvironmentBonus() });
+				if (workTask_.Size() == 0) {
+					form.SubForm result = new form.SubForm(form.SubForm.TYPE_MEC_TRAINING_RESULT);
+					result.qlist1_ = trained_.ToArray();
+					trained_.Clear();
+					form.FormManager.GetInstance().Push(result);
+				}
 			}
 		}
 

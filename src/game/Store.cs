@@ -40,6 +40,7 @@ namespace game
 		{
 			if (item == null || num <= 0) return;
 			item.AddStock(num);
+			if (item.id_ <= 5) return;	// a balance, not a thing in the store
 			item.storeNew_ = true;
 			// Each pack is one piece (num_ 1): the store screens count a row's packs up from the first.
 			for (int i = 0; i < num; i++) stock_.Add(new DataPack(item).SetNum(1));

@@ -762,6 +762,8 @@ namespace main
 			// no race entered, no grand prix running, no group/car entered, no finish place yet
 			save_.ints[17] = save_.ints[22] = save_.ints[23] = save_.ints[24] = -1;
 			save_.ints[25] = save_.ints[26] = save_.ints[27] = save_.ints[28] = -1;
+			// never booted yet: the first boot-day check starts the day count (GameForm.UpdateBootDays)
+			save_.lngs[8] = -1;
 			// the factory's own fuel tank starts full, for the first races
 			SetFactoryTankTotal(206, GetFactoryTankMax(206));
 			try
@@ -797,6 +799,7 @@ namespace main
 				Car car = new Car(-1, colour, first);
 				car.id_ = save_.ints[NEXT_CAR_ID]++;
 				garage_.Add(car);
+				car.GetData().UpdateAcquireDate(car.grade_);
 			}
 			save_.ints[Val.ROOM_LEVEL] = 0;
 			AutoSave();
@@ -804,7 +807,7 @@ namespace main
 
 		public const long START_MONEY = 100000;
 		// save_.ints slots of the core (past every slot the code names)
-		public const int SLOT_POINT = 450;
+		public const int SLOT_POINT = 21;	// research points: the tune, skill and shop screens read save_.ints[21]
 		public const int NEXT_CAR_ID = 451;
 		public const int SLOT_RANK_POINT = 61;
 		public const int SLOT_RANK = 453;
@@ -1180,8 +1183,9 @@ namespace main
 				return null;
 			}
 			List<SubForm> forms = new List<SubForm>();
-			// A number given to the event (a reward count) fills the talk's <0> in place of the team name.
-			if (argi != null && argi.Length > 0)
+			// A single number given to the event (a reward count) fills the talk's <0> in place of the team name;
+			// prize lists (packed, count pairs) leave the talk's own arguments.
+			if (argi != null && argi.Length == 1)
 			{
 				args = argi[0].ToString();
 			}
@@ -1238,6 +1242,11 @@ namespace main
 					break;
 				case EventData.SCR_PACK:
 				{
+					for (int k = 0; a == -1 && argi != null && k + 1 < argi.Length; k += 2)
+					{
+						DataPack prize = UnpackElements(argi[k]);
+						if (prize != null) AddDataPack(prize.SetNum(argi[k + 1]).SetOption(argi[k + 1]));
+					}
 					DataPack p = UnpackElements(a);
 					if (p != null) AddDataPack(p);
 					break;
@@ -1251,13 +1260,26 @@ namespace main
 					}
 					break;
 				case EventData.SCR_EXTEND:
-					if (mapFactory_ != null) mapFactory_.Extention(a, -1);
+					// On the factory the rows grow one by one before the player (GameForm state 11).
+					if (popup && frmGame_ != null && mapFactory_ != null) frmGame_.StartExtention(a);
+					else if (mapFactory_ != null) mapFactory_.Extention(a, -1);
 					break;
 				case EventData.SCR_FLAG:
 					if (save_ != null) On(a);
 					break;
+				case EventData.SCR_TECHNOLOGY:
+					if (popup && technologyData_ != null && b >= 0 && b < technologyData_.Length)
+					{
+						SubForm lvup = new SubForm(SubForm.TYPE_TECHNOLOGY_LVUP);
+						lvup.technology_ = technologyData_[b];
+						forms.Add(lvup);
+					}
+					break;
 				case EventData.SCR_WAIT:
 					if (popup) forms.Add(SubForm.MakeWait(System.Math.Max(1, a)));
+					break;
+				case EventData.SCR_MOVE:
+					if (save_ != null && mapFactory_ != null && save_.ints[Val.ROOM_LEVEL] < a) RoomLevelUp();
 					break;
 				}
 			}
@@ -1318,7 +1340,7 @@ namespace main
 			return true;
 		}
 
-		/// <summary>kind * 1000 + index of a table script (0 events, 1.. the check tables), or -1.</summary>
+		/// <summary>kind * 1000 + index of a table script (0 events, 1-2 items, 3-4 entry champion scripts), or -1.</summary>
 		public int GetDelayId(int[][] script)
 		{
 			for (int i = 0; eventData_ != null && i < eventData_.Length; i++)
@@ -1330,6 +1352,12 @@ namespace main
 				if (itemData_[i] == null) continue;
 				if (itemData_[i].execsScript_ == script) return 1000 + i;
 				if (itemData_[i].useScript_ == script) return 2000 + i;
+			}
+			for (int i = 0; entryData_ != null && i < entryData_.Length; i++)
+			{
+				if (entryData_[i] == null) continue;
+				if (entryData_[i].champScriptTrue_ == script) return 3000 + i;
+				if (entryData_[i].champScriptFalse_ == script) return 4000 + i;
 			}
 			return -1;
 		}
@@ -1343,6 +1371,8 @@ namespace main
 			case 0: return eventData_ != null && i < eventData_.Length && eventData_[i] != null ? eventData_[i].execsScript_ : null;
 			case 1: return itemData_ != null && i < itemData_.Length && itemData_[i] != null ? itemData_[i].execsScript_ : null;
 			case 2: return itemData_ != null && i < itemData_.Length && itemData_[i] != null ? itemData_[i].useScript_ : null;
+			case 3: return entryData_ != null && i < entryData_.Length && entryData_[i] != null ? entryData_[i].champScriptTrue_ : null;
+			case 4: return entryData_ != null && i < entryData_.Length && entryData_[i] != null ? entryData_[i].champScriptFalse_ : null;
 			}
 			return null;
 		}
@@ -1557,6 +1587,9 @@ namespace main
 					}
 				}
 			}
+			// The team moves at ranks 6 and 3 (events 384, 385: RoomLevelUp and its talk).
+			if (save_.ints[SLOT_RANK] <= 6 && !CheckAlreadyEvent(384)) ExecEvent(384);
+			if (save_.ints[SLOT_RANK] <= 3 && !CheckAlreadyEvent(385)) ExecEvent(385);
 		}
 
 		public List<Car> GetCars() { return garage_; }
@@ -1605,11 +1638,13 @@ namespace main
 			return car;
 		}
 
-		/// <summary>Points a group spends evolving a car (or kit): its level times 100.</summary>
+		/// <summary>Research points an evolution costs: the car's, kit's or part's own (the figure the evolution window shows).</summary>
 		public int GetEvolutionCost(object data)
 		{
-			Car car = data is DataPack ? ((DataPack)data).data_ as Car : data as Car;
-			return car == null ? 100 : 100 * car.level_;
+			object o = data is DataPack ? ((DataPack)data).data_ : data;
+			if (o is Car) return ((Car)o).GetEvolutionCost();
+			if (o is CarKit) return ((CarKit)o).GetEvolutionCost();
+			return o is Parts ? ((Parts)o).GetEvolutionCost() : 0;
 		}
 
 		public long GetEvolutionTime(object data)
@@ -1777,6 +1812,7 @@ namespace main
 				Car car = (Car)o;
 				car.id_ = save_.ints[NEXT_CAR_ID]++;
 				garage_.Add(car);
+				car.GetData().UpdateAcquireDate(car.grade_);
 			}
 			else if (o is Parts) store_.Add((Parts)o, true);
 			else if (o is CarKit) store_.Add((CarKit)o);
@@ -1955,15 +1991,41 @@ namespace main
 		}
 
 		/// <summary>Back from the background: the play clock starts again from now.</summary>
+		/// <summary>A new boot day: the day's notices (LOGIN_NEWS) show over the login bonus.</summary>
 		public void WakeUp()
 		{
 			if (save_ != null) save_.lngs[LNG_WAKE_TIME] = ClockTime.GetTime();
+			SubForm news = new SubForm(SubForm.TYPE_LOGIN_NEWS);
+			news.list1_ = new int[4];
+			FormManager.GetInstance().Push(news);
 		}
 
-		/// <summary>Friends' aura bonuses: none without a friend server.</summary>
+		/// <summary>
+		/// Friends' orbs ("フレンドが増えるとオーブが手に入ります"): each friend added since the last check
+		/// (SLOT_FRIEND_AUB counts the friends paid) gives one orb of a random kind, 10 points in
+		/// ints[101 + kind], shown by FRIENDAUB_GET (qlist1_ rows {kind, orbs}, value1_ orbs).
+		/// </summary>
 		public void UpdateFriendAub()
 		{
-			if (save_ != null) save_.ints[SLOT_FRIEND_AUB] = 0;
+			if (save_ == null) return;
+			int friends = system.friend.MyFriend.GetInstance().CgiGetFriendList().Size();
+			int added = friends - save_.ints[SLOT_FRIEND_AUB];
+			save_.ints[SLOT_FRIEND_AUB] = friends;
+			if (added <= 0) return;
+			game.friend.GameFriendManager.GetInstance().RefreshFriend();
+			int[] orbs = new int[3];
+			for (int i = 0; i < added; i++) orbs[Util.Random(orbs.Length)]++;
+			List<int[]> got = new List<int[]>();
+			for (int k = 0; k < orbs.Length; k++)
+			{
+				if (orbs[k] == 0) continue;
+				save_.ints[101 + k] += orbs[k] * 10;
+				got.Add(new int[] { k, orbs[k] });
+			}
+			SubForm form = new SubForm(SubForm.TYPE_FRIENDAUB_GET);
+			form.qlist1_ = got.ToArray();
+			form.value1_ = added;
+			Push(form);
 		}
 
 		/// <summary>Opens or closes the time-limited shop sales.</summary>

@@ -1,4 +1,6 @@
-// The game's server, as a local stand-in: player records, match race logs and service flags kept in the save folder; no network.
+// The game's server, as a local stand-in on this machine: the players' records, match race logs and friends are kept in the
+// server folder (HostBridge.ServerDir, shared by the save folders that name it), this player's service flags in the save
+// folder; no network.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -16,6 +18,7 @@ namespace system
 		/** The version of this build; the local server reports it as the latest. */
 		public const int APP_VERSION = 1;
 		private const string FILE = "server.dat";
+		private const string RECORDS = "records.dat";
 
 		private static KairoService instance_;
 		private static readonly object lock_ = new object();
@@ -23,6 +26,8 @@ namespace system
 		private readonly Dictionary<int, Dictionary<string, string>> records_ = new Dictionary<int, Dictionary<string, string>>();
 		/** Each attack with its attacker's friend id. */
 		private readonly List<KeyValuePair<int, BattleLog>> arenaLogs_ = new List<KeyValuePair<int, BattleLog>>();
+		/** Each player's friends, both ways. */
+		private readonly Dictionary<int, List<int>> friends_ = new Dictionary<int, List<int>>();
 		private int flags_;
 		private bool cheater_;
 		private int latestVersion_;
@@ -93,6 +98,7 @@ namespace system
 		{
 			lock (lock_)
 			{
+				LoadRecords();
 				bool changed = false;
 				foreach (GameDataRecord r in records) changed |= Answer(r);
 				if (changed) Save();
@@ -156,6 +162,7 @@ namespace system
 		{
 			lock (lock_)
 			{
+				LoadRecords();
 				var ids = new List<int>();
 				foreach (KeyValuePair<int, Dictionary<string, string>> kv in records_)
 					if (kv.Value.ContainsKey(field)) ids.Add(kv.Key);
@@ -165,6 +172,26 @@ namespace system
 				for (int i = 0; i < ids.Count; i++)
 				{
 					result[i] = new GameDataRecord(ids[i], 0, field + "," + fields, false);
+					Answer(result[i]);
+				}
+				return result;
+			}
+		}
+
+		/** Other players on the server with a registered team (a name), in random order, at most count of them. */
+		public GameDataRecord[] ConnectMatchSearch(int count, string fields)
+		{
+			lock (lock_)
+			{
+				LoadRecords();
+				var ids = new List<int>();
+				foreach (KeyValuePair<int, Dictionary<string, string>> kv in records_)
+					if (kv.Key != GetFriendIdInt() && kv.Value.ContainsKey("t_user.name")) ids.Insert(main.Util.Random(ids.Count + 1), kv.Key);
+				if (ids.Count > count) ids.RemoveRange(count, ids.Count - count);
+				var result = new GameDataRecord[ids.Count];
+				for (int i = 0; i < ids.Count; i++)
+				{
+					result[i] = new GameDataRecord(ids[i], 0, fields, false);
 					Answer(result[i]);
 				}
 				return result;
@@ -184,6 +211,7 @@ namespace system
 		{
 			lock (lock_)
 			{
+				LoadRecords();
 				int me = GetFriendIdInt();
 				arenaLogs_.RemoveAll(kv => kv.Key == me && kv.Value.key_ == log.key_ && kv.Value.vsFriendid_ == log.vsFriendid_);
 				arenaLogs_.Add(new KeyValuePair<int, BattleLog>(me, Copy(log)));
@@ -196,6 +224,7 @@ namespace system
 		{
 			lock (lock_)
 			{
+				LoadRecords();
 				var list = new List<BattleLog>();
 				int me = GetFriendIdInt();
 				foreach (KeyValuePair<int, BattleLog> kv in arenaLogs_)
@@ -214,7 +243,42 @@ namespace system
 			return c;
 		}
 
-		// ---- the server's file
+		// ---- friends
+
+		/** Makes this player and another player on the server friends (both ways); false for an unknown id or this player's own. */
+		public bool ConnectFriendAdd(int friendId)
+		{
+			lock (lock_)
+			{
+				LoadRecords();
+				int me = GetFriendIdInt();
+				if (friendId == me || !records_.ContainsKey(friendId)) return false;
+				AddFriend(me, friendId);
+				AddFriend(friendId, me);
+				Save();
+				return true;
+			}
+		}
+
+		/** The friend ids of this player. */
+		public int[] ConnectFriendList()
+		{
+			lock (lock_)
+			{
+				LoadRecords();
+				List<int> list;
+				return friends_.TryGetValue(GetFriendIdInt(), out list) ? list.ToArray() : new int[0];
+			}
+		}
+
+		private void AddFriend(int id, int friendId)
+		{
+			List<int> list;
+			if (!friends_.TryGetValue(id, out list)) friends_[id] = list = new List<int>();
+			if (!list.Contains(friendId)) list.Add(friendId);
+		}
+
+		// ---- the files
 
 		public void Save()
 		{
@@ -223,6 +287,9 @@ namespace system
 				ByteArrayOutputStream os = new ByteArrayOutputStream();
 				StreamUtil.WriteInt(os, flags_);
 				StreamUtil.WriteBoolean(os, cheater_);
+				Directory.CreateDirectory(HostBridge.saveDir_);
+				File.WriteAllBytes(Path.Combine(HostBridge.saveDir_, FILE), os.ToByteArray());
+				os = new ByteArrayOutputStream();
 				StreamUtil.WriteInt(os, records_.Count);
 				foreach (KeyValuePair<int, Dictionary<string, string>> kv in records_)
 				{
@@ -240,20 +307,47 @@ namespace system
 					StreamUtil.WriteInt(os, kv.Key);
 					kv.Value.Serialize(os);
 				}
-				Directory.CreateDirectory(HostBridge.saveDir_);
-				File.WriteAllBytes(Path.Combine(HostBridge.saveDir_, FILE), os.ToByteArray());
+				StreamUtil.WriteInt(os, friends_.Count);
+				foreach (KeyValuePair<int, List<int>> kv in friends_)
+				{
+					StreamUtil.WriteInt(os, kv.Key);
+					StreamUtil.WriteArray(os, kv.Value.ToArray(), 4);
+				}
+				Directory.CreateDirectory(HostBridge.ServerDir);
+				File.WriteAllBytes(Path.Combine(HostBridge.ServerDir, RECORDS), os.ToByteArray());
 			}
 		}
 
 		private void Load()
 		{
 			string path = Path.Combine(HostBridge.saveDir_, FILE);
+			try
+			{
+				if (File.Exists(path))
+				{
+					ByteArrayInputStream s = new ByteArrayInputStream(File.ReadAllBytes(path));
+					flags_ = StreamUtil.ReadInt(s);
+					cheater_ = StreamUtil.ReadBoolean(s);
+				}
+			}
+			catch (Exception e)
+			{
+				Log.Info("server data unreadable: " + e.Message);
+			}
+			LoadRecords();
+		}
+
+		/** Reads the server's records again: other players on this machine may have changed them. */
+		private void LoadRecords()
+		{
+			string path = Path.Combine(HostBridge.ServerDir, RECORDS);
 			if (!File.Exists(path)) return;
 			try
 			{
 				ByteArrayInputStream s = new ByteArrayInputStream(File.ReadAllBytes(path));
-				flags_ = StreamUtil.ReadInt(s);
-				cheater_ = StreamUtil.ReadBoolean(s);
+				records_.Clear();
+				arenaLogs_.Clear();
+				friends_.Clear();
 				for (int n = StreamUtil.ReadInt(s); n > 0; n--)
 				{
 					int id = StreamUtil.ReadInt(s);
@@ -268,10 +362,15 @@ namespace system
 					l.Deserialize(s);
 					arenaLogs_.Add(new KeyValuePair<int, BattleLog>(attacker, l));
 				}
+				for (int n = StreamUtil.ReadInt(s); n > 0; n--)
+				{
+					int id = StreamUtil.ReadInt(s);
+					friends_[id] = new List<int>(StreamUtil.ReadArray<int>(s, 4) ?? new int[0]);
+				}
 			}
 			catch (Exception e)
 			{
-				Log.Info("server data unreadable: " + e.Message);
+				Log.Info("server records unreadable: " + e.Message);
 			}
 		}
 	}

@@ -80,7 +80,7 @@ namespace game.map
 			frame_ = frame < 0 ? 0 : frame;
 			date_ = lastUpdateTime_ = AppData.GetTimeMillis();
 			if (model.id_ == HENHOUSE) hen_ = new HenParam();
-			if (model.id_ == LABORATORY || model.id_ == TRAINING_ROOM) laboTask_ = new LaboTask();
+			if (model.id_ == LABORATORY || model.id_ == TRAINING_ROOM) laboTask_ = new LaboTask { building_ = this };
 		}
 
 		public bool Check(long bit) { return model_.Check(bit); }
@@ -110,7 +110,7 @@ namespace game.map
 		}
 		public int GetUpgradeCost(int level) { return model_.GetUpgradeCost(level < 0 ? level_ : level); }
 		public long GetUpgradeTime(int level) { return Math.Max(model_.GetBuildTime(), 60000L) * (level < 0 ? level_ : level); }
-		public bool IsUpgradePossible() { return model_.HasLevel() && level_ < model_.GetMaxLevel() && !isConstruct_ && !isUpgrade_; }
+		public bool IsUpgradePossible() { return model_.HasLevel() && level_ < model_.GetMaxLevel() && !isConstruct_; }  // also while upgrading: its medal skip button (SF.30)
 		public bool CheckUpgradeCondition() { EntryData e; return CheckUpgradeCondition(out e); }
 		public bool CheckUpgradeCondition(out EntryData entry)
 		{

@@ -408,16 +408,22 @@ namespace game.map
 			return list;
 		}
 
-		/// <summary>Grows the lot by n lines: dir 0 up, 1 left, 2 right, 3 down; -1 takes the directions in turn.</summary>
-		public void Extention(int n, int dir)
+		/// <summary>
+		/// Grows the lot upward by rows (the factory stays at its bottom, as RoomLevelUp aligns the old lot):
+		/// step -1 adds n rows at once; the extension animation (GameForm state 11) calls it per row with
+		/// step 0 (the row joins the lot), 1 and 2 (the row is done) and, at the end, 3 (routes renewed).
+		/// </summary>
+		public void Extention(int n, int step)
 		{
+			if (step == 1 || step == 2) return;
+			if (step == 3) {
+				UpdateLinkGate();
+				return;
+			}
 			int[] lot = (int[])lot_.Clone();
-			for (int k = 0; k < n; k++) {
-				int d = dir < 0 ? k % 3 : dir;
-				if (d == 0 && lot[1] > 1) { lot[1]--; lot[3]++; }
-				else if (d == 1 && lot[0] > 1) { lot[0]--; lot[2]++; }
-				else if (d == 2 && lot[0] + lot[2] < w_ - 1) lot[2]++;
-				else if (d == 3 && lot[1] + lot[3] < h_ - 3) lot[3]++;
+			for (int k = 0; k < n && lot[1] > 0; k++) {
+				lot[1]--;
+				lot[3]++;
 			}
 			SetLot(lot);
 		}

@@ -1,4 +1,5 @@
-// The friend screens: the friend list with this player's friend id, and the friend bonus (medals from friends' ranks).
+// The friend screens: the friend list with this player's friend id (a friend is added by the id of another player on the
+// server), and the friend bonus (medals from friends' ranks).
 using kairo.unity.ui;
 
 namespace system.form
@@ -29,15 +30,41 @@ namespace system.form
 				return true;
 			}
 			title_ = LT("フレンド");
+			button_ = LT("フレンド追加");
+			ShowList();
+			return true;
+		}
+
+		/** This player's id, then each friend with the rank and league point the server has for it. */
+		private void ShowList()
+		{
+			lines_.Clear();
 			lines_.Add(LT("フレンドID <0>", Comma(KairoService.GetInstance().GetFriendIdInt())));
 			java.util.Vector list = system.friend.MyFriend.GetInstance().CgiGetFriendList();
+			game.friend.GameFriendManager.GetInstance().RefreshFriend(true);
 			for (int i = 0; i < list.Size(); i++)
 			{
 				system.friend.ui.Friend f = (system.friend.ui.Friend)list.ElementAt(i);
-				lines_.Add((string)f.name_ + " (" + f.friendId_.Get() + ")");
+				game.friend.GameFriend gf = game.friend.GameFriendManager.GetInstance().Get(int.Parse(f.friendId_.Get()));
+				lines_.Add((string)f.name_ + " (" + f.friendId_.Get() + ")" + (gf == null ? "" : LT(" ランク<0> <1>pt", gf.rank_ + "\t" + gf.leaguePoint_)));
 			}
 			if (list.Size() == 0) lines_.Add(LT("フレンドはいません"));
 			system.friend.ui.FriendData.GetInstance().SetShown();
+		}
+
+		/** The list's button asks for another player's friend id; back closes. */
+		public override bool Update()
+		{
+			if (type_ != TYPE_LIST || !Active()) return base.Update();
+			if (apdat_.IsPushSoftLabel(3)) return Pop();
+			if (!canvas_.CheckKeyPulse(kairo.unity.ui.Canvas.KEY_ENTER)) return true;
+			string text = new kfw.panel.MainPanel(LT("フレンドID"), string.Empty, 9, 1).Show(canvas_).Replace(",", "").Trim();
+			int id;
+			if (!int.TryParse(text, out id) || !system.friend.MyFriend.GetInstance().CgiAddFriend(id))
+			{
+				return Push(LT("フレンドIDが見つかりません"));
+			}
+			ShowList();
 			return true;
 		}
 

@@ -22,6 +22,7 @@ namespace system.form
 		/** Closes on enter (the button) or the back soft key; OnClose runs first. */
 		public override bool Update()
 		{
+			if (!Active()) return true;
 			if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER) || apdat_.IsPushSoftLabel(3))
 			{
 				OnClose();

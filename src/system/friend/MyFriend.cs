@@ -1,4 +1,4 @@
-// This player's friend list, kept by the local game server (it has no other players, so it stays empty).
+// This player's friend list, kept by the local game server: the other players on it this player has added.
 namespace system.friend
 {
 	public class MyFriend
@@ -13,10 +13,26 @@ namespace system.friend
 			return instance_;
 		}
 
-		/** Fetches the friend list from the server. */
+		/** Fetches the friend list (ids and team names) from the server. */
 		public java.util.Vector CgiGetFriendList()
 		{
+			KairoService service = KairoService.GetInstance();
+			java.util.Vector list = new java.util.Vector();
+			foreach (int id in service.ConnectFriendList())
+			{
+				kairo.unity.system.GameDataRecord r = service.ConnectGameData(new kairo.unity.system.GameDataRecord(id, 0, "t_user.name", false));
+				list.Add(new system.friend.ui.Friend(id.ToString(), r.Exist() ? r.GetString("t_user.name") : string.Empty, system.friend.ui.Friend.STATE_FRIEND));
+			}
+			friendList_ = list;
 			return friendList_;
+		}
+
+		/** Asks the server to make the player with friendId a friend; false when no such other player is on it. */
+		public bool CgiAddFriend(int friendId)
+		{
+			if (!KairoService.GetInstance().ConnectFriendAdd(friendId)) return false;
+			CgiGetFriendList();
+			return true;
 		}
 	}
 }

@@ -20,6 +20,9 @@ namespace kairo.unity
 		public static readonly Queue<string> texts_ = new Queue<string>();
 		/** Folder of the save files. */
 		public static string saveDir_ = "save";
+		/** Folder of the machine-local game server's records, shared by the save folders that name it (null: the save folder). */
+		public static string serverDir_;
+		public static string ServerDir { get { return serverDir_ ?? saveDir_; } }
 		/** Folder of the data files. */
 		public static string resDir_ = System.IO.Path.Combine(System.AppContext.BaseDirectory, "res");
 		public static long frame_;

@@ -19,17 +19,22 @@ namespace kairo.unity.system
 			}
 		}
 
-		/** The first id the local server gives; it holds one player, so this is the player's id. */
+		/** The first id the local server gives; each new player on it gets the next one. */
 		public const int FIRST_FRIEND_ID = 100000001;
 
-		/** The friend id is given once by the local server and kept in the save folder. */
+		/** The friend id is given once by the local server (the last id given is kept in its folder) and kept in the save folder. */
 		private KairoBase()
 		{
 			string path = Path.Combine(HostBridge.saveDir_, "account.txt");
 			try
 			{
 				if (File.Exists(path) && int.TryParse(File.ReadAllText(path).Trim(), out friendId_) && friendId_ > 0) return;
-				friendId_ = FIRST_FRIEND_ID;
+				string ids = Path.Combine(HostBridge.ServerDir, "accounts.txt");
+				int last;
+				if (!File.Exists(ids) || !int.TryParse(File.ReadAllText(ids).Trim(), out last) || last < FIRST_FRIEND_ID) last = FIRST_FRIEND_ID - 1;
+				friendId_ = last + 1;
+				Directory.CreateDirectory(HostBridge.ServerDir);
+				File.WriteAllText(ids, friendId_.ToString());
 				Directory.CreateDirectory(HostBridge.saveDir_);
 				File.WriteAllText(path, friendId_.ToString());
 			}

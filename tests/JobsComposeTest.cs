@@ -1,0 +1,266 @@
+using System;
+using System.Linq;
+using System.Threading;
+using Xunit;
+
+namespace tests
+{
+	/// <summary>Merging cars (compose), evolving a car, the hall of fame.</summary>
+	public class JobsComposeTest
+	{
+		static readonly string[] Talk = Enumerable.Repeat(new[] { "key ENTER", "wait 5" }, 4).SelectMany(a => a).ToArray();
+		// Garage bar -> the first car -> compose: the material list.
+		static readonly string[] Compose = { "tap 24 385", "wait 10", "tap 100 130", "wait 3", "tap 100 130", "wait 10", "tap 65 285", "wait 20" };
+
+		// A new team with that many cars of the first model (the others as a shop or a design would give them).
+		static Play Start(int cars)
+		{
+			Play play = new Play();
+			play.NewGame("Test Racing");
+			play.Run(Talk);
+			for (int i = 1; i < cars; i++)
+				play.AppData.AddDataPack((dynamic)Activator.CreateInstance(play.Type("game.DataPack"), Activator.CreateInstance(play.Type("game.Car"), -1, 0, 0, -1)));
+			return play;
+		}
+
+		// Group 1 needs a member for the work (hiring is another job's): a free driver joins it.
+		static void Staff(Play play)
+		{
+			dynamic app = play.AppData;
+			for (int i = 1; i < (int)app.characters_.Length; i++)
+			{
+				dynamic c = app.characters_[i];
+				if (c == null || !(bool)c.Check(4L) || c.team_ != null) continue;
+				app.groups_[0].Emproy(c);
+				app.ResetRoomObjects(0);
+				break;
+			}
+		}
+
+		static long Money(Play play) { return (long)play.AppData.save_.lngs[0]; }
+		static int Cars(Play play) { return (int)play.AppData.garage_.Count; }
+
+		// The first material's add button, start, yes, and the result counted in; then the tap that closes it.
+		static string Merge(Play play, int row = 0)
+		{
+			return play.Run("tap 170 " + (177 + 23 * row), "wait 10", "tap 120 306", "wait 10", "tap 80 240", "wait 3", "tap 80 240", "wait 130", "tap 120 200", "wait 10");
+		}
+
+		[Fact]
+		public void MergeFittedPart()
+		{
+			using (Play play = Start(1))
+			{
+				// Two engines: one fitted to the car, one in the store.
+				dynamic app = play.AppData;
+				Type pt = play.Type("game.Parts");
+				dynamic store = play.Type("game.Store").GetMethod("GetInstance").Invoke(null, null);
+				dynamic fitted = Activator.CreateInstance(pt, app.partsData_[0], null);
+				store.Add(fitted, true);
+				store.Add((dynamic)Activator.CreateInstance(pt, app.partsData_[0], null), true);
+				app.garage_[0].SetEquip(0, fitted);
+				long money = Money(play);
+				play.Run(Compose);
+				// The part's tab, the spare engine as material.
+				string screen = play.Run("tap 137 94", "wait 20");
+				Assert.Contains("(33,121) ノーマルエンジン", screen);
+				screen = Merge(play);
+				Assert.Contains("230円", screen);
+				Assert.Equal(money - 230, Money(play));
+				Assert.Equal(60, (int)fitted.exp_);
+				Assert.Same(fitted, app.garage_[0].parts_[0]);
+				Assert.Equal(0, (int)store.stock_.Count);
+			}
+		}
+
+		[Fact]
+		public void MergeCarsTwice()
+		{
+			using (Play play = Start(3))
+			{
+				long money = Money(play);
+				string screen = play.Run(Compose);
+				Assert.Contains("合成素材を選びましょう", screen);
+				screen = Merge(play);
+				Assert.Contains("300円", screen);
+				Assert.Contains("素材を消費して、", screen);
+				Assert.Equal(2, Cars(play));
+				Assert.Equal(money - 300, Money(play));
+				// 100 experience: level 2 (a critical merge, one in eight, doubles it).
+				int level = (int)play.AppData.garage_[0].level_;
+				Assert.True(level >= 2);
+				money = Money(play);
+				// The used car's row stays (none left of it): the second car is the next row.
+				screen = Merge(play, 1);
+				// The cost grows with the car's level: 300 + 10g + 5g² (g = level - 1), rounded.
+				long cost = level == 2 ? 320 : 340;
+				Assert.Contains(string.Format("{0:N0}円", cost), screen);
+				Assert.Equal(1, Cars(play));
+				Assert.Equal(money - cost, Money(play));
+				Assert.True((int)play.AppData.garage_[0].level_ > level || (int)play.AppData.garage_[0].exp_ > 0);
+			}
+		}
+
+		[Fact]
+		public void MergeWithTooLittleMoneyIsRefused()
+		{
+			using (Play play = Start(2))
+			{
+				play.AppData.save_.lngs[0] = 299L;
+				play.Run(Compose);
+				string screen = play.Run("tap 170 177", "wait 10", "tap 120 306", "wait 10");
+				Assert.Contains("300円", screen);
+				// The game's shortage dialog with the money missing (1).
+				Assert.Contains("メッセージ", screen);
+				Assert.Matches(@"\) 1\n", screen);
+				Assert.DoesNotContain("素材を消費して、", screen);
+				Assert.Equal(2, Cars(play));
+				Assert.Equal(299L, Money(play));
+				Assert.Equal(1, (int)play.AppData.garage_[0].level_);
+			}
+		}
+
+		// Garage list; its popup slides in by the clock (waited out), then its Evolution box (the middle one, tapped
+		// below the swipe strip that covers it) -> the first car -> its window.
+		static string EvolveWindow(Play play)
+		{
+			string screen = "";
+			for (int i = 0; i < 5 && !screen.Contains("進化選択"); i++)
+			{
+				if (i > 0) play.Run("key BACK", "wait 5", "key BACK", "wait 5", "key BACK", "wait 5");
+				play.Run("tap 24 385", "wait 10");
+				Thread.Sleep(300);
+				screen = play.Run("wait 2", "tap 120 398", "wait 30");
+			}
+			return play.Run("tap 100 143", "wait 3", "tap 100 143", "wait 30");
+		}
+
+		[Fact]
+		public void EvolveCar()
+		{
+			using (Play play = Start(2))
+			{
+				dynamic app = play.AppData;
+				app.On(0x40000);
+				app.AddResearch(12000);
+				Staff(play);
+				string screen = EvolveWindow(play);
+				Assert.Contains("マシンの進化", screen);
+				Assert.Contains("ルーキー号+1", screen);
+				Assert.Contains("10000", screen);
+				// Next -> group 1 -> start -> yes: the material car goes, the points are paid, the group works.
+				screen = play.Run("tap 120 290", "wait 30", "tap 120 242", "wait 10", "tap 80 240", "wait 3", "tap 80 240", "wait 20");
+				Assert.Contains("※ルーキー号は消費されます", screen);
+				Assert.Equal(7, (int)app.groups_[0].mecWork_);
+				Assert.Equal(1, Cars(play));
+				Assert.Equal(2000, (int)app.GetPoint());
+				// Some hours pass: the evolved car.
+				app.groups_[0].mecLastTime_ -= 36000000L;
+				screen = play.Run("wait 200");
+				Assert.Contains("進化完了", screen);
+				play.Run("tap 120 200", "wait 20");
+				Assert.Equal(0, (int)app.groups_[0].mecWork_);
+				Assert.Equal(1, (int)app.garage_[0].grade_);
+				Assert.Equal("ルーキー号+1", (string)app.garage_[0].name_);
+			}
+		}
+
+		[Fact]
+		public void EvolveWithTooFewPointsIsRefused()
+		{
+			using (Play play = Start(2))
+			{
+				dynamic app = play.AppData;
+				app.On(0x40000);
+				app.AddResearch(9999);
+				Staff(play);
+				EvolveWindow(play);
+				string screen = play.Run("tap 120 290", "wait 20");
+				// The game's shortage dialog with the points missing (the window's 10000 less 9999).
+				Assert.Contains("メッセージ", screen);
+				Assert.Matches(@"\) 1\n", screen);
+				Assert.DoesNotContain("進化するグループ", screen);
+				Assert.Equal(2, Cars(play));
+				Assert.Equal(9999, (int)app.GetPoint());
+			}
+		}
+
+		[Fact]
+		public void FirstGrandPrixWinOpensEvolutionAndFame()
+		{
+			using (Play play = Start(1))
+			{
+				dynamic app = play.AppData;
+				Assert.False((bool)app.Check(0x40000));
+				// The champion script of the first GP, queued as the race result queues it.
+				app.AddDelayScript(app.entryData_[7].champScriptTrue_, "ジャパンGP", null, 1);
+				play.Run("wait 30");
+				Assert.True((bool)app.Check(0x40000));
+				Assert.Equal(1, (int)app.entryData_[23].state_);
+			}
+		}
+
+		[Fact]
+		public void FameEventEntryAndList()
+		{
+			using (Play play = Start(2))
+			{
+				dynamic app = play.AppData;
+				app.ExecEvent(369);
+				// Race list -> grand prix tab -> the fame event.
+				string screen = play.Run("tap 30 410", "wait 10", "tap 30 40", "wait 10", "tap 118 149", "wait 10");
+				Assert.Contains("殿堂入りイベント", screen);
+				screen = play.Run("tap 100 180", "wait 3", "tap 100 180", "wait 30");
+				// No car in the hall yet, of the one model the team has.
+				Assert.Contains("殿堂(0/1台)", screen);
+				// Enter: the car to run, decided.
+				screen = play.Run("tap 65 284", "wait 30");
+				Assert.Contains("出場するマシン", screen);
+				play.Run("tap 24 120", "wait 5", "tap 57 285", "wait 30");
+				Assert.Same(app.garage_[1], app.entryData_[23].fameCar_);
+				// The entry's news, if one is shown, is closed.
+				for (int i = 0; i < 5 && app.GetSubForm(12) != null; i++) play.Run("key ENTER", "wait 20");
+				// Again: the hall of fame list.
+				screen = play.Run("tap 30 410", "wait 10", "tap 30 40", "wait 10", "tap 118 149", "wait 10",
+					"tap 100 180", "wait 3", "tap 100 180", "wait 30", "tap 174 284", "wait 30");
+				Assert.Contains("殿堂入りした車", screen);
+				Assert.Contains("ルーキー号", screen.Substring(screen.IndexOf("殿堂入りした車")));
+			}
+		}
+
+		// Race list -> grand prix tab -> the fame event's window.
+		static readonly string[] FameWindow = { "tap 30 410", "wait 10", "tap 30 40", "wait 10", "tap 118 149", "wait 10", "tap 100 180", "wait 3", "tap 100 180", "wait 30" };
+
+		[Fact]
+		public void FameEventWinPutsTheCarInTheHall()
+		{
+			using (Play play = Start(2))
+			{
+				dynamic app = play.AppData;
+				Staff(play);
+				app.ExecEvent(369);
+				play.Run(FameWindow);
+				play.Run("tap 65 284", "wait 30", "tap 24 120", "wait 5", "tap 57 285", "wait 30", "key ENTER", "wait 20");
+				Assert.Same(app.garage_[1], app.entryData_[23].fameCar_);
+				// The event's final won, left as the race leaves it (the grand prix's own race start is not this job's).
+				app.save_.ints[24] = 23;
+				app.save_.ints[147] = 0;
+				app.frmGame_.backRace_ = true;
+				app.frmGame_.Init();
+				string screen = play.Run("wait 60");
+				Assert.Contains("ルーキー号が登録されました!!", screen);
+				Assert.Null(app.carData_[0].fameRecord_);
+				play.Run("key ENTER", "wait 30");
+				Assert.Equal((int)app.groups_[0].driver_, (int)app.carData_[0].fameRecord_.driver_);
+				screen = play.Run(FameWindow);
+				Assert.Contains("殿堂(1/1台)", screen);
+				screen = play.Run("tap 174 284", "wait 30");
+				Assert.Matches(@"ルーキー号\n\(\d+,\d+\) \d+年", screen);
+				// The model is in the hall: entering it again is refused with the game's own note.
+				screen = play.Run("key BACK", "wait 20", "tap 65 284", "wait 30", "tap 57 285", "wait 30");
+				Assert.Contains("この車種は殿堂入り済みです", screen);
+				Assert.Null(app.entryData_[23].fameCar_);
+			}
+		}
+	}
+}

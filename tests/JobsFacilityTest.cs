@@ -1,0 +1,200 @@
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace tests
+{
+	/// <summary>J8 facility upgrade / finish-now / list / parking, J9 factory extension, J29 sponsors, as the player drives them.</summary>
+	public class JobsFacilityTest
+	{
+		private static Play Start()
+		{
+			Play play = new Play();
+			play.NewGame();
+			play.Run("key ENTER", "wait 5", "key ENTER", "wait 5", "key ENTER", "wait 5", "key ENTER", "wait 10");
+			return play;
+		}
+
+		/// <summary>Main menu "建築", a tab (貯蔵 120, 施設 170), a cell, then the map cell (each twice); the site is finished.</summary>
+		private static void Build(Play play, int tabX, int cellX, int cellY, int x, int y)
+		{
+			play.Run("tap 30 410", "wait 5", "tap 30 15", "wait 5", "tap " + tabX + " 122", "wait 3", "tap " + tabX + " 122", "wait 5",
+				"tap " + cellX + " " + cellY, "wait 3", "tap " + cellX + " " + cellY, "wait 10",
+				"tap " + x + " " + y, "wait 10", "tap " + x + " " + y, "wait 10", "key BACK", "wait 5");
+			play.AppData.save_.lngs[3] += 31000L;
+			play.Run("wait 10");
+		}
+
+		/// <summary>Taps the middle of the last touch area id drawn on screen (the info window moves with its popup).</summary>
+		private static string Touch(Play play, string screen, int id, int value = 0, int taps = 1)
+		{
+			MatchCollection m = Regex.Matches(screen, @"\[touch " + id + " " + value + @"\] (-?\d+),(-?\d+) (\d+)\*(\d+)");
+			Assert.True(m.Count > 0, "touch " + id);
+			Match t = m[m.Count - 1];
+			string tap = "tap " + (int.Parse(t.Groups[1].Value) + int.Parse(t.Groups[3].Value) / 2) + " "
+				+ (int.Parse(t.Groups[2].Value) + int.Parse(t.Groups[4].Value) / 2);
+			return taps == 1 ? play.Run(tap, "wait 20") : play.Run(tap, "wait 3", tap, "wait 20");
+		}
+
+		private static long Money(Play play) { return (long)play.AppData.save_.lngs[0]; }
+
+		private static dynamic Site(Play play, int model) { return play.AppData.mapFactory_.modelBuildings_[model][0]; }
+
+		// "はい" of a two-button dialog (a list row: two taps).
+		private static readonly string[] Yes = { "tap 80 240", "wait 3", "tap 80 240", "wait 20" };
+
+		[Fact]
+		public void BeginnerCupUnlocksUpgradesThatFinishForMedalsAndByTime()
+		{
+			using (Play play = Start())
+			{
+				Build(play, 170, 60, 150, 180, 151);                // 回収所 (upgrades 300, 600)
+				Assert.DoesNotContain("[touch 33 ", play.Run("tap 180 151", "wait 20"));
+				play.Run("key BACK", "wait 10");
+				// The first Beginner Cup win runs its champion script: event 383 unlocks upgrades.
+				play.AppData.AddDelayScript(play.AppData.entryData_[0].champScriptTrue_, "ビギナーカップ", null, 1);
+				Assert.Contains("施設のアップグレードができる", play.Run("wait 30"));
+				Assert.True((bool)play.AppData.Check(65536));
+				play.Run("key ENTER", "wait 10", "key ENTER", "wait 10");
+				long money = Money(play);
+				string screen = Touch(play, play.Run("tap 180 151", "wait 20"), 33);
+				Assert.Contains("アップグレードしますか？", screen);
+				Touch(play, screen, 2, 1310720);
+				Assert.Equal(money - 300, Money(play));
+				Assert.True((bool)Site(play, 202).isUpgrade_);
+				// Finish now: no medals, the game's own message; with medals it finishes at once.
+				screen = Touch(play, play.Run("tap 180 151", "wait 20"), 33);
+				Assert.Contains("GPメダルが足りません", screen);
+				play.Run("key BACK", "wait 10");
+				play.AppData.AddMedal(10, 0);
+				Assert.Contains("すぐ終わらせます", Touch(play, play.Run("wait 5"), 33));
+				play.Run(Yes);
+				Assert.Equal(2, (int)Site(play, 202).level_);
+				Assert.True((int)play.AppData.GetMedal() < 10);
+				// The second upgrade runs out its time.
+				Touch(play, Touch(play, play.Run("wait 5"), 33), 2, 1310720);
+				Assert.Equal(money - 300 - 600, Money(play));
+				play.Run("key BACK", "wait 10");
+				play.AppData.save_.lngs[3] += 121000L;
+				play.Run("wait 20");
+				Assert.Equal(3, (int)Site(play, 202).level_);
+				// Office menu "施設一覧" lists it at its level.
+				screen = play.Run("tap 30 410", "wait 10", "tap 30 100", "wait 20", "tap 110 126", "wait 20");
+				Assert.Contains("施設の一覧", screen);
+				Assert.Contains("回収所", screen);
+			}
+		}
+
+		[Fact]
+		public void UpgradeWantsMoneyAndSpeedUpWantsMedals()
+		{
+			using (Play play = Start())
+			{
+				Build(play, 170, 60, 150, 180, 151);
+				play.AppData.On(65536);
+				play.AppData.save_.lngs[0] = 100L;
+				Assert.Contains("お金が足りません", Touch(play, play.Run("tap 180 151", "wait 20"), 33));
+				Assert.False((bool)Site(play, 202).isUpgrade_);
+				play.Run("key BACK", "wait 10");
+				// The speed-up popup under the window (it slides in by the clock): no medals, then 10.
+				string screen = "";
+				for (int i = 0; i < 30 && !screen.Contains("GPメダルが足りません"); i++)
+					screen = play.Run("wait 100", "tap 120 372", "wait 5", "tap 120 372", "wait 20");
+				Assert.Contains("GPメダルが足りません", screen);
+				play.Run("key BACK", "wait 10");
+				play.AppData.AddMedal(10, 0);
+				for (int i = 0; i < 30 && !screen.Contains("スピードアップします"); i++)
+					screen = play.Run("wait 100", "tap 120 372", "wait 5", "tap 120 372", "wait 20");
+				play.Run(Yes);
+				Assert.True((bool)Site(play, 202).speedUp_);
+				Assert.Equal(8, (int)play.AppData.GetMedal());
+			}
+		}
+
+		[Fact]
+		public void ParkingLotShowsTheChosenCar()
+		{
+			using (Play play = Start())
+			{
+				Build(play, 120, 157, 212, 180, 151);               // 駐車場
+				string screen = Touch(play, play.Run("tap 180 151", "wait 20"), 2, 131072);
+				Assert.Contains("展示車の選択", screen);
+				Touch(play, screen, 2);
+				Assert.Same(play.AppData.garage_[0], Site(play, 254).car_);
+			}
+		}
+
+		[Fact]
+		public void CarShopExtensionGrowsTheLot()
+		{
+			using (Play play = Start())
+			{
+				int[] lot = (int[])((int[])play.AppData.mapFactory_.lot_).Clone();
+				play.Run("tap 244 180", "wait 30", "tap 225 100", "wait 20");
+				for (int i = 0; i < 15; i++) play.Run("key DOWN", "wait 6");
+				Assert.Contains("敷地拡張", play.Run("wait 1"));
+				string screen = play.Run("key ENTER", "wait 80");
+				Assert.Contains("ファクトリーの敷地が広がりま", screen);
+				Assert.Equal(100000L - 20000L, Money(play));
+				int[] now = (int[])play.AppData.mapFactory_.lot_;
+				Assert.Equal(lot[1] - 2, now[1]);
+				Assert.Equal(lot[3] + 2, now[3]);
+				Assert.True((bool)play.AppData.mapFactory_.CheckLot(lot[0], lot[1] - 2));
+				Assert.Contains("カーショップ", play.Run("key ENTER", "wait 20"));   // back to the shop
+			}
+		}
+
+		/// <summary>Taps a tower, "スポンサーを探す" and the shown sponsor's command; returns the contract screen.</summary>
+		private static string Contract(Play play, int x, int y)
+		{
+			string screen = Touch(play, play.Run("tap " + x + " " + y, "wait 20"), 2);
+			Assert.Contains("ｽﾎﾟﾝｻｰ契約", screen);
+			return screen;
+		}
+
+		[Fact]
+		public void SponsorsSignLockPayAndCancel()
+		{
+			using (Play play = Start())
+			{
+				dynamic sponsors = play.AppData.sponsorData_;
+				Build(play, 120, 80, 212, 180, 151);                // 広告塔 A
+				Touch(play, Contract(play, 180, 151), 2);           // みどり食品 (5,000)
+				play.Run(Yes);
+				Assert.Equal(2, (int)sponsors[0].state_);
+				// Signed until the next pay day: the tower refuses a change.
+				Assert.Contains("まで変更不可能", Contract(play, 180, 151));
+				play.Run("key BACK", "wait 10", "key BACK", "wait 10");
+				Build(play, 120, 80, 212, 150, 106);                // 広告塔 B: only ハヤテ自動車 (8,000) is left
+				string screen = Contract(play, 150, 106);
+				Assert.Contains("ハヤテ自動車", screen);
+				Assert.DoesNotContain("みどり食品", screen);
+				Touch(play, screen, 2);
+				play.Run(Yes);
+				Assert.Equal(2, (int)sponsors[1].state_);
+				// A day on (the login bonus), then to the next pay day.
+				play.AppData.save_.lngs[3] += 90000000L;
+				play.Run("wait 80");
+				dynamic forms = play.Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null);
+				for (int i = 0; i < 5 && (int)forms.GetTopForm().GetId() != 3; i++) play.Run("key ENTER", "wait 20");
+				play.AppData.save_.lngs[3] += 432000000L;
+				string screen2 = "";
+				for (int i = 0; i < 6 && !screen2.Contains("ｽﾎﾟﾝｻｰ料の支払い"); i++)     // the day's news first
+					screen2 = play.Run(i == 0 ? "wait 1" : "key BACK", "wait 60");
+				Assert.Contains("ｽﾎﾟﾝｻｰ料の支払い", screen2);
+				long money = Money(play);
+				play.Run("key ENTER", "wait 20");
+				Assert.Equal(money + 5000 + 8000, Money(play));
+				Assert.Contains("支給品", play.Run("wait 20"));            // みどり食品's fuel, page 2
+				for (int i = 0; i < 5 && (int)forms.GetTopForm().GetId() != 3; i++) play.Run("key ENTER", "wait 20");
+				// The lock is gone: tower A cancels its sponsor.
+				screen = Contract(play, 180, 151);
+				Assert.Contains("契約を解除する", screen);
+				Touch(play, screen, 2);
+				play.Run(Yes);
+				Assert.Equal(-1, (int)Site(play, 221).sponsor_);
+				Assert.NotEqual(2, (int)sponsors[0].state_);
+				Assert.Equal(2, (int)sponsors[1].state_);
+			}
+		}
+	}
+}

@@ -1,0 +1,32 @@
+using Xunit;
+
+namespace tests
+{
+	/// <summary>Rules the race results rest on.</summary>
+	public class JobsRaceRulesTest
+	{
+		[Fact]
+		public void FansPageListsEveryAudienceOfTheRace()
+		{
+			using (Play play = new Play())
+			{
+				play.NewGame("Test Racing");
+				for (int i = 0; i < 10 && play.Run("key ENTER", "wait 3").Contains("会話ウィンドウ"); i++) { }
+				play.Run("wait 20");
+				play.AppData.groups_[0].Emproy(play.AppData.characters_[1]);
+				// main menu, "ﾚｰｽ", the beginner cup, depart; then on through the result pages
+				play.Run("tap 30 410", "wait 10", "tap 30 40", "wait 10", "tap 100 231", "wait 3", "tap 100 231", "wait 10", "tap 120 303", "wait 10");
+				string screen = play.Run("tap 120 269", "wait 5", "tap 120 269", "wait 200");
+				for (int i = 0; i < 40 && !screen.Contains("ファンの獲得"); i++) screen += play.Run("key ENTER", "wait 60");
+				screen += play.Run("wait 30");
+				string fans = screen.Substring(screen.IndexOf("ファンの獲得"));
+				foreach (int id in play.AppData.entryData_[0].audiences_)
+				{
+					string name = play.AppData.characters_[id].name_;
+					// each row draws the audience's face, then its name (wrapped after four letters)
+					Assert.Contains(name.Length > 4 ? name.Substring(0, 4) : name, fans);
+				}
+			}
+		}
+	}
+}
