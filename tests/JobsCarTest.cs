@@ -17,19 +17,7 @@ namespace tests
 			Play play = new Play();
 			play.NewGame("Test Racing");
 			play.Run(Talk);
-			// Group 1 needs a member for the work (hiring is another job's): a free driver joins it.
-			if (staff && (int)play.AppData.groups_[0].GetMemberNum() == 0)
-			{
-				dynamic app = play.AppData;
-				for (int i = 1; i < (int)app.characters_.Length; i++)
-				{
-					dynamic c = app.characters_[i];
-					if (c == null || !(bool)c.Check(4L) || c.team_ != null) continue;
-					app.groups_[0].Emproy(c);
-					app.ResetRoomObjects(0);
-					break;
-				}
-			}
+			if (staff && (int)play.AppData.groups_[0].GetMemberNum() == 0) play.AddFreeDriver();
 			if (staff) Assert.True((int)play.AppData.groups_[0].GetMemberNum() > 0);
 			return play;
 		}

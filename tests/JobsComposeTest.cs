@@ -23,19 +23,6 @@ namespace tests
 			return play;
 		}
 
-		// Group 1 needs a member for the work (hiring is another job's): a free driver joins it.
-		static void Staff(Play play)
-		{
-			dynamic app = play.AppData;
-			for (int i = 1; i < (int)app.characters_.Length; i++)
-			{
-				dynamic c = app.characters_[i];
-				if (c == null || !(bool)c.Check(4L) || c.team_ != null) continue;
-				app.groups_[0].Emproy(c);
-				app.ResetRoomObjects(0);
-				break;
-			}
-		}
 
 		static long Money(Play play) { return (long)play.AppData.save_.lngs[0]; }
 		static int Cars(Play play) { return (int)play.AppData.garage_.Count; }
@@ -143,7 +130,7 @@ namespace tests
 				dynamic app = play.AppData;
 				app.On(0x40000);
 				app.AddResearch(12000);
-				Staff(play);
+				play.AddFreeDriver();
 				string screen = EvolveWindow(play);
 				Assert.Contains("マシンの進化", screen);
 				Assert.Contains("ルーキー号+1", screen);
@@ -173,7 +160,7 @@ namespace tests
 				dynamic app = play.AppData;
 				app.On(0x40000);
 				app.AddResearch(9999);
-				Staff(play);
+				play.AddFreeDriver();
 				EvolveWindow(play);
 				string screen = play.Run("tap 120 290", "wait 20");
 				// The game's shortage dialog with the points missing (the window's 10000 less 9999).
@@ -237,7 +224,7 @@ namespace tests
 			using (Play play = Start(2))
 			{
 				dynamic app = play.AppData;
-				Staff(play);
+				play.AddFreeDriver();
 				app.ExecEvent(369);
 				play.Run(FameWindow);
 				play.Run("tap 65 284", "wait 30", "tap 24 120", "wait 5", "tap 57 285", "wait 30", "key ENTER", "wait 20");

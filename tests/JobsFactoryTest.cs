@@ -49,16 +49,6 @@ namespace tests
 
 		private static int Count(Play play, int model) { return (int)play.AppData.mapFactory_.modelBuildings_[model].Count; }
 
-		private static int Chips(Play play, int model)
-		{
-			dynamic chips = play.AppData.mapFactory_.mapchips_;
-			int n = 0;
-			for (int y = 0; y < chips.Length; y++)
-				for (int x = 0; x < chips[y].Length; x++)
-					if (chips[y][x][0] != null && (int)chips[y][x][0].GetModelId() == model) n++;
-			return n;
-		}
-
 		/// <summary>Group 1, popup Layoff, the first member, "解雇する", yes.</summary>
 		private static string Fire(Play play)
 		{
@@ -91,7 +81,7 @@ namespace tests
 				string screen = play.Run("tap 60 91", "wait 10");   // the same cell again
 				Assert.Contains("施設と重なっています", screen);
 				play.Run("key BACK", "wait 5", "key BACK", "wait 5");
-				Assert.Equal(2, Chips(play, 8));
+				Assert.Equal(2, play.Chips(8));
 				Build(play, 170, 60, 150);                  // 回収所, 500, built by the carpenter
 				Place(play, 180, 151);
 				play.Run("key BACK", "wait 5");
@@ -103,7 +93,7 @@ namespace tests
 				Build(play, 70, 150, 150);                  // demolish (removal 10)
 				Place(play, 150, 106);
 				play.Run("key BACK", "wait 5");
-				Assert.Equal(1, Chips(play, 8));
+				Assert.Equal(1, play.Chips(8));
 				Assert.Equal(100000 - 50 - 50 - 500 - 10, Money(play));
 			}
 		}

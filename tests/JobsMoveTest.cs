@@ -5,16 +5,6 @@ namespace tests
 	/// <summary>The move to the next factory (RoomLevelUp) at team rank 6, from the rank-up screen.</summary>
 	public class JobsMoveTest
 	{
-		private static int Chips(Play play, int model)
-		{
-			dynamic chips = play.AppData.mapFactory_.mapchips_;
-			int n = 0;
-			for (int y = 0; y < chips.Length; y++)
-				for (int x = 0; x < chips[y].Length; x++)
-					if (chips[y][x][0] != null && (int)chips[y][x][0].GetModelId() == model) n++;
-			return n;
-		}
-
 		[Fact]
 		public void RankSixMovesTheFactoryAndKeepsTheBuildings()
 		{
@@ -32,7 +22,7 @@ namespace tests
 				play.Run("tap 30 410", "wait 5", "tap 30 15", "wait 5", "tap 170 122", "wait 3", "tap 170 122", "wait 5",
 					"tap 60 150", "wait 3", "tap 60 150", "wait 10", "tap 180 151", "wait 10", "tap 180 151", "wait 10", "key BACK", "wait 5");
 				Assert.Equal(1, (int)play.AppData.mapFactory_.modelBuildings_[202].Count);
-				int trees = Chips(play, 8), buildings = (int)play.AppData.mapFactory_.buildings_.Size();
+				int trees = play.Chips(8), buildings = (int)play.AppData.mapFactory_.buildings_.Size();
 				Assert.Equal(1, trees);
 				// Three rank-ups (9 -> 6): three rank-up screens; the first one confirmed moves the team.
 				play.AppData.AddRankPoint(100);
@@ -44,7 +34,7 @@ namespace tests
 				Assert.Equal(1, (int)play.AppData.save_.ints[40]);
 				Assert.Equal(2, (int)play.AppData.groups_.Length);
 				Assert.Equal(10, (int)play.AppData.GetCarMax());
-				Assert.Equal(trees, Chips(play, 8));
+				Assert.Equal(trees, play.Chips(8));
 				Assert.Equal(1, (int)play.AppData.mapFactory_.modelBuildings_[202].Count);
 				Assert.Equal(buildings, (int)play.AppData.mapFactory_.buildings_.Size());
 				dynamic moves = play.AppData.history_.records_[1];

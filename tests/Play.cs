@@ -56,6 +56,31 @@ namespace tests
 				"tap 120 274", "wait 5", "tap 120 301", "wait 30");
 		}
 
+		/// <summary>Group 1 needs a member for the work (hiring is another job's): a free driver joins it.</summary>
+		public void AddFreeDriver()
+		{
+			dynamic app = AppData;
+			for (int i = 1; i < (int)app.characters_.Length; i++)
+			{
+				dynamic c = app.characters_[i];
+				if (c == null || !(bool)c.Check(4L) || c.team_ != null) continue;
+				app.groups_[0].Emproy(c);
+				app.ResetRoomObjects(0);
+				break;
+			}
+		}
+
+		/// <summary>The factory map's cells whose base chip is of the model.</summary>
+		public int Chips(int model)
+		{
+			dynamic chips = AppData.mapFactory_.mapchips_;
+			int n = 0;
+			for (int y = 0; y < chips.Length; y++)
+				for (int x = 0; x < chips[y].Length; x++)
+					if (chips[y][x][0] != null && (int)chips[y][x][0].GetModelId() == model) n++;
+			return n;
+		}
+
 		public void Dispose()
 		{
 			context_.Unload();
