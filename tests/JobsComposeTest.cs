@@ -198,20 +198,17 @@ namespace tests
 				string screen = play.Run("tap 30 410", "wait 10", "tap 30 40", "wait 10", "tap 118 149", "wait 10");
 				Assert.Contains("殿堂入りイベント", screen);
 				screen = play.Run("tap 100 180", "wait 3", "tap 100 180", "wait 30");
-				// No car in the hall yet, of the one model the team has.
+				// No car in the hall yet, of the one model the team has; the hall of fame list.
 				Assert.Contains("殿堂(0/1台)", screen);
-				// Enter: the car to run, decided.
-				screen = play.Run("tap 65 284", "wait 30");
+				screen = play.Run("tap 174 284", "wait 30");
+				Assert.Contains("殿堂入りした車", screen);
+				Assert.Contains("ルーキー号", screen.Substring(screen.IndexOf("殿堂入りした車")));
+				// Enter: the car to run, decided; the event is the team's running grand prix.
+				screen = play.Run("key BACK", "wait 20", "tap 65 284", "wait 30");
 				Assert.Contains("出場するマシン", screen);
 				play.Run("tap 24 120", "wait 5", "tap 57 285", "wait 30");
 				Assert.Same(app.garage_[1], app.entryData_[23].fameCar_);
-				// The entry's news, if one is shown, is closed.
-				for (int i = 0; i < 5 && app.GetSubForm(12) != null; i++) play.Run("key ENTER", "wait 20");
-				// Again: the hall of fame list.
-				screen = play.Run("tap 30 410", "wait 10", "tap 30 40", "wait 10", "tap 118 149", "wait 10",
-					"tap 100 180", "wait 3", "tap 100 180", "wait 30", "tap 174 284", "wait 30");
-				Assert.Contains("殿堂入りした車", screen);
-				Assert.Contains("ルーキー号", screen.Substring(screen.IndexOf("殿堂入りした車")));
+				Assert.Equal(23, (int)app.save_.ints[23]);
 			}
 		}
 
@@ -228,25 +225,25 @@ namespace tests
 				app.ExecEvent(369);
 				play.Run(FameWindow);
 				play.Run("tap 65 284", "wait 30", "tap 24 120", "wait 5", "tap 57 285", "wait 30", "key ENTER", "wait 20");
-				Assert.Same(app.garage_[1], app.entryData_[23].fameCar_);
-				// The event's final won, left as the race leaves it (the grand prix's own race start is not this job's).
-				app.save_.ints[24] = 23;
-				app.save_.ints[147] = 0;
-				app.frmGame_.backRace_ = true;
-				app.frmGame_.Init();
-				string screen = play.Run("wait 60");
+				dynamic car = app.garage_[1];
+				Assert.Same(car, app.entryData_[23].fameCar_);
+				// A car far above the field; the event's countdown runs out and it is raced and won.
+				for (int i = 0; i < car.speck_.Length; i++) car.speck_[i] *= 20;
+				app.save_.lngs[3] += 600000L;
+				play.Run("wait 10");
+				string screen = play.RunToFactory("tap 120 269", "wait 5", "tap 120 269", "wait 200");
 				Assert.Contains("ルーキー号が登録されました!!", screen);
-				Assert.Null(app.carData_[0].fameRecord_);
-				play.Run("key ENTER", "wait 30");
+				Assert.Equal(1, (int)app.entryData_[23].championCount_);
+				for (int i = 0; i < 10 && play.Run("key ENTER", "wait 10").Contains("会話ウィンドウ"); i++) { }
 				Assert.Equal((int)app.groups_[0].driver_, (int)app.carData_[0].fameRecord_.driver_);
-				screen = play.Run(FameWindow);
+				// The list is longer now (the licence row): its grand prix tab sits higher.
+				screen = play.Run(FameWindow.Select(l => l == "tap 118 149" ? "tap 118 130" : l).ToArray());
 				Assert.Contains("殿堂(1/1台)", screen);
 				screen = play.Run("tap 174 284", "wait 30");
 				Assert.Matches(@"ルーキー号\n\(\d+,\d+\) \d+年", screen);
 				// The model is in the hall: entering it again is refused with the game's own note.
 				screen = play.Run("key BACK", "wait 20", "tap 65 284", "wait 30", "tap 57 285", "wait 30");
 				Assert.Contains("この車種は殿堂入り済みです", screen);
-				Assert.Null(app.entryData_[23].fameCar_);
 			}
 		}
 	}

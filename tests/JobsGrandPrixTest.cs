@@ -6,25 +6,41 @@ namespace tests
 	public class JobsGrandPrixTest
 	{
 		[Fact]
-		public void EnteredGrandPrixStartsItsRoundWhenTheCountdownEnds()
+		public void EnteredGrandPrixRunsItsRoundsByTheCountdownToTheSeasonEnd()
 		{
 			using (Play play = new Play())
 			{
 				play.NewGame("Test Racing");
 				for (int i = 0; i < 10 && play.Run("key ENTER", "wait 3").Contains("会話ウィンドウ"); i++) { }
 				play.Run("wait 20");
-				play.AppData.groups_[0].Emproy(play.AppData.characters_[1]);
+				dynamic app = play.AppData;
+				app.groups_[0].Emproy(app.characters_[1]);
 				// main menu -> race list -> GP tab -> Japan GP -> enter -> yes; then the news closes
 				play.Run("tap 30 410", "wait 10", "tap 30 40", "wait 10", "tap 118 149", "wait 10");
 				Assert.Contains("ｸﾞﾗﾝﾌﾟﾘに参加する", play.Run("tap 100 174", "wait 3", "tap 100 174", "wait 10"));
 				Assert.Contains("ｴﾝﾄﾘｰします", play.Run("tap 120 282", "wait 10"));
 				play.Run("tap 72 238", "wait 30", "key ENTER", "wait 20", "tap 120 269", "wait 20");
-				Assert.Equal(7, (int)play.AppData.save_.ints[23]);
-				Assert.Equal(-1, (int)play.AppData.save_.ints[24]);
-				// ten minutes pass: the first round's race-ready screen comes up by itself
-				play.AppData.save_.lngs[3] += 600000L;
-				string ready = play.Run("wait 10");
-				Assert.Equal(7, (int)play.AppData.save_.ints[24]);
+				Assert.Equal(7, (int)app.save_.ints[23]);
+				Assert.Equal(-1, (int)app.save_.ints[24]);
+				dynamic gp = app.entryData_[7];
+				for (int round = 0; round < 3; round++)
+				{
+					// the car comes back fit from the repair (its own job, J15)
+					dynamic car = app.garage_[0];
+					car.ChangeState((int)play.Type("game.Car").GetField("OWN").GetValue(null));
+					car.durability_ = car.GetSpeck(0, true, true);
+					// the round's countdown runs out: its race-ready screen comes up by itself
+					app.save_.lngs[3] += 600000L;
+					Assert.Contains(round == 2 ? "ファイナルレースに出発" : "出発する", play.Run("wait 10"));
+					Assert.Equal(7, (int)app.save_.ints[24]);
+					play.RunToFactory("tap 120 269", "wait 5", "tap 120 269", "wait 200");
+					for (int i = 0; i < 10 && play.Run("key ENTER", "wait 10").Contains("会話ウィンドウ"); i++) { }
+					Assert.Equal(-1, (int)app.save_.ints[24]);
+					Assert.Equal(round < 2 ? round + 1 : 0, (int)gp.nextCircuit_);
+				}
+				// the final settled the season: the entry is over and its place recorded
+				Assert.Equal(-1, (int)app.save_.ints[23]);
+				Assert.NotEqual(-1, (int)gp.highRank_);
 			}
 		}
 	}

@@ -21,18 +21,6 @@ namespace tests
 			return play;
 		}
 
-		/// <summary>Presses on through the setup, the race and the result pages until the factory settled the race.</summary>
-		private static string RunToFactory(Play play, params string[] first)
-		{
-			string screen = play.Run(first);
-			dynamic forms = play.Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null);
-			for (int i = 0; i < 40 && (int)forms.GetCurrentForm().GetId() != 3; i++)
-			{
-				screen += play.Run("key ENTER", "wait 60");
-			}
-			return screen + play.Run("wait 30");
-		}
-
 		[Fact]
 		public void RaceFromEntryListRunsToResultsAndBackToFactory()
 		{
@@ -42,7 +30,7 @@ namespace tests
 				string ready = play.Run(BeginnerCup);
 				Assert.Contains("出場者の登録", ready);
 				Assert.Contains("赤井 ショウ", ready);
-				string screen = RunToFactory(play, Depart);
+				string screen = play.RunToFactory(Depart);
 				Assert.Contains("公式予選", screen);
 				Assert.Contains("決勝ﾚｰｽ結果", screen);
 				Assert.Contains("経験値の取得", screen);
@@ -65,7 +53,7 @@ namespace tests
 				string menu = play.Run("wait 100", "tap 30 410", "wait 10");
 				Assert.Contains("リタイア", menu);
 				Assert.Contains("レースを棄権します", play.Run("tap 40 95", "wait 10"));
-				string screen = RunToFactory(play, "tap 80 240", "wait 3", "tap 80 240", "wait 150");
+				string screen = play.RunToFactory("tap 80 240", "wait 3", "tap 80 240", "wait 150");
 				Assert.Contains("ﾘﾀｲｱ", screen);
 				Assert.Equal(485, (int)play.AppData.GetFuel());
 			}
@@ -122,7 +110,7 @@ namespace tests
 				string screen = play.Run("tap 100 174", "wait 3", "tap 100 174", "wait 10");
 				Assert.Contains("C級ライセンス", screen);
 				Assert.Contains("5,000円", screen);
-				screen = RunToFactory(play, "tap 120 264", "wait 10", "tap 120 269", "wait 5", "tap 120 269", "wait 200");
+				screen = play.RunToFactory("tap 120 264", "wait 10", "tap 120 269", "wait 5", "tap 120 269", "wait 200");
 				Assert.Contains("C級ライセンスを取得しました", screen);
 				Assert.Equal(95000L, (long)play.AppData.save_.lngs[0]);
 			}

@@ -56,6 +56,20 @@ namespace tests
 				"tap 120 274", "wait 5", "tap 120 301", "wait 30");
 		}
 
+		/// <summary>Presses on through the talk, the setup, the race and the result pages until the factory settled the race.</summary>
+		public string RunToFactory(params string[] first)
+		{
+			string screen = Run(first);
+			dynamic forms = Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null);
+			bool raced = false;
+			for (int i = 0; i < 80 && !(raced && (int)forms.GetCurrentForm().GetId() == 3); i++)
+			{
+				raced |= (int)forms.GetCurrentForm().GetId() != 3;
+				screen += Run("key ENTER", "wait 60");
+			}
+			return screen + Run("wait 30");
+		}
+
 		/// <summary>Group 1 needs a member for the work (hiring is another job's): a free driver joins it.</summary>
 		public void AddFreeDriver()
 		{

@@ -305,7 +305,7 @@ namespace data
 			speckUp_ = 0;
 			// A grand prix's rounds are counted from the entry (its countdown, GameForm.StartGrandPrixRound).
 			lastRaceTime_ = AppData.GetTimeMillis();
-			if (type_ == 1) apdat_.save_.ints[23] = id_;
+			if (type_ == 1 || type_ == 7) apdat_.save_.ints[23] = id_;
 			NewRecord();
 			ResetWeather();
 		}

@@ -223,17 +223,6 @@ namespace form
 				backRace_ = false;
 				apdat_.objects_.Clear();
 				RaceResult();
-				// A won fame event (RaceResult keeps a grand prix champion's entry in ints[141]): the hall
-				// of fame ceremony of the car it was entered with, the only writer of a car's fame record.
-				data.EntryData fame = apdat_.entryData_[apdat_.save_.ints[141]];
-				if (fame.Check(128L) && fame.fameCar_ != null)
-				{
-					SubForm ceremony = new SubForm(SubForm.TYPE_FAME_EVENT);
-					ceremony.car_ = fame.fameCar_;
-					ceremony.chara_ = apdat_.groups_[0].GetDriver();
-					fame.fameCar_ = null;
-					apdat_.Push(ceremony);
-				}
 				BackgroundRepair();
 				movingMode_ = 1;
 				movingFrame_ = 0;

@@ -126,7 +126,7 @@ namespace form
 		public const int TYPE_MARKET_RIREKI = 166;
 		public const int TYPE_CHINDON = 167;
 		public const int TYPE_SHARE = 168;
-		public const int TYPE_FAME_EVENT = 169;
+		public const int TYPE_FAME_EVENT = 172;
 		public const int TYPE_FAME_LIST = 170;
 		public const int TYPE_FAME_CAR_SELECT = 171;
 		public const int TYPE_FAME_EXPLAIN = 173;

@@ -760,7 +760,7 @@ namespace main
 			save_.ints[NEXT_CAR_ID] = 1;
 			save_.ints[SLOT_RANK] = RANK_START;
 			// no race entered, no grand prix running, no group/car entered, no finish place yet
-			save_.ints[17] = save_.ints[22] = save_.ints[23] = save_.ints[24] = -1;
+			save_.ints[17] = save_.ints[22] = save_.ints[23] = save_.ints[24] = save_.ints[147] = -1;
 			save_.ints[25] = save_.ints[26] = save_.ints[27] = save_.ints[28] = -1;
 			// never booted yet: the first boot-day check starts the day count (GameForm.UpdateBootDays)
 			save_.lngs[8] = -1;
@@ -809,7 +809,7 @@ namespace main
 		// save_.ints slots of the core (past every slot the code names)
 		public const int SLOT_POINT = 21;	// research points: the tune, skill and shop screens read save_.ints[21]
 		public const int NEXT_CAR_ID = 451;
-		public const int SLOT_RANK_POINT = 61;
+		public const int SLOT_RANK_POINT = 56;	// the rank gauges read save_.ints[56] (SubForm.TYPE_LAYOFF)
 		public const int SLOT_RANK = 453;
 		public const int RANK_START = 9;
 		public const int SLOT_FRIEND_AUB = 454;
@@ -1559,7 +1559,7 @@ namespace main
 			return rank <= 0 ? -1 : 100 * (RANK_START - rank + 1);
 		}
 
-		/// <summary>Adds team rank points (save_.ints[61]); past the threshold the team ranks up and the rank-up screen opens.</summary>
+		/// <summary>Adds team rank points (save_.ints[SLOT_RANK_POINT]); past the threshold the team ranks up and the rank-up screen opens.</summary>
 		public void AddRankPoint(int add)
 		{
 			save_.ints[SLOT_RANK_POINT] = ClampMin(save_.ints[SLOT_RANK_POINT] + add, 0);

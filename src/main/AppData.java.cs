@@ -359,7 +359,7 @@ namespace main
 
 			    DrawNumImage(g, (int)res.SebConstSebid.SYS_NUMBER_LBO, save_.ints[(int)res.Property.RACE_TOP_BAR_FUNDS], 46, 2, 0, Graphics.TOP | Graphics.RIGHT);
 
-		    	DrawRankGauge(g, 4, 13, 44, save_.ints[61], GetNextRankPoint());
+		    	DrawRankGauge(g, 4, 13, 44, save_.ints[SLOT_RANK_POINT], GetNextRankPoint());
 			}
 			
 		    int addX = 0;
