@@ -2008,10 +2008,11 @@ namespace main
 		public void UpdateFriendAub()
 		{
 			if (save_ == null) return;
-			int friends = system.friend.MyFriend.GetInstance().CgiGetFriendList().Size();
+			int friends = system.KairoService.GetInstance().ConnectFriendList().Length;
 			int added = friends - save_.ints[SLOT_FRIEND_AUB];
 			save_.ints[SLOT_FRIEND_AUB] = friends;
 			if (added <= 0) return;
+			system.friend.MyFriend.GetInstance().CgiGetFriendList();
 			game.friend.GameFriendManager.GetInstance().RefreshFriend();
 			int[] orbs = new int[3];
 			for (int i = 0; i < added; i++) orbs[Util.Random(orbs.Length)]++;
