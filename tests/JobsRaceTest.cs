@@ -34,6 +34,8 @@ namespace tests
 				Assert.Contains("公式予選", screen);
 				Assert.Contains("決勝ﾚｰｽ結果", screen);
 				Assert.Contains("経験値の取得", screen);
+				// an ordinary race grants no licence (only a licence course's race does)
+				Assert.DoesNotContain("ライセンスを取得しました", screen);
 				Assert.Equal(485, (int)play.AppData.GetFuel());
 				Assert.Equal(1, (int)play.AppData.characters_[1].entryCount_);
 				Assert.Equal(1, (int)play.AppData.save_.ints[50]);

@@ -759,8 +759,8 @@ namespace main
 			history_ = new History();
 			save_.ints[NEXT_CAR_ID] = 1;
 			save_.ints[SLOT_RANK] = RANK_START;
-			// no race entered, no grand prix running, no group/car entered, no finish place yet
-			save_.ints[17] = save_.ints[22] = save_.ints[23] = save_.ints[24] = save_.ints[147] = -1;
+			// no race entered, no grand prix running, no licence course run, no group/car entered, no finish place yet
+			save_.ints[17] = save_.ints[22] = save_.ints[23] = save_.ints[24] = save_.ints[122] = save_.ints[147] = -1;
 			save_.ints[25] = save_.ints[26] = save_.ints[27] = save_.ints[28] = -1;
 			// never booted yet: the first boot-day check starts the day count (GameForm.UpdateBootDays)
 			save_.lngs[8] = -1;
