@@ -37,6 +37,10 @@ namespace tests
 				Assert.Equal(trees, play.Chips(8));
 				Assert.Equal(1, (int)play.AppData.mapFactory_.modelBuildings_[202].Count);
 				Assert.Equal(buildings, (int)play.AppData.mapFactory_.buildings_.Size());
+				// the team history records each rank reached (9 -> 8, 7, 6)
+				dynamic ranks = play.AppData.history_.records_[0];
+				Assert.Equal(3, (int)ranks.Count);
+				Assert.Equal(6, (int)ranks[2].args_[0]);
 				dynamic moves = play.AppData.history_.records_[1];
 				Assert.Equal(1, (int)moves.Count);
 				Assert.Equal(1, (int)moves[0].args_[0]);

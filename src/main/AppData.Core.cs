@@ -1568,6 +1568,7 @@ namespace main
 			{
 				save_.ints[SLOT_RANK_POINT] -= next;
 				save_.ints[SLOT_RANK]--;
+				history_.Add(History.RecordType.Rank, new int[] { save_.ints[SLOT_RANK] });
 				Push(new SubForm(SubForm.TYPE_RANKUP));
 			}
 		}
