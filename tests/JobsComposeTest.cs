@@ -107,10 +107,14 @@ namespace tests
 			}
 		}
 
-		// Garage list; its popup slides in by the clock (waited out), then its Evolution box (the middle one, tapped
-		// below the swipe strip that covers it) -> the first car -> its window.
-		static string EvolveWindow(Play play)
+		// Evolution unlocked, the research points, the free driver; then the garage list; its popup slides in by the clock
+		// (waited out), then its Evolution box (the middle one, tapped below the swipe strip that covers it) -> the first
+		// car -> its window.
+		static string EvolveWindow(Play play, int points)
 		{
+			play.AppData.On(0x40000);
+			play.AppData.AddResearch(points);
+			play.AddFreeDriver();
 			string screen = "";
 			for (int i = 0; i < 5 && !screen.Contains("進化選択"); i++)
 			{
@@ -128,10 +132,7 @@ namespace tests
 			using (Play play = Start(2))
 			{
 				dynamic app = play.AppData;
-				app.On(0x40000);
-				app.AddResearch(12000);
-				play.AddFreeDriver();
-				string screen = EvolveWindow(play);
+				string screen = EvolveWindow(play, 12000);
 				Assert.Contains("マシンの進化", screen);
 				Assert.Contains("ルーキー号+1", screen);
 				Assert.Contains("10000", screen);
@@ -158,10 +159,7 @@ namespace tests
 			using (Play play = Start(2))
 			{
 				dynamic app = play.AppData;
-				app.On(0x40000);
-				app.AddResearch(9999);
-				play.AddFreeDriver();
-				EvolveWindow(play);
+				EvolveWindow(play, 9999);
 				string screen = play.Run("tap 120 290", "wait 20");
 				// The game's shortage dialog with the points missing (the window's 10000 less 9999).
 				Assert.Contains("メッセージ", screen);
@@ -234,7 +232,7 @@ namespace tests
 				string screen = play.RunToFactory("tap 120 269", "wait 5", "tap 120 269", "wait 200");
 				Assert.Contains("ルーキー号が登録されました!!", screen);
 				Assert.Equal(1, (int)app.entryData_[23].championCount_);
-				for (int i = 0; i < 10 && play.Run("key ENTER", "wait 10").Contains("会話ウィンドウ"); i++) { }
+				play.CloseTalk(10);
 				Assert.Equal((int)app.groups_[0].driver_, (int)app.carData_[0].fameRecord_.driver_);
 				// The list is longer now (the licence row): its grand prix tab sits higher.
 				screen = play.Run(FameWindow.Select(l => l == "tap 118 149" ? "tap 118 130" : l).ToArray());

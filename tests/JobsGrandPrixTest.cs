@@ -8,13 +8,9 @@ namespace tests
 		[Fact]
 		public void EnteredGrandPrixRunsItsRoundsByTheCountdownToTheSeasonEnd()
 		{
-			using (Play play = new Play())
+			using (Play play = Play.Team())
 			{
-				play.NewGame("Test Racing");
-				for (int i = 0; i < 10 && play.Run("key ENTER", "wait 3").Contains("会話ウィンドウ"); i++) { }
-				play.Run("wait 20");
 				dynamic app = play.AppData;
-				app.groups_[0].Emproy(app.characters_[1]);
 				// main menu -> race list -> GP tab -> Japan GP -> enter -> yes; then the news closes
 				play.Run("tap 30 410", "wait 10", "tap 30 40", "wait 10", "tap 118 149", "wait 10");
 				Assert.Contains("ｸﾞﾗﾝﾌﾟﾘに参加する", play.Run("tap 100 174", "wait 3", "tap 100 174", "wait 10"));
@@ -34,7 +30,7 @@ namespace tests
 					Assert.Contains(round == 2 ? "ファイナルレースに出発" : "出発する", play.Run("wait 10"));
 					Assert.Equal(7, (int)app.save_.ints[24]);
 					play.RunToFactory("tap 120 269", "wait 5", "tap 120 269", "wait 200");
-					for (int i = 0; i < 10 && play.Run("key ENTER", "wait 10").Contains("会話ウィンドウ"); i++) { }
+					play.CloseTalk(10);
 					Assert.Equal(-1, (int)app.save_.ints[24]);
 					Assert.Equal(round < 2 ? round + 1 : 0, (int)gp.nextCircuit_);
 				}

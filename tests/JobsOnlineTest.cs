@@ -161,7 +161,7 @@ namespace tests
 				Assert.Equal(1, (int)play.AppData.matchLog_[1].Count);
 				Assert.Equal(points, (int)play.AppData.matchLog_[1][0].myScore_);
 				// The league bar opens the match log, then its ranking page.
-				for (int i = 0; i < 10 && play.Run("key ENTER", "wait 10").Contains("会話ウィンドウ"); i++) { }
+				play.CloseTalk(10);
 				screen = play.Run("wait 30", "tap 25 37", "wait 40");
 				Assert.Contains("+" + points + "pt", screen);
 				screen = play.Run("key RIGHT", "wait 20");
@@ -216,21 +216,25 @@ namespace tests
 			return play;
 		}
 
+		/// <summary>The other player: its team registers its play points on the server. Its friend id; its save folder.</summary>
+		private static int RegisterRival(string server, out string save)
+		{
+			using (Play play = StartOn(server, "Rival Team"))
+			{
+				play.AppData.save_.ints[53] = 3;
+				Menu(play, 3, 5);
+				Assert.Contains("スコアを登録しました", play.Run("key ENTER", "wait 20"));
+				save = play.save_;
+				return (int)((dynamic)play.Type("system.KairoService").GetMethod("GetInstance").Invoke(null, null)).GetFriendIdInt();
+			}
+		}
+
 		[Fact]
 		public void FriendIsAnotherPlayerOnTheLocalServer()
 		{
 			string server = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-server-" + System.Guid.NewGuid());
-			int other;
 			string otherSave;
-			using (Play play = StartOn(server, "Rival Team"))
-			{
-				// The other player registers its team (play points) on the server.
-				play.AppData.save_.ints[53] = 3;
-				Menu(play, 3, 5);
-				Assert.Contains("スコアを登録しました", play.Run("key ENTER", "wait 20"));
-				other = (int)((dynamic)play.Type("system.KairoService").GetMethod("GetInstance").Invoke(null, null)).GetFriendIdInt();
-				otherSave = play.save_;
-			}
+			int other = RegisterRival(server, out otherSave);
 			using (Play play = StartOn(server, "Test Racing"))
 			{
 				string screen = Menu(play, 4, 3);
@@ -256,13 +260,7 @@ namespace tests
 		{
 			string server = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-server-" + System.Guid.NewGuid());
 			string otherSave;
-			using (Play play = StartOn(server, "Rival Team"))
-			{
-				play.AppData.save_.ints[53] = 3;
-				Menu(play, 3, 5);
-				Assert.Contains("スコアを登録しました", play.Run("key ENTER", "wait 20"));
-				otherSave = play.save_;
-			}
+			RegisterRival(server, out otherSave);
 			int me;
 			using (Play play = StartOn(server, "Test Racing"))
 			{
@@ -279,7 +277,7 @@ namespace tests
 				for (int i = 0; i < 60 && (int)forms.GetCurrentForm().GetId() != 3; i++) screen += play.Run("key ENTER", "wait 60");
 				Assert.Contains("勝利しました", screen);
 				// Back in the factory the sync thread sends the result.
-				for (int i = 0; i < 10 && play.Run("key ENTER", "wait 10").Contains("会話ウィンドウ"); i++) { }
+				play.CloseTalk(10);
 				Assert.False((bool)play.AppData.IsSendMatch());
 			}
 			// The attacked player continues its game: the first sync fetches the attack as a defence log.
@@ -296,14 +294,8 @@ namespace tests
 		public void NewFriendGivesAnOrbForTheOrbBonus()
 		{
 			string server = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-server-" + System.Guid.NewGuid());
-			int other;
-			using (Play play = StartOn(server, "Rival Team"))
-			{
-				play.AppData.save_.ints[53] = 3;
-				Menu(play, 3, 5);
-				Assert.Contains("スコアを登録しました", play.Run("key ENTER", "wait 20"));
-				other = (int)((dynamic)play.Type("system.KairoService").GetMethod("GetInstance").Invoke(null, null)).GetFriendIdInt();
-			}
+			string otherSave;
+			int other = RegisterRival(server, out otherSave);
 			using (Play play = StartOn(server, "Test Racing"))
 			{
 				dynamic app = play.AppData;

@@ -8,12 +8,8 @@ namespace tests
 		[Fact]
 		public void FansPageListsEveryAudienceOfTheRace()
 		{
-			using (Play play = new Play())
+			using (Play play = Play.Team())
 			{
-				play.NewGame("Test Racing");
-				for (int i = 0; i < 10 && play.Run("key ENTER", "wait 3").Contains("会話ウィンドウ"); i++) { }
-				play.Run("wait 20");
-				play.AppData.groups_[0].Emproy(play.AppData.characters_[1]);
 				// main menu, "ﾚｰｽ", the beginner cup, depart; then on through the result pages
 				play.Run("tap 30 410", "wait 10", "tap 30 40", "wait 10", "tap 100 231", "wait 3", "tap 100 231", "wait 10", "tap 120 303", "wait 10");
 				string screen = play.Run("tap 120 269", "wait 5", "tap 120 269", "wait 200");

@@ -10,21 +10,10 @@ namespace tests
 		private static readonly string[] BeginnerCup = { "tap 100 231", "wait 3", "tap 100 231", "wait 10", "tap 120 303", "wait 10" };
 		private static readonly string[] Depart = { "tap 120 269", "wait 5", "tap 120 269", "wait 200" };
 
-		private static Play Factory()
-		{
-			Play play = new Play();
-			play.NewGame("Test Racing");
-			for (int i = 0; i < 10 && play.Run("key ENTER", "wait 3").Contains("会話ウィンドウ"); i++) { }
-			play.Run("wait 20");
-			// a new team has no staff: the free driver joins group 1 (hiring itself is the factory's job)
-			play.AppData.groups_[0].Emproy(play.AppData.characters_[1]);
-			return play;
-		}
-
 		[Fact]
 		public void RaceFromEntryListRunsToResultsAndBackToFactory()
 		{
-			using (Play play = Factory())
+			using (Play play = Play.Team())
 			{
 				play.Run(ToEntryList);
 				string ready = play.Run(BeginnerCup);
@@ -46,7 +35,7 @@ namespace tests
 		[Fact]
 		public void RetireFromRaceMenuEndsTheRaceAsRetired()
 		{
-			using (Play play = Factory())
+			using (Play play = Play.Team())
 			{
 				play.Run(ToEntryList);
 				play.Run(BeginnerCup);
@@ -64,7 +53,7 @@ namespace tests
 		[Fact]
 		public void RetryAfterALossNeedsMedals()
 		{
-			using (Play play = Factory())
+			using (Play play = Play.Team())
 			{
 				play.Run(ToEntryList);
 				play.Run(BeginnerCup);
@@ -83,7 +72,7 @@ namespace tests
 		[Fact]
 		public void DepartureNeedsADriverAndFuel()
 		{
-			using (Play play = Factory())
+			using (Play play = Play.Team())
 			{
 				dynamic driver = play.AppData.characters_[1];
 				play.AppData.groups_[0].Layoff(driver);
@@ -106,7 +95,7 @@ namespace tests
 		[Fact]
 		public void LicenceCourseChargesTheFeeAndGrantsTheLicence()
 		{
-			using (Play play = Factory())
+			using (Play play = Play.Team())
 			{
 				play.Run(ToEntryList);
 				string screen = play.Run("tap 100 174", "wait 3", "tap 100 174", "wait 10");
@@ -121,7 +110,7 @@ namespace tests
 		[Fact]
 		public void TeamInfoShowsTheTeamAndItsRecord()
 		{
-			using (Play play = Factory())
+			using (Play play = Play.Team())
 			{
 				string screen = play.Run("tap 30 410", "wait 10", "tap 30 100", "wait 10", "tap 110 155", "wait 10");
 				Assert.Contains("ﾁｰﾑ情報", screen);

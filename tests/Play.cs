@@ -56,6 +56,23 @@ namespace tests
 				"tap 120 274", "wait 5", "tap 120 301", "wait 30");
 		}
 
+		/// <summary>Presses enter while a talk window is up (ten at most), wait frames each.</summary>
+		public void CloseTalk(int wait)
+		{
+			for (int i = 0; i < 10 && Run("key ENTER", "wait " + wait).Contains("会話ウィンドウ"); i++) { }
+		}
+
+		/// <summary>A new team, its opening talk closed, with the free driver in group 1 (hiring is the factory's job).</summary>
+		public static Play Team()
+		{
+			Play play = new Play();
+			play.NewGame("Test Racing");
+			play.CloseTalk(3);
+			play.Run("wait 20");
+			play.AppData.groups_[0].Emproy(play.AppData.characters_[1]);
+			return play;
+		}
+
 		/// <summary>Presses on through the talk, the setup, the race and the result pages until the factory settled the race.</summary>
 		public string RunToFactory(params string[] first)
 		{
