@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Threading;
 using Xunit;
 
 namespace tests
@@ -54,7 +53,8 @@ namespace tests
 				screen = Merge(play);
 				Assert.Contains("230円", screen);
 				Assert.Equal(money - 230, Money(play));
-				Assert.Equal(60, (int)fitted.exp_);
+				// A great success (1 in 8) doubles the 60 to 120: a level up, 20 over.
+				Assert.Equal((int)fitted.level_ == 1 ? 60 : 20, (int)fitted.exp_);
 				Assert.Same(fitted, app.garage_[0].parts_[0]);
 				Assert.Equal(0, (int)store.stock_.Count);
 			}
@@ -119,9 +119,8 @@ namespace tests
 			for (int i = 0; i < 5 && !screen.Contains("進化選択"); i++)
 			{
 				if (i > 0) play.Run("key BACK", "wait 5", "key BACK", "wait 5", "key BACK", "wait 5");
-				play.Run("tap 24 385", "wait 10");
-				Thread.Sleep(300);
-				screen = play.Run("wait 2", "tap 120 398", "wait 30");
+				play.Run("tap 24 385", "wait 20");
+				screen = play.Run("tap 120 398", "wait 30");
 			}
 			return play.Run("tap 100 143", "wait 3", "tap 100 143", "wait 30");
 		}

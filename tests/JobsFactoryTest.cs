@@ -29,18 +29,10 @@ namespace tests
 			return play.Run("tap " + x + " " + y, "wait 10", "tap " + x + " " + y, "wait 10");
 		}
 
-		/// <summary>Bottom bar "groups" (group 1), then the popup icon at x (Employ 105, Layoff 165) while it
-		/// slides in; the slide runs by the clock, so the tap is tried again after a miss.</summary>
-		private static string Popup(Play play, int x, string expect)
+		/// <summary>Bottom bar "groups" (group 1), then, once the popup has slid in, its icon at x (Employ 105, Layoff 165).</summary>
+		private static string Popup(Play play, int x)
 		{
-			string screen = "";
-			for (int i = 0; i < 8 && !screen.Contains(expect); i++)
-			{
-				if (i > 0) play.Run("key BACK", "wait 5", "key BACK", "wait 5");
-				play.Run("tap 40 385", "wait " + (1 + i * 2));
-				screen = play.Run("tap " + x + " 352", "wait 10");
-			}
-			return screen;
+			return play.Run("tap 40 385", "wait 20", "tap " + x + " 372", "wait 10");
 		}
 
 		private static int Driver(Play play) { return (int)play.AppData.groups_[0].driver_; }
@@ -52,7 +44,7 @@ namespace tests
 		/// <summary>Group 1, popup Layoff, the first member, "解雇する", yes.</summary>
 		private static string Fire(Play play)
 		{
-			Popup(play, 165, "解雇");
+			Popup(play, 165);
 			string screen = play.Run("tap 110 290", "wait 10");
 			play.Run("tap 80 240", "wait 3", "tap 80 240", "wait 10", "key BACK", "wait 10");
 			return screen;
@@ -61,7 +53,7 @@ namespace tests
 		/// <summary>Group 1, popup Employ, the first offered person, "雇用する"; returns that person's id.</summary>
 		private static int Hire(Play play)
 		{
-			Popup(play, 105, "契約可能な人材");
+			Popup(play, 105);
 			int id = -1;
 			dynamic chars = play.AppData.characters_;
 			for (int i = 0; i < chars.Length; i++)
@@ -131,7 +123,7 @@ namespace tests
 				long cost = (long)play.AppData.characters_[id].GetContractCost();
 				Assert.Equal(id, (int)play.AppData.groups_[0].driver_);
 				Assert.Equal(start - cost, Money(play));
-				Assert.Contains("応募が一件もありません", Popup(play, 105, "契約可能な人材"));
+				Assert.Contains("応募が一件もありません", Popup(play, 105));
 			}
 		}
 

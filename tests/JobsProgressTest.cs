@@ -13,17 +13,10 @@ namespace tests
 			return play;
 		}
 
-		/// <summary>Bottom bar "groups", then the popup's Employ icon while it slides in (tried again after a miss).</summary>
+		/// <summary>Bottom bar "groups", then, once the popup has slid in, its Employ icon.</summary>
 		private static string Employ(Play play)
 		{
-			string screen = "";
-			for (int i = 0; i < 8 && !screen.Contains("契約可能な人材"); i++)
-			{
-				if (i > 0) play.Run("key BACK", "wait 5", "key BACK", "wait 5");
-				play.Run("tap 40 385", "wait " + (1 + i * 2));
-				screen = play.Run("tap 105 352", "wait 10");
-			}
-			return screen;
+			return play.Run("tap 40 385", "wait 20", "tap 105 372", "wait 10");
 		}
 
 		/// <summary>Opens the offer of the first listed row naming who (a row: select, decide) and taps "雇用する".</summary>
@@ -36,11 +29,11 @@ namespace tests
 			return play.Run("tap 100 " + y, "wait 3", "tap 100 " + y, "wait 10", "tap 110 290", "wait 20");
 		}
 
-		/// <summary>ENTER until the factory is the top form again.</summary>
-		private static void Settle(Play play)
+		/// <summary>ENTER (or the key) until the factory is the top form again.</summary>
+		private static void Settle(Play play, string key = "ENTER")
 		{
 			dynamic forms = play.Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null);
-			for (int i = 0; i < 10 && (int)forms.GetTopForm().GetId() != 3; i++) play.Run("key ENTER", "wait 20");
+			for (int i = 0; i < 10 && (int)forms.GetTopForm().GetId() != 3; i++) play.Run("key " + key, "wait 20");
 		}
 
 		private static long Money(Play play) { return (long)play.AppData.save_.lngs[0]; }
@@ -61,7 +54,7 @@ namespace tests
 					RaceResult(play);
 					long money = Money(play);
 					Offer(play, "整備士");
-					play.Run("key BACK", "wait 10", "key BACK", "wait 10");
+					Settle(play, "BACK");
 					Assert.Equal(i + 1, (int)app.groups_[0].mechanic_.Size());
 					int id = (int)app.groups_[0].mechanic_.ElementAt(i).IntValue();
 					Assert.Equal(money - (int)app.characters_[id].GetContractCost(), Money(play));

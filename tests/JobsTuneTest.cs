@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using Xunit;
 
 namespace tests
@@ -27,12 +26,10 @@ namespace tests
 			return play;
 		}
 
-		// The garage list; its bottom panel (paint, tune, lock) opens on the wall clock.
+		// The garage list, once its bottom panel (paint, tune, lock) has opened.
 		static void GarageList(Play play)
 		{
-			play.Run("tap 24 385", "wait 20");
-			Thread.Sleep(800);
-			play.Run("wait 2");
+			play.Run("tap 24 385", "wait 30");
 		}
 
 		static dynamic Car(Play play) { return play.AppData.garage_[0]; }

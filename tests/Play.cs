@@ -12,6 +12,7 @@ namespace tests
 	public sealed class Play : IDisposable
 	{
 		private static readonly string Dir = AppContext.BaseDirectory;
+		private const long Clock = 1781000000000L;
 		private readonly GameContext context_;
 		private readonly object player_;
 		public readonly string save_;
@@ -21,6 +22,9 @@ namespace tests
 		{
 			save_ = save ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid());
 			context_ = new GameContext();
+			// Every run starts from the same clock and the same random numbers: a test plays one game, not a draw.
+			Type("kairo.unity.HostBridge").GetField("time_").SetValue(null, Clock);
+			Type("main.Util").GetMethod("Randomize").Invoke(null, new object[] { Clock });
 			player_ = Activator.CreateInstance(Type("host.Player"), save_);
 		}
 

@@ -3,7 +3,7 @@ namespace java.lang
 {
 	public static class JSystem
 	{
-		public static long CurrentTimeMillis() { return System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(); }
+		public static long CurrentTimeMillis() { return kairo.unity.HostBridge.time_; }
 		public static void Arraycopy(object src, int srcPos, object dst, int dstPos, int length)
 		{
 			System.Array.Copy((System.Array)src, srcPos, (System.Array)dst, dstPos, length);
