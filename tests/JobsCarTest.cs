@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using Xunit;
 
 namespace tests
@@ -8,15 +7,12 @@ namespace tests
 	public class JobsCarTest
 	{
 		// The first-boot talk (four pages), then the factory.
-		static readonly string[] Talk = Enumerable.Repeat(new[] { "key ENTER", "wait 5" }, 4).SelectMany(a => a).ToArray();
 		// Garage bar -> the first car's page.
 		static readonly string[] FirstCar = { "tap 24 385", "wait 10", "tap 100 130", "wait 3", "tap 100 130", "wait 10" };
 
 		static Play Start(bool staff = false)
 		{
-			Play play = new Play();
-			play.NewGame("Test Racing");
-			play.Run(Talk);
+			Play play = Play.Factory();
 			if (staff && (int)play.AppData.groups_[0].GetMemberNum() == 0) play.AddFreeDriver();
 			if (staff) Assert.True((int)play.AppData.groups_[0].GetMemberNum() > 0);
 			return play;

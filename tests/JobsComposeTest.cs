@@ -7,16 +7,13 @@ namespace tests
 	/// <summary>Merging cars (compose), evolving a car, the hall of fame.</summary>
 	public class JobsComposeTest
 	{
-		static readonly string[] Talk = Enumerable.Repeat(new[] { "key ENTER", "wait 5" }, 4).SelectMany(a => a).ToArray();
 		// Garage bar -> the first car -> compose: the material list.
 		static readonly string[] Compose = { "tap 24 385", "wait 10", "tap 100 130", "wait 3", "tap 100 130", "wait 10", "tap 65 285", "wait 20" };
 
 		// A new team with that many cars of the first model (the others as a shop or a design would give them).
 		static Play Start(int cars)
 		{
-			Play play = new Play();
-			play.NewGame("Test Racing");
-			play.Run(Talk);
+			Play play = Play.Factory();
 			for (int i = 1; i < cars; i++)
 				play.AppData.AddDataPack((dynamic)Activator.CreateInstance(play.Type("game.DataPack"), Activator.CreateInstance(play.Type("game.Car"), -1, 0, 0, -1)));
 			return play;

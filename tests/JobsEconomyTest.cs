@@ -6,15 +6,11 @@ namespace tests
 	public class JobsEconomyTest
 	{
 		// The first-boot talk closed; then the shop panel's tab at the right edge opened.
-		private static readonly string[] Factory = { "key ENTER", "wait 3", "key ENTER", "wait 3", "key ENTER", "wait 3", "key ENTER", "wait 10" };
 		private static readonly string[] ShopPanel = { "tap 244 180", "wait 30" };
 
 		private static Play Start()
 		{
-			Play play = new Play();
-			play.NewGame("Test Racing");
-			play.Run(Factory);
-			return play;
+			return Play.Factory();
 		}
 
 		// Key presses, each followed by a few frames: ("DOWN", 4, "ENTER", 1) presses DOWN four times, then ENTER.

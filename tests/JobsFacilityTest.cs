@@ -8,10 +8,7 @@ namespace tests
 	{
 		private static Play Start()
 		{
-			Play play = new Play();
-			play.NewGame();
-			play.Run("key ENTER", "wait 5", "key ENTER", "wait 5", "key ENTER", "wait 5", "key ENTER", "wait 10");
-			return play;
+			return Play.Factory();
 		}
 
 		/// <summary>Main menu "建築", a tab (貯蔵 120, 施設 170), a cell, then the map cell (each twice); the site is finished.</summary>

@@ -10,10 +10,7 @@ namespace tests
 
 		private static Play Start()
 		{
-			Play play = new Play();
-			play.NewGame();
-			play.Run("key ENTER", "wait 5", "key ENTER", "wait 5", "key ENTER", "wait 5", "key ENTER", "wait 10");
-			return play;
+			return Play.Factory();
 		}
 
 		private static string Build(Play play, int tabX, int cellX, int cellY)

@@ -9,10 +9,7 @@ namespace tests
 		/// <summary>New team, the four talks of the first boot.</summary>
 		private static Play Start()
 		{
-			Play play = new Play();
-			play.NewGame();
-			play.Run("key ENTER", "wait 5", "key ENTER", "wait 5", "key ENTER", "wait 5", "key ENTER", "wait 10");
-			return play;
+			return Play.Factory();
 		}
 
 		/// <summary>Taps the middle of the last touch area id/value the screen printed (twice for a list row).</summary>

@@ -7,10 +7,7 @@ namespace tests
 	{
 		private static Play Start()
 		{
-			Play play = new Play();
-			play.NewGame("Test Racing");
-			play.Run("key ENTER", "wait 5", "key ENTER", "wait 5", "key ENTER", "wait 5", "key ENTER", "wait 10");
-			return play;
+			return Play.Factory();
 		}
 
 		/// <summary>Bottom bar "groups", then, once the popup has slid in, its Employ icon.</summary>

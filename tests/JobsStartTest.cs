@@ -7,7 +7,6 @@ namespace tests
 	/// <summary>The start of the game: terms, new team, continue/save/erase/quit, settings, help, the factory, talks.</summary>
 	public class JobsStartTest
 	{
-		private static readonly string[] Talks = { "key ENTER", "wait 5", "key ENTER", "wait 5", "key ENTER", "wait 5", "key ENTER", "wait 10" };
 		// Main menu soft key, then ｼｽﾃﾑ: its entries セーブ 125, 設定変更 155, 遊び方 180, ｹﾞｰﾑ終了 265 (x 100).
 		private static readonly string[] SystemMenu = { "tap 30 410", "wait 10", "tap 30 125", "wait 10" };
 
@@ -19,10 +18,7 @@ namespace tests
 
 		private static Play Start(string save = null)
 		{
-			Play play = new Play(save);
-			play.NewGame();
-			play.Run(Talks);
-			return play;
+			return Play.Factory(save);
 		}
 
 		/// <summary>Group 1's popup, 雇用, the first applicant, 契約: the driver of the training and race paths.</summary>

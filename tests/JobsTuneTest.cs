@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using Xunit;
 
 namespace tests
@@ -8,15 +7,12 @@ namespace tests
 	/// <summary>J15 garage (repair, idle repair, paint) and J16 tune-ups, parts fitted and sold, as the player drives them.</summary>
 	public class JobsTuneTest
 	{
-		static readonly string[] Talk = Enumerable.Repeat(new[] { "key ENTER", "wait 5" }, 4).SelectMany(a => a).ToArray();
 		// Garage bar -> the first car's page; on it the part slots (y 245) and the repair command (106,285).
 		static readonly string[] FirstCar = { "tap 24 385", "wait 10", "tap 100 130", "wait 3", "tap 100 130", "wait 10" };
 
 		static Play Start(bool staff = false, string save = null)
 		{
-			Play play = new Play(save);
-			play.NewGame("Test Racing");
-			play.Run(Talk);
+			Play play = Play.Factory(save);
 			// Group 1 needs a member for its work (hiring is another job's): the free driver joins it.
 			if (staff)
 			{

@@ -66,13 +66,19 @@ namespace tests
 			for (int i = 0; i < 10 && Run("key ENTER", "wait " + wait).Contains("会話ウィンドウ"); i++) { }
 		}
 
-		/// <summary>A new team, its opening talk closed, with the free driver in group 1 (hiring is the factory's job).</summary>
+		/// <summary>A new team at the factory, its opening talk (four pages) closed.</summary>
+		public static Play Factory(string save = null)
+		{
+			Play play = new Play(save);
+			play.NewGame();
+			play.Run("key ENTER", "wait 5", "key ENTER", "wait 5", "key ENTER", "wait 5", "key ENTER", "wait 10");
+			return play;
+		}
+
+		/// <summary>A new team at the factory with the free driver in group 1 (hiring is the factory's job).</summary>
 		public static Play Team()
 		{
-			Play play = new Play();
-			play.NewGame("Test Racing");
-			play.CloseTalk(3);
-			play.Run("wait 20");
+			Play play = Factory();
 			play.AppData.groups_[0].Emproy(play.AppData.characters_[1]);
 			return play;
 		}
