@@ -203,20 +203,12 @@ namespace tests
 			}
 		}
 
-		/// <summary>A new team on the machine-local server folder server (shared with other save folders).</summary>
-		private static Play StartOn(string server, string name)
+		/// <summary>The other player: on a new machine-local server folder, its team registers its play points.
+		/// Its friend id; the server folder and its save folder.</summary>
+		private static int RegisterRival(out string server, out string save)
 		{
-			Play play = new Play();
-			play.Type("kairo.unity.HostBridge").GetField("serverDir_").SetValue(null, server);
-			play.NewGame(name);
-			play.Run("key ENTER", "wait 5", "key ENTER", "wait 5", "key ENTER", "wait 5", "key ENTER", "wait 10");
-			return play;
-		}
-
-		/// <summary>The other player: its team registers its play points on the server. Its friend id; its save folder.</summary>
-		private static int RegisterRival(string server, out string save)
-		{
-			using (Play play = StartOn(server, "Rival Team"))
+			server = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-server-" + System.Guid.NewGuid());
+			using (Play play = Play.Factory(null, server, "Rival Team"))
 			{
 				play.AppData.save_.ints[53] = 3;
 				Menu(play, 3, 5);
@@ -229,10 +221,9 @@ namespace tests
 		[Fact]
 		public void FriendIsAnotherPlayerOnTheLocalServer()
 		{
-			string server = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-server-" + System.Guid.NewGuid());
-			string otherSave;
-			int other = RegisterRival(server, out otherSave);
-			using (Play play = StartOn(server, "Test Racing"))
+			string server, otherSave;
+			int other = RegisterRival(out server, out otherSave);
+			using (Play play = Play.Factory(null, server))
 			{
 				string screen = Menu(play, 4, 3);
 				Assert.Contains("フレンドID 100,000,002", screen);
@@ -246,20 +237,18 @@ namespace tests
 				Assert.Equal("Rival Team", (string)((dynamic)play.Type("game.friend.GameFriendManager").GetMethod("GetInstance").Invoke(null, null)).Get(other).name_);
 			}
 			// The friendship is both ways: the other player's list shows this team.
-			using (Play play = new Play(otherSave))
+			using (Play play = new Play(otherSave, server))
 			{
-				play.Type("kairo.unity.HostBridge").GetField("serverDir_").SetValue(null, server);
 				Assert.Equal(1, (int)((dynamic)play.Type("system.friend.MyFriend").GetMethod("GetInstance").Invoke(null, null)).CgiGetFriendList().Size());
 			}
 		}
 		[Fact]
 		public void MatchSearchFindsAPlayerWhoSeesTheAttackAfterASync()
 		{
-			string server = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-server-" + System.Guid.NewGuid());
-			string otherSave;
-			RegisterRival(server, out otherSave);
+			string server, otherSave;
+			RegisterRival(out server, out otherSave);
 			int me;
-			using (Play play = StartOn(server, "Test Racing"))
+			using (Play play = Play.Factory(null, server))
 			{
 				me = (int)((dynamic)play.Type("system.KairoService").GetMethod("GetInstance").Invoke(null, null)).GetFriendIdInt();
 				// The match tab's first search: the other player comes first after the rival (money 1000 + 0 points).
@@ -278,9 +267,8 @@ namespace tests
 				Assert.False((bool)play.AppData.IsSendMatch());
 			}
 			// The attacked player continues its game: the first sync fetches the attack as a defence log.
-			using (Play play = new Play(otherSave))
+			using (Play play = new Play(otherSave, server))
 			{
-				play.Type("kairo.unity.HostBridge").GetField("serverDir_").SetValue(null, server);
 				play.Run("wait 5", "tap 120 126", "wait 40");
 				Assert.Equal(1, (int)play.AppData.matchLog_[0].Count);
 				Assert.Equal(me, (int)play.AppData.matchLog_[0][0].vsFriendid_);
@@ -290,10 +278,9 @@ namespace tests
 		[Fact]
 		public void NewFriendGivesAnOrbForTheOrbBonus()
 		{
-			string server = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-server-" + System.Guid.NewGuid());
-			string otherSave;
-			int other = RegisterRival(server, out otherSave);
-			using (Play play = StartOn(server, "Test Racing"))
+			string server, otherSave;
+			int other = RegisterRival(out server, out otherSave);
+			using (Play play = Play.Factory(null, server))
 			{
 				dynamic app = play.AppData;
 				// Office menu, orb bonus (its talk first): with no orb the hole can't be filled.

@@ -18,10 +18,12 @@ namespace tests
 		public readonly string save_;
 		public readonly StringWriter screen_ = new StringWriter();
 
-		public Play(string save = null)
+		/// <summary>A run on its save folder; server: the local game server's folder shared with other runs (null: the save folder).</summary>
+		public Play(string save = null, string server = null)
 		{
 			save_ = save ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid());
 			context_ = new GameContext();
+			Type("kairo.unity.HostBridge").GetField("serverDir_").SetValue(null, server);
 			// Every run starts from the same clock and the same random numbers: a test plays one game, not a draw.
 			Type("kairo.unity.HostBridge").GetField("time_").SetValue(null, Clock);
 			Type("main.Util").GetMethod("Randomize").Invoke(null, new object[] { Clock });
@@ -67,10 +69,10 @@ namespace tests
 		}
 
 		/// <summary>A new team at the factory, its opening talk (four pages) closed.</summary>
-		public static Play Factory(string save = null)
+		public static Play Factory(string save = null, string server = null, string name = "Test Racing")
 		{
-			Play play = new Play(save);
-			play.NewGame();
+			Play play = new Play(save, server);
+			play.NewGame(name);
 			play.Run("key ENTER", "wait 5", "key ENTER", "wait 5", "key ENTER", "wait 5", "key ENTER", "wait 10");
 			return play;
 		}
