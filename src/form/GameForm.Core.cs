@@ -568,7 +568,6 @@ namespace form
 			return true;
 		}
 
-		/// <summary>Shows the grand-prix programme (circuit chart, state 2).</summary>
 		/// <summary>
 		/// Starts the factory extension (state 11): the camera goes to the first new row over the lot,
 		/// the rows join it one by one, then event 354 tells of it. The factory comes on top for it and
@@ -614,6 +613,7 @@ namespace form
 			return true;
 		}
 
+		/// <summary>Shows the grand-prix programme (circuit chart, state 2).</summary>
 		public void ProgramMode()
 		{
 			data.EntryData entry = GetChartEntry(2);

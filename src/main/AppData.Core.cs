@@ -1991,8 +1991,7 @@ namespace main
 			save_.lngs[LNG_WAKE_TIME] = now;
 		}
 
-		/// <summary>Back from the background: the play clock starts again from now.</summary>
-		/// <summary>A new boot day: the day's notices (LOGIN_NEWS) show over the login bonus.</summary>
+		/// <summary>A new boot day: the play clock starts again from now, and the day's notices (LOGIN_NEWS) show over the login bonus.</summary>
 		public void WakeUp()
 		{
 			if (save_ != null) save_.lngs[LNG_WAKE_TIME] = ClockTime.GetTime();
