@@ -38,8 +38,15 @@ namespace tests
 				play.Run(ShopPanel);
 				string screen = play.Run("tap 225 100", "wait 20");
 				Assert.Contains("カーショップ", screen);
-				// Drink (1,000); the full fuel tank leaves the list, so the textbook (1,500) moves up under the cursor.
-				play.Run(Keys("DOWN", 4, "ENTER", 2));
+				// The nitro refill: 30% of the empty 500 L tank, 150 L for 15 medals, none held; then with 20.
+				Assert.Contains("15枚不足", play.Run(Keys("DOWN", 2, "ENTER", 1)));
+				play.Run("key BACK", "wait 10");
+				play.AppData.AddMedal(20, 0);
+				play.Run(Keys("ENTER", 1));
+				Assert.Equal(5, (int)play.AppData.GetMedal());
+				Assert.Equal(150, (int)play.AppData.GetNitro());
+				// The full fuel tank has left the list: drink (1,000) a row down, then the textbook (1,500).
+				play.Run(Keys("DOWN", 1, "ENTER", 1, "DOWN", 1, "ENTER", 1));
 				Assert.Equal(97500L, (long)play.AppData.save_.lngs[0]);
 				Assert.Equal(1, (int)play.AppData.itemData_[10].stock_);
 				Assert.Equal(1, (int)play.AppData.itemData_[11].stock_);

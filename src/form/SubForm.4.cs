@@ -935,7 +935,7 @@ namespace form
 				}catch( System.Exception )
 				{
 				}
-				apdat_.store_.Add( item, 1 );
+				apdat_.store_.Add( item, suppotStore != null ? itemValue : 1 );
 				item.buyNum_++;
 				res = new DataPack(item);
 			}else if( goods.type_ == DataPack.TYPE_PARTS || goods.type_ == 0 )
