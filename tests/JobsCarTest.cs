@@ -45,6 +45,17 @@ namespace tests
 				Assert.Contains(string.Format("{0:N0}円", money - Money(play)), design);
 				Assert.True(Money(play) < money);
 				Assert.Equal("スプリンター", (string)play.AppData.garage_[1].GetData().name_);
+				// The work ends: the result screen counts up to the built car's figures, a tap leaves it to the factory.
+				play.AppData.groups_[0].mecTime_ = play.AppData.groups_[0].mecMaxTime_;
+				screen = play.Run("wait 120");
+				Assert.Contains("マシンの開発結果", screen);
+				Assert.Contains(") " + play.AppData.garage_[1].GetSpeck(1, false, true) + "\n", screen);
+				play.Run("tap 120 200", "wait 20");
+				dynamic forms = play.Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null);
+				Assert.Equal(3, (int)forms.GetCurrentForm().GetId());
+				Assert.Equal(0, (int)play.AppData.garage_[1].state_);
+				Assert.Contains("スプリンター", play.Run("tap 24 385", "wait 10"));
+				Assert.Equal(0, (int)play.AppData.groups_[0].mecWork_);
 			}
 		}
 

@@ -437,6 +437,10 @@ namespace game
 					if (Ap.history_ != null) Ap.history_.Add(History.RecordType.MakeCar, new int[] { car_.base_ });
 					result = new form.SubForm(form.SubForm.TYPE_DEVELOPED_MACHINE);
 					result.arg1_ = id_;
+					result.list4_ = new int[Car.SPECK_NUM];
+					for (int i = 0; i < result.list4_.Length; i++) {
+						result.list4_[i] = car_.GetSpeck(i, false, true);
+					}
 				}
 				break;
 			case MW_RESEARCH: {
