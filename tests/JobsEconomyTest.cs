@@ -67,6 +67,7 @@ namespace tests
 		[Fact]
 		public void LotteryDrawsFreeItemLotAndRefusesPaidCarLotWithoutMedals()
 		{
+			string save;
 			using (Play play = Start())
 			{
 				play.Run(ShopPanel);
@@ -80,6 +81,14 @@ namespace tests
 				string screen = play.Run("key ENTER", "wait 40", "tap 120 140", "wait 30", "tap 120 237", "wait 30");
 				Assert.Contains("GPメダルが足りません", screen);
 				Assert.Equal(0, (int)play.AppData.GetMedal());
+				save = play.save_;
+			}
+			// The free draw is spent for good: continued, the item lottery wants its 10 medals.
+			using (Play play = new Play(save))
+			{
+				play.Run("wait 5", "tap 120 126", "wait 40");
+				play.Run(ShopPanel);
+				Assert.Contains("10枚不足", play.Run("tap 225 235", "wait 40", "tap 40 140", "wait 30", "tap 120 237", "wait 30"));
 			}
 		}
 

@@ -12,6 +12,7 @@ namespace data
 		public int[] ratios_;
 		public bool free_;
 		public int ticket_;
+		private bool freeRow_;
 		public string explain_;
 
 		public LotData(string row)
@@ -22,11 +23,26 @@ namespace data
 			coin_ = t.Int();
 			num_ = t.Int(1);
 			ratios_ = t.Ints();
-			free_ = t.Bool();
+			free_ = freeRow_ = t.Bool();
 			ticket_ = t.Int(-1);
 			explain_ = t.Str();
 			flag_ = t.Long();
 			if (ratios_.Length == 0) ratios_ = new int[] { 0 };
+		}
+
+		public override void NewGame()
+		{
+			free_ = freeRow_;
+		}
+
+		public override void Serialize(java.io.OutputStream os)
+		{
+			kairo.unity.util.StreamUtil.WriteBoolean(os, free_);
+		}
+
+		public override void Deserialize(java.io.InputStream s)
+		{
+			free_ = kairo.unity.util.StreamUtil.ReadBoolean(s);
 		}
 
 		public ItemData GetFreeTicket()
