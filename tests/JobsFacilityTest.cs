@@ -97,7 +97,10 @@ namespace tests
 				for (int i = 0; i < 30 && !screen.Contains("GPメダルが足りません"); i++)
 					screen = play.Run("wait 100", "tap 120 372", "wait 5", "tap 120 372", "wait 20");
 				Assert.Contains("GPメダルが足りません", screen);
-				play.Run("key BACK", "wait 10");
+				// Its default button opens the treasure shop; leaving the shop gives no speed-up.
+				Assert.Contains("お宝ショップ", play.Run("key ENTER", "wait 20"));
+				Assert.DoesNotContain("スピードがアップ", play.Run("key BACK", "wait 20"));
+				Assert.False((bool)Site(play, 202).speedUp_);
 				play.AppData.AddMedal(10, 0);
 				for (int i = 0; i < 30 && !screen.Contains("スピードアップします"); i++)
 					screen = play.Run("wait 100", "tap 120 372", "wait 5", "tap 120 372", "wait 20");
@@ -137,6 +140,11 @@ namespace tests
 				Assert.Equal(lot[3] + 2, now[3]);
 				Assert.True((bool)play.AppData.mapFactory_.CheckLot(lot[0], lot[1] - 2));
 				Assert.Contains("カーショップ", play.Run("key ENTER", "wait 20"));   // back to the shop
+				// Build mode over the new rows draws (the map's margin is there for the build outline).
+				play.Run("key BACK", "wait 20", "key BACK", "wait 20");
+				string build = play.Run("tap 30 410", "wait 5", "tap 30 15", "wait 5", "tap 120 122", "wait 3", "tap 120 122", "wait 5",
+					"tap 60 150", "wait 3", "tap 60 150", "wait 10");
+				Assert.Contains("住所", build);
 			}
 		}
 

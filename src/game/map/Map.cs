@@ -82,6 +82,8 @@ namespace game.map
 		public bool alwaysLamp_;
 		private int[][] route_ = new int[0][];
 		private int roadWidth_ = 80;
+		// 画面とカーソルの範囲 (x, y, w, h のマス): 外周の草地は建設枠の描画が読む余白
+		private int[] view_;
 		private bool reverse_;
 
 		public Map(string file, bool factory)
@@ -95,6 +97,8 @@ namespace game.map
 		public int GetHeightNum() { return h_; }
 		public bool CheckDataRange(int x, int y) { return 0 <= x && x < w_ && 0 <= y && y < h_; }
 		public bool CheckLot(int x, int y) { return CheckDataRange(x, y) && lotMap_[y][x]; }
+		/// <summary>The top row the lot may grow to (the view's top row).</summary>
+		public int GetLotTop() { return view_ == null ? 0 : view_[1]; }
 		public int GetRoad(int i) { return 0 <= i && i < roads_.Length ? roads_[i] : 0; }
 		public int GetNPCEntries() { return Math.Max(0, grids_.Length - 1); }
 		public bool CheckReverseCourse() { return reverse_; }
@@ -175,6 +179,7 @@ namespace game.map
 				case "lot":
 					for (int i = 0; i < 4; i++) lot_[i] = int.Parse(t[i + 1]);
 					break;
+				case "view": view_ = Ints(t); break;
 				case "roads": roads_ = Ints(t); break;
 				case "tire": tire_ = Ints(t); break;
 				case "width": roadWidth_ = int.Parse(t[1]); break;
@@ -252,10 +257,11 @@ namespace game.map
 
 		public void UpdateViewRange()
 		{
-			viewX_ = -(h_ - 1) * 30;
-			viewY_ = 0;
-			viewW_ = (w_ + h_) * 30;
-			viewH_ = (w_ + h_) * 15 + 30;
+			int[] v = view_ ?? new int[] { 0, 0, w_, h_ };
+			viewX_ = (v[0] - v[1] - v[3] + 1) * 30;
+			viewY_ = (v[0] + v[1]) * 15;
+			viewW_ = (v[2] + v[3]) * 30;
+			viewH_ = (v[2] + v[3]) * 15 + 30;
 		}
 		public void CreateImageAtras(int size, bool night) { }
 		public void DrawViewFactorBegin(Graphics g, int x, int y, int w, int h, int scroll, int px, int py) { }
@@ -421,7 +427,7 @@ namespace game.map
 				return;
 			}
 			int[] lot = (int[])lot_.Clone();
-			for (int k = 0; k < n && lot[1] > 0; k++) {
+			for (int k = 0; k < n && lot[1] > GetLotTop(); k++) {
 				lot[1]--;
 				lot[3]++;
 			}

@@ -765,8 +765,8 @@ namespace game.ui
 						else
 						{
 							subForm11.dialog_ = SubForm.MakeDialog(Language.LT("メダルを使って\nスピードアップします", string.Empty), Language.LT("はい\tいいえ", string.Empty));
+							subForm11.dialog_.dialogId_ = 8007;
 						}
-						subForm11.dialog_.dialogId_ = 8007;
 						appData.Push(subForm11.dialog_);
 					}
 				}

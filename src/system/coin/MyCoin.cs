@@ -61,12 +61,16 @@ namespace system.coin
 			}
 		}
 
-		/** Uses medals, free ones first, then the oldest lots. */
+		/** Uses medals, free ones first, then the oldest lots; a use beyond the balance takes none. */
 		public void UseCoin(int sub, int logType, params int[] logParams)
 		{
 			lock (manager_)
 			{
 				int before = GetCoin();
+				if (sub > before)
+				{
+					return;
+				}
 				int rest = sub;
 				int f = System.Math.Min(rest, manager_.free_);
 				manager_.free_ -= f;
