@@ -41,6 +41,8 @@ namespace tests
 		[Fact]
 		public void MechanicsApplyAfterRacesAndTrainInTheTrainingRoom()
 		{
+			string save;
+			int id;
 			using (Play play = Start())
 			{
 				dynamic app = play.AppData;
@@ -53,25 +55,38 @@ namespace tests
 					Offer(play, "整備士");
 					Settle(play, "BACK");
 					Assert.Equal(i + 1, (int)app.groups_[0].mechanic_.Size());
-					int id = (int)app.groups_[0].mechanic_.ElementAt(i).IntValue();
-					Assert.Equal(money - (int)app.characters_[id].GetContractCost(), Money(play));
+					int m = (int)app.groups_[0].mechanic_.ElementAt(i).IntValue();
+					Assert.Equal(money - (int)app.characters_[m].GetContractCost(), Money(play));
 				}
 				// The training room: starting with no mechanic registered is refused.
 				play.Run("key BACK", "wait 10", "tap 205 300", "wait 10", "key ENTER", "wait 10");
 				Assert.Contains("メカニックをタッチして", play.Run("tap 120 298", "wait 10"));
 				play.Run("key ENTER", "wait 10");
 				long before = Money(play);
-				string screen = play.Run("tap 100 152", "wait 3", "tap 100 152", "wait 10", "tap 120 298", "wait 10");
+				play.Run("tap 100 152", "wait 3", "tap 100 152", "wait 10", "tap 120 298", "wait 10");
 				dynamic room = app.mapFactory_.modelBuildings_[208][0];
 				Assert.Equal(before - (int)room.GetTrainingCost(), Money(play));
-				dynamic trainee = app.characters_[(int)((int[])room.laboTask_.workTask_.ElementAt(0))[8]];
+				id = (int)((int[])room.laboTask_.workTask_.ElementAt(0))[8];
+				// Saved and continued: the paid training goes on.
+				play.Run("key BACK", "wait 10", "key BACK", "wait 10");
+				Assert.Contains("セーブしました", play.Run("tap 30 410", "wait 10", "tap 30 125", "wait 10", "tap 100 125", "wait 30"));
+				save = play.save_;
+			}
+			using (Play play = new Play(save))
+			{
+				play.Run("wait 5", "tap 100 125", "wait 40");
+				dynamic app = play.AppData;
+				dynamic room = app.mapFactory_.modelBuildings_[208][0];
+				Assert.Equal(1, (int)room.laboTask_.type_);
+				dynamic trainee = app.characters_[id];
 				int exp = 0;
 				for (int l = 1; l < (int)trainee.level_; l++) exp += 100 + l * l * 20;
 				exp += (int)trainee.exp_;
-				// The training time passes: the result screen gives the room's training amount as experience.
-				app.save_.lngs[3] += (long)room.laboTask_.GetRemainingTime() + 1000L;
-				screen = play.Run("key BACK", "wait 10", "key BACK", "wait 90");
-				Assert.Contains("教育の完了", screen);
+				// The time to the training's end passes (the test's clock starts again at the same time): the result
+				// screen gives the room's training amount as experience.
+				long now = (long)play.Type("main.AppData").GetMethod("GetTimeMillis").Invoke(null, null);
+				app.save_.lngs[3] += (long)room.laboTask_.startTime_ + (long)room.laboTask_.totalTime_ - now + 1000L;
+				Assert.Contains("教育の完了", play.Run("wait 90"));
 				Settle(play);
 				int after = (int)trainee.exp_;
 				for (int l = 1; l < (int)trainee.level_; l++) after += 100 + l * l * 20;

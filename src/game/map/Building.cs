@@ -354,6 +354,16 @@ namespace game.map
 			StreamUtil.WriteInt(os, car_ == null ? -1 : car_.id_);
 			StreamUtil.WriteInt(os, hen_ == null ? 0 : hen_.eggs_.Count);
 			if (hen_ != null) foreach (int e in hen_.eggs_) StreamUtil.WriteInt(os, e);
+			StreamUtil.WriteInt(os, laboTask_ == null ? -1 : laboTask_.type_);
+			if (laboTask_ == null || laboTask_.type_ == -1) return;
+			TechnologyData t = laboTask_.target_ == null ? null : laboTask_.target_.Get<TechnologyData>();
+			StreamUtil.WriteInt(os, t == null ? -1 : t.id_);
+			StreamUtil.WriteLong(os, laboTask_.startTime_);
+			StreamUtil.WriteLong(os, laboTask_.totalTime_);
+			StreamUtil.WriteInt(os, laboTask_.workTask_.Size());
+			foreach (object o in laboTask_.workTask_) {
+				foreach (int v in (int[])o) StreamUtil.WriteInt(os, v);
+			}
 		}
 
 		public void Deserialize(InputStream s)
@@ -375,6 +385,20 @@ namespace game.map
 			for (int i = 0; i < n; i++) {
 				int e = StreamUtil.ReadInt(s);
 				if (hen_ != null) hen_.eggs_.Add(e);
+			}
+			// 研究・教育の作業
+			int type = StreamUtil.ReadInt(s);
+			if (type == -1) return;
+			int tech = StreamUtil.ReadInt(s);
+			LaboTask task = laboTask_;
+			task.Init(type, tech == -1 ? new DataPack() : new DataPack(apdat_.technologyData_[tech]));
+			task.startTime_ = StreamUtil.ReadLong(s);
+			task.totalTime_ = StreamUtil.ReadLong(s);
+			n = StreamUtil.ReadInt(s);
+			for (int i = 0; i < n; i++) {
+				int[] w = new int[9];
+				for (int j = 0; j < w.Length; j++) w[j] = StreamUtil.ReadInt(s);
+				task.workTask_.AddElement(w);
 			}
 		}
 	}
