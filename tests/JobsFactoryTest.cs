@@ -38,11 +38,18 @@ namespace tests
 
 		private static int Count(Play play, int model) { return (int)play.AppData.mapFactory_.modelBuildings_[model].Count; }
 
-		/// <summary>Group 1, popup Layoff, the first member, "解雇する", yes.</summary>
-		private static string Fire(Play play)
+		/// <summary>Group 1, popup Layoff (the member list), the first member, "解雇する"; returns the screen of that tap.</summary>
+		private static string AskFire(Play play)
 		{
 			Popup(play, 165);
-			string screen = play.Run("tap 110 290", "wait 10");
+			play.Run("tap 100 145", "wait 3", "tap 100 145", "wait 10");
+			return play.Run("tap 110 290", "wait 10");
+		}
+
+		/// <summary>AskFire, then yes.</summary>
+		private static string Fire(Play play)
+		{
+			string screen = AskFire(play);
 			play.Run("tap 80 240", "wait 3", "tap 80 240", "wait 10", "key BACK", "wait 10");
 			return screen;
 		}
@@ -132,6 +139,14 @@ namespace tests
 				if (Driver(play) == -1) Hire(play);
 				int id = Driver(play);
 				Assert.True(id >= 0);
+				// The only member of a group at work (a car development) can't be fired.
+				dynamic group = play.AppData.groups_[0];
+				group.mecWork_ = 1;
+				group.mecMaxTime_ = 100000;
+				Assert.DoesNotContain("解雇しますか", AskFire(play));
+				play.Run("key BACK", "wait 10", "key BACK", "wait 10");
+				Assert.Equal(id, Driver(play));
+				group.ResetWork(true);
 				Assert.Contains("解雇しますか", Fire(play));
 				Assert.Equal(-1, (int)play.AppData.groups_[0].driver_);
 				Assert.Null(play.AppData.characters_[id].team_);

@@ -54,15 +54,6 @@ namespace form
 
 		public virtual bool CheckMainWindow() { return false; }
 
-		public override bool Init()
-		{
-			PrepareInit();
-			return base.Init();
-		}
-
-		/// <summary>Set-up a sub-screen needs before its type's own Init runs (see SubForm.Core).</summary>
-		protected virtual void PrepareInit() { }
-
 		/// <summary>A settings value (SubForm.GetConfigValue) before the framework's own.</summary>
 		public override int GetTouchValue(int type, int index)
 		{

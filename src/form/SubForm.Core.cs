@@ -30,7 +30,7 @@ namespace form
 		public const int TYPE_RACE_READY = 20;
 		public const int TYPE_GRANDPRIX_LIST = 21;
 		public const int TYPE_TEAMINFO = 22;
-		public const int TYPE_MEMBERLIST = 23;
+		public const int TYPE_MEMBERLIST = 56;
 		public const int TYPE_ASSIGN_CHANGE = 149;
 		public const int TYPE_SPONSOR_CONTRACT = 27;
 		public const int TYPE_SPONSOR_INFO = 28;
@@ -50,7 +50,7 @@ namespace form
 		public const int TYPE_RACE_MACHINE = 51;
 		public const int TYPE_GARAGE = 53;
 		public const int TYPE_PARKING_SELECT = 54;
-		public const int TYPE_LAYOFF = 56;
+		public const int TYPE_LAYOFF = 69;
 		public const int TYPE_MEMBER = 57;
 		public const int TYPE_OFFERLIST = 59;
 		public const int TYPE_RECONTRACT = 61;
@@ -349,22 +349,6 @@ namespace form
 		public override int GetId()
 		{
 			return 5;
-		}
-
-		/// <summary>The layoff screen opened from the popup (no list given) lists every team member,
-		/// group by group (driver first), starting at the first member of group_.</summary>
-		protected override void PrepareInit()
-		{
-			if (type_ != TYPE_LAYOFF || list1_ != null) return;
-			List<int> list = new List<int>();
-			foreach (game.Group g in apdat_.groups_)
-			{
-				if (g == null) continue;
-				if (g == group_ && list.Count > 0) page_ = list.Count;
-				foreach (data.Character c in g.GetMembers()) list.Add(c.id_);
-			}
-			list1_ = list.ToArray();
-			page_ = AppData.Clamp(page_, 0, AppData.ClampMin(list1_.Length - 1, 0));
 		}
 
 		public override bool Resume()
