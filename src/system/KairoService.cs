@@ -134,10 +134,24 @@ namespace system
 			foreach (KeyValuePair<string, string> f in r.GetFields())
 			{
 				string v;
-				values[f.Key] = rec.TryGetValue(f.Key, out v) ? v : "0";
+				values[f.Key] = rec.TryGetValue(f.Key, out v) ? v : Missing(f.Key);
 			}
 			r.SetValues(values);
 			return changed;
+		}
+
+		/** A field the player has not sent: the name and rank of a player with no record (an empty name, the start rank), else 0. */
+		private static string Missing(string field)
+		{
+			if (field == "t_user.name")
+			{
+				return string.Empty;
+			}
+			if (field == "rank")
+			{
+				return main.AppData.RANK_START.ToString();
+			}
+			return "0";
 		}
 
 		private static string Evaluate(string field, string old, string expression)
