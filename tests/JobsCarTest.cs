@@ -109,8 +109,7 @@ namespace tests
 		{
 			using (Play play = Start())
 			{
-				// A team that has found nitro: the flag and a stock of 50 (as an analysis gives).
-				play.AppData.On(0x80000);
+				// Getting nitro (a stock of 50, as an analysis gives) opens the charge.
 				play.AppData.AddNitro(50, false);
 				play.Run(FirstCar);
 				string screen = play.Run("tap 23 285", "wait 10");
@@ -128,8 +127,7 @@ namespace tests
 		{
 			using (Play play = Start(true))
 			{
-				// Analysis opened and the car has raced (its analyse data).
-				play.AppData.On(0x20000);
+				// The new game has analysis open; the car has raced (its analyse data).
 				play.AppData.garage_[0].analyzeData_ = 300;
 				play.Run(FirstCar);
 				play.Run("tap 149 285", "wait 10", "tap 120 244", "wait 10", "tap 200 410", "wait 10");

@@ -534,13 +534,13 @@ namespace main
 		public const int SAVE_BINS = 8;
 		public const int SAVE_BLOCKS = 51;
 
-		// save flags (save_.ints[6], Check/On/Off): bits no literal use takes
-		public const int FLAG_ANALAYZE = 2;
+		// セーブフラグ (save_.ints[6], Check/On/Off)
+		public const int FLAG_ANALAYZE = 131072;
 		public const int FLAG_LICENSE = 1 << 22;
-		public const int FLAG_LOTTEY = 1 << 23;
-		public const int FLAG_MATCHRACE = 2048;
-		public const int FLAG_NITRO = 16384;
-		public const int FLAG_RIVAL = 32768;
+		public const int FLAG_LOTTEY = 1024;
+		public const int FLAG_MATCHRACE = 33554432;
+		public const int FLAG_NITRO = 524288;
+		public const int FLAG_RIVAL = 4096;
 		public const int FLAG_SPECIAL_RACE = 1 << 21;
 		public const int FLAG_RACELVUP = 1 << 27;
 
