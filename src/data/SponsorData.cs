@@ -127,9 +127,18 @@ namespace data
 			return hope_;
 		}
 
+		/** The advertising tower that carries this sponsor (one linked to the gate first), or null. */
 		public game.map.Building GetPublicity()
 		{
-			return null;
+			game.map.Building publicity = null;
+			foreach (game.map.Building b in apdat_.mapFactory_.modelBuildings_[game.map.Building.ADVERTISING_PILLAR])
+			{
+				if (b.sponsor_ == id_ && (publicity == null || b.linkedGate_))
+				{
+					publicity = b;
+				}
+			}
+			return publicity;
 		}
 
 		public string GetBenefitExplain()
