@@ -21,6 +21,16 @@ namespace tests
 		static long Money(Play play) { return (long)play.AppData.save_.lngs[0]; }
 		static int Cars(Play play) { return (int)play.AppData.garage_.Count; }
 
+		// The figures of group 1's room that show its car.
+		static int Figures(Play play)
+		{
+			dynamic cars = play.AppData.humans_[1];
+			int n = 0;
+			for (int i = 0; i < (int)cars.Size(); i++)
+				if ((int)cars.ElementAt(i).belong_ == 0 && cars.ElementAt(i).car_ == play.AppData.groups_[0].car_) n++;
+			return n;
+		}
+
 		// Garage -> develop a new car -> second model, second drive -> group 1 -> designer -> design.
 		static string Develop(Play play)
 		{
@@ -78,8 +88,17 @@ namespace tests
 		[Fact]
 		public void SellCarAddsPriceAndRemovesCar()
 		{
-			using (Play play = Start())
+			string save;
+			using (Play play = Start(true))
 			{
+				Assert.Contains("セーブしました", play.Run("tap 30 410", "wait 10", "tap 30 125", "wait 10", "tap 100 125", "wait 30"));
+				save = play.save_;
+			}
+			using (Play play = new Play(save))
+			{
+				// Continued: group 1's room shows its car again, then the car is sold and its figure goes.
+				play.Run("wait 5", "tap 100 125", "wait 40");
+				Assert.Equal(1, Figures(play));
 				long money = Money(play);
 				play.Run(FirstCar);
 				string screen = play.Run("tap 191 285", "wait 10");
@@ -88,6 +107,7 @@ namespace tests
 				Assert.Equal(0, Cars(play));
 				Assert.Contains("13,333円", screen);
 				Assert.Equal(money + 13333L, Money(play));
+				Assert.Equal(0, Figures(play));
 			}
 		}
 

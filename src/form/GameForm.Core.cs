@@ -201,6 +201,14 @@ namespace form
 					if (kairo.common.cfg.Config.PRINT) Log.Info("ResetPasser", e);
 				}
 			}
+			else if (apdat_.mapFactory_ != null && apdat_.humans_[Form.MESH_Z_CHARACTER].Size() == 0)
+			{
+				// 続きから: 部屋の人物と車は保存されたグループから作り直す
+				for (int gi = 0; gi < groups; gi++)
+				{
+					apdat_.ResetRoomObjects(gi, false);
+				}
+			}
 			RebuildHumanBsp();
 			for (int i = 0; i < displayValue_.Length; i++)
 			{

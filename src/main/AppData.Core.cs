@@ -932,6 +932,19 @@ namespace main
 				case 2:
 					allHumans_ = DeserializeHumans(ins);
 					foreach (Vector v in humans_) v.RemoveAllElements();
+					// 部屋の人物と車は所属が保存されないので GameForm が作り直す、通行車は所属なし
+					for (int i = allHumans_.Size() - 1; i >= 0; i--)
+					{
+						Human h = (Human)allHumans_.ElementAt(i);
+						if (h.type_ == Human.HUMAN_TYPE_BASE || (h.type_ == Human.HUMAN_TYPE_ENGINE_MACHINE && h.characterIndex_ >= Human.HUMAN_INDEX_ENGINE_MACHINE_OFFSET))
+						{
+							allHumans_.RemoveElementAt(i);
+						}
+						else if (h.type_ == Human.HUMAN_TYPE_ENGINE_MACHINE)
+						{
+							h.belong_ = -1;
+						}
+					}
 					for (int i = 0; i < allHumans_.Size(); i++)
 					{
 						Human h = (Human)allHumans_.ElementAt(i);
