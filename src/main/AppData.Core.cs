@@ -600,8 +600,8 @@ namespace main
 		public static readonly string[] ROADNAMES = { "ターマック", "ダート", "スノー", "サンド", "グラス", "アイス", "マグマ", "マッド" };
 		public static readonly string[] TEAMCOLOR_NAME = { "レッド", "ブルー", "イエロー", "グリーン", "ホワイト", "ブラック", "オレンジ", "パープル", "ピンク", "シルバー" };
 		public static readonly string[][] PLAYPOINTTEXTS = {
-			new string[] { "チームランク", "pt" }, new string[] { "資産", "pt" }, new string[] { "施設", "pt" }, new string[] { "マシン", "pt" },
-			new string[] { "スタッフ", "pt" }, new string[] { "レース", "pt" }, new string[] { "ファン", "pt" }, new string[] { "プレイ時間", "pt" },
+			new string[] { "ﾗﾝｸ", "<0>" }, new string[] { "資金", null }, new string[] { "車種", "<0>種" }, new string[] { "ﾊﾟｰﾂ", "<0>種" },
+			new string[] { "改造", "<0>回" }, new string[] { "ﾌｧﾝ", "<0>人" }, new string[] { "優勝", "<0>回" }, new string[] { "殿堂", "<0>台" },
 		};
 		public static readonly string[] FUKIDASHITEXT = { "!", "?", "♪", "…", "!!", "zzz", "$", "♥" };
 		public static readonly int[][] FUKIDASHIPARAM = {
