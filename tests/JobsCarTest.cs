@@ -150,7 +150,10 @@ namespace tests
 				// The new game has analysis open; the car has raced (its analyse data).
 				play.AppData.garage_[0].analyzeData_ = 300;
 				play.Run(FirstCar);
-				play.Run("tap 149 285", "wait 10", "tap 120 244", "wait 10", "tap 200 410", "wait 10");
+				play.Run("tap 149 285", "wait 10");
+				play.CloseTalks(10);
+				play.Run("tap 120 244", "wait 10", "tap 200 410", "wait 10");
+				play.CloseTalks(10);
 				Assert.Equal(6, (int)play.AppData.groups_[0].mecWork_);
 				// An hour passes.
 				play.AppData.groups_[0].mecLastTime_ -= 3600000L;

@@ -50,7 +50,9 @@ namespace tests
 		private static string Fire(Play play)
 		{
 			string screen = AskFire(play);
-			play.Run("tap 80 240", "wait 3", "tap 80 240", "wait 10", "key BACK", "wait 10");
+			play.Run("tap 80 240", "wait 3", "tap 80 240", "wait 10");
+			play.CloseTalks(10);
+			play.Run("key BACK", "wait 10");
 			return screen;
 		}
 
@@ -58,11 +60,14 @@ namespace tests
 		private static int Hire(Play play)
 		{
 			Popup(play, 105);
+			play.CloseTalks(10);
 			int id = -1;
 			dynamic chars = play.AppData.characters_;
 			for (int i = 0; i < chars.Length; i++)
 				if (chars[i] != null && (bool)chars[i].CheckOfferList()) id = i;
-			play.Run("tap 100 165", "wait 3", "tap 100 165", "wait 10", "tap 110 290", "wait 10", "key BACK", "wait 10");
+			play.Run("tap 100 165", "wait 3", "tap 100 165", "wait 10", "tap 110 290", "wait 10");
+			play.CloseTalks(10);
+			play.Run("key BACK", "wait 10");
 			return id;
 		}
 

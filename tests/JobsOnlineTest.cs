@@ -116,7 +116,8 @@ namespace tests
 				long medals = (long)play.AppData.GetMedal();
 				// The share button of the main menu: the first tap explains, the next shares.
 				string menu = play.Run("tap 30 410", "wait 20");
-				Tap(play, menu, 58, 0, 1, 20);
+				Assert.Contains("スクリーンショットを", Tap(play, menu, 58, 0, 1, 20));
+				play.CloseTalks(10);
 				string screen = Tap(play, menu, 58, 0, 1, 30);
 				Assert.Contains("シェアしてくれてありがとう!", screen);
 				Assert.Contains("メダル5枚をどうぞ!", play.Run("key ENTER", "wait 10"));
@@ -149,7 +150,9 @@ namespace tests
 				Assert.Contains("ﾏｯﾁﾚｰｽ ｴﾝﾄﾘｰ", screen);
 				Assert.Contains("出場者の登録", play.Run("key ENTER", "wait 20"));
 				for (int i = 1; i < 4; i++) play.AppData.garage_[0].speck_[i] *= 4;
-				play.Run("tap 120 269", "wait 5", "tap 120 269", "wait 200");
+				play.Run("tap 120 269", "wait 5");
+				play.CloseTalks(5);
+				play.Run("tap 120 269", "wait 200");
 				dynamic forms = play.Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null);
 				for (int i = 0; i < 60 && (int)forms.GetCurrentForm().GetId() != 3; i++) screen += play.Run("key ENTER", "wait 60");
 				Assert.Contains("勝利しました", screen);
@@ -175,7 +178,9 @@ namespace tests
 				// The rival entry (first row of the match tab), won with a fast car; the result screen 150 closes on enter.
 				play.Run("tap 120 163", "wait 3", "tap 120 163", "wait 30", "key ENTER", "wait 20");
 				for (int i = 1; i < 4; i++) play.AppData.garage_[0].speck_[i] *= 4;
-				string screen = play.Run("tap 120 269", "wait 5", "tap 120 269", "wait 200");
+				play.Run("tap 120 269", "wait 5");
+				play.CloseTalks(5);
+				string screen = play.Run("tap 120 269", "wait 200");
 				dynamic forms = play.Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null);
 				for (int i = 0; i < 60 && (int)forms.GetCurrentForm().GetId() != 3; i++) screen += play.Run("key ENTER", "wait 60");
 				Assert.Contains("勝利しました!!", screen);
@@ -258,7 +263,9 @@ namespace tests
 				Assert.Contains("Rival Team", play.Run("tap 120 203", "wait 3", "tap 120 203", "wait 30"));
 				play.Run("key ENTER", "wait 20");
 				for (int i = 1; i < 4; i++) play.AppData.garage_[0].speck_[i] *= 4;
-				play.Run("tap 120 269", "wait 5", "tap 120 269", "wait 200");
+				play.Run("tap 120 269", "wait 5");
+				play.CloseTalks(5);
+				play.Run("tap 120 269", "wait 200");
 				dynamic forms = play.Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null);
 				for (int i = 0; i < 60 && (int)forms.GetCurrentForm().GetId() != 3; i++) screen += play.Run("key ENTER", "wait 60");
 				Assert.Contains("勝利しました", screen);

@@ -13,7 +13,7 @@ namespace tests
 		/// <summary>Bottom bar "groups", then, once the popup has slid in, its Employ icon.</summary>
 		private static string Employ(Play play)
 		{
-			return play.Run("tap 40 385", "wait 20", "tap 105 372", "wait 10");
+			return play.Run("tap 40 385", "wait 20", "tap 105 372", "wait 10") + play.CloseTalks(10);
 		}
 
 		/// <summary>Opens the offer of the first listed row naming who (a row: select, decide) and taps "雇用する".</summary>
@@ -23,7 +23,7 @@ namespace tests
 			foreach (string line in Employ(play).Split('\n'))
 				if (y < 0 && line.Contains(who)) y = int.Parse(line.Substring(line.IndexOf(',') + 1, line.IndexOf(')') - line.IndexOf(',') - 1)) + 4;
 			Assert.True(y > 0, who + " is not offered");
-			return play.Run("tap 100 " + y, "wait 3", "tap 100 " + y, "wait 10", "tap 110 290", "wait 20");
+			return play.Run("tap 100 " + y, "wait 3", "tap 100 " + y, "wait 10", "tap 110 290", "wait 20") + play.CloseTalks(10);
 		}
 
 		/// <summary>ENTER (or the key) until the factory is the top form again.</summary>

@@ -8,7 +8,8 @@ namespace tests
 		// main menu: soft key 1, then "ﾚｰｽ"; the entry list's rows; the race-ready screen's depart button
 		private static readonly string[] ToEntryList = { "tap 30 410", "wait 10", "tap 30 40", "wait 10" };
 		private static readonly string[] BeginnerCup = { "tap 100 231", "wait 3", "tap 100 231", "wait 10", "tap 120 303", "wait 10" };
-		private static readonly string[] Depart = { "tap 120 269", "wait 5", "tap 120 269", "wait 200" };
+		// The first 出発する shows the advice on the new car's road (event 444, two pages), the second departs.
+		private static readonly string[] Depart = { "tap 120 269", "wait 5", "key ENTER", "wait 5", "key ENTER", "wait 5", "tap 120 269", "wait 200" };
 
 		[Fact]
 		public void RaceFromEntryListRunsToResultsAndBackToFactory()

@@ -26,8 +26,12 @@ namespace tests
 		{
 			// The applicants are drawn at random: a try that hires nobody backs out and tries again.
 			for (int i = 0; i < 4 && (int)play.AppData.groups_[0].GetMemberNum() == 0; i++)
-				play.Run("key BACK", "wait 5", "key BACK", "wait 5", "key BACK", "wait 20", "tap 40 385", "wait 20", "tap 112 372", "wait 10", "key ENTER", "wait 10", "key ENTER", "wait 10",
-					"tap 200 410", "wait 10", "tap 200 410", "wait 10", "tap 200 410", "wait 10");
+			{
+				play.Run("key BACK", "wait 5", "key BACK", "wait 5", "key BACK", "wait 20", "tap 40 385", "wait 20", "tap 112 372", "wait 10");
+				play.CloseTalks(10);
+				play.Run("key ENTER", "wait 10", "key ENTER", "wait 10", "tap 200 410", "wait 10", "tap 200 410", "wait 10", "tap 200 410", "wait 10");
+				play.CloseTalks(10);
+			}
 			Assert.True((int)play.AppData.groups_[0].GetMemberNum() > 0);
 			play.Run("key BACK", "wait 5", "key BACK", "wait 5", "key BACK", "wait 20");
 			Assert.Equal(1, Forms(play));

@@ -68,6 +68,18 @@ namespace tests
 			for (int i = 0; i < 10 && Run("key ENTER", "wait " + wait).Contains("会話ウィンドウ"); i++) { }
 		}
 
+		/// <summary>Presses enter while the top form is a talk (ten at most), wait frames each; returns what was printed.</summary>
+		public string CloseTalks(int wait)
+		{
+			dynamic forms = Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null);
+			string screen = string.Empty;
+			for (int i = 0; i < 10 && (int)forms.GetTopForm().GetId() == 5 && (int)forms.GetTopForm().type_ == 0; i++)
+			{
+				screen += Run("key ENTER", "wait " + wait);
+			}
+			return screen;
+		}
+
 		/// <summary>A new team at the factory, its opening talk (four pages) closed.</summary>
 		public static Play Factory(string save = null, string server = null, string name = "Test Racing")
 		{

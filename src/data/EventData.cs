@@ -27,6 +27,8 @@ namespace data
 		public const int SCR_FLAG = 13;		// 13,bits         : switch on game progress flags (AppData.Check(bits))
 		public const int SCR_TECHNOLOGY = 14;	// 14,0,n          : level-up screen of technologyData_[n] (TECHNOLOGY_LVUP)
 		public const int SCR_MOVE = 15;		// 15,level        : the team moves to the factory of room level `level` (RoomLevelUp), when below it
+		public const int SCR_SCENE = 16;	// 16,talkId       : event screen (SubForm 8) of talks_[talkId], written "image&text" a page, tab between pages
+		public const int SCR_GUIDE = 17;	// 17,guideId      : tutorial touch guide on (AppData.SetTouchGuide)
 		// terms (CheckTermScript: true when every command holds)
 		public const int TRM_RANK = 100;	// 100,n           : team rank (0 = top) <= n
 		public const int TRM_MONEY = 101;	// 101,n           : money >= n

@@ -623,7 +623,7 @@ namespace main
 		/** Per body sprite bank: { body (0) or not, frames per step, base head sheet (-1 none), -, body part used (-1 the first), head height (1) }. */
 		public static readonly int[][] BODY_PARAMS = MakeRows(64, 0, 1, -1, 0, -1, 0);
 		/** Per touch guide: { kind (0 menu, 1 shop, 2 popup), target }. */
-		public static readonly int[][] TOUCHGUIDE_PARAMS = MakeRows(25, -1, -1);
+		public static readonly int[][] TOUCHGUIDE_PARAMS = MakeTouchGuideParams();
 		/** Offsets of the factory furniture by factory type: { x, y, dx, dy }. */
 		public static readonly int[][] FACTORY_DESK = MakeRows(8, 40, 20, 0, 0);
 		public static readonly int[][] FACTORY_GARBAGE = MakeRows(8, 10, 30);
@@ -643,6 +643,15 @@ namespace main
 			{
 				res[i] = (int[])row.Clone();
 			}
+			return res;
+		}
+
+		/** Touch guides by id: { 0 menu / 1 shop panel / 2 popup, its menu or popup type }. */
+		private static int[][] MakeTouchGuideParams()
+		{
+			int[][] res = MakeRows(25, -1, -1);
+			// 6: マシン開発 (CREATE_CAR が消す)
+			res[6] = new int[] { 2, (int)game.ui.PopupPanel.PopupType.MakeCar };
 			return res;
 		}
 
@@ -1293,6 +1302,15 @@ namespace main
 					break;
 				case EventData.SCR_MOVE:
 					if (save_ != null && mapFactory_ != null && save_.ints[Val.ROOM_LEVEL] < a) RoomLevelUp();
+					break;
+				case EventData.SCR_SCENE:
+					if (popup && a >= 0 && a < talks_.Length)
+					{
+						forms.Add(SubForm.MakeEvent(talks_[a], args));
+					}
+					break;
+				case EventData.SCR_GUIDE:
+					SetTouchGuide(a);
 					break;
 				}
 			}
