@@ -70,6 +70,22 @@ namespace tests
 		}
 
 		[Fact]
+		public void NoCarForARaceGuidesToCarMaking()
+		{
+			using (Play play = Start())
+			{
+				play.AppData.garage_.Clear();
+				// ﾚｰｽ with no car: the secretary's talk (event 221) turns on the guide to car making (6).
+				Assert.Contains("マシンがありません", play.Run("tap 30 410", "wait 10", "tap 30 40", "wait 10"));
+				play.CloseTalks(10);
+				Assert.True((bool)play.AppData.IsTouchGuideVisible(6));
+				// Garage -> develop a new car: the guide is done.
+				Assert.Contains("車種の選択", play.Run("tap 24 385", "wait 10", "tap 100 130", "wait 3", "tap 100 130", "wait 10"));
+				Assert.False((bool)play.AppData.IsTouchGuideVisible(6));
+			}
+		}
+
+		[Fact]
 		public void DevelopWithTooLittleMoneyIsRefused()
 		{
 			using (Play play = Start())

@@ -176,6 +176,20 @@ namespace tests
 		}
 
 		[Fact]
+		public void TrainingWithTooLittleEnergyIsRefused()
+		{
+			using (Play play = Play.Team())
+			{
+				play.AppData.characters_[1].energy_ = 0;
+				long money = Money(play);
+				string screen = play.Run("tap 40 385", "wait 5", "tap 70 222", "wait 10", "tap 120 175", "wait 3", "tap 120 175", "wait 30");
+				Assert.Contains("体力が足りません", screen);        // the driver says so (event 140)
+				Assert.DoesNotContain("ランニング中", screen);
+				Assert.Equal(money, Money(play));
+			}
+		}
+
+		[Fact]
 		public void MechanicTrainingWantsAMechanic()
 		{
 			using (Play play = Start())
