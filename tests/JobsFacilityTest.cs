@@ -111,6 +111,28 @@ namespace tests
 		}
 
 		[Fact]
+		public void HenHouseLaysEggsWithTime()
+		{
+			using (Play play = Start())
+			{
+				Build(play, 170, 80, 266, 180, 151);                // 鶏舎 (60 s; an egg: 5 grain, 12 s each)
+				play.AppData.save_.lngs[3] += 31000L;
+				play.Run("wait 10");
+				dynamic hen = Site(play, 249);
+				Assert.False((bool)hen.IsConstructing());
+				Assert.Contains("ニワトリが卵を産みます。", play.Run("tap 180 151", "wait 20"));  // its info and egg gauge
+				play.Run("key BACK", "wait 10");
+				play.AppData.save_.lngs[3] += 60000L;
+				play.Run("wait 10");
+				Assert.Equal(1, (int)hen.hen_.eggs_.Count);
+				// A tap drops the eggs, and they go to the store.
+				play.Run("tap 180 151", "wait 100");
+				Assert.Equal(0, (int)hen.hen_.eggs_.Count);
+				Assert.Equal(1, (int)play.AppData.eggItemData_[0].GetStock());
+			}
+		}
+
+		[Fact]
 		public void ParkingLotShowsTheChosenCar()
 		{
 			using (Play play = Start())

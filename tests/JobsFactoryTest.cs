@@ -121,6 +121,30 @@ namespace tests
 		}
 
 		[Fact]
+		public void FlowerBedGrowsWithTime()
+		{
+			using (Play play = Start())
+			{
+				Build(play, 120, 157, 158);                 // 花壇, 300 (10 s; 50円 in its produce time, 60 s)
+				Place(play, 180, 151);
+				play.Run("key BACK", "wait 5");
+				play.AppData.save_.lngs[3] += 11000L;
+				play.Run("wait 10");
+				dynamic bed = play.AppData.mapFactory_.modelBuildings_[216][0];
+				Assert.False((bool)bed.IsConstructing());
+				Assert.Contains("花を育てて出荷します。", play.Run("tap 180 151", "wait 10"));   // its info, ten frames
+				play.Run("key BACK", "wait 5");
+				Assert.True((int)bed.stock_ <= 1);
+				play.AppData.save_.lngs[3] += 30000L;
+				play.Run("wait 5");
+				Assert.Equal(25, (int)bed.stock_);
+				long money = Money(play);
+				play.Run("tap 180 151", "wait 10");         // ready: the tap ships it
+				Assert.Equal(money + 25, Money(play));
+			}
+		}
+
+		[Fact]
 		public void HireDriverThenNoMoreApplicants()
 		{
 			using (Play play = Start())

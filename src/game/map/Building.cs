@@ -28,6 +28,7 @@ namespace game.map
 			public State state_ = State.Eat;
 			public int frame_;
 			public int eatGrain_;
+			public long eatTime_;
 			public List<int> eggs_ = new List<int>();
 			public List<LayEgg> layEggs_ = new List<LayEgg>();
 
@@ -50,6 +51,8 @@ namespace game.map
 		public int count_;
 		public long date_;
 		public long lastUpdateTime_;
+		// 最後に生産を数えた時刻 (スピードアップ中は進む分だけ戻す)
+		public long cropTime_;
 		public bool isConstruct_;
 		public long progressConstructTime_;
 		public bool isUpgrade_;
@@ -78,7 +81,7 @@ namespace game.map
 			map_ = map;
 			model_ = model;
 			frame_ = frame < 0 ? 0 : frame;
-			date_ = lastUpdateTime_ = AppData.GetTimeMillis();
+			date_ = lastUpdateTime_ = cropTime_ = AppData.GetTimeMillis();
 			if (model.id_ == HENHOUSE) hen_ = new HenParam();
 			if (model.id_ == LABORATORY || model.id_ == TRAINING_ROOM) laboTask_ = new LaboTask { building_ = this };
 		}
@@ -118,14 +121,14 @@ namespace game.map
 			return apdat_.save_.ints[Val.ROOM_LEVEL] + 2 >= level_;
 		}
 		public int GetSpeedUpCost() { return 1 + level_; }
-		public int GetSpeedUpHour() { return 1; }
+		public int GetSpeedUpHour() { return 24; }
 		public int GetPowerUpLaboCost() { return 10 * level_; }
 		public long GetPowerUpLaboTime() { return 30L * 60L * 1000L; }
 		public int GetTrainingCost() { return model_.GetValue(level_) * 10; }
 		public long GetTrainingTime() { return 10L * 60L * 1000L / level_; }
 		public int GetMecTrainings() { return AppData.Clamp(level_, 1, 5); }
-		public int GetHenEatGrain() { return 10; }
-		public long GetHenEggTime() { return 60L * 1000L; }
+		public int GetHenEatGrain() { return Math.Max(1, model_.GetValue(level_)); }
+		public long GetHenEggTime() { return model_.GetProductTime(level_); }
 		public SponsorData GetSponsor() { return sponsor_ < 0 ? null : apdat_.sponsorData_[sponsor_]; }
 		public int GetEnvironmentBonus() { return environment_; }
 
@@ -172,11 +175,19 @@ namespace game.map
 			stock_ -= value;
 			apdat_.AddMoney(value, true);
 		}
+		/// <summary>Adds the stock produced since the last count: the model's produce time fills it from empty to max.</summary>
 		public void UpdateCrop()
 		{
-			if (!IsProduct() || isConstruct_ || isUpgrade_ || !linkedGate_) return;
+			long now = AppData.GetTimeMillis();
 			int max = GetValue(true, -1);
-			if (stock_ < max) stock_ = Math.Min(max, stock_ + GetValue(false, -1));
+			if (!IsProduct() || isConstruct_ || isUpgrade_ || !linkedGate_ || stock_ >= max) {
+				cropTime_ = now;
+				return;
+			}
+			long unit = Math.Max(1L, model_.GetProductTime(1) / Math.Max(1, max));
+			int add = (int)Math.Min(max - stock_, (now - cropTime_) / unit);
+			stock_ += add;
+			cropTime_ += add * unit;
 		}
 
 		/// <summary>One frame of the building; returns true when something happened that should be saved.</summary>
@@ -192,8 +203,10 @@ namespace game.map
 					long used = Math.Min(delta, speedUpTime_);
 					speedUpTime_ -= used;
 					delta += used;
+					cropTime_ -= used;
 					speedUp_ = speedUpTime_ > 0;
 				}
+				UpdateCrop();
 				if (isConstruct_) {
 					if (constructionSite_ == null && !HasCarpenter()) {
 						lastUpdateTime_ = now;
@@ -219,7 +232,6 @@ namespace game.map
 							happened = true;
 						}
 					}
-					if (IsProduct() && count_ % 300 == 0) UpdateCrop();
 					if (laboTask_ != null && laboTask_.type_ != -1 && laboTask_.GetRemainingTime() <= 0) {
 						FinishLaboTask();
 						happened = true;
@@ -263,10 +275,13 @@ namespace game.map
 		private bool UpdateHen(long delta)
 		{
 			hen_.frame_++;
-			if (hen_.state_ == HenParam.State.Eat) {
-				hen_.eatGrain_ += (int)(delta * GetHenEatGrain() / Math.Max(1L, GetHenEggTime()));
-				if (hen_.eatGrain_ >= GetHenEatGrain() && hen_.eggs_.Count < 5) {
-					hen_.eatGrain_ = 0;
+			if (hen_.state_ == HenParam.State.Eat && hen_.eggs_.Count < 5) {
+				// 餌を食べた分が卵一個分 (GetHenEatGrain) たまるごとに一個産む
+				long unit = Math.Max(1L, GetHenEggTime() / GetHenEatGrain());
+				hen_.eatTime_ += delta;
+				hen_.eatGrain_ += (int)(hen_.eatTime_ / unit);
+				hen_.eatTime_ %= unit;
+				if (hen_.eatGrain_ >= GetHenEatGrain() * (hen_.eggs_.Count + 1)) {
 					ItemData[] eggs = apdat_.eggItemData_;
 					hen_.eggs_.Add(eggs.Length > 0 ? eggs[Util.Random(eggs.Length)].id_ : Math.Max(0, model_.cropItem_));
 					return true;
@@ -281,6 +296,7 @@ namespace game.map
 					leg.egg_ = egg;
 					hen_.layEggs_.Add(leg);
 				}
+				hen_.eatGrain_ = Math.Max(0, hen_.eatGrain_ - hen_.eggs_.Count * GetHenEatGrain());
 				hen_.eggs_.Clear();
 				hen_.ChangeState(HenParam.State.Idle);
 			} else if (hen_.state_ == HenParam.State.Idle) {
