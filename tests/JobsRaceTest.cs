@@ -111,12 +111,16 @@ namespace tests
 		[Fact]
 		public void TeamInfoShowsTheTeamAndItsRecord()
 		{
-			using (Play play = Play.Team())
+			// A new team has nobody yet (the factory offers it a driver).
+			using (Play play = Play.Factory())
 			{
 				string screen = play.Run("tap 30 410", "wait 10", "tap 30 100", "wait 10", "tap 110 155", "wait 10");
 				Assert.Contains("ﾁｰﾑ情報", screen);
 				Assert.Contains("Test Racing", screen);
 				Assert.Contains("0戦0勝", screen);
+				play.Run("key BACK", "wait 10");
+				dynamic forms = play.Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null);
+				Assert.Equal(1, (int)forms.GetFormsNum());
 			}
 		}
 	}

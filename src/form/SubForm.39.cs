@@ -583,8 +583,8 @@ namespace form
 					num5++;
 				}
 			}
-			int num9 = ((int[])ary1_.FirstElement())[1] - 8;
-			int num10 = ((int[])ary1_.LastElement())[1] + 8;
+			int num9 = ary1_.Size() == 0 ? 0 : ((int[])ary1_.FirstElement())[1] - 8;
+			int num10 = ary1_.Size() == 0 ? 0 : ((int[])ary1_.LastElement())[1] + 8;
 			list1_ = new int[]
 			{
 				num9,
