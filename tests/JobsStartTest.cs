@@ -204,6 +204,20 @@ namespace tests
 				Assert.Equal(2, Forms(play));
 				play.Run("key BACK", "wait 10");
 				Assert.Equal(1, Forms(play));
+				// A tap on a person in the factory (the driver in group 1's room): the member page, and back.
+				play.AddFreeDriver();
+				dynamic app = play.AppData;
+				dynamic driver = null;
+				for (int i = 0; i < (int)app.allHumans_.Size(); i++)
+					if ((int)app.allHumans_.ElementAt(i).characterIndex_ == (int)app.groups_[0].driver_) driver = app.allHumans_.ElementAt(i);
+				app.frmGame_.camX_ = (int)driver.x_ - 120;
+				app.frmGame_.camY_ = (int)driver.y_ - 180;
+				play.Run("wait 2");
+				int scale = (int)app.frmGame_.scale_;
+				Assert.Contains("ﾒﾝﾊﾞｰ", play.Run("tap " + 120 * scale / 100 + " " + (168 * scale / 100 + 30), "wait 10"));
+				Assert.Equal(2, Forms(play));
+				play.Run("key BACK", "wait 10");
+				Assert.Equal(1, Forms(play));
 			}
 		}
 

@@ -66,8 +66,8 @@ namespace game
 		public bool IsTouchEnable()
 		{
 			if (state_ != 0) return false;
-			// The parade troupe is tapped as a whole (GameForm.CheckTouchChindon), not as a member.
-			if (type_ == TYPE_HUMAN) return GetHuman() != null && GetHuman().type_ != Human.TYPE_CHINDON && GetHuman().GetCharacter() != null;
+			// The parade troupe is tapped as a whole (GameForm.CheckTouchChindon); of the people only the team's members have a page.
+			if (type_ == TYPE_HUMAN) return GetHuman() != null && GetHuman().type_ != Human.TYPE_CHINDON && GetHuman().GetCharacter() != null && GetHuman().GetCharacter().GetGroup() != -1;
 			return true;
 		}
 
@@ -102,9 +102,16 @@ namespace game
 			switch (type_) {
 			case TYPE_HUMAN: {
 				Character c = GetHuman() == null ? null : GetHuman().GetCharacter();
-				if (c == null) return;
+				if (c == null || c.GetGroup() == -1) return;
+				// 他の呼び出しと同じく部屋の人を並べ、触った人のページから
+				Character[] members = AppData.GetInstance().groups_[c.GetGroup()].GetMembers();
 				f = new SubForm(SubForm.TYPE_MEMBER);
 				f.chara_ = c;
+				f.list1_ = new int[members.Length];
+				for (int i = 0; i < members.Length; i++) {
+					f.list1_[i] = members[i].id_;
+					if (members[i] == c) f.page_ = i;
+				}
 				break;
 			}
 			case TYPE_DESK: f = new SubForm(SubForm.TYPE_OWNER_INFO); break;
