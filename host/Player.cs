@@ -15,6 +15,12 @@ namespace host
 		public Player(string saveDir)
 		{
 			HostBridge.saveDir_ = saveDir;
+			// The clock goes on from where the save folder's last run stopped, never back before it.
+			string clock = ClockFile();
+			if (System.IO.File.Exists(clock))
+			{
+				HostBridge.time_ = Math.Max(HostBridge.time_, long.Parse(System.IO.File.ReadAllText(clock)));
+			}
 			GameObject tapjoy = new GameObject("TapjoyUnity");
 			tapjoy.AddComponent<TapjoyUnity.TapjoyComponent>();
 			tapjoy.AddComponent<TapjoyUnity.Internal.TapjoyUnityInit>();
@@ -38,6 +44,18 @@ namespace host
 			Call("Update");
 			frame_++;
 			return HostBridge.drawn_;
+		}
+
+		/** Keeps the clock in the save folder: the next run on it starts no earlier. */
+		public void StopClock()
+		{
+			System.IO.Directory.CreateDirectory(HostBridge.saveDir_);
+			System.IO.File.WriteAllText(ClockFile(), HostBridge.time_.ToString());
+		}
+
+		private static string ClockFile()
+		{
+			return System.IO.Path.Combine(HostBridge.saveDir_, "clock.txt");
 		}
 
 		private void Call(string name)

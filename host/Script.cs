@@ -60,6 +60,7 @@ namespace host
 				if (frames_ >= 0 && player_.frame_ >= frames_) break;
 			}
 			if (last_ != null) Print(last_, lastTouches_);
+			player_.StopClock();
 		}
 
 		private bool Frame()

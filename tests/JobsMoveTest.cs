@@ -2,11 +2,11 @@ using Xunit;
 
 namespace tests
 {
-	/// <summary>The move to the next factory (RoomLevelUp) at team rank 6, from the rank-up screen.</summary>
+	/// <summary>The move to the next factory (RoomLevelUp) at team rank 4, from the rank-up screen.</summary>
 	public class JobsMoveTest
 	{
 		[Fact]
-		public void RankSixMovesTheFactoryAndKeepsTheBuildings()
+		public void RankFourMovesTheFactoryAndKeepsTheBuildings()
 		{
 			string screen;
 			string save = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-test-" + System.Guid.NewGuid());
@@ -24,7 +24,7 @@ namespace tests
 				Assert.Equal(1, (int)play.AppData.mapFactory_.modelBuildings_[202].Count);
 				int trees = play.Chips(8), buildings = (int)play.AppData.mapFactory_.buildings_.Size();
 				Assert.Equal(1, trees);
-				// Three rank-ups (9 -> 6): three rank-up screens; the first one confirmed moves the team.
+				// Three rank-ups (1 -> 4): three rank-up screens; the first one confirmed moves the team.
 				play.AppData.AddRankPoint(100);
 				play.AppData.AddRankPoint(200);
 				play.AppData.AddRankPoint(300);
@@ -37,10 +37,10 @@ namespace tests
 				Assert.Equal(trees, play.Chips(8));
 				Assert.Equal(1, (int)play.AppData.mapFactory_.modelBuildings_[202].Count);
 				Assert.Equal(buildings, (int)play.AppData.mapFactory_.buildings_.Size());
-				// the team history records each rank reached (9 -> 8, 7, 6)
+				// the team history records each rank reached (1 -> 2, 3, 4)
 				dynamic ranks = play.AppData.history_.records_[0];
 				Assert.Equal(3, (int)ranks.Count);
-				Assert.Equal(6, (int)ranks[2].args_[0]);
+				Assert.Equal(4, (int)ranks[2].args_[0]);
 				dynamic moves = play.AppData.history_.records_[1];
 				Assert.Equal(1, (int)moves.Count);
 				Assert.Equal(1, (int)moves[0].args_[0]);

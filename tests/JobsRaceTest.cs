@@ -17,6 +17,8 @@ namespace tests
 			using (Play play = Play.Team())
 			{
 				play.Run(ToEntryList);
+				dynamic driver = play.AppData.characters_[1];
+				int level = (int)driver.level_, exp = (int)driver.exp_;
 				string ready = play.Run(BeginnerCup);
 				Assert.Contains("出場者の登録", ready);
 				Assert.Contains("赤井 ショウ", ready);
@@ -26,10 +28,43 @@ namespace tests
 				Assert.Contains("経験値の取得", screen);
 				// an ordinary race grants no licence (only a licence course's race does)
 				Assert.DoesNotContain("ライセンスを取得しました", screen);
-				Assert.Equal(485, (int)play.AppData.GetFuel());
+				// the place's prize is paid (money, the team's prize total, the driver's), the participation prize (fuel 10) given
+				long prize = (long)play.AppData.save_.lngs[2];
+				Assert.True(prize > 0);
+				Assert.Equal(100000L + prize, (long)play.AppData.save_.lngs[0]);
+				Assert.Equal(prize, (long)driver.prizeTotal_);
+				Assert.Equal(495, (int)play.AppData.GetFuel());
+				// the driver gets the experience the race added up, more than the least (+1)
+				Assert.True((int)driver.level_ > level || (int)driver.exp_ > exp + 1);
 				Assert.Equal(1, (int)play.AppData.characters_[1].entryCount_);
 				Assert.Equal(1, (int)play.AppData.save_.ints[50]);
 				Assert.Equal(-1, (int)play.AppData.save_.ints[24]);
+			}
+		}
+
+		[Fact]
+		public void TouchAloneTakesTheRaceOnAfterTheSetup()
+		{
+			using (Play play = Play.Team())
+			{
+				play.Run(ToEntryList);
+				play.Run(BeginnerCup);
+				string screen = play.Run(Depart);
+				// taps on the screen; once the set-up window has closed the race waits on its 決定 soft key
+				bool decided = false;
+				for (int i = 0; i < 15 && !screen.Contains("セーブ"); i++)
+				{
+					string tap = play.Run("tap 120 200", "wait 60");
+					screen += tap;
+					if (tap.Substring(tap.LastIndexOf("== frame")).Contains("(18,404) 決定"))
+					{
+						decided = true;
+						screen += play.Run("tap 30 410", "wait 60");
+					}
+				}
+				Assert.True(decided);
+				// the race is run: its soft keys are the race menu and save
+				Assert.Contains("(192,404) セーブ", screen);
 			}
 		}
 
@@ -47,7 +82,8 @@ namespace tests
 				Assert.Contains("レースを棄権します", play.Run("tap 40 95", "wait 10"));
 				string screen = play.RunToFactory("tap 80 240", "wait 3", "tap 80 240", "wait 150");
 				Assert.Contains("ﾘﾀｲｱ", screen);
-				Assert.Equal(485, (int)play.AppData.GetFuel());
+				// a retired team takes part all the same: its participation prize (fuel 10)
+				Assert.Equal(495, (int)play.AppData.GetFuel());
 			}
 		}
 
@@ -105,6 +141,36 @@ namespace tests
 				screen = play.RunToFactory("tap 120 264", "wait 10", "tap 120 269", "wait 5", "tap 120 269", "wait 200");
 				Assert.Contains("C級ライセンスを取得しました", screen);
 				Assert.Equal(95000L, (long)play.AppData.save_.lngs[0]);
+			}
+		}
+
+		[Fact]
+		public void NextRunGoesOnFromTheClockOfTheLastOne()
+		{
+			string save = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-test-" + System.Guid.NewGuid());
+			long stopped;
+			using (Play play = Play.Factory(save))
+			{
+				play.AppData.groups_[0].Emproy(play.AppData.characters_[1]);
+				play.Run(ToEntryList);
+				play.Run(BeginnerCup);
+				play.RunToFactory(Depart);
+				// System menu, save
+				Assert.Contains("セーブしました", play.Run("tap 30 410", "wait 10", "tap 30 125", "wait 10", "tap 100 125", "wait 30"));
+				stopped = (long)play.Type("kairo.unity.HostBridge").GetField("time_").GetValue(null);
+			}
+			using (Play play = new Play(save))
+			{
+				// つづきから: the clock goes on from where the last run stopped (the car's repair runs forward)
+				play.Run("wait 5", "tap 100 125", "wait 40");
+				Assert.True((long)play.Type("main.AppData").GetMethod("GetTimeMillis").Invoke(null, null) > stopped);
+				dynamic car = play.AppData.garage_[0];
+				int max = (int)car.GetSpeck(0, true, true);
+				Assert.InRange((int)car.durability_, 0, max);
+				// a device clock put back an hour keeps the car's durability within its bounds
+				play.Type("kairo.unity.HostBridge").GetField("time_").SetValue(null, stopped - 3600000L);
+				play.Run("wait 40");
+				Assert.InRange((int)car.durability_, 0, max);
 			}
 		}
 

@@ -144,6 +144,10 @@ namespace data
 			flag_ = t.Long();
 			sort_ = id_;
 			entries_ = racers_.Length + 1;
+			foreach (int[] c in circuits_)
+			{
+				prizeMoney_ = System.Math.Max(prizeMoney_, c[2]);
+			}
 			prizeItemFirst_ = prizes_ = new int[0][];
 			winningRecords_ = new CarRecord[circuits_.Length];
 			NewRecord();

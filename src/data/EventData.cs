@@ -29,8 +29,9 @@ namespace data
 		public const int SCR_MOVE = 15;		// 15,level        : the team moves to the factory of room level `level` (RoomLevelUp), when below it
 		public const int SCR_SCENE = 16;	// 16,talkId       : event screen (SubForm 8) of talks_[talkId], written "image&text" a page, tab between pages
 		public const int SCR_GUIDE = 17;	// 17,guideId      : tutorial touch guide on (AppData.SetTouchGuide)
+		public const int SCR_ITEM_GET = 30;	// 30,itemId,n     : as 5 (the race's participation and match prizes)
 		// terms (CheckTermScript: true when every command holds)
-		public const int TRM_RANK = 100;	// 100,n           : team rank (0 = top) <= n
+		public const int TRM_RANK = 100;	// 100,n           : team rank >= n
 		public const int TRM_MONEY = 101;	// 101,n           : money >= n
 		public const int TRM_EVENT = 102;	// 102,eventId     : event already run
 		public const int TRM_SAVE = 103;	// 103,index,value : save_.ints[index] >= value

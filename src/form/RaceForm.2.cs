@@ -559,7 +559,7 @@ namespace form
 			else if (mode_ == 5)
 			{
 				modeFrame_++;
-				if (canvas_.CheckKeyPulse(1048576))
+				if (canvas_.CheckKeyPulse(1048576) || apdat_.IsPushSoftLabel(1))
 				{
 					NextMode();
 				}

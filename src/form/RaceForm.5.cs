@@ -776,6 +776,7 @@ namespace form
 
 		public override bool Resume()
 		{
+			SetStateSoftLabel(state_);
 			return base.Resume();
 		}
 

@@ -210,6 +210,7 @@ namespace form
 				if (!h.destroy_) h.Move(1f);
 			}
 			for (int i = 0; i < n; i++) ((Human)cars.ElementAt(i)).Update(i);
+			for (int i = 0; i < n; i++) ((Human)cars.ElementAt(i)).UpdateAcquireExp();
 			for (int i = 0; i < n; i++) ((Human)cars.ElementAt(i)).RecordPosition();
 			if (calcRankBuf_ == null || calcRankBuf_.Length != n) calcRankBuf_ = new long[n][];
 			for (int i = 0; i < n; i++)

@@ -286,7 +286,7 @@ namespace game
 			int max = GetSpeck(SP_MAX_DURABILITY, true, true);
 			repair_ += amount;
 			int whole = (int)repair_;
-			durability_ = Math.Min(durability_ + whole, max);
+			durability_ = Math.Max(0, Math.Min(durability_ + whole, max));
 			repair_ -= whole;
 			if (!carry || durability_ >= max) repair_ = 0;
 			if (durability_ >= max && state_ == ST_BROKEN) state_ = OWN;

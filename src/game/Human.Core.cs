@@ -17,5 +17,18 @@ public partial class Human
 	{
 		public const int HOME = 0;
 	}
+
+	/// <summary>A race step: the experience gained (AcquireExp) goes to the race's total and the balloon, shown 60 frames.</summary>
+	public void UpdateAcquireExp()
+	{
+		if (acquireExpFrame_ <= 0)
+		{
+			return;
+		}
+		acquireExp_ += acquireExpAdd_;
+		acquireExpTotal_ += acquireExpAdd_;
+		acquireExpAdd_ = 0;
+		acquireExpFrame_ = acquireExpFrame_ >= 60 ? 0 : acquireExpFrame_ + 1;
+	}
 }
 }

@@ -385,7 +385,7 @@ namespace main
 			"", "決定", "選択", "戻る", "はい", "いいえ", "閉じる", "セーブ", "メニュー", "次へ",
 			"前へ", "公式サイト", "購入", "中止", "イベント", "装備", "外す", "コース", "棄権", "開発",
 			"研究", "注意事項", "修理", "出場", "終了", "変更", "建設", "クリア", "回転", "設定",
-			"切替", "ランキング", "ヘルプ", "早送り", "リタイア", "情報", "チューン", "売却", "一覧", "使う",
+			"切替", "ランキング", "ヘルプ", "使用", "リタイア", "情報", "チューン", "売却", "一覧", "使う",
 			"トレーニング", "スキル", "名前", "並び替え", "全て", "受け取る", "送る", "招待",
 		};
 
@@ -819,8 +819,8 @@ namespace main
 		public const int SLOT_POINT = 21;	// research points: the tune, skill and shop screens read save_.ints[21]
 		public const int NEXT_CAR_ID = 451;
 		public const int SLOT_RANK_POINT = 69;	// the rank gauges read save_.ints[69] (SubForm.TYPE_LAYOFF)
-		public const int SLOT_RANK = 453;
-		public const int RANK_START = 9;
+		public const int SLOT_RANK = 453;	// the team rank counts up from 1 (the history page lists every tenth, friends' ranks are read by tens)
+		public const int RANK_START = 1;
 		public const int SLOT_FRIEND_AUB = 454;
 		// save_.lngs slots
 		public const int LNG_PLAY_TIME = 7;
@@ -1206,8 +1206,8 @@ namespace main
 			}
 			List<SubForm> forms = new List<SubForm>();
 			// A single number given to the event (a reward count) fills the talk's <0> in place of the team name;
-			// prize lists (packed, count pairs) leave the talk's own arguments.
-			if (argi != null && argi.Length == 1)
+			// prize lists (packed, count pairs) and the caller's own text leave the talk's own arguments.
+			if (argi != null && argi.Length == 1 && (args == null || save_ != null && args == save_.strs[0]))
 			{
 				args = argi[0].ToString();
 			}
@@ -1248,6 +1248,7 @@ namespace main
 					AddPoint(b);
 					break;
 				case EventData.SCR_ITEM:
+				case EventData.SCR_ITEM_GET:
 					if (itemData_ != null && a >= 0 && a < itemData_.Length && itemData_[a] != null)
 					{
 						Store.GetInstance().Add(itemData_[a], b == 0 ? 1 : b);
@@ -1352,7 +1353,7 @@ namespace main
 				bool ok = true;
 				switch (c[0])
 				{
-				case EventData.TRM_RANK: ok = save_.ints[SLOT_RANK] <= a; break;
+				case EventData.TRM_RANK: ok = save_.ints[SLOT_RANK] >= a; break;
 				case EventData.TRM_FLAG: ok = (save_.ints[6] & a) == a; break;
 				case EventData.TRM_MONEY: ok = save_.lngs[0] >= a; break;
 				case EventData.TRM_EVENT: ok = CheckAlreadyEvent(a); break;
@@ -1583,11 +1584,11 @@ namespace main
 			return AddPoint(-sub);
 		}
 
-		/// <summary>The rank points the next team rank needs (rank -1: the current rank; -1 at the top rank 0).</summary>
+		/// <summary>The rank points the next team rank needs (rank -1: the current rank).</summary>
 		public int GetNextRankPoint(int rank = -1)
 		{
 			if (rank < 0) rank = save_ == null ? RANK_START : save_.ints[SLOT_RANK];
-			return rank <= 0 ? -1 : 100 * (RANK_START - rank + 1);
+			return 100 * rank;
 		}
 
 		/// <summary>Adds team rank points (save_.ints[SLOT_RANK_POINT]); past the threshold the team ranks up and the rank-up screen opens.</summary>
@@ -1598,7 +1599,7 @@ namespace main
 			if (next != -1 && save_.ints[SLOT_RANK_POINT] >= next)
 			{
 				save_.ints[SLOT_RANK_POINT] -= next;
-				save_.ints[SLOT_RANK]--;
+				save_.ints[SLOT_RANK]++;
 				history_.Add(History.RecordType.Rank, new int[] { save_.ints[SLOT_RANK] });
 				Push(new SubForm(SubForm.TYPE_RANKUP));
 			}
@@ -1619,9 +1620,9 @@ namespace main
 					}
 				}
 			}
-			// The team moves at ranks 6 and 3 (events 384, 385: RoomLevelUp and its talk).
-			if (save_.ints[SLOT_RANK] <= 6 && !CheckAlreadyEvent(384)) ExecEvent(384);
-			if (save_.ints[SLOT_RANK] <= 3 && !CheckAlreadyEvent(385)) ExecEvent(385);
+			// The team moves at ranks 4 and 7 (events 384, 385: RoomLevelUp and its talk).
+			if (save_.ints[SLOT_RANK] >= 4 && !CheckAlreadyEvent(384)) ExecEvent(384);
+			if (save_.ints[SLOT_RANK] >= 7 && !CheckAlreadyEvent(385)) ExecEvent(385);
 		}
 
 		public List<Car> GetCars() { return garage_; }

@@ -26,7 +26,7 @@ namespace kairo.unity
 		/** Folder of the data files. */
 		public static string resDir_ = System.IO.Path.Combine(System.AppContext.BaseDirectory, "res");
 		public static long frame_;
-		/** The clock the stand-ins read: the wall clock at the start, then 1/30 s more each frame, so a script runs alike at any speed. */
+		/** The clock the stand-ins read: the wall clock at the start (the host puts it on to where the save folder's last run stopped), then 1/30 s more each frame, so a script runs alike at any speed. */
 		public static long time_ = System.DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
 
 		public static void BeginFrame()
