@@ -102,10 +102,11 @@ namespace kairo.unity.ui
 			return new float[] { x, y };
 		}
 
-		/** Records one string: its anchor-resolved top-left corner, on the screen. */
+		/** Records one string as plain text: its anchor-resolved top-left corner, on the screen. */
 		private void Record(string s, float x, float y, int anchor)
 		{
 			if (!record_ || string.IsNullOrEmpty(s)) return;
+			s = PlainText(s);
 			string[] lines = s.Replace("\r", "").Split('\n');
 			Font f = fonts_.Peek();
 			float h = f.GetHeight() * lines.Length;
@@ -160,7 +161,14 @@ namespace kairo.unity.ui
 		public void DrawText(string s, float x, float y, float width, int anchor = 0)
 		{
 			if (string.IsNullOrEmpty(s)) return;
-			Record(Wrap(s, width), x, y, anchor);
+			Record(Wrap(PlainText(s), width), x, y, anchor);
+		}
+
+		/** The text a reader sees: a line break for <br>, the colour, position and picture tags dropped. */
+		private static string PlainText(string s)
+		{
+			s = s.Replace("<br>", "\n");
+			return System.Text.RegularExpressions.Regex.Replace(s, "</?(co|po|pic)(=[^>]*)?>", "");
 		}
 		public void DrawText(string s, float x, float y, float width, float height, int anchor) { DrawText(s, x, y, width, anchor); }
 		public void DrawTextBold(string s, float x, float y, float width, int color, int anchor = 0) { DrawText(s, x, y, width, anchor); }
