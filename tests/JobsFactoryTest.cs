@@ -1,3 +1,4 @@
+using System;
 using Xunit;
 
 namespace tests
@@ -193,9 +194,35 @@ namespace tests
 				play.Run("key BACK", "wait 5", "key BACK", "wait 10");
 				Hire(play);
 				long money = Money(play);
+				dynamic driver = play.AppData.characters_[Driver(play)];
+				int[] before = (int[])driver.status_.Clone();
 				screen = play.Run("tap 40 385", "wait 5", "tap 70 222", "wait 10", "tap 120 175", "wait 3", "tap 120 175", "wait 30");
 				Assert.Contains("ランニング中", screen);
 				Assert.True(Money(play) < money);          // the training's fee
+				play.Run("wait 60", "key ENTER", "wait 80", "key ENTER", "wait 10", "key BACK", "wait 10", "key BACK", "wait 10");
+				// The training's gains land in the status.
+				int gained = 0;
+				for (int i = 0; i < before.Length; i++)
+				{
+					gained += (int)driver.trainingStatus_[i];
+					Assert.Equal(before[i] + (int)driver.trainingStatus_[i], (int)driver.status_[i]);
+				}
+				Assert.True(gained > 0);
+				// A level-up in top condition adds the level's gains it shows, and nothing of the condition.
+				driver.tension_ = 4;
+				driver.level_ += 1;
+				before = (int[])driver.status_.Clone();
+				dynamic levelUp = Activator.CreateInstance(play.Type("form.SubForm"), 41);
+				dynamic rows = Activator.CreateInstance(play.Type("java.util.Vector"));
+				rows.AddElement(new int[] { (int)driver.id_, 1 });
+				levelUp.ary1_ = rows;
+				dynamic forms = play.Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null);
+				forms.Push(levelUp);
+				play.Run("wait 10");
+				int[] gains = (int[])levelUp.list2_;
+				for (int i = 0; i < 4 && ReferenceEquals(forms.GetTopForm(), levelUp); i++) play.Run("key ENTER", "wait 80");
+				for (int i = 0; i < before.Length; i++) Assert.Equal(before[i] + gains[i], (int)driver.status_[i]);
+				Assert.True(gains[0] > 0);
 			}
 		}
 

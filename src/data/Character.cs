@@ -226,8 +226,7 @@ namespace data
 
 		public int GetStatus(int index)
 		{
-			int v = status_[index] + trainingStatus_[index];
-			return AppData.ClampMin(v + v * TENSIONVALUES[AppData.Clamp(tension_, 0, 4)] / 100, 0);
+			return status_[index];
 		}
 
 		/** Overall driving strength: the mean of the first four statuses plus the level. */

@@ -39,7 +39,10 @@ namespace game
 			if (chara == null) return;
 			if (type_ == Type.Training) {
 				int n = chara.trainingStatus_ == null ? 0 : Math.Min(chara.trainingStatus_.Length, args_.Count - 1);
-				for (int i = 0; i < n; i++) chara.trainingStatus_[i] += args_[i];
+				for (int i = 0; i < n; i++) {
+					chara.trainingStatus_[i] += args_[i];
+					chara.status_[i] += args_[i];
+				}
 				TrainingData td = data_.Count > 1 ? data_[1].Get<TrainingData>() : null;
 				if (td != null) chara.energy_ = AppData.Clamp(chara.energy_ - td.stamina_, 0, chara.GetEnergyMax());
 				int reward = args_.Count > 0 ? args_[args_.Count - 1] : 0;
