@@ -184,6 +184,35 @@ namespace tests
 		}
 
 		[Fact]
+		public void ContractRunsOutAndIsRenewed()
+		{
+			using (Play play = Start())
+			{
+				if (Driver(play) == -1) Hire(play);
+				dynamic driver = play.AppData.characters_[Driver(play)];
+				Assert.Equal(30, (int)driver.contract_);
+				// A day: one day less; the day's notices close.
+				play.AppData.save_.lngs[3] += 86400000L;
+				play.Run("wait 60");
+				Assert.Equal(29, (int)driver.contract_);
+				dynamic forms = play.Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null);
+				for (int i = 0; i < 10 && (int)forms.GetTopForm().GetId() != 3; i++) play.Run("key ENTER", "wait 40");
+				// The last day runs out: after the notices, the renewal.
+				driver.contract_ = 1;
+				play.AppData.save_.lngs[3] += 86400000L;
+				string screen = play.Run("wait 60");
+				for (int i = 0; i < 10 && !screen.Contains("契約更新"); i++) screen = play.Run("key ENTER", "wait 40");
+				Assert.Contains("契約更新", screen);
+				// 再契約する, yes: the fee is paid and a new contract runs.
+				long money = Money(play) - (int)driver.GetReContractCost();
+				play.Run("tap 60 290", "wait 10", "tap 80 240", "wait 3", "tap 80 240", "wait 20");
+				Assert.Equal(30, (int)driver.contract_);
+				Assert.Equal((int)driver.id_, Driver(play));
+				Assert.Equal(money, Money(play));
+			}
+		}
+
+		[Fact]
 		public void TrainDriverNeedsAMember()
 		{
 			using (Play play = Start())

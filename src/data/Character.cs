@@ -25,6 +25,7 @@ namespace data
 		public const long PLAYABLE = 16L;
 		public const long DRIVER = CharacterData.Flag.Driver;
 		public const long FREELANCE = 32L;
+		public const int CONTRACT_DAYS = 30;
 		public static readonly string[] GENDERNAMES = { "男性", "女性" };
 		public static readonly string[] STATUSNAME = { "体力", "技術", "度胸", "集中", "持久", "知力" };
 		public static readonly string[][] STATUSEXPLAIN = {
@@ -174,7 +175,7 @@ namespace data
 			}
 			energy_ = GetEnergyMax();
 			tension_ = 2;
-			contract_ = 30;
+			contract_ = CONTRACT_DAYS;
 			fans_ = fanGauge_ = totalGift_ = prizeTotal_ = entryCount_ = entryWin_ = 0;
 			fansComplete_ = decideLevel_ = false;
 			circuitLearning_ = new int[apdat_.circuitData_ == null ? 0 : apdat_.circuitData_.Length];

@@ -136,6 +136,7 @@ namespace game
 			chara.ChangeState(Character.State.InTeam);
 			chara.team_ = Ap.teamData_ != null && Ap.teamData_.Length > 0 ? Ap.teamData_[0] : null;
 			chara.isOffer_ = false;
+			chara.contract_ = Character.CONTRACT_DAYS;
 			if (chara.GetGroup() == id_) return;
 			if (chara.Check(Character.DRIVER)) {
 				if (driver_ != -1) Layoff(Ap.characters_[driver_]);

@@ -2023,10 +2023,25 @@ namespace main
 			save_.lngs[LNG_WAKE_TIME] = now;
 		}
 
-		/// <summary>A new boot day: the play clock starts again from now, and the day's notices (LOGIN_NEWS) show over the login bonus.</summary>
+		/// <summary>A new boot day: the play clock starts again from now, the members' contracts run a day (one run out
+		/// asks for its renewal, RECONTRACT), and the day's notices (LOGIN_NEWS) show over the login bonus.</summary>
 		public void WakeUp()
 		{
 			if (save_ != null) save_.lngs[LNG_WAKE_TIME] = ClockTime.GetTime();
+			foreach (Character c in characters_)
+			{
+				if (c == null || c.GetGroup() == -1)
+				{
+					continue;
+				}
+				c.contract_ = ClampMin(c.contract_ - 1, 0);
+				if (c.contract_ == 0)
+				{
+					SubForm renew = new SubForm(SubForm.TYPE_RECONTRACT);
+					renew.list1_ = new int[] { c.id_ };
+					FormManager.GetInstance().Push(renew);
+				}
+			}
 			SubForm news = new SubForm(SubForm.TYPE_LOGIN_NEWS);
 			news.list1_ = new int[4];
 			FormManager.GetInstance().Push(news);
