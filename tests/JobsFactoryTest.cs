@@ -57,19 +57,27 @@ namespace tests
 			return screen;
 		}
 
-		/// <summary>Group 1, popup Employ, the first offered person, "雇用する"; returns that person's id.</summary>
+		/// <summary>BACK until the factory is the top form again.</summary>
+		private static void Back(Play play)
+		{
+			dynamic forms = play.Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null);
+			for (int i = 0; i < 6 && (int)forms.GetTopForm().GetId() != 3; i++) play.Run("key BACK", "wait 10");
+		}
+
+		/// <summary>Group 1, popup Employ, the first offered driver, "雇用する"; returns the id of who joined the team.</summary>
 		private static int Hire(Play play)
 		{
+			dynamic chars = play.AppData.characters_;
+			bool[] was = new bool[chars.Length];
+			for (int i = 0; i < chars.Length; i++) was[i] = chars[i] != null && chars[i].team_ != null;
 			Popup(play, 105);
 			play.CloseTalks(10);
-			int id = -1;
-			dynamic chars = play.AppData.characters_;
-			for (int i = 0; i < chars.Length; i++)
-				if (chars[i] != null && (bool)chars[i].CheckOfferList()) id = i;
 			play.Run("tap 100 165", "wait 3", "tap 100 165", "wait 10", "tap 110 290", "wait 10");
 			play.CloseTalks(10);
-			play.Run("key BACK", "wait 10");
-			return id;
+			Back(play);
+			for (int i = 0; i < chars.Length; i++)
+				if (chars[i] != null && chars[i].team_ != null && !was[i]) return i;
+			return -1;
 		}
 
 		[Fact]
@@ -146,7 +154,7 @@ namespace tests
 		}
 
 		[Fact]
-		public void HireDriverThenNoMoreApplicants()
+		public void HireDriverThenApplicantsComeWithTheHours()
 		{
 			using (Play play = Start())
 			{
@@ -157,7 +165,15 @@ namespace tests
 				long cost = (long)play.AppData.characters_[id].GetContractCost();
 				Assert.Equal(id, (int)play.AppData.groups_[0].driver_);
 				Assert.Equal(start - cost, Money(play));
+				Assert.False((bool)play.AppData.characters_[id].CheckOfferList());
+				// The offers withdrawn: none, until the hours pass and new people apply.
+				foreach (dynamic c in play.AppData.characters_)
+					if (c != null) c.isOffer_ = false;
 				Assert.Contains("応募が一件もありません", Popup(play, 105));
+				Back(play);
+				play.AppData.save_.lngs[3] += 2 * 3600000L;
+				play.Run("wait 30");
+				Assert.DoesNotContain("応募が一件もありません", Popup(play, 105));
 			}
 		}
 

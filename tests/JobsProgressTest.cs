@@ -46,8 +46,6 @@ namespace tests
 			using (Play play = Start())
 			{
 				dynamic app = play.AppData;
-				Assert.DoesNotContain("整備士", Employ(play));
-				play.Run("key BACK", "wait 5", "key BACK", "wait 5");
 				for (int i = 0; i < 2; i++)
 				{
 					RaceResult(play);
@@ -207,7 +205,8 @@ namespace tests
 				Assert.True((int)app.GetMedal() < 100);
 				Assert.True(Money(play) > 5000L);
 				// Now the offer can be taken.
-				Settle(play);
+				play.Run("key ENTER", "wait 20");
+				Settle(play, "BACK");
 				Assert.Equal(1, (int)app.groups_[0].mechanic_.Size());
 			}
 		}

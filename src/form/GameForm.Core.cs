@@ -712,7 +712,7 @@ namespace form
 		/// <summary>
 		/// Advances the factory clock: save int 3 holds the time of day in seconds, taken from the
 		/// game's clock in local time. Crossing into or out of the night redraws the map; arrivals
-		/// (shop restocks) are checked every 20 frames.
+		/// (shop restocks) and the hourly offers of people to hire are checked every 20 frames.
 		/// </summary>
 		public void ProgressTime(int step, int frameCount)
 		{
@@ -725,6 +725,7 @@ namespace form
 			if (frame_ % 20 == 5 * step)
 			{
 				UpdateArrivalItem();
+				apdat_.UpdateOfferList();
 			}
 		}
 
