@@ -161,6 +161,14 @@ namespace data
 			state_ = Check(1L) ? State.Offer : State.None;
 			new_ = false;
 			team_ = null;
+			// ライバルチームのドライバーはそのチームの人
+			foreach (TeamData t in apdat_.teamData_ ?? new TeamData[0])
+			{
+				if (t != null && t.id_ != 0 && t.driver_ == id_ && team_ == null)
+				{
+					team_ = t;
+				}
+			}
 			isOffer_ = false;
 			offerTime_ = 0;
 			level_ = firstLevel_;
