@@ -57,11 +57,16 @@ namespace tests
 			return screen;
 		}
 
-		/// <summary>BACK until the factory is the top form again.</summary>
+		/// <summary>BACK until the factory is the top form again, its talks closed.</summary>
 		private static void Back(Play play)
 		{
 			dynamic forms = play.Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null);
-			for (int i = 0; i < 6 && (int)forms.GetTopForm().GetId() != 3; i++) play.Run("key BACK", "wait 10");
+			for (int i = 0; i < 6 && (int)forms.GetTopForm().GetId() != 3; i++)
+			{
+				play.CloseTalks(10);
+				play.Run("key BACK", "wait 10");
+			}
+			play.CloseTalks(10);
 		}
 
 		/// <summary>Group 1, popup Employ, the first offered driver, "雇用する"; returns the id of who joined the team.</summary>
@@ -189,8 +194,10 @@ namespace tests
 				dynamic group = play.AppData.groups_[0];
 				group.mecWork_ = 1;
 				group.mecMaxTime_ = 100000;
-				Assert.DoesNotContain("解雇しますか", AskFire(play));
-				play.Run("key BACK", "wait 10", "key BACK", "wait 10");
+				string busy = AskFire(play);
+				Assert.DoesNotContain("解雇しますか", busy);
+				Assert.Contains("作業中です", busy);            // the busy talk (event 264)
+				Back(play);
 				Assert.Equal(id, Driver(play));
 				group.ResetWork(true);
 				Assert.Contains("解雇しますか", Fire(play));

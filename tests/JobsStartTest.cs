@@ -33,7 +33,12 @@ namespace tests
 				play.CloseTalks(10);
 			}
 			Assert.True((int)play.AppData.groups_[0].GetMemberNum() > 0);
-			play.Run("key BACK", "wait 5", "key BACK", "wait 5", "key BACK", "wait 20");
+			// The list keeps the other applicants open; leaving it, the secretary's hint.
+			for (int i = 0; i < 6 && Forms(play) > 1; i++)
+			{
+				play.CloseTalks(10);
+				play.Run("key BACK", "wait 20");
+			}
 			Assert.Equal(1, Forms(play));
 		}
 
