@@ -241,9 +241,15 @@ namespace data
 			return 100 * level * (rare_ + 1);
 		}
 
+		// 車種の特性 (feature_ のスキル) の値
 		public int GetSkillValue(SkillData.Script script)
 		{
-			return 0;
+			SkillData skill = feature_ < 0 || feature_ >= apdat_.skillData_.Length ? null : apdat_.skillData_[feature_];
+			if (skill == null || skill.script_ != script)
+			{
+				return 0;
+			}
+			return skill.GetValue(1);
 		}
 
 		/** The body sheet of the car (colour, grade and damage variants share the placeholder sheet). */
