@@ -50,6 +50,9 @@ namespace tests
 				screen += play.Run("wait 30", "key ENTER", "wait 20", "key ENTER", "wait 20");
 				Assert.DoesNotContain("Exception", screen);
 				Assert.Equal(1, (int)play.AppData.save_.ints[40]);
+				// the rank-up talks (events 412, 413) close too
+				dynamic forms = play.Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null);
+				for (int i = 0; i < 10 && (int)forms.GetTopForm().GetId() != 3; i++) play.Run("key ENTER", "wait 20");
 				// System menu, save.
 				Assert.Contains("セーブしました", play.Run("tap 30 410", "wait 10", "tap 30 125", "wait 10", "tap 100 125", "wait 30"));
 			}

@@ -546,10 +546,10 @@ namespace main
 
 		// events (ids of eventData_ no literal use takes)
 		public const int EVENT_GET_NITRO = 141;
-		public const int EVENT_APPEAR_LICENSE = 142;
-		public const int EVENT_START_SUPER_GP = 143;
-		public const int EVENT_START_ULTRA_GP = 144;
-		public const int EVENT_START_ONI_GP = 145;
+		public const int EVENT_APPEAR_LICENSE = 151;
+		public const int EVENT_START_SUPER_GP = 152;
+		public const int EVENT_START_ULTRA_GP = 153;
+		public const int EVENT_START_ONI_GP = 154;
 		/** Used as a colour component or alpha (MERGE.md). */
 		public const int EVENT_FIRST_RACE_CHAMP = 255;
 		/** The full sweep of the durability arc, in degrees. */
