@@ -89,16 +89,23 @@ namespace tests
 		{
 			using (Play play = Start())
 			{
-				// With no car type acquired yet a new team has no play points: the game refuses to register them.
+				// With no money and no car type a new team (rank 1) has no play points: the game refuses to register them.
 				foreach (dynamic c in play.AppData.carData_) if (c != null) c.acquired_ = false;
+				play.AppData.save_.lngs[0] = 0L;
 				string screen = Menu(play, 3, 5);
 				Assert.Contains("ﾌﾟﾚｲﾎﾟｲﾝﾄ", screen);
 				screen = play.Run("key ENTER", "wait 10");
 				Assert.Contains("0Pは登録できません。", screen);
 				play.Run("key ENTER", "wait 5", "tap 210 410", "wait 10");
-				// Three play periods later the points are positive and go to the server's ranking.
-				play.AppData.save_.ints[53] = 3;
+				// Two rank-ups later the rank row counts rank 3 (300 points) and the points go to the server's ranking.
+				play.AppData.AddRankPoint(100);
+				play.AppData.AddRankPoint(200);
+				dynamic forms = play.Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null);
+				for (int i = 0; i < 10 && (int)forms.GetTopForm().GetId() != 3; i++) play.Run("key ENTER", "wait 20");
 				screen = Menu(play, 3, 5);
+				Assert.Contains("(8,116) ﾗﾝｸ", screen);
+				Assert.Contains("(139,116) 3", screen);
+				Assert.Contains("(193,116) 300pt", screen);
 				screen = play.Run("key ENTER", "wait 20");
 				Assert.Contains("スコアを登録しました", screen);
 				Assert.Equal((long)play.AppData.GetPlayPoint(), (long)play.AppData.sysSave_.lngs[0]);
@@ -215,7 +222,6 @@ namespace tests
 			server = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-server-" + System.Guid.NewGuid());
 			using (Play play = Play.Factory(null, server, "Rival Team"))
 			{
-				play.AppData.save_.ints[53] = 3;
 				Menu(play, 3, 5);
 				Assert.Contains("スコアを登録しました", play.Run("key ENTER", "wait 20"));
 				save = play.save_;

@@ -819,7 +819,7 @@ namespace main
 		public const int SLOT_POINT = 21;	// research points: the tune, skill and shop screens read save_.ints[21]
 		public const int NEXT_CAR_ID = 451;
 		public const int SLOT_RANK_POINT = 69;	// the rank gauges read save_.ints[69] (SubForm.TYPE_LAYOFF)
-		public const int SLOT_RANK = 453;	// the team rank counts up from 1 (the history page lists every tenth, friends' ranks are read by tens)
+		public const int SLOT_RANK = 53;	// the team rank counts up from 1 (the history page lists every tenth, friends' ranks are read by tens; the share screen, play points and restock read save_.ints[53])
 		public const int RANK_START = 1;
 		public const int SLOT_FRIEND_AUB = 454;
 		// save_.lngs slots
