@@ -432,6 +432,15 @@ namespace form
 			MapChipF cursor = GetCursorChip();
 			if (state_ == 6 || state_ == 9)
 			{
+				if (state_ == 9 && buildNo_ == -1)
+				{
+					// 配置換えする施設を選ぶ (情報画面の移動と同じく、選べる施設なら)
+					if (cursor != null && cursor.GetParent().GetBuilding() != null && cursor.GetParent().GetModel().Check(16384L))
+					{
+						ReplaceMode(cursor);
+					}
+					return;
+				}
 				if (cursor == null || buildNo_ == -1) return;
 				if (!IsBuildPossible(buildNo_, cursor.GetXi(), cursor.GetYi()))
 				{
