@@ -110,7 +110,7 @@ namespace tests
 		static string EvolveWindow(Play play, int points)
 		{
 			play.AppData.On(0x40000);
-			play.AppData.AddResearch(points);
+			play.AppData.AddResearch(points - (int)play.AppData.GetPoint());
 			play.AddFreeDriver();
 			string screen = "";
 			for (int i = 0; i < 5 && !screen.Contains("進化選択"); i++)

@@ -35,6 +35,7 @@ namespace tests
 		{
 			using (Play play = Start())
 			{
+				long money = (long)play.AppData.save_.lngs[0];
 				play.Run(ShopPanel);
 				string screen = play.Run("tap 225 100", "wait 20");
 				Assert.Contains("カーショップ", screen);
@@ -47,12 +48,12 @@ namespace tests
 				Assert.Equal(150, (int)play.AppData.GetNitro());
 				// The full fuel tank has left the list: drink (1,000) a row down, then the textbook (1,500).
 				play.Run(Keys("DOWN", 1, "ENTER", 1, "DOWN", 1, "ENTER", 1));
-				Assert.Equal(97500L, (long)play.AppData.save_.lngs[0]);
+				Assert.Equal(money - 2500L, (long)play.AppData.save_.lngs[0]);
 				Assert.Equal(1, (int)play.AppData.itemData_[10].stock_);
 				Assert.Equal(1, (int)play.AppData.itemData_[11].stock_);
 				// Five rows down the advertising tower (8,000): a building for the build menu.
 				play.Run(Keys("DOWN", 5, "ENTER", 1));
-				Assert.Equal(89500L, (long)play.AppData.save_.lngs[0]);
+				Assert.Equal(money - 10500L, (long)play.AppData.save_.lngs[0]);
 				Assert.Equal(1, (int)play.AppData.chipModels_[221].stocks_.Count);
 				// The store on the bottom bar (id 47 value 0) lists them.
 				screen = play.Run("key BACK", "wait 10", "tap 8 385", "wait 20");

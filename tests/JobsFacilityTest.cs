@@ -151,12 +151,13 @@ namespace tests
 			using (Play play = Start())
 			{
 				int[] lot = (int[])((int[])play.AppData.mapFactory_.lot_).Clone();
+				long money = Money(play);
 				play.Run("tap 244 180", "wait 30", "tap 225 100", "wait 20");
 				for (int i = 0; i < 15; i++) play.Run("key DOWN", "wait 6");
 				Assert.Contains("敷地拡張", play.Run("wait 1"));
 				string screen = play.Run("key ENTER", "wait 80");
 				Assert.Contains("ファクトリーの敷地が広がりま", screen);
-				Assert.Equal(100000L - 20000L, Money(play));
+				Assert.Equal(money - 20000L, Money(play));
 				int[] now = (int[])play.AppData.mapFactory_.lot_;
 				Assert.Equal(lot[1] - 2, now[1]);
 				Assert.Equal(lot[3] + 2, now[3]);

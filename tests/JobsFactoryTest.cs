@@ -90,6 +90,7 @@ namespace tests
 		{
 			using (Play play = Start())
 			{
+				long money = Money(play);
 				Build(play, 120, 60, 150);                  // tree, 50
 				Place(play, 150, 106);
 				Place(play, 60, 91);
@@ -109,7 +110,7 @@ namespace tests
 				Place(play, 150, 106);
 				play.Run("key BACK", "wait 5");
 				Assert.Equal(1, play.Chips(8));
-				Assert.Equal(100000 - 50 - 50 - 500 - 10, Money(play));
+				Assert.Equal(money - 50 - 50 - 500 - 10, Money(play));
 			}
 		}
 

@@ -132,6 +132,7 @@ namespace tests
 			using (Play play = Start())
 			{
 				dynamic app = play.AppData;
+				int points = (int)app.GetPoint();
 				app.save_.lngs[3] += 86400000L;
 				string screen = play.Run("wait 60");
 				Assert.Contains("お知らせ", screen);
@@ -140,7 +141,7 @@ namespace tests
 				Assert.Contains("ログインボーナス", screen);
 				play.Run("key ENTER", "wait 40", "key ENTER", "wait 40");
 				Assert.Equal(10, (int)app.GetMedal());
-				Assert.Equal(2, (int)app.GetPoint());
+				Assert.Equal(points + 2, (int)app.GetPoint());
 				// The grand prix tab of the entry list, the Japan GP, "ｸﾞﾗﾝﾌﾟﾘに参加する", yes.
 				app.groups_[0].Emproy(app.characters_[1]);
 				play.Run("tap 30 410", "wait 10", "tap 30 40", "wait 10", "tap 118 149", "wait 10", "tap 100 175", "wait 3", "tap 100 175", "wait 10");

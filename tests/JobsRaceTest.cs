@@ -19,6 +19,7 @@ namespace tests
 				play.Run(ToEntryList);
 				dynamic driver = play.AppData.characters_[1];
 				int level = (int)driver.level_, exp = (int)driver.exp_;
+				long money = (long)play.AppData.save_.lngs[0];
 				string ready = play.Run(BeginnerCup);
 				Assert.Contains("出場者の登録", ready);
 				Assert.Contains("赤井 ショウ", ready);
@@ -31,7 +32,7 @@ namespace tests
 				// the place's prize is paid (money, the team's prize total, the driver's), the participation prize (fuel 10) given
 				long prize = (long)play.AppData.save_.lngs[2];
 				Assert.True(prize > 0);
-				Assert.Equal(100000L + prize, (long)play.AppData.save_.lngs[0]);
+				Assert.Equal(money + prize, (long)play.AppData.save_.lngs[0]);
 				Assert.Equal(prize, (long)driver.prizeTotal_);
 				Assert.Equal(495, (int)play.AppData.GetFuel());
 				// the driver gets the experience the race added up, more than the least (+1)
@@ -134,13 +135,14 @@ namespace tests
 		{
 			using (Play play = Play.Team())
 			{
+				long money = (long)play.AppData.save_.lngs[0];
 				play.Run(ToEntryList);
 				string screen = play.Run("tap 100 174", "wait 3", "tap 100 174", "wait 10");
 				Assert.Contains("C級ライセンス", screen);
 				Assert.Contains("5,000円", screen);
 				screen = play.RunToFactory("tap 120 264", "wait 10", "tap 120 269", "wait 5", "tap 120 269", "wait 200");
 				Assert.Contains("C級ライセンスを取得しました", screen);
-				Assert.Equal(95000L, (long)play.AppData.save_.lngs[0]);
+				Assert.Equal(money - 5000L, (long)play.AppData.save_.lngs[0]);
 			}
 		}
 

@@ -99,10 +99,16 @@ namespace tests
 				play.Run("tap 45 235", "wait 3", "tap 45 235", "wait 5", "tap 110 190", "wait 3", "tap 110 190", "wait 5",
 					"text Blue Wings", "tap 100 160", "wait 3", "tap 100 160", "wait 3", "tap 120 274", "wait 3", "tap 120 274", "wait 5");
 				int gender = (int)play.AppData.GetSubForm(18).owner_.gender_;
-				play.Run("tap 110 140", "wait 3", "tap 110 140", "wait 5", "tap 120 301", "wait 30");
+				int career = ((int)play.AppData.GetSubForm(18).owner_.career_ + 1) % 3;
+				// The gender, then the next career (the row two down, RIGHT).
+				play.Run("tap 110 140", "wait 3", "tap 110 140", "wait 5", "key DOWN", "wait 3", "key DOWN", "wait 3", "key RIGHT", "wait 3", "tap 120 301", "wait 30");
 				Assert.Equal("Blue Wings", (string)play.AppData.save_.strs[0]);
 				Assert.Equal(4, (int)play.AppData.garage_[0].color_);
 				Assert.Equal(1 - gender, (int)play.AppData.owner_.gender_);
+				// The team starts with its owner's career's money and research points (careerData.txt: 50,000/100, 30,000/300, 150,000/50).
+				Assert.Equal(career, (int)play.AppData.owner_.career_);
+				Assert.Equal(new long[] { 50000, 30000, 150000 }[career], (long)play.AppData.save_.lngs[0]);
+				Assert.Equal(new[] { 100, 300, 50 }[career], (int)play.AppData.GetPoint());
 			}
 		}
 
@@ -140,7 +146,7 @@ namespace tests
 				play.Run("tap 40 120", "wait 10", "tap 80 240", "wait 3", "tap 80 240", "wait 10",
 					"text Second Team", "tap 120 274", "wait 3", "tap 120 274", "wait 5", "tap 120 301", "wait 30");
 				Assert.Equal("Second Team", (string)play.AppData.save_.strs[0]);
-				Assert.Equal(100000L, (long)play.AppData.save_.lngs[0]);
+				Assert.Equal((long)play.AppData.owner_.GetCareer().money_, (long)play.AppData.save_.lngs[0]);
 			}
 			using (Play play = new Play(save))
 			{

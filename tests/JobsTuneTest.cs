@@ -40,11 +40,11 @@ namespace tests
 				int cost = (int)Car(play).GetRepairPoint();
 				Assert.Equal(180, cost);
 				play.Run(FirstCar);
-				// No research points: the game's shortage dialog (its medal offer), and nothing repaired.
+				// Too few research points: the game's shortage dialog (its medal offer), and nothing repaired.
 				string screen = play.Run("tap 106 285", "wait 10");
 				Assert.Contains("メッセージ", screen);
 				Assert.Equal(10, (int)Car(play).durability_);
-				play.AppData.AddPoint(500);
+				play.AppData.AddPoint(500 - Points(play));
 				play.Run("key BACK", "wait 10", "tap 106 285", "wait 10");
 				screen = play.Run("tap 80 240", "wait 3", "tap 80 240", "wait 20");
 				Assert.Equal(100, (int)Car(play).durability_);
@@ -107,7 +107,7 @@ namespace tests
 		{
 			using (Play play = Start(true))
 			{
-				play.AppData.AddPoint(500);
+				play.AppData.AddPoint(500 - Points(play));
 				// Lab: the tune-up kit research (200 points); an hour later the group has it.
 				play.Run("tap 30 410", "wait 10", "tap 30 70", "wait 15", "tap 100 192", "wait 3", "tap 100 192", "wait 15", "tap 120 240", "wait 20");
 				play.CloseTalks(10);

@@ -23,7 +23,7 @@ namespace tests
 			using (Play play = new Play())
 			{
 				string screen = play.NewGame("Test Racing");
-				Assert.Contains("100,000円", screen);
+				Assert.Contains(((long)play.AppData.save_.lngs[0]).ToString("N0", System.Globalization.CultureInfo.InvariantCulture) + "円", screen);
 				Assert.Equal("Test Racing", (string)play.AppData.save_.strs[0]);
 				Assert.Equal(1, (int)play.AppData.garage_.Count);
 				Assert.True(System.IO.File.Exists(System.IO.Path.Combine(play.save_, "game.sav")));

@@ -750,8 +750,9 @@ namespace main
 
 		/// <summary>
 		/// Starts a new game: a new save with the team name in strs[0], the data tables in their
-		/// first state, the owner of the make-team screen, the factory, the first group and the
-		/// first car (the carried-over one when chosen) in the colour chosen.
+		/// first state, the owner of the make-team screen with the money and research points of
+		/// the owner's career, the factory, the first group and the first car (the carried-over
+		/// one when chosen) in the colour chosen.
 		/// </summary>
 		public void NewGame(string teamName, int colour)
 		{
@@ -759,7 +760,9 @@ namespace main
 			Owner owner = makeTeam != null && makeTeam.owner_ != null ? makeTeam.owner_ : new Owner();
 			save_ = NewSaveData();
 			save_.strs[0] = teamName ?? string.Empty;
-			save_.lngs[0] = START_MONEY;
+			// 資金と研究ポイントはオーナーの経歴から
+			save_.lngs[0] = owner.GetCareer().money_;
+			save_.ints[SLOT_POINT] = owner.GetCareer().point_;
 			ResetDataTables();
 			ResetGameState();
 			owner_ = owner;
@@ -814,7 +817,6 @@ namespace main
 			AutoSave();
 		}
 
-		public const long START_MONEY = 100000;
 		// save_.ints slots of the core (past every slot the code names)
 		public const int SLOT_POINT = 21;	// research points: the tune, skill and shop screens read save_.ints[21]
 		public const int NEXT_CAR_ID = 451;
