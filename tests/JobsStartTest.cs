@@ -244,7 +244,7 @@ namespace tests
 				Assert.Contains("わからないことがあれば何でも", play.Run("key ENTER", "wait 5"));
 				play.Run("key ENTER", "wait 10");
 				Assert.Equal(1, (int)play.AppData.eventNum_[100]);
-				Assert.Equal(37885705, (int)play.AppData.save_.ints[6] & 37885705);
+				Assert.Equal(54662921, (int)play.AppData.save_.ints[6] & 54662921);
 				// The quit question: いいえ keeps the game, はい closes every form.
 				play.Run(SystemMenu);
 				Assert.Contains("ゲームを終了します", play.Run("tap 100 265", "wait 10"));

@@ -162,11 +162,11 @@ namespace tests
 				play.Run("tap 57 245", "wait 3", "tap 57 245", "wait 30", "tap 100 163", "wait 3", "tap 100 163", "wait 30");
 				Assert.Equal("ターボエンジン", (string)Car(play).parts_[0].GetData().name_);
 				Assert.Equal("ハイグリップタイヤ", (string)Car(play).parts_[1].GetData().name_);
-				// Garage list, parts tab, the fitted engine -> パーツ情報 -> sell (2,000円) -> はい: off the car, money in.
+				// Garage list, parts tab, the fitted engine -> パーツ情報 -> sell (2,000円, after unfit and merge) -> はい: off the car, money in.
 				play.Run("key BACK", "wait 10", "key BACK", "wait 10");
 				GarageList(play);
 				play.Run("tap 150 84", "wait 20", "tap 100 120", "wait 3", "tap 100 120", "wait 30");
-				Assert.Contains("売却します", play.Run("tap 131 270", "wait 15"));
+				Assert.Contains("売却します", play.Run("tap 155 270", "wait 15"));
 				play.Run("tap 80 240", "wait 3", "tap 80 240", "wait 20");
 				Assert.Equal(money + 2000L, (long)play.AppData.save_.lngs[0]);
 				Assert.Null(Car(play).parts_[0]);
