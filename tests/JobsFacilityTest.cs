@@ -74,6 +74,10 @@ namespace tests
 				play.AppData.save_.lngs[3] += 121000L;
 				play.Run("wait 20");
 				Assert.Equal(3, (int)Site(play, 202).level_);
+				// A level past the room level + 2 names the race to conquer first.
+				Site(play, 202).model_.upgradeCosts_ = new[] { 300, 600, 900 };
+				Assert.Contains("ビギナーカップ制覇が必要", play.Run("tap 180 151", "wait 20"));
+				play.Run("key BACK", "wait 10");
 				// Office menu "施設一覧" lists it at its level.
 				screen = play.Run("tap 30 410", "wait 10", "tap 30 100", "wait 20", "tap 110 126", "wait 20");
 				Assert.Contains("施設の一覧", screen);

@@ -115,10 +115,23 @@ namespace game.map
 		public long GetUpgradeTime(int level) { return Math.Max(model_.GetBuildTime(), 60000L) * (level < 0 ? level_ : level); }
 		public bool IsUpgradePossible() { return model_.HasLevel() && level_ < model_.GetMaxLevel() && !isConstruct_; }  // also while upgrading: its medal skip button (SF.30)
 		public bool CheckUpgradeCondition() { EntryData e; return CheckUpgradeCondition(out e); }
+		/// <summary>
+		/// A level beyond the room level + 2 wants the next race to conquer (entry): the first not yet won
+		/// whose championship runs a script (the races that move the team on).
+		/// </summary>
 		public bool CheckUpgradeCondition(out EntryData entry)
 		{
 			entry = null;
-			return apdat_.save_.ints[Val.ROOM_LEVEL] + 2 >= level_;
+			if (apdat_.save_.ints[Val.ROOM_LEVEL] + 2 >= level_) {
+				return true;
+			}
+			foreach (EntryData e in apdat_.entryData_) {
+				if (e != null && e.winningRecord_ == null && e.champScriptTrue_.Length > 0) {
+					entry = e;
+					return false;
+				}
+			}
+			return true;
 		}
 		public int GetSpeedUpCost() { return 1 + level_; }
 		public int GetSpeedUpHour() { return 24; }
