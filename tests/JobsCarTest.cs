@@ -34,9 +34,11 @@ namespace tests
 		// Garage -> develop a new car -> second model, second drive -> group 1 -> designer -> design.
 		static string Develop(Play play)
 		{
-			return play.Run("tap 24 385", "wait 10", "tap 100 190", "wait 3", "tap 100 190", "wait 10",
-				"tap 75 250", "wait 5", "tap 75 250", "wait 10", "tap 95 250", "wait 5", "tap 95 250", "wait 10",
-				"tap 120 235", "wait 10");
+			// each step's first visit has the secretary's hint (events 209, 196, 197/271, 297)
+			string screen = play.Run("tap 24 385", "wait 10", "tap 100 190", "wait 3", "tap 100 190", "wait 10") + play.CloseTalks(10);
+			screen += play.Run("tap 75 250", "wait 5", "tap 75 250", "wait 10") + play.CloseTalks(10);
+			screen += play.Run("tap 95 250", "wait 5", "tap 95 250", "wait 10") + play.CloseTalks(10);
+			return screen + play.Run("tap 120 235", "wait 10") + play.CloseTalks(10);
 		}
 
 		[Fact]
@@ -80,7 +82,7 @@ namespace tests
 				play.CloseTalks(10);
 				Assert.True((bool)play.AppData.IsTouchGuideVisible(6));
 				// Garage -> develop a new car: the guide is done.
-				Assert.Contains("車種の選択", play.Run("tap 24 385", "wait 10", "tap 100 130", "wait 3", "tap 100 130", "wait 10"));
+				Assert.Contains("車種の選択", play.Run("tap 24 385", "wait 10", "tap 100 130", "wait 3", "tap 100 130", "wait 10") + play.CloseTalks(10));
 				Assert.False((bool)play.AppData.IsTouchGuideVisible(6));
 			}
 		}
