@@ -99,6 +99,7 @@ namespace tests
 				// retire: last place, so the results offer a retry
 				for (int i = 0; i < 5; i++) play.Run("key ENTER", "wait 60");
 				play.Run("wait 100", "tap 30 410", "wait 10", "tap 40 95", "wait 10", "tap 80 240", "wait 3", "tap 80 240", "wait 150");
+				play.CloseTalks(30);                        // 棄権しました (event 138)
 				string screen = play.Run("key ENTER", "wait 60");
 				Assert.Contains("やり直す？", screen);
 				Assert.Contains("GPメダルが足りません", play.Run("tap 120 375", "wait 10"));

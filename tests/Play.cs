@@ -108,7 +108,8 @@ namespace tests
 				raced |= (int)forms.GetCurrentForm().GetId() != 3;
 				screen += Run("key ENTER", "wait 60");
 			}
-			return screen + Run("wait 30");
+			screen += Run("wait 30");
+			return screen + CloseTalks(30);
 		}
 
 		/// <summary>Group 1 needs a member for the work (hiring is another job's): a free driver joins it.</summary>
