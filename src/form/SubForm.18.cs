@@ -265,7 +265,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 						}
 						int groupX			= nameX + nameW + 5 + j*25;
 						apdat_.resGame_.DrawSeb(g, groupX, yy-3, 30, apdat_.teamData_[0].color_*3+j);
-						surface.GameView.AddTouch(g, 11, groupX, yy-3, gw, gh, 131072|i, kairo.unity.surface.TouchOption.Create().Arg(new int[]{j}).Margin(6, 6, 1, 1));
+						surface.GameView.AddTouch(g, TYPE_OFFER, groupX, yy-3, gw, gh, 131072|i, kairo.unity.surface.TouchOption.Create().Arg(new int[]{j}).Margin(6, 6, 1, 1));
 						if (onlySelected) {
 							g.PopRenderMode();
 							g.PopBlendMode();
