@@ -30,7 +30,7 @@ namespace form
 		public const int TYPE_RACE_READY = 20;
 		public const int TYPE_GRANDPRIX_LIST = 21;
 		public const int TYPE_TEAMINFO = 22;
-		public const int TYPE_MEMBERLIST = 56;
+		public const int TYPE_MEMBERLIST = 23;
 		public const int TYPE_ASSIGN_CHANGE = 149;
 		public const int TYPE_SPONSOR_CONTRACT = 27;
 		public const int TYPE_SPONSOR_INFO = 28;
@@ -50,7 +50,7 @@ namespace form
 		public const int TYPE_RACE_MACHINE = 51;
 		public const int TYPE_GARAGE = 53;
 		public const int TYPE_PARKING_SELECT = 54;
-		public const int TYPE_LAYOFF = 69;
+		public const int TYPE_LAYOFF = 56;
 		public const int TYPE_MEMBER = 57;
 		public const int TYPE_OFFERLIST = 59;
 		public const int TYPE_RECONTRACT = 61;
@@ -91,10 +91,10 @@ namespace form
 		public const int TYPE_CREATE_READY = 111;
 		public const int TYPE_MEC_TRAINING_PLAN = 112;
 		public const int TYPE_MEC_TRAINING_SELECT = 113;
-		public const int TYPE_MEC_TRAINING_MEMBER = 114;
+		public const int TYPE_MEC_TRAINING_MEMBER = 116;	// 更新が読むソフトキー(27, 3)は116の行
 		public const int TYPE_MEC_TRAINING_RESULT = 115;
-		public const int TYPE_LVUP_SKILL_SELECT = 116;
-		public const int TYPE_SKILL_INFO = 117;
+		public const int TYPE_LVUP_SKILL_SELECT = 117;
+		public const int TYPE_SKILL_INFO = 119;	// スキル一覧は119を「<0>のスキル」と描く
 		public const int TYPE_RANKUP = 121;
 		public const int TYPE_ENTRY_LIST = 122;
 		public const int TYPE_LICENSE = 123;

@@ -820,7 +820,7 @@ namespace main
 		// save_.ints slots of the core (past every slot the code names)
 		public const int SLOT_POINT = 21;	// research points: the tune, skill and shop screens read save_.ints[21]
 		public const int NEXT_CAR_ID = 451;
-		public const int SLOT_RANK_POINT = 69;	// the rank gauges read save_.ints[69] (SubForm.TYPE_LAYOFF)
+		public const int SLOT_RANK_POINT = 56;	// the rank gauges read save_.ints[56] (SubForm.TYPE_LAYOFF)
 		public const int SLOT_RANK = 53;	// the team rank counts up from 1 (the history page lists every tenth, friends' ranks are read by tens; the share screen, play points and restock read save_.ints[53])
 		public const int RANK_START = 1;
 		public const int SLOT_FRIEND_AUB = 454;

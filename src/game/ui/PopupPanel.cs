@@ -612,7 +612,7 @@ namespace game.ui
 			if (popup.Type == PopupPanel.PopupType.Layoff)
 			{
 				SubForm subForm6 = appData.GetSubForm(42);
-				SubForm subForm7 = new SubForm(56);
+				SubForm subForm7 = new SubForm(SubForm.TYPE_MEMBERLIST);
 				subForm7.arg1_ = -1;
 				subForm7.arg2_ = 2;
                 if (subForm6 != null)
