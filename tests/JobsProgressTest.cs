@@ -56,8 +56,11 @@ namespace tests
 					int m = (int)app.groups_[0].mechanic_.ElementAt(i).IntValue();
 					Assert.Equal(money - (int)app.characters_[m].GetContractCost(), Money(play));
 				}
-				// The training room: starting with no mechanic registered is refused.
-				play.Run("key BACK", "wait 10", "tap 205 300", "wait 10", "key ENTER", "wait 10");
+				// The training room's registration (soft keys クリア, 戻る): starting with no mechanic registered is refused.
+				string screen = play.Run("key BACK", "wait 10", "tap 205 300", "wait 10", "key ENTER", "wait 10");
+				Assert.Contains("教育するﾒｶﾆｯｸの登録", screen);
+				Assert.Contains(") 戻る", screen.Substring(screen.LastIndexOf("== frame")));
+				Assert.Contains(") クリア", screen.Substring(screen.LastIndexOf("== frame")));
 				Assert.Contains("メカニックをタッチして", play.Run("tap 120 298", "wait 10"));
 				play.Run("key ENTER", "wait 10");
 				long before = Money(play);

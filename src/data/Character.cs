@@ -177,6 +177,8 @@ namespace data
 			Ser.Over(status_, baseStatus_);
 			trainingStatus_ = new int[6];
 			skillLevels_ = new int[apdat_.skillData_ == null ? 0 : apdat_.skillData_.Length];
+			// 持っていないスキルは -1
+			Util.ArrayInit(skillLevels_, -1);
 			foreach (int[] s in skills_)
 			{
 				if (s.Length > 1 && s[0] < skillLevels_.Length) skillLevels_[s[0]] = s[1];
