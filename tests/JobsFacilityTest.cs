@@ -167,6 +167,9 @@ namespace tests
 				Assert.Equal(lot[3] + 2, now[3]);
 				Assert.True((bool)play.AppData.mapFactory_.CheckLot(lot[0], lot[1] - 2));
 				Assert.Contains("カーショップ", play.Run("key ENTER", "wait 20"));   // back to the shop
+				string shop = "";
+				for (int i = 0; i < 15; i++) shop += play.Run("key DOWN", "wait 6");
+				Assert.DoesNotContain("敷地拡張", shop);                          // the lot is full: it left the shop
 				// Build mode over the new rows draws (the map's margin is there for the build outline).
 				play.Run("key BACK", "wait 20", "key BACK", "wait 20");
 				string build = play.Run("tap 30 410", "wait 5", "tap 30 15", "wait 5", "tap 120 122", "wait 3", "tap 120 122", "wait 5",

@@ -132,7 +132,11 @@ namespace form
                                 if (dataPack.type_ == 4)
                                 {
                                     ItemData itemData = dataPack.Get<ItemData>();
-                                    if (itemData.category_ == 6 || itemData.category_ == 7 || itemData.category_ == 15)
+                                    if (type_ != TYPE_PAWN_SHOP && !itemData.shopSale_)
+                                    {
+                                        dataTable.List.RemoveAt(j);
+                                    }
+                                    else if (itemData.category_ == 6 || itemData.category_ == 7 || itemData.category_ == 15)
                                     {
                                         int num = 0;
                                         int num2 = 0;

@@ -1285,6 +1285,11 @@ namespace main
 					}
 					break;
 				case EventData.SCR_EXTEND:
+					// 敷地がいっぱいになる拡張なら、敷地拡張はお店から消える
+					if (mapFactory_ != null && mapFactory_.lot_[1] - a <= mapFactory_.GetLotTop())
+					{
+						itemData_[Item.FACTORY_BASE].shopSale_ = false;
+					}
 					// On the factory the rows grow one by one before the player (GameForm state 11).
 					if (popup && frmGame_ != null && mapFactory_ != null) frmGame_.StartExtention(a);
 					else if (mapFactory_ != null) mapFactory_.Extention(a, -1);
