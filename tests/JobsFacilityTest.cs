@@ -195,6 +195,7 @@ namespace tests
 				Build(play, 120, 80, 212, 180, 151);                // 広告塔 A
 				Touch(play, Contract(play, 180, 151), 2);           // みどり食品 (5,000)
 				play.Run(Yes);
+				play.CloseTalks(10);                        // the sponsor's greeting (event 132)
 				Assert.Equal(2, (int)sponsors[0].state_);
 				// Signed until the next pay day: the tower refuses a change.
 				Assert.Contains("まで変更不可能", Contract(play, 180, 151));
@@ -205,6 +206,7 @@ namespace tests
 				Assert.DoesNotContain("みどり食品", screen);
 				Touch(play, screen, 2);
 				play.Run(Yes);
+				play.CloseTalks(10);
 				Assert.Equal(2, (int)sponsors[1].state_);
 				// A day on (the login bonus), then to the next pay day.
 				play.AppData.save_.lngs[3] += 90000000L;
