@@ -304,8 +304,28 @@ namespace form
 			return true;
 		}
 
+		/// <summary>
+		/// Brings the cursor, and the camera with it, to the build spot: the facility being moved, else the
+		/// cursor's own cell, or the middle of the lot when the cursor is off it.
+		/// </summary>
 		public void SetBuildCamera()
 		{
+			Map map = this.apdat_.mapFactory_;
+			MapChipF cursorChip = this.GetCursorChip();
+			int[] spot = null;
+			if (this.replaceFromX_ != -1)
+			{
+				spot = map.mapchips_[this.replaceFromY_][this.replaceFromX_][0].GetCenter();
+			}
+			else if (cursorChip == null || !map.CheckLot(cursorChip.GetXi(), cursorChip.GetYi()))
+			{
+				spot = map.mapchips_[map.lot_[1] + map.lot_[3] / 2][map.lot_[0] + map.lot_[2] / 2][0].GetCenter();
+			}
+			else
+			{
+				spot = cursorChip.GetCenter();
+			}
+			this.SetCursor(spot[0], spot[1]);
 		}
 
 		public bool IsBuildPossible(int id, int xi, int yi)
