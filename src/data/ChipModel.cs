@@ -25,10 +25,7 @@ namespace data
 		}
 
 		public const long FLAG_FLOOR = 2L;
-		public const long FLAG_STOCK = 64L;
 		public const long FLAG_FACILITY = 8192L;
-		public const long FLAG_SPRITE = 32768L;
-		public const long FLAG_AUDIENCE = 268435456L;
 
 		// crane frames: frame, duration, 1 = the hook drops
 		public static readonly int[][] CRANE_ANIMATION = { new int[] { 0, 10, 0 }, new int[] { 1, 10, 0 }, new int[] { 2, 10, 1 } };

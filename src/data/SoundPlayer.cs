@@ -32,10 +32,5 @@ namespace data
 			foreach (SoundBase s in playing_) s.state_ = 0;
 			playing_.Clear();
 		}
-
-		public bool IsPlaying(SoundBase sound)
-		{
-			return playing_.Contains(sound);
-		}
 	}
 }

@@ -190,16 +190,7 @@ namespace form
 				RebuildHumanBsp();
 				for (int gi = 0; gi < groups; gi++) apdat_.ResetRoomObjects(gi, false);
 				UpdateFactoryObjects();
-				try
-				{
-					ResetPasser();
-				}
-				catch (System.Exception e)
-				{
-					// The passing traffic is scenery: without passers or workers in the data the
-					// factory runs without it.
-					if (kairo.common.cfg.Config.PRINT) Log.Info("ResetPasser", e);
-				}
+				ResetPasser();
 			}
 			else if (apdat_.mapFactory_ != null && apdat_.humans_[Form.MESH_Z_CHARACTER].Size() == 0)
 			{

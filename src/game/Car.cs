@@ -513,11 +513,7 @@ namespace game
 			foreach (int v in speck_) StreamUtil.WriteInt(os, v);
 			StreamUtil.WriteByte(os, (sbyte)driveBonus_.Length);
 			foreach (int v in driveBonus_) StreamUtil.WriteInt(os, v);
-			StreamUtil.WriteByte(os, (sbyte)parts_.Length);
-			foreach (Parts p in parts_) {
-				StreamUtil.WriteBoolean(os, p != null);
-				if (p != null) p.Serialize(os);
-			}
+			WriteParts(os);
 			StreamUtil.WriteBoolean(os, devKit_ != null);
 			if (devKit_ != null) devKit_.Serialize(os);
 			StreamUtil.WriteBoolean(os, lock_);
@@ -544,12 +540,7 @@ namespace game
 			for (int i = 0; i < speck_.Length; i++) speck_[i] = StreamUtil.ReadInt(stream);
 			driveBonus_ = new int[StreamUtil.ReadByte(stream)];
 			for (int i = 0; i < driveBonus_.Length; i++) driveBonus_[i] = StreamUtil.ReadInt(stream);
-			parts_ = new Parts[StreamUtil.ReadByte(stream)];
-			for (int i = 0; i < parts_.Length; i++) {
-				if (!StreamUtil.ReadBoolean(stream)) continue;
-				parts_[i] = new Parts();
-				parts_[i].Deserialize(stream);
-			}
+			ReadParts(stream);
 			devKit_ = null;
 			if (StreamUtil.ReadBoolean(stream)) {
 				devKit_ = new CarKit();
@@ -557,6 +548,25 @@ namespace game
 			}
 			lock_ = StreamUtil.ReadBoolean(stream);
 			isLots_ = StreamUtil.ReadBoolean(stream);
+		}
+
+		private void WriteParts(OutputStream os)
+		{
+			StreamUtil.WriteByte(os, (sbyte)parts_.Length);
+			foreach (Parts p in parts_) {
+				StreamUtil.WriteBoolean(os, p != null);
+				if (p != null) p.Serialize(os);
+			}
+		}
+
+		private void ReadParts(InputStream stream)
+		{
+			parts_ = new Parts[StreamUtil.ReadByte(stream)];
+			for (int i = 0; i < parts_.Length; i++) {
+				if (!StreamUtil.ReadBoolean(stream)) continue;
+				parts_[i] = new Parts();
+				parts_[i].Deserialize(stream);
+			}
 		}
 
 		// What a rival sees of the car in an online match: model, looks, figures and parts.
@@ -569,11 +579,7 @@ namespace game
 			StreamUtil.WriteShort(os, (short)level_);
 			StreamUtil.WriteByte(os, (sbyte)speck_.Length);
 			foreach (int v in speck_) StreamUtil.WriteInt(os, v);
-			StreamUtil.WriteByte(os, (sbyte)parts_.Length);
-			foreach (Parts p in parts_) {
-				StreamUtil.WriteBoolean(os, p != null);
-				if (p != null) p.Serialize(os);
-			}
+			WriteParts(os);
 		}
 
 		public void DeserializeUpload(InputStream stream)
@@ -585,12 +591,7 @@ namespace game
 			level_ = StreamUtil.ReadShort(stream);
 			speck_ = new int[StreamUtil.ReadByte(stream)];
 			for (int i = 0; i < speck_.Length; i++) speck_[i] = StreamUtil.ReadInt(stream);
-			parts_ = new Parts[StreamUtil.ReadByte(stream)];
-			for (int i = 0; i < parts_.Length; i++) {
-				if (!StreamUtil.ReadBoolean(stream)) continue;
-				parts_[i] = new Parts();
-				parts_[i].Deserialize(stream);
-			}
+			ReadParts(stream);
 			state_ = OWN;
 			durability_ = GetSpeck(SP_MAX_DURABILITY, true, true);
 			kers_ = GetKersCapacity();

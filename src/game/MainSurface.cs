@@ -30,7 +30,6 @@ namespace game
 		public static MainSurface GetInstance() { return instance_ ?? (instance_ = new MainSurface()); }
 
 		public Graphics GetGraphics() { return screen_; }
-		public MyCanvas GetCanvas() { return canvas_; }
 
 		/** Sends an application event (pause, stop...) to the forms. */
 		public void PostEvent(kairo.unity.AppEventType type)

@@ -12,7 +12,6 @@ namespace game
 	public class Store
 	{
 		public const long COLLECT_WAIT = 24L * 60 * 60 * 1000;
-		public const int KIT_MAX = 500;
 
 		static Store instance_;
 

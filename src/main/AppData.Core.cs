@@ -102,14 +102,7 @@ namespace main
 			List<T> list = new List<T>();
 			for (int i = 0; i < lines.Length; i++)
 			{
-				try
-				{
-					list.Add(make(lines[i], i));
-				}
-				catch (System.Exception e)
-				{
-					Log.Info("data " + name + " line " + (i + 1) + ": " + e.Message);
-				}
+				list.Add(make(lines[i], i));
 			}
 			int max = -1;
 			HashSet<int> ids = new HashSet<int>();
@@ -179,11 +172,6 @@ namespace main
 		{
 			talks_ = ReadTexts("talks");
 			newsTexts_ = ReadTexts("newsTexts");
-			string[] labels = ReadTexts("softLabels");
-			if (labels.Length > 0)
-			{
-				softLabels_ = labels;
-			}
 		}
 
 		public static string[] ReadTexts(string name)
@@ -550,9 +538,7 @@ namespace main
 		public const int EVENT_START_SUPER_GP = 152;
 		public const int EVENT_START_ULTRA_GP = 153;
 		public const int EVENT_START_ONI_GP = 154;
-		/** Used as a colour component or alpha (MERGE.md). */
 		public const int EVENT_FIRST_RACE_CHAMP = 255;
-		/** The full sweep of the durability arc, in degrees. */
 		public const int EVENT_FIRST_CAR_DRIVE = 360;
 
 		// chip models and tanks
@@ -778,25 +764,11 @@ namespace main
 			save_.lngs[8] = -1;
 			// the factory's own fuel tank starts full, for the first races
 			SetFactoryTankTotal(206, GetFactoryTankMax(206));
-			try
-			{
-				mapFactory_ = LoadMap("factory00.mab", true, null);
-				mapFactory_.Setup(0, false);
-				LoadMapResource(mapFactory_);
-			}
-			catch (System.Exception e)
-			{
-				Log.Info("factory map: " + e.Message);
-			}
+			mapFactory_ = LoadMap("factory00.mab", true, null);
+			mapFactory_.Setup(0, false);
+			LoadMapResource(mapFactory_);
 			groups_ = new game.Group[] { new game.Group(0) };
-			try
-			{
-				ResetRoomObjects(0, true);
-			}
-			catch (System.Exception e)
-			{
-				Log.Info("room: " + e.Message);
-			}
+			ResetRoomObjects(0, true);
 			int first = FIRST_CAR_DATA;
 			if (makeTeam != null && makeTeam.mode_ == 1 && makeTeam.list1_ != null && makeTeam.list1_.Length > 0 && makeTeam.list1_[0] >= 0)
 			{
@@ -900,14 +872,7 @@ namespace main
 			System.Buffer.BlockCopy(save_.bins[BIN_EVENT_NUM], 0, eventNum_, 0, System.Math.Min(save_.bins[BIN_EVENT_NUM].Length, eventNum_.Length * 4));
 			if (mapFactory_ != null)
 			{
-				try
-				{
-					LoadMapResource(mapFactory_);
-				}
-				catch (System.Exception e)
-				{
-					Log.Info("factory map: " + e.Message);
-				}
+				LoadMapResource(mapFactory_);
 			}
 			OnSaveGame(true);
 			return true;
@@ -921,245 +886,238 @@ namespace main
 				return;
 			}
 			ByteArrayInputStream ins = new ByteArrayInputStream(bytes);
-			try
+			switch (id)
 			{
-				switch (id)
+			case 0:
+				system.KairoService.GetInstance().ReadGame(bytes);
+				return;
+			case 1:
+			{
+				int n = StreamUtil.ReadInt(ins);
+				delayEvents_.Clear();
+				for (int i = 0; i < n; i++)
 				{
-				case 0:
-					system.KairoService.GetInstance().ReadGame(bytes);
-					return;
-				case 1:
-				{
-					int n = StreamUtil.ReadInt(ins);
-					delayEvents_.Clear();
-					for (int i = 0; i < n; i++)
-					{
-						DelayEvent d = new DelayEvent();
-						d.Deserialize(ins);
-						delayEvents_.Add(d);
-					}
-					return;
+					DelayEvent d = new DelayEvent();
+					d.Deserialize(ins);
+					delayEvents_.Add(d);
 				}
-				case 2:
-					allHumans_ = DeserializeHumans(ins);
-					foreach (Vector v in humans_) v.RemoveAllElements();
-					// 部屋の人物と車は所属が保存されないので GameForm が作り直す、通行車は所属なし
-					for (int i = allHumans_.Size() - 1; i >= 0; i--)
-					{
-						Human h = (Human)allHumans_.ElementAt(i);
-						if (h.type_ == Human.HUMAN_TYPE_BASE || (h.type_ == Human.HUMAN_TYPE_ENGINE_MACHINE && h.characterIndex_ >= Human.HUMAN_INDEX_ENGINE_MACHINE_OFFSET))
-						{
-							allHumans_.RemoveElementAt(i);
-						}
-						else if (h.type_ == Human.HUMAN_TYPE_ENGINE_MACHINE)
-						{
-							h.belong_ = -1;
-						}
-					}
-					for (int i = 0; i < allHumans_.Size(); i++)
-					{
-						Human h = (Human)allHumans_.ElementAt(i);
-						humans_[Clamp(h.type_, 0, humans_.Length - 1)].AddElement(h);
-					}
-					return;
-				case 3:
-				{
-					int n = StreamUtil.ReadInt(ins);
-					for (int i = 0; i < n; i++)
-					{
-						int index = StreamUtil.ReadInt(ins);
-						characters_[index].Deserialize(ins);
-					}
-					return;
-				}
-				case 4:
-					for (int i = 0; i < recordReports_.Length; i++)
-						for (int j = 0; j < recordReports_[i].Length; j++)
-							for (int k = 0; k < recordReports_[i][j].Length; k++)
-								recordReports_[i][j][k] = StreamUtil.ReadLong(ins);
-					return;
-				case 6:
-				{
-					int n = StreamUtil.ReadInt(ins);
-					popupScriptBuffer_.RemoveAllElements();
-					for (int i = 0; i < n; i++)
-					{
-						int[] fileId = new int[StreamUtil.ReadByte(ins)];
-						for (int j = 0; j < fileId.Length; j++) fileId[j] = StreamUtil.ReadInt(ins);
-						int script = StreamUtil.ReadInt(ins);
-						string code = StreamUtil.ReadString(ins);
-						object[] obj = new object[] { fileId, new JInteger(script), code,
-							new JInteger(StreamUtil.ReadInt(ins)), new JInteger(StreamUtil.ReadInt(ins)),
-							new JInteger(StreamUtil.ReadInt(ins)), new JInteger(StreamUtil.ReadInt(ins)) };
-						popupScriptBuffer_.AddElement(obj);
-					}
-					return;
-				}
-				case 8:
-				{
-					int n = StreamUtil.ReadByte(ins);
-					groups_ = new game.Group[n];
-					for (int i = 0; i < n; i++)
-					{
-						groups_[i] = new game.Group(i);
-						groups_[i].Deserialize(ins);
-					}
-					return;
-				}
-				case 17:
-				{
-					int n = StreamUtil.ReadByte(ins) & 0xFF;
-					garage_ = new List<Car>();
-					for (int i = 0; i < n; i++)
-					{
-						Car c = new Car();
-						c.Deserialize(ins);
-						garage_.Add(c);
-					}
-					return;
-				}
-				case 22:
-					store_ = Store.GetInstance();
-					store_.Deserialize(ins);
-					return;
-				case 26:
-					owner_ = new Owner();
-					owner_.Deserialize(ins);
-					return;
-				case 27:
-					mapFactory_ = LoadMap("factory0" + save_.ints[Val.ROOM_LEVEL] + ".mab", true, null);
-					mapFactory_.Deserialize(ins);
-					return;
-				case 28:
-				{
-					int n = StreamUtil.ReadInt(ins);
-					lotteryGiftBuffer_.Clear();
-					for (int i = 0; i < n; i++)
-					{
-						DataPack p = new DataPack();
-						p.Deserialize(ins);
-						lotteryGiftBuffer_.Add(p);
-					}
-					return;
-				}
-				case 30:
-				{
-					int[][] a = StreamUtil.ReadArray<int[]>(ins, 4);
-					for (int i = 0; i < a.Length && i < touchGuide_.Length; i++)
-						for (int j = 0; j < a[i].Length && j < touchGuide_[i].Length; j++)
-							touchGuide_[i][j] = a[i][j];
-					return;
-				}
-				case 31:
-					checkScriptWait_ = StreamUtil.ReadInt(ins);
-					for (int i = 0; i < checkScriptIndex_.Length; i++) checkScriptIndex_[i] = StreamUtil.ReadInt(ins);
-					return;
-				case 32:
-				{
-					int n = StreamUtil.ReadInt(ins);
-					audienceGifts_.Clear();
-					for (int i = 0; i < n; i++)
-					{
-						int chara = StreamUtil.ReadInt(ins);
-						DataPack p = new DataPack();
-						p.Deserialize(ins);
-						audienceGifts_.Add(new object[] { chara, p });
-					}
-					return;
-				}
-				case 34:
-					for (int k = 0; k < 2; k++)
-					{
-						matchLog_[k] = new List<BattleLog>(StreamUtil.ReadArray<BattleLog>(ins, 4).Where(b => b != null));
-					}
-					return;
-				case 35:
-				{
-					int n = StreamUtil.ReadInt(ins);
-					defaultOnlineTeams_ = new OnlineTeam[n];
-					for (int i = 0; i < n; i++)
-					{
-						defaultOnlineTeams_[i] = new OnlineTeam();
-						defaultOnlineTeams_[i].Deserialize(ins);
-					}
-					return;
-				}
-				case 36:
-				{
-					int n = StreamUtil.ReadInt(ins);
-					reserveTask_.Clear();
-					for (int i = 0; i < n; i++)
-					{
-						ReserveTask t = new ReserveTask(ReserveTask.Type.Training, null);
-						t.Deserialize(ins);
-						reserveTask_.Add(t);
-					}
-					return;
-				}
-				case 37:
-					usingItems_ = new List<long[]>(StreamUtil.ReadArray<long[]>(ins, 4));
-					return;
-				case 39:
-				{
-					int n = StreamUtil.ReadInt(ins);
-					salePartsList_.Clear();
-					for (int i = 0; i < n; i++)
-					{
-						Parts p = new Parts();
-						p.Deserialize(ins);
-						salePartsList_.Add(p);
-					}
-					return;
-				}
-				case 44:
-					history_ = new History();
-					history_.Deserialize(ins);
-					return;
-				case 45:
-				{
-					int n = StreamUtil.ReadInt(ins);
-					keepChindons_.Clear();
-					for (int i = 0; i < n; i++)
-					{
-						Human h = new Human();
-						h.Deserialize(ins);
-						keepChindons_.Add(h);
-					}
-					return;
-				}
-				case 47:
-					compensations_ = new List<string>(StreamUtil.ReadArray<string>(ins, 4));
-					return;
-				case 49:
-					playPointHighScore_ = StreamUtil.ReadLong(ins);
-					return;
-				}
-				// The table blocks of GetDataList: length, count, then index, size and bytes per record.
-				object[][] dataList = GetDataList();
-				for (int i = 0; i < dataList.Length; ++i)
-				{
-					BaseData[] data = (BaseData[])dataList[i][0];
-					if (((JInteger)dataList[i][1]).IntValue() != id || data == null)
-					{
-						continue;
-					}
-					StreamUtil.ReadInt(ins);
-					int count = StreamUtil.ReadInt(ins);
-					for (int j = 0; j < count; j++)
-					{
-						int index = StreamUtil.ReadInt(ins);
-						byte[] b = StreamUtil.Read(ins, StreamUtil.ReadInt(ins));
-						if (index < data.Length && data[index] != null)
-						{
-							data[index].Deserialize(new ByteArrayInputStream(b));
-						}
-					}
-					return;
-				}
+				return;
 			}
-			catch (System.Exception e)
+			case 2:
+				allHumans_ = DeserializeHumans(ins);
+				foreach (Vector v in humans_) v.RemoveAllElements();
+				// 部屋の人物と車は所属が保存されないので GameForm が作り直す、通行車は所属なし
+				for (int i = allHumans_.Size() - 1; i >= 0; i--)
+				{
+					Human h = (Human)allHumans_.ElementAt(i);
+					if (h.type_ == Human.HUMAN_TYPE_BASE || (h.type_ == Human.HUMAN_TYPE_ENGINE_MACHINE && h.characterIndex_ >= Human.HUMAN_INDEX_ENGINE_MACHINE_OFFSET))
+					{
+						allHumans_.RemoveElementAt(i);
+					}
+					else if (h.type_ == Human.HUMAN_TYPE_ENGINE_MACHINE)
+					{
+						h.belong_ = -1;
+					}
+				}
+				for (int i = 0; i < allHumans_.Size(); i++)
+				{
+					Human h = (Human)allHumans_.ElementAt(i);
+					humans_[Clamp(h.type_, 0, humans_.Length - 1)].AddElement(h);
+				}
+				return;
+			case 3:
 			{
-				Log.Info("load block " + id + ": " + e.Message);
+				int n = StreamUtil.ReadInt(ins);
+				for (int i = 0; i < n; i++)
+				{
+					int index = StreamUtil.ReadInt(ins);
+					characters_[index].Deserialize(ins);
+				}
+				return;
+			}
+			case 4:
+				for (int i = 0; i < recordReports_.Length; i++)
+					for (int j = 0; j < recordReports_[i].Length; j++)
+						for (int k = 0; k < recordReports_[i][j].Length; k++)
+							recordReports_[i][j][k] = StreamUtil.ReadLong(ins);
+				return;
+			case 6:
+			{
+				int n = StreamUtil.ReadInt(ins);
+				popupScriptBuffer_.RemoveAllElements();
+				for (int i = 0; i < n; i++)
+				{
+					int[] fileId = new int[StreamUtil.ReadByte(ins)];
+					for (int j = 0; j < fileId.Length; j++) fileId[j] = StreamUtil.ReadInt(ins);
+					int script = StreamUtil.ReadInt(ins);
+					string code = StreamUtil.ReadString(ins);
+					object[] obj = new object[] { fileId, new JInteger(script), code,
+						new JInteger(StreamUtil.ReadInt(ins)), new JInteger(StreamUtil.ReadInt(ins)),
+						new JInteger(StreamUtil.ReadInt(ins)), new JInteger(StreamUtil.ReadInt(ins)) };
+					popupScriptBuffer_.AddElement(obj);
+				}
+				return;
+			}
+			case 8:
+			{
+				int n = StreamUtil.ReadByte(ins);
+				groups_ = new game.Group[n];
+				for (int i = 0; i < n; i++)
+				{
+					groups_[i] = new game.Group(i);
+					groups_[i].Deserialize(ins);
+				}
+				return;
+			}
+			case 17:
+			{
+				int n = StreamUtil.ReadByte(ins) & 0xFF;
+				garage_ = new List<Car>();
+				for (int i = 0; i < n; i++)
+				{
+					Car c = new Car();
+					c.Deserialize(ins);
+					garage_.Add(c);
+				}
+				return;
+			}
+			case 22:
+				store_ = Store.GetInstance();
+				store_.Deserialize(ins);
+				return;
+			case 26:
+				owner_ = new Owner();
+				owner_.Deserialize(ins);
+				return;
+			case 27:
+				mapFactory_ = LoadMap("factory0" + save_.ints[Val.ROOM_LEVEL] + ".mab", true, null);
+				mapFactory_.Deserialize(ins);
+				return;
+			case 28:
+			{
+				int n = StreamUtil.ReadInt(ins);
+				lotteryGiftBuffer_.Clear();
+				for (int i = 0; i < n; i++)
+				{
+					DataPack p = new DataPack();
+					p.Deserialize(ins);
+					lotteryGiftBuffer_.Add(p);
+				}
+				return;
+			}
+			case 30:
+			{
+				int[][] a = StreamUtil.ReadArray<int[]>(ins, 4);
+				for (int i = 0; i < a.Length && i < touchGuide_.Length; i++)
+					for (int j = 0; j < a[i].Length && j < touchGuide_[i].Length; j++)
+						touchGuide_[i][j] = a[i][j];
+				return;
+			}
+			case 31:
+				checkScriptWait_ = StreamUtil.ReadInt(ins);
+				for (int i = 0; i < checkScriptIndex_.Length; i++) checkScriptIndex_[i] = StreamUtil.ReadInt(ins);
+				return;
+			case 32:
+			{
+				int n = StreamUtil.ReadInt(ins);
+				audienceGifts_.Clear();
+				for (int i = 0; i < n; i++)
+				{
+					int chara = StreamUtil.ReadInt(ins);
+					DataPack p = new DataPack();
+					p.Deserialize(ins);
+					audienceGifts_.Add(new object[] { chara, p });
+				}
+				return;
+			}
+			case 34:
+				for (int k = 0; k < 2; k++)
+				{
+					matchLog_[k] = new List<BattleLog>(StreamUtil.ReadArray<BattleLog>(ins, 4).Where(b => b != null));
+				}
+				return;
+			case 35:
+			{
+				int n = StreamUtil.ReadInt(ins);
+				defaultOnlineTeams_ = new OnlineTeam[n];
+				for (int i = 0; i < n; i++)
+				{
+					defaultOnlineTeams_[i] = new OnlineTeam();
+					defaultOnlineTeams_[i].Deserialize(ins);
+				}
+				return;
+			}
+			case 36:
+			{
+				int n = StreamUtil.ReadInt(ins);
+				reserveTask_.Clear();
+				for (int i = 0; i < n; i++)
+				{
+					ReserveTask t = new ReserveTask(ReserveTask.Type.Training, null);
+					t.Deserialize(ins);
+					reserveTask_.Add(t);
+				}
+				return;
+			}
+			case 37:
+				usingItems_ = new List<long[]>(StreamUtil.ReadArray<long[]>(ins, 4));
+				return;
+			case 39:
+			{
+				int n = StreamUtil.ReadInt(ins);
+				salePartsList_.Clear();
+				for (int i = 0; i < n; i++)
+				{
+					Parts p = new Parts();
+					p.Deserialize(ins);
+					salePartsList_.Add(p);
+				}
+				return;
+			}
+			case 44:
+				history_ = new History();
+				history_.Deserialize(ins);
+				return;
+			case 45:
+			{
+				int n = StreamUtil.ReadInt(ins);
+				keepChindons_.Clear();
+				for (int i = 0; i < n; i++)
+				{
+					Human h = new Human();
+					h.Deserialize(ins);
+					keepChindons_.Add(h);
+				}
+				return;
+			}
+			case 47:
+				compensations_ = new List<string>(StreamUtil.ReadArray<string>(ins, 4));
+				return;
+			case 49:
+				playPointHighScore_ = StreamUtil.ReadLong(ins);
+				return;
+			}
+			// The table blocks of GetDataList: length, count, then index, size and bytes per record.
+			object[][] dataList = GetDataList();
+			for (int i = 0; i < dataList.Length; ++i)
+			{
+				BaseData[] data = (BaseData[])dataList[i][0];
+				if (((JInteger)dataList[i][1]).IntValue() != id || data == null)
+				{
+					continue;
+				}
+				StreamUtil.ReadInt(ins);
+				int count = StreamUtil.ReadInt(ins);
+				for (int j = 0; j < count; j++)
+				{
+					int index = StreamUtil.ReadInt(ins);
+					byte[] b = StreamUtil.Read(ins, StreamUtil.ReadInt(ins));
+					if (index < data.Length && data[index] != null)
+					{
+						data[index].Deserialize(new ByteArrayInputStream(b));
+					}
+				}
+				return;
 			}
 		}
 

@@ -24,16 +24,6 @@ namespace surface
 			if (fade_ != Fade.None && frame_ < frames_) frame_++;
 		}
 
-		public bool IsFading() { return fade_ != Fade.None && frame_ < frames_; }
-
-		/** 0 clear to 255 black. */
-		public int GetAlpha()
-		{
-			if (fade_ == Fade.None) return 0;
-			int a = 255 * frame_ / frames_;
-			return fade_ == Fade.Out ? a : 255 - a;
-		}
-
 		public void Draw(kairo.unity.ui.Graphics g) { }
 	}
 }

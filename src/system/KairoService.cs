@@ -335,18 +335,11 @@ namespace system
 		private void Load()
 		{
 			string path = Path.Combine(HostBridge.saveDir_, FILE);
-			try
+			if (File.Exists(path))
 			{
-				if (File.Exists(path))
-				{
-					ByteArrayInputStream s = new ByteArrayInputStream(File.ReadAllBytes(path));
-					flags_ = StreamUtil.ReadInt(s);
-					cheater_ = StreamUtil.ReadBoolean(s);
-				}
-			}
-			catch (Exception e)
-			{
-				Log.Info("server data unreadable: " + e.Message);
+				ByteArrayInputStream s = new ByteArrayInputStream(File.ReadAllBytes(path));
+				flags_ = StreamUtil.ReadInt(s);
+				cheater_ = StreamUtil.ReadBoolean(s);
 			}
 			LoadRecords();
 		}
@@ -356,35 +349,28 @@ namespace system
 		{
 			string path = Path.Combine(HostBridge.ServerDir, RECORDS);
 			if (!File.Exists(path)) return;
-			try
+			ByteArrayInputStream s = new ByteArrayInputStream(File.ReadAllBytes(path));
+			records_.Clear();
+			arenaLogs_.Clear();
+			friends_.Clear();
+			for (int n = StreamUtil.ReadInt(s); n > 0; n--)
 			{
-				ByteArrayInputStream s = new ByteArrayInputStream(File.ReadAllBytes(path));
-				records_.Clear();
-				arenaLogs_.Clear();
-				friends_.Clear();
-				for (int n = StreamUtil.ReadInt(s); n > 0; n--)
-				{
-					int id = StreamUtil.ReadInt(s);
-					var rec = new Dictionary<string, string>();
-					for (int m = StreamUtil.ReadInt(s); m > 0; m--) rec[StreamUtil.ReadString(s)] = StreamUtil.ReadString(s);
-					records_[id] = rec;
-				}
-				for (int n = StreamUtil.ReadInt(s); n > 0; n--)
-				{
-					int attacker = StreamUtil.ReadInt(s);
-					BattleLog l = new BattleLog();
-					l.Deserialize(s);
-					arenaLogs_.Add(new KeyValuePair<int, BattleLog>(attacker, l));
-				}
-				for (int n = StreamUtil.ReadInt(s); n > 0; n--)
-				{
-					int id = StreamUtil.ReadInt(s);
-					friends_[id] = new List<int>(StreamUtil.ReadArray<int>(s, 4) ?? new int[0]);
-				}
+				int id = StreamUtil.ReadInt(s);
+				var rec = new Dictionary<string, string>();
+				for (int m = StreamUtil.ReadInt(s); m > 0; m--) rec[StreamUtil.ReadString(s)] = StreamUtil.ReadString(s);
+				records_[id] = rec;
 			}
-			catch (Exception e)
+			for (int n = StreamUtil.ReadInt(s); n > 0; n--)
 			{
-				Log.Info("server records unreadable: " + e.Message);
+				int attacker = StreamUtil.ReadInt(s);
+				BattleLog l = new BattleLog();
+				l.Deserialize(s);
+				arenaLogs_.Add(new KeyValuePair<int, BattleLog>(attacker, l));
+			}
+			for (int n = StreamUtil.ReadInt(s); n > 0; n--)
+			{
+				int id = StreamUtil.ReadInt(s);
+				friends_[id] = new List<int>(StreamUtil.ReadArray<int>(s, 4) ?? new int[0]);
 			}
 		}
 	}

@@ -57,9 +57,4 @@ namespace UnityEngine
 			return System.Text.Json.JsonSerializer.Serialize(obj, obj.GetType(), new System.Text.Json.JsonSerializerOptions { IncludeFields = true });
 		}
 	}
-
-	/** Sound plays nothing. */
-	public class AudioSource
-	{
-	}
 }

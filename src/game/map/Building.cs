@@ -207,62 +207,58 @@ namespace game.map
 		public bool Update(bool eventEnable)
 		{
 			bool happened = false;
-			try {
-				count_++;
-				if (coolTime_ > 0) coolTime_--;
-				long now = AppData.GetTimeMillis();
-				long delta = Math.Max(0L, now - lastUpdateTime_);
-				if (speedUp_ || speedUpTime_ > 0) {
-					long used = Math.Min(delta, speedUpTime_);
-					speedUpTime_ -= used;
-					delta += used;
-					cropTime_ -= used;
-					speedUp_ = speedUpTime_ > 0;
-				}
-				UpdateCrop();
-				if (isConstruct_) {
-					if (constructionSite_ == null && !HasCarpenter()) {
-						lastUpdateTime_ = now;
-						return false;
-					}
-					progressConstructTime_ += delta;
-					if (progressConstructTime_ >= model_.GetBuildTime()) {
-						BuildEnd(true);
-						happened = true;
-					}
-				} else if (isUpgrade_) {
-					progressUpgradeTime_ += delta;
-					if (progressUpgradeTime_ >= GetUpgradeTime(-1)) {
-						UpgradeEnd();
-						happened = true;
-					}
-				} else {
-					if (isToggle_) {
-						toggleProgTime_ += delta;
-						if (toggleProgTime_ >= GetPowerUpLaboTime()) {
-							isToggle_ = false;
-							toggleProgTime_ = 0;
-							happened = true;
-						}
-					}
-					if (laboTask_ != null && laboTask_.type_ != -1 && laboTask_.GetRemainingTime() <= 0) {
-						FinishLaboTask();
-						happened = true;
-					}
-					if (car_ == null && carId_ != -1) {
-						foreach (Car c in apdat_.garage_) if (c.id_ == carId_) car_ = c;
-						carId_ = -1;
-					}
-					if (hen_ != null) happened |= UpdateHen(delta);
-				}
-				if (fukidashiNo_ != -1 && ++fukidashiTime_ > 120) {
-					fukidashiNo_ = -1;
-					fukidashiTime_ = 0;
-				}
-				lastUpdateTime_ = now;
-			} catch (Exception e) {
-				Log.Info(e);
+			count_++;
+			if (coolTime_ > 0) coolTime_--;
+			long now = AppData.GetTimeMillis();
+			long delta = Math.Max(0L, now - lastUpdateTime_);
+			if (speedUp_ || speedUpTime_ > 0) {
+				long used = Math.Min(delta, speedUpTime_);
+				speedUpTime_ -= used;
+				delta += used;
+				cropTime_ -= used;
+				speedUp_ = speedUpTime_ > 0;
 			}
+			UpdateCrop();
+			if (isConstruct_) {
+				if (constructionSite_ == null && !HasCarpenter()) {
+					lastUpdateTime_ = now;
+					return false;
+				}
+				progressConstructTime_ += delta;
+				if (progressConstructTime_ >= model_.GetBuildTime()) {
+					BuildEnd(true);
+					happened = true;
+				}
+			} else if (isUpgrade_) {
+				progressUpgradeTime_ += delta;
+				if (progressUpgradeTime_ >= GetUpgradeTime(-1)) {
+					UpgradeEnd();
+					happened = true;
+				}
+			} else {
+				if (isToggle_) {
+					toggleProgTime_ += delta;
+					if (toggleProgTime_ >= GetPowerUpLaboTime()) {
+						isToggle_ = false;
+						toggleProgTime_ = 0;
+						happened = true;
+					}
+				}
+				if (laboTask_ != null && laboTask_.type_ != -1 && laboTask_.GetRemainingTime() <= 0) {
+					FinishLaboTask();
+					happened = true;
+				}
+				if (car_ == null && carId_ != -1) {
+					foreach (Car c in apdat_.garage_) if (c.id_ == carId_) car_ = c;
+					carId_ = -1;
+				}
+				if (hen_ != null) happened |= UpdateHen(delta);
+			}
+			if (fukidashiNo_ != -1 && ++fukidashiTime_ > 120) {
+				fukidashiNo_ = -1;
+				fukidashiTime_ = 0;
+			}
+			lastUpdateTime_ = now;
 			return happened;
 		}
 

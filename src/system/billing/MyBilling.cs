@@ -15,7 +15,6 @@ namespace system.billing
 		private readonly List<ApplyTask> tasks_ = new List<ApplyTask>();
 		private readonly HashSet<string> paid_ = new HashSet<string>();
 		private readonly StoreController store_ = new StoreController();
-		private string lastError_;
 
 		public static MyBilling GetInstance()
 		{
@@ -26,7 +25,6 @@ namespace system.billing
 		private MyBilling()
 		{
 			store_.OnPurchaseSucceeded += id => paid_.Add(id);
-			store_.OnPurchaseFailed += (id, reason) => lastError_ = reason.ToString();
 			LoadItems();
 		}
 
@@ -78,13 +76,11 @@ namespace system.billing
 		/** Asks the store to buy the item; returns whether it was paid (it never is: the store cancels). */
 		public bool Purchase(BillingItem item)
 		{
-			lastError_ = null;
 			store_.InitiatePurchase(item.productId_);
 			return IsPaid(item.productId_);
 		}
 
 		public bool IsPaid(string productId) { return paid_.Contains(productId); }
-		public string GetLastError() { return lastError_; }
 
 		public void AddApplyTask(ApplyTask task, bool save)
 		{

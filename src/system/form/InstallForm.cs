@@ -3,9 +3,9 @@ namespace system.form
 {
 	public class InstallForm : InfoForm
 	{
-		private readonly int type_;
-
-		public InstallForm(int type) { type_ = type; }
+		public InstallForm(int type)
+		{
+		}
 
 		public override bool Init()
 		{

@@ -14,7 +14,6 @@ namespace system.notification
 			return instance_;
 		}
 
-		public void AddValue(string value) { lock (values_) values_.Add(value); }
 		public int GetValuesNum() { lock (values_) return values_.Count; }
 		public string GetValue(int index) { lock (values_) return values_[index]; }
 

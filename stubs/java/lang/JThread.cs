@@ -50,7 +50,6 @@ namespace java.lang
 			if (thread_ != null && thread_.IsAlive) thread_.Interrupt();
 		}
 
-		public bool IsInterrupted() { return interrupted_; }
 		public bool IsAlive() { return thread_ != null && thread_.IsAlive; }
 		public void Join() { if (thread_ != null) thread_.Join(); }
 

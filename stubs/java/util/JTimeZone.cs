@@ -19,6 +19,5 @@ namespace java.util
 		}
 
 		public static JTimeZone GetDefault() { return new JTimeZone(System.TimeZoneInfo.Local); }
-		public string GetID() { return info_.Id; }
 	}
 }

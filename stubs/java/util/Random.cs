@@ -8,6 +8,5 @@ namespace java.util
 		public Random(long seed) { rnd_ = new System.Random((int)seed); }
 		public int NextInt() { return rnd_.Next(int.MinValue, int.MaxValue); }
 		public int NextInt(int n) { return rnd_.Next(n); }
-		public float NextFloat() { return (float)rnd_.NextDouble(); }
 	}
 }

@@ -65,19 +65,12 @@ namespace system.coin.ui
 		{
 			string path = Path.Combine(HostBridge.saveDir_, FILE);
 			if (!System.IO.File.Exists(path)) return;
-			try
-			{
-				ByteArrayInputStream s = new ByteArrayInputStream(System.IO.File.ReadAllBytes(path));
-				free_ = StreamUtil.ReadInt(s);
-				for (int n = StreamUtil.ReadInt(s); n > 0; n--)
-					coins_.Add(new CoinSet { ItemId = StreamUtil.ReadInt(s), Num = StreamUtil.ReadInt(s), PurchaseTime = StreamUtil.ReadLong(s), RemainDays = StreamUtil.ReadInt(s), Expiration = StreamUtil.ReadBoolean(s) });
-				for (int n = StreamUtil.ReadInt(s); n > 0; n--)
-					log_.Add(new CoinLogRecord { Type = StreamUtil.ReadInt(s), Before = StreamUtil.ReadInt(s), After = StreamUtil.ReadInt(s), Time = StreamUtil.ReadLong(s) });
-			}
-			catch (System.Exception e)
-			{
-				Log.Info("medal data unreadable: " + e.Message);
-			}
+			ByteArrayInputStream s = new ByteArrayInputStream(System.IO.File.ReadAllBytes(path));
+			free_ = StreamUtil.ReadInt(s);
+			for (int n = StreamUtil.ReadInt(s); n > 0; n--)
+				coins_.Add(new CoinSet { ItemId = StreamUtil.ReadInt(s), Num = StreamUtil.ReadInt(s), PurchaseTime = StreamUtil.ReadLong(s), RemainDays = StreamUtil.ReadInt(s), Expiration = StreamUtil.ReadBoolean(s) });
+			for (int n = StreamUtil.ReadInt(s); n > 0; n--)
+				log_.Add(new CoinLogRecord { Type = StreamUtil.ReadInt(s), Before = StreamUtil.ReadInt(s), After = StreamUtil.ReadInt(s), Time = StreamUtil.ReadLong(s) });
 		}
 	}
 }

@@ -10,6 +10,5 @@ namespace kairo.unity.graphics
 		public void SetDepth(int depth, bool test) { depth_ = depth; depthTest_ = test; }
 		public void SetDepthLayer(int layer) { layer_ = layer; }
 		public int GetDepth() { return depth_; }
-		public int GetDepthLayer() { return layer_; }
 	}
 }

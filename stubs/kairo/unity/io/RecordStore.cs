@@ -28,21 +28,7 @@ namespace kairo.unity.io
 			return File.Exists(p) ? File.ReadAllBytes(p) : null;
 		}
 
-		public static void WriteRecord(int store, int record, byte[] data)
-		{
-			Directory.CreateDirectory(HostBridge.saveDir_);
-			File.WriteAllBytes(SavePath(store, record), data ?? new byte[0]);
-		}
-
 		public byte[] GetRecord(int record) { return ReadRecord(store_, record); }
-		public void SetRecord(int record, byte[] data) { WriteRecord(store_, record, data); }
-		public bool ExistRecord(int record) { return ReadRecord(store_, record) != null; }
-
-		public void DeleteRecord(int record)
-		{
-			string p = SavePath(store_, record);
-			if (File.Exists(p)) File.Delete(p);
-		}
 
 		/** Removes every written record of this store. */
 		public void RemoveAllRecord()

@@ -36,7 +36,6 @@ namespace kairo.unity.system
 
 		public int GetFriendId() { return friendId_; }
 		public int GetGameId() { return gameId_; }
-		public bool IsWrite() { return write_; }
 		public IList<KeyValuePair<string, string>> GetFields() { return fields_; }
 
 		/** Called by the service with the record's values, or null when the player has no record. */

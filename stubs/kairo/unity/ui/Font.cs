@@ -36,6 +36,5 @@ namespace kairo.unity.ui
 
 		public static void PushLocalizeSetting(bool enable) { localize_.Push(enable); }
 		public static void PopLocalizeSetting() { if (localize_.Count > 0) localize_.Pop(); }
-		public static bool IsLocalize() { return localize_.Count == 0 || localize_.Peek(); }
 	}
 }

@@ -42,7 +42,6 @@ namespace kairo.unity.ui
 
 		/** Adds a translation applied after this matrix; returns this. */
 		public Matrix PostTranslate(float x, float y) { tx += x; ty += y; return this; }
-		public Matrix PostScale(float sx, float sy) { a *= sx; c *= sx; tx *= sx; b *= sy; d *= sy; ty *= sy; return this; }
 
 		public static Matrix Translate(float x, float y) { return new Matrix(1, 0, 0, 1, x, y); }
 		public static Matrix TranslateTemporary(float x, float y) { return Translate(x, y); }

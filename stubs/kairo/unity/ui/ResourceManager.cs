@@ -28,7 +28,6 @@ namespace kairo.unity.ui
 		}
 
 		public string GetName(int index) { return index < names_.Length ? names_[index] : null; }
-		public bool IsLoaded() { return loaded_; }
 
 		/** Loads the images and sprite sheets from an archive's bytes (placeholders). */
 		public void Load(byte[] data, int mode = 0) { Fill(); }

@@ -67,7 +67,6 @@ namespace kairo.unity.ui
 
 		public int GetLineHeight() { return fontSize_ + lineSpace_; }
 		public int GetLineStep() { return GetLineHeight(); }
-		public int GetLineCount() { return lines_.Count; }
 		public int GetHeight() { return lines_.Count * GetLineHeight(); }
 		public int GetRenderingHeight() { return (int)height_; }
 		public void Frame() { }

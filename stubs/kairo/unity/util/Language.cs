@@ -9,7 +9,6 @@ namespace kairo.unity.util
 		private static readonly Dictionary<string, string> softLabels_ = new Dictionary<string, string>();
 		private static readonly Dictionary<string, string> texts_ = new Dictionary<string, string>();
 
-		public static void SetLanguageCode(string code) { code_ = code; }
 		public static string GetLanguageCode() { return code_; }
 		public static bool Japanese() { return code_.StartsWith("ja"); }
 		public static bool English() { return code_.StartsWith("en"); }

@@ -13,7 +13,6 @@ namespace kairo.unity.m3d4.util3d
 		public float GetY() { return y_; }
 		public float GetZ() { return z_; }
 		public void SetX(float x) { x_ = x; }
-		public void SetY(float y) { y_ = y; }
 		public void SetZ(float z) { z_ = z; }
 		public void Set(float x, float y, float z) { x_ = x; y_ = y; z_ = z; }
 		public void Set(Vector3D v) { x_ = v.x_; y_ = v.y_; z_ = v.z_; }
