@@ -52,7 +52,7 @@ namespace data
 		public int[][] boostOffset_ = new int[0][];
 		public bool isLottery_;
 
-		// state
+		// 状態
 		public bool read_;
 		public bool acquired_;
 		public bool shopNew_;
@@ -183,7 +183,7 @@ namespace data
 			{
 				for (int i = 0; i < TUNESTATUS.Length; i++)
 				{
-					if (TUNESTATUS[i] == speck) v += v * tuneCount_[i] / 20;	// 5% a tune-up of that status
+					if (TUNESTATUS[i] == speck) v += v * tuneCount_[i] / 20;	// チューン1回につき5%
 				}
 			}
 			return v;

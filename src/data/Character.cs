@@ -68,7 +68,7 @@ namespace data
 		public int[][] fanScript_;
 		public int[][] offerScript_;
 
-		// state
+		// 状態
 		public int type_;
 		public int state_;
 		public bool new_;

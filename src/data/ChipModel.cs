@@ -27,11 +27,11 @@ namespace data
 		public const long FLAG_FLOOR = 2L;
 		public const long FLAG_FACILITY = 8192L;
 
-		// crane frames: frame, duration, 1 = the hook drops
+		// クレーンのコマ: コマ, 時間, 1=フックが下りる
 		public static readonly int[][] CRANE_ANIMATION = { new int[] { 0, 10, 0 }, new int[] { 1, 10, 0 }, new int[] { 2, 10, 1 } };
 		public static readonly int[][] FLAGMAN_POS = { new int[] { 0, 10, -20 }, new int[] { 1, -10, -20 }, new int[] { 2, 10, -20 }, new int[] { 3, -10, -20 } };
-		// per geology: road type (car spec 22 + type, 0 = tarmac), running sound (66 grass, 67 gravel, 0 none),
-		// splash (1), running damage %, shock; 7 = water, 10 = wet tarmac
+		// 地質ごと: 路面種別(車スペック22+種別, 0=舗装), 走行音(66草 67砂利 0なし),
+		// 水しぶき(1), 走行ダメージ%, 衝撃。7=水 10=濡れた舗装
 		public static readonly int[][] GEOLOGYPARAMS = {
 			new int[] { 0, 0, 0, 100, 0 }, new int[] { 1, 66, 0, 120, 1 }, new int[] { 1, 67, 1, 150, 2 }, new int[] { 2, 67, 1, 150, 2 },
 			new int[] { 2, 66, 1, 130, 1 }, new int[] { 2, 0, 1, 110, 1 }, new int[] { 2, 66, 1, 140, 2 }, new int[] { 2, 0, 1, 100, 1 },
@@ -39,7 +39,7 @@ namespace data
 		};
 		public static readonly int[][] PARKING_OFFSET = { new int[] { 0, 0 }, new int[] { 0, 0 }, new int[] { 0, 0 }, new int[] { 0, 0 } };
 		public static readonly int[][] POWERUPLABO_EFFECT = { new int[] { 10, -40 }, new int[] { -10, -40 } };
-		public static readonly int[][] TVICON_POS = { new int[] { 8, -50, 0 }, new int[] { -8, -50, 0 } };  // x, y, first sign frame
+		public static readonly int[][] TVICON_POS = { new int[] { 8, -50, 0 }, new int[] { -8, -50, 0 } };  // x, y, 看板の最初のコマ
 		public static readonly int[] ROADTYPECOLORS = { 0x808080, 0xc08040, 0x40a040, 0xe0e0ff, 0x4060ff };
 
 		private static readonly int[][] ONE_LAYER = { new int[] { 0, 0 } };
@@ -116,7 +116,7 @@ namespace data
 			if (i < a.Length) stockItem_ = JInteger.ParseInt(a[i++]);
 			environment_ = environments_.Length > 0 ? environments_[0] : 0;
 			productType_ = cropItem_ < 0 ? 0 : 1;
-			// room for the animation, task and audience frames drawn on top of the model's own
+			// モデルのコマの上に描くアニメ・作業・観客のコマの分も確保
 			depthLayers_ = new int[frames_ + 48][][];
 			for (int f = 0; f < depthLayers_.Length; f++) depthLayers_[f] = ONE_LAYER;
 			rotate_ = new int[frames_][];

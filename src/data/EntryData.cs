@@ -67,7 +67,7 @@ namespace data
 		public int sort_;
 		public int entries_;
 
-		// state
+		// 状態
 		public int state_;
 		public bool new_;
 		public bool read_;
@@ -167,7 +167,7 @@ namespace data
 			icon_ = -1;
 			team_ = team;
 			circuits_ = new int[][] { Util.ArrayCopy(circuit) };
-			// The match circuit carries the weather and temperature at [2] and [3]; an entry's row keeps the money at [2].
+			// 対戦サーキットは[2][3]が天気と気温、エントリーの行は[2]が賞金
 			baseWeathers_ = new int[] { circuit.Length > 2 ? circuit[2] : -1 };
 			baseTemperatures_ = new int[] { circuit.Length > 3 ? circuit[3] : -100 };
 			if (circuits_[0].Length < 6)
@@ -207,7 +207,7 @@ namespace data
 			winningRecord_ = null;
 			winningRecords_ = new CarRecord[circuits_.Length];
 			fameCar_ = null;
-			// A rival race (type 6) is run against the first racer's car, which the entry screens draw.
+			// ライバル戦(type 6)の相手は先頭レーサーの車(エントリー画面が描く)
 			rivalCar_ = type_ == 6 ? MakeCar(0, null) : null;
 			oldRecord_ = null;
 			prizeItemFirst_ = new int[winPrizes_.Length][];
@@ -307,7 +307,7 @@ namespace data
 			entryCount_++;
 			nextCircuit_ = 0;
 			speckUp_ = 0;
-			// A grand prix's rounds are counted from the entry (its countdown, GameForm.StartGrandPrixRound).
+			// GPのラウンドはエントリー時から数える(GameForm.StartGrandPrixRound)
 			lastRaceTime_ = AppData.GetTimeMillis();
 			if (type_ == 1 || type_ == 7) apdat_.save_.ints[23] = id_;
 			NewRecord();

@@ -17,7 +17,7 @@ namespace data
 			new int[] { 0, 999, 0, 0, 1, 1 }, new int[] { 0, 999, 26, 0, 1, 0 }, new int[] { 0, 999, 1, 0, 1, 1 },
 			new int[] { 0, 999, 2, 0, 1, 1 }, new int[] { 0, 999, 3, 0, 1, 1 }, new int[] { 0, 999, 14, 0, 0, 1 },
 			new int[] { 0, 999, 9, 0, 0, 1 }, new int[] { 0, 999, 8, 0, 0, 1 },
-			// 8..11 have no car speck; the race reads 10 and 11 as the turbo boosts (Human.Control)
+			// 8〜11は車スペックなし。レースは10と11をターボとして読む(Human.Control)
 			new int[] { 0, 999, -1, 0, 0, 1 }, new int[] { 0, 999, -1, 0, 0, 1 }, new int[] { 0, 999, -1, 0, 0, 1 },
 			new int[] { 0, 999, -1, 0, 0, 1 } };
 
@@ -82,7 +82,7 @@ namespace data
 			isLottery_ = Check(32L);
 			evolItems_ = new ItemData[0];
 			displayPerformances_ = new int[performance_.Length];
-			for (int i = 0; i < performance_.Length; i++) displayPerformances_[i] = i;	// indices into performance_ (SF.31 reads performance_[displayPerformances_[i]])
+			for (int i = 0; i < performance_.Length; i++) displayPerformances_[i] = i;	// performance_の添字(SF.31がperformance_[displayPerformances_[i]]を読む)
 		}
 
 		public override void NewGame()

@@ -44,7 +44,7 @@ namespace data
 			offset_ = t.Ints();
 			findScript_ = t.Ints2();
 			flag_ = t.Long();
-			// x, y and a y lift: the training screens read three values.
+			// x, y, yの持ち上げ: 訓練画面は3つ読む
 			if (offset_.Length < 3) System.Array.Resize(ref offset_, 3);
 		}
 

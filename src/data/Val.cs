@@ -14,7 +14,7 @@ namespace data
 		public const int SPONSOR_BENEFIT_13 = 47;
 		// save_.lngs
 		public const int OFFER_TIME = 9;
-		// race estimation events
+		// レース評価イベント
 		public const int CARECE_04 = 304;
 		public const int CARECE_05 = 305;
 		public const int CARECE_06 = 306;

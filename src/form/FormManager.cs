@@ -44,7 +44,7 @@ namespace form
 
 		public override void Update()
 		{
-			// Sub-screens animate from their own loop counter (the factory and the race keep theirs).
+			// サブ画面は自分のループカウンタでアニメ(工場とレースは自前)
 			foreach (FormBase f in stack_)
 			{
 				SubForm sf = f as SubForm;
@@ -56,7 +56,7 @@ namespace form
 			try
 			{
 				base.Update();
-				// A form that is on top again after a pop in this update reads its dialog's result before it is drawn.
+				// この更新のpopで最前面に戻ったフォームは描画前にダイアログの結果を読む
 				for (FormBase now = GetTopForm(); now != null && now != top && !fresh_.Contains(now) && !stack_.Contains(top); now = GetTopForm())
 				{
 					kairo.unity.ui.Canvas.GetInstance().DecideKeyState();

@@ -40,7 +40,7 @@ namespace form
 		public bool frameRateHigh_;
 		public kairo.unity.ui.Image[][] imgCircuits_;
 
-		// Camera/cursor touch state shared by the factory and the race screens.
+		// 工場とレース画面で共有するカメラ・カーソルのタッチ状態
 		public int catchFrame_;
 		public int pinchScaleValue_ = 100;
 		public int cursorHideWait_;
@@ -160,7 +160,7 @@ namespace form
 		{
 			string s = LT(text);
 			if (args == null || args.Length == 0) return s;
-			// An empty text shows its argument as it is (LT("", count) draws a number).
+			// 空の文字列は引数をそのまま表示(LT("", count)で数値を描く)
 			if (s.Length == 0 && args.Length == 1) return args[0] == null ? string.Empty : args[0].ToString();
 			List<string> parts = new List<string>();
 			foreach (object a in args)

@@ -109,7 +109,7 @@ namespace form
 			1,
 			1,
 			0,
-			// 19 retry, 20-23 the rival, match, licence and fame results (the modes reach 23)
+			// 19リトライ, 20〜23ライバル・対戦・ライセンス・名声の結果(モードは23まで)
 			0, 1, 1, 1, 1
 		};
 

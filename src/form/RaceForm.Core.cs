@@ -14,7 +14,7 @@ namespace form
 	/// <summary>The race screen: construction, Init (runs init()), the race camera and the form's own state.</summary>
 	public partial class RaceForm : MyFormBase
 	{
-		// Race modes and init progress markers (initErr runs 1, 9, 10, 11, 12, 13 ... 18).
+		// レースのモードと初期化の進み(initErrは1, 9, 10, 11, 12, 13 ... 18と進む)
 		public const int MODE_RESULT_SPONSOR = 10;
 		public const int MODE_RESULT_EXP = 11;
 		public const int MODE_GRID_READY = 12;
@@ -43,7 +43,7 @@ namespace form
 		public Vector script_ = new Vector();
 		public Vector controlTower_ = new Vector();
 
-		// Racers.
+		// 出走者
 		public List<Group> playerGroups_ = new List<Group>();
 		public List<Car> playerCars_ = new List<Car>();
 		public CarData[] defaultCars_;
@@ -62,7 +62,7 @@ namespace form
 		public ArrayUtil.CompareMethod<int[]> carScoreComparer_;
 		public ArrayUtil.CompareMethod<int> sj;
 
-		// Camera.
+		// カメラ
 		public int[][] camParam_ = new int[3][];
 		public int camVX_;
 		public int camVY_;
@@ -77,7 +77,7 @@ namespace form
 		public int offScreenHeight_;
 		private int followWait_;
 
-		// Info bar and control panel.
+		// 情報バーと操作パネル
 		public int barMaxWidth;
 		public int barState_;
 		public int barMoveDir_;
@@ -87,7 +87,7 @@ namespace form
 		public int speedMeter_;
 		public int speedMeterPlayer_ = -1;
 
-		// Effects, sounds and the fast-forward mode.
+		// エフェクト、サウンド、早送り
 		public List<Bullet> bulltes_ = new List<Bullet>();
 		public List<CasketBox> caskets_ = new List<CasketBox>();
 		public List<Cow> cows_ = new List<Cow>();
@@ -100,7 +100,7 @@ namespace form
 		public int[][] skipModeInfo_;
 		public List<int[]>[] skipSmokes_;
 
-		// Ceremony.
+		// 表彰式
 		public int celemonyMode_;
 		public int celemonyFrame_;
 		public int celemonyMsgFrame_;
@@ -115,7 +115,7 @@ namespace form
 		public int fadeFrame_;
 		public int fadeType_;
 
-		// Retry backup.
+		// リトライ用の控え
 		public Queue<object>[] backups_;
 		public int[] backupEventNum_;
 
@@ -216,7 +216,7 @@ namespace form
 			for (int i = 0; i < n; i++)
 			{
 				Human h = (Human)cars.ElementAt(i);
-				// { group (finished, finishing now, running, out), order in the group, index }
+				// { 組(ゴール済み, ゴール中, 走行中, 脱落), 組内の順, 添字 }
 				long key = h.goal_ ? h.rank_ : h.goalReserve_ ? n + h.goalTime_ : h.destroy_ ? long.MaxValue / 2 : 1000000000L - (long)h.movingTotalPosition_;
 				calcRankBuf_[i] = new long[] { h.goal_ ? 0 : h.goalReserve_ ? 1 : h.destroy_ ? 3 : 2, key, i };
 			}

@@ -1,4 +1,4 @@
-// The net ranking of play points, answered by the local game server.
+// プレイポイントのネットランキング(ローカルのゲームサーバーが答える)
 using kairo.unity.system;
 
 namespace form

@@ -23,7 +23,7 @@ namespace form
 		public const int TYPE_NEWS = 12;
 		public const int TYPE_WAIT = 13;
 		public const int TYPE_CLEARPOINT = 14;
-		public const int TYPE_REPAIR_CAR = 78;	// not 15: the draw dispatch gives 15 an empty branch before the garage one
+		public const int TYPE_REPAIR_CAR = 78;	// 15ではない: 描画の分岐で15にはガレージより前に空の分岐がある
 		public const int TYPE_SAVE_MENU = 17;
 		public const int TYPE_MAKE_TEAM = 18;
 		public const int TYPE_CIRCUIT_INFO = 19;
@@ -36,7 +36,7 @@ namespace form
 		public const int TYPE_SPONSOR_INFO = 28;
 		public const int TYPE_LABORATORY = 29;
 		public const int TYPE_CREATE_CAR = 30;
-		public const int TYPE_SCRAP = 26;	// a touch id too (the flier SF.36, SF.5): 31 is the compose add button (SF.32)
+		public const int TYPE_SCRAP = 26;	// タッチidでもある(チラシ SF.36, SF.5): 31は合成の追加ボタン(SF.32)
 		public const int TYPE_LVUP_RACE = 32;
 		public const int TYPE_RIVALRACE_ENTRY = 33;
 		public const int TYPE_TUNE_PARTS_LIST = 34;
@@ -336,9 +336,8 @@ namespace form
 					return true;
 				}
 			}
-			// Only the top form reads the keys: a form under a dialog would take the same decide
-			// again (the garage list pushing a second car page under the sell dialog); it reads the
-			// dialog's result once it is on top again.
+			// キーは最前面のフォームだけ読む: 下のフォームも同じ決定を拾ってしまう(売却ダイアログの下に車画面が二重に出る)
+			// ダイアログの結果は最前面に戻ってから読む
 			if (!Active())
 			{
 				return true;
@@ -382,7 +381,7 @@ namespace form
 				}
 				if (thMode_ == 2 || thMode_ == 3)
 				{
-					// The other players' teams on the server come first in a search.
+					// 検索ではサーバー上の他プレイヤーのチームを先に
 					thArgument_ = system.KairoService.GetInstance().ConnectMatchSearch(3, "t_user.name,v0,owner_gender,owner_head,owner_career,owner_car");
 				}
 				if (thMode_ == 4)
@@ -454,7 +453,7 @@ namespace form
 				{
 					if (mode == 5)
 					{
-						// The match race is logged as an attack on the other team before it runs (a loss until won).
+						// 対戦は走る前に相手チームへの攻撃として記録(勝つまでは負け)
 						apdat_.AddMatchOffenceLog(team_, apdat_.SearchGarage(apdat_.save_.ints[26]), apdat_.characters_[apdat_.groups_[apdat_.save_.ints[25]].driver_]);
 					}
 					return Pop();
@@ -587,7 +586,7 @@ namespace form
 				team.name_ = d.name_;
 				team.leaguePoint_ = d.leaguePoint_;
 				team.car_ = new game.Car(-1, -1, d.car_);
-				// A player on the server (its record has no driver: the stock row's stays), attacked by friend id.
+				// サーバー上のプレイヤー(記録にドライバーがないので元の行のまま)、フレンドidで攻撃
 				kairo.unity.system.GameDataRecord p = n < players.Length && players[n].Exist() ? players[n] : null;
 				if (p != null)
 				{
@@ -604,10 +603,10 @@ namespace form
 				team.owner_ = p != null ? new game.Owner(p.GetInteger("owner_gender"), p.GetInteger("owner_head"), p.GetInteger("owner_career")) : new game.Owner(gender, OWNER_HEADS[gender][main.Util.Random(OWNER_HEADS[gender].Length)], main.Util.Random(apdat_.careerData_.Length));
 				int money = 1000 + team.leaguePoint_ * 2;
 				matchRaceTeams_.Add(team);
-				// A match circuit: circuit, time zone, weather, temperature, -, course (the entry screen's layout).
+				// 対戦サーキット: サーキット, 時間帯, 天気, 気温, -, コース(エントリー画面の並び)
 				matchRaceCircuits_.Add(new int[] { circuits[main.Util.Random(circuits.Count)], 0, main.Util.RandomChoice(new int[] { 60, 25, 15, 0 }), 5 + main.Util.Random(30), 0, 3 });
 				matchRaceMonies_.Add(money);
-				// The prize of a match race is grain (item 5), shared out by the finishing rank (GameForm.RaceResult).
+				// 対戦の賞品は穀物(アイテム5)、着順で分ける(GameForm.RaceResult)
 				matchRacePrizes_.Add(new DataPack[] { new DataPack(apdat_.itemData_[5]).SetOption(100 + team.leaguePoint_ / 10) });
 				matchWinningPer_.Add(AppData.Clamp(50 + (apdat_.GetLeaguePoint() - team.leaguePoint_) / 10, 5, 95));
 			}
@@ -621,7 +620,7 @@ namespace form
 			me.teamName_ = apdat_.save_.strs[0];
 			me.score_ = apdat_.save_.ints[82];
 			me.owner_ = apdat_.owner_;
-			// The league ranking from the server (thread mode 4), with this team placed by its own points.
+			// サーバーのリーグ順位(スレッドmode 4)、自チームは自分のポイントの位置に入れる
 			List<MatchRankingRecord> list = new List<MatchRankingRecord>();
 			foreach (kairo.unity.system.GameDataRecord r in (kairo.unity.system.GameDataRecord[])thArgument_ ?? new kairo.unity.system.GameDataRecord[0])
 			{

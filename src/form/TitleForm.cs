@@ -73,7 +73,7 @@ namespace form
 					}
 					return formMan_.ChangeCurrentForm(apdat_.frmGame_, false);
 				}
-				// The save menu shows over the saved game (its menus draw the factory's bar).
+				// セーブメニューは保存済みのゲームの上に出す(メニューが工場のバーを描く)
 				if (apdat_.ExistGame() && apdat_.ContinueGame())
 				{
 					return PushSub(SubForm.TYPE_SAVE_MENU);
@@ -99,7 +99,7 @@ namespace form
 
 		public override void SetTouchValue(int type, int value)
 		{
-			// The view passes the upper half of the area's value as the type.
+			// ビューは領域の値の上位16ビットを種別として渡す
 			if (type == ID_COMMAND << 16)
 			{
 				select_ = value;

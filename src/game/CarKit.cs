@@ -7,8 +7,7 @@ using main;
 
 namespace game
 {
-	// A car in its box, kept in the store: the car as it was packed (figures fixed), with its
-	// model, name, looks, level and grade shown on the box.
+	// 倉庫に置く箱入りの車: 詰めた時の車(性能固定)、箱にはモデル・名前・外見・レベル・グレード
 	public class CarKit
 	{
 		public CarData car_;
@@ -27,7 +26,7 @@ namespace game
 
 		public CarKit(Car car)
 		{
-			// The box holds the bare car: its parts stay with their owner.
+			// 箱には素の車だけ: パーツは持ち主に残る
 			body_ = new Car(car);
 			body_.parts_ = new Parts[car.parts_.Length];
 			body_.state_ = Car.OWN;
@@ -65,7 +64,7 @@ namespace game
 			return car_;
 		}
 
-		// The car to unpack: the packed one with the box's name, looks, level and grade.
+		// 開封する車: 詰めた車に箱の名前・外見・レベル・グレードを付ける
 		public Car GetCar()
 		{
 			Car c = body_ != null ? new Car(body_) : new Car(-1, color_, car_.id_);

@@ -1,6 +1,6 @@
 namespace game
 {
-	// Car states the code names (Car.state_).
+	// コードで名前を使う車の状態(Car.state_)
 	public static class CarState
 	{
 		public const int INIT = 5;

@@ -4,8 +4,7 @@ using main;
 
 namespace game
 {
-	// A nitro box floating over the race course: tapped (state 1) it rises and fills the tank
-	// of the car that took it, then is gone (state 2).
+	// レースコースに浮かぶニトロの箱: タップ(state 1)で上がって取った車のタンクを満たし、消える(state 2)
 	public class CasketBox
 	{
 		public const int SEB = 77;

@@ -7,7 +7,7 @@ using main;
 
 namespace game
 {
-	// One thing of any kind (a record, a part, a car, a kit, a number...) with its kind, a count and options.
+	// 何か一つ(レコード, パーツ, 車, キット, 数値...)と種類・個数・オプション
 	public class DataPack
 	{
 		public const int TYPE_PARTSDATA = 0;
@@ -82,7 +82,7 @@ namespace game
 		public T Get<T>()
 		{
 			if (data_ is T) return (T)data_;
-			// An unpacked car (type 3) is also read as its car data (SubForm2 TECH_UPGRADE sales).
+			// 開封した車(type 3)は車データとしても読む(SubForm2 TECH_UPGRADEの販売)
 			if (data_ is Car && typeof(T) == typeof(CarData)) return (T)(object)((Car)data_).GetData();
 			return default(T);
 		}
@@ -141,8 +141,8 @@ namespace game
 			return null;
 		}
 
-		// Kind, count and options, then the thing: a table record by its id, any other object by
-		// its own Serialize. The flag is kept in the stream for the reader.
+		// 種類・個数・オプション、次に本体: 表のレコードはid、他は自分のSerializeで
+		// フラグは読む側のためストリームに残す
 		public void Serialize(OutputStream os, bool full)
 		{
 			StreamUtil.WriteInt(os, type_);

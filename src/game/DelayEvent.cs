@@ -4,8 +4,8 @@ using kairo.unity.util;
 
 namespace game
 {
-	// A script run later: after wait_ frames (counted from hour_ when one is set), from line_,
-	// with its arguments; once one has run, the others wait at least interval_ frames.
+	// 後で実行するスクリプト: wait_フレーム後(hour_があればそこから)にline_から引数付きで実行、
+	// 一つ実行したら他は最低interval_フレーム待つ
 	public class DelayEvent
 	{
 		public int delayId_ = -1;

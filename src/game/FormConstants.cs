@@ -1,6 +1,6 @@
 namespace game
 {
-	// Form kinds looked up on the form stack (SubForm types).
+	// フォームスタックで探すフォームの種類(SubFormの種別)
 	public enum FormConstants
 	{
 		SHARE_MENU_FORM = form.SubForm.TYPE_SHARE,

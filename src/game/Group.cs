@@ -9,9 +9,8 @@ using Vector = java.util.Vector;
 
 namespace game
 {
-	// A work room of the factory: its driver and mechanics, the car it holds and the work in hand
-	// (mecWork_: 1 build a car, 2 research, 3 repair, 4 car design, 5 parts, 6 analysis,
-	// 7 evolution) with its progress over time.
+	// 工場の作業部屋: ドライバーとメカニック、置いた車、作業(mecWork_: 1車両製作 2研究 3修理
+	// 4車両設計 5パーツ 6解析 7進化)とその進み
 	public class Group
 	{
 		public const int MW_NONE = 0;
@@ -31,8 +30,7 @@ namespace game
 		public const int MW_RUIN_DISTANCE = 14;
 		public const int MW_BREAKING = 15;
 
-		// Member statuses used by each building phase (design, experiment, test drive):
-		// status index and weight (percent), in pairs.
+		// 製作の各段階(設計, 実験, テスト走行)で使うメンバーのステータス: 番号と重み(%)の組
 		public static readonly int[][] PHASE_STATUS = new int[][] {
 			new int[] { 1, 60, 3, 40 },
 			new int[] { 1, 40, 2, 60 },
@@ -68,7 +66,7 @@ namespace game
 		public Vector developTask_ = new Vector();
 		public int[] devCarParts_ = new int[8];
 		public bool playMecWorkSe_;
-		// Who led each building phase lately (character ids, newest first, -1 = none).
+		// 各段階を最近担当した人(キャラid, 新しい順, -1=なし)
 		public int[][] phaseLog_ = { new int[] { -1, -1, -1 }, new int[] { -1, -1, -1 }, new int[] { -1, -1, -1 } };
 
 		public Group(int id)
@@ -83,7 +81,7 @@ namespace game
 			return Language.LT("<0>班", "" + (id_ + 1));
 		}
 
-		// ---- members ----
+		// ---- メンバー ----
 
 		public int GetMemberNum()
 		{
@@ -129,7 +127,7 @@ namespace game
 			return mechanic_.Size() > 0 ? Mechanic(0) : 0;
 		}
 
-		// Takes the character into the team and this room (a renewed contract keeps the place).
+		// キャラをチームとこの部屋に入れる(契約更新なら場所はそのまま)
 		public void Emproy(Character chara)
 		{
 			bool isNew = chara.state_ != Character.State.InTeam;
@@ -147,7 +145,7 @@ namespace game
 			if (isNew && Ap.history_ != null) Ap.history_.Add(History.RecordType.Employ, new int[] { chara.id_ });
 		}
 
-		// The character leaves the room and the team.
+		// キャラが部屋とチームを離れる
 		public void Layoff(Character chara)
 		{
 			if (driver_ == chara.id_) driver_ = -1;
@@ -161,9 +159,9 @@ namespace game
 			}
 		}
 
-		// ---- powers ----
+		// ---- 能力 ----
 
-		// The members' sum of one status, leaving out one member (id) and counting one more.
+		// メンバーのステータス合計(idの一人を除き、addを一人足す)
 		public int GetStatus(int status, int except = -1, Character add = null, bool driverOnly = false)
 		{
 			int v = 0;
@@ -205,7 +203,7 @@ namespace game
 			return Language.LT("かなり時間がかかりそうです", string.Empty);
 		}
 
-		// ---- progress: one unit a second at power 0, faster with the members' power ----
+		// ---- 進行: 能力0で毎秒1、メンバーの能力で速くなる ----
 
 		static float Rate(int power)
 		{
@@ -267,7 +265,7 @@ namespace game
 			return Time(points, GetRepairSpeed(-1));
 		}
 
-		// Remaining time of the work in hand (0 when none or done).
+		// 作業の残り時間(なしか完了なら0)
 		public long GetMecWorkRemainTime()
 		{
 			switch (mecWork_) {
@@ -320,7 +318,7 @@ namespace game
 			return mecWork_ >= MW_DEVELOP && mecWork_ <= MW_EVOLUTION ? mecWork_ - 1 : -1;
 		}
 
-		// ---- work ----
+		// ---- 作業 ----
 
 		public void SetCar(Car car)
 		{
@@ -346,9 +344,8 @@ namespace game
 		public const int DEVELOP_FRAMES = 600;
 		const int DEVELOP_STEPS = 3;
 
-		// Building the room's car: its main figures start at 60% and the development tasks
-		// ({countdown, speck, amount, bonus}) bring them up, a little past the model's with the
-		// members' development power.
+		// 部屋の車の製作: 主な値は60%から始め、開発タスク({残り, スペック, 量, ボーナス})で上げる
+		// メンバーの開発力でモデルより少し上まで
 		void SetupDevelop()
 		{
 			if (car_ == null) return;
@@ -389,13 +386,13 @@ namespace game
 			}
 		}
 
-		// A work other than repair keeps the room busy.
+		// 修理以外の作業中は部屋がふさがる
 		public bool CheckWorkOccupy()
 		{
 			return mecWork_ != MW_NONE && mecWork_ != MW_REPAIR;
 		}
 
-		// The work in hand needs the room's car.
+		// 作業に部屋の車が要るか
 		public bool CheckWorkCar()
 		{
 			if (car_ == null) return false;
@@ -403,7 +400,7 @@ namespace game
 				|| (mecWork_ == MW_EVOLUTION && mecData_ != null && mecData_.type_ == DataPack.TYPE_CAR);
 		}
 
-		// Stops the work: a car under analysis or evolution goes back to the garage as it was.
+		// 作業を中止: 解析・進化中の車はそのままガレージへ戻す
 		public void CancelWork()
 		{
 			if (mecWork_ == MW_RESEARCH) {
@@ -417,15 +414,14 @@ namespace game
 			ResetWork(true);
 		}
 
-		// Ends the work in hand; the result screen of the work (built car, design, analysis,
-		// evolution) takes it from there.
+		// 作業を終える。あとは作業の結果画面(製作した車, 設計, 解析, 進化)に任せる
 		public void CompleteWork()
 		{
 			form.SubForm result = null;
 			switch (mecWork_) {
 			case MW_DEVELOP:
 				if (car_ != null) {
-					// Tasks not yet applied land now.
+					// 未反映のタスクをここで反映
 					foreach (object o in developTask_) {
 						int[] t = (int[])o;
 						car_.speck_[t[1]] += t[2];
@@ -433,7 +429,7 @@ namespace game
 					car_.ChangeState(Car.OWN);
 					car_.GetData().UpdateAcquireDate(car_.grade_);
 					car_.durability_ = car_.GetSpeck(Car.SP_MAX_DURABILITY, true, true);
-					// A model the team has developed can be tuned (the tune lists show tunePossible_ models, new ones marked).
+					// 開発したモデルはチューンできる(チューン一覧はtunePossible_のモデル、新しいものに印)
 					if (!car_.GetData().tunePossible_) car_.GetData().tunePossible_ = car_.GetData().tuneNew_ = true;
 					if (Ap.history_ != null) Ap.history_.Add(History.RecordType.MakeCar, new int[] { car_.base_ });
 					result = new form.SubForm(form.SubForm.TYPE_DEVELOPED_MACHINE);
@@ -485,8 +481,7 @@ namespace game
 			if (result != null) form.FormManager.GetInstance().Push(result);
 		}
 
-		// The car this idle room would repair: a damaged, unbroken car of the garage that no
-		// room holds.
+		// 空いた部屋が修理する車: ダメージがあって壊れておらず、どの部屋にもないガレージの車
 		public Car GetAutoRepaitCar()
 		{
 			if (GetMemberNum() == 0 || mecWork_ != MW_NONE) return null;
@@ -508,7 +503,7 @@ namespace game
 			return c;
 		}
 
-		// A pending aura goes on when the room is free.
+		// 保留のオーラは部屋が空いたら付く
 		public void UpdateAura()
 		{
 			Character d = GetDriver();
@@ -517,7 +512,7 @@ namespace game
 			d.delayAuraLevel_ = -1;
 		}
 
-		// Reserved member skills count down and then take effect.
+		// 予約したメンバーのスキルはカウントダウン後に効く
 		public void UpdateReserveSkill()
 		{
 			foreach (Character c in GetMembers()) {
@@ -537,7 +532,7 @@ namespace game
 			}
 		}
 
-		// ---- save ----
+		// ---- セーブ ----
 
 		static int CarIndex(Car c)
 		{
@@ -550,7 +545,7 @@ namespace game
 			return i >= 0 && i < g.Count ? g[i] : null;
 		}
 
-		// Where a part is: -1 nowhere, store index, or 10000 + car index * 16 + slot.
+		// パーツの場所: -1なし, 倉庫の添字, 10000+車の添字*16+スロット
 		static int PartsRef(Parts p)
 		{
 			if (p == null) return -1;
@@ -571,7 +566,7 @@ namespace game
 			return c == null ? null : c.parts_[(r - 10000) % 16];
 		}
 
-		// The work's target: its kind, then the car (garage index), part, kit (store index) or record.
+		// 作業の対象: 種類、次に車(ガレージの添字)・パーツ・キット(倉庫の添字)・レコード
 		static void WriteRef(OutputStream os, DataPack d)
 		{
 			StreamUtil.WriteInt(os, d == null ? -2 : d.type_);
@@ -597,8 +592,7 @@ namespace game
 			return null;
 		}
 
-		// Cars, parts and kits are saved as places in the garage and the store, which are read
-		// after the groups: the places wait here until Relink.
+		// 車・パーツ・キットはガレージと倉庫での場所で保存。そちらは部屋の後に読むのでRelinkまでここに置く
 		int[] pending_;
 
 		public void Relink()
@@ -617,7 +611,7 @@ namespace game
 			foreach (Group g in groups) if (g != null) g.Relink();
 		}
 
-		// Cars, parts and kits by their places in the garage and the store (see Relink).
+		// 車・パーツ・キットはガレージと倉庫での場所で書く(Relink参照)
 		public void Serialize(OutputStream os)
 		{
 			StreamUtil.WriteInt(os, id_);

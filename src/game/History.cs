@@ -7,7 +7,7 @@ using main;
 
 namespace game
 {
-	// The team's history: dated records by kind (records_[(int)kind]), kept while not stopped.
+	// チームの歴史: 種類ごとの日付付きの記録(records_[(int)kind])、止めていない間だけ記録
 	public class History
 	{
 		public enum RecordType
@@ -51,7 +51,7 @@ namespace game
 			return r;
 		}
 
-		// The first record of the kind whose arguments begin with args.
+		// その種類で引数がargsで始まる最初の記録
 		public Record GetRecord(RecordType type, int[] args)
 		{
 			foreach (Record r in records_[(int)type]) {
@@ -83,7 +83,7 @@ namespace game
 			Add(RecordType.Friend, new int[] { friendId }, name);
 		}
 
-		// Recorded even while stop_ holds: RoomLevelUp stops the history for the rebuild just before it records the move.
+		// stop_中でも記録: RoomLevelUpは作り直しのため履歴を止めた直後に移転を記録する
 		public void Moving(int level)
 		{
 			bool stop = stop_;

@@ -1,6 +1,6 @@
 namespace game
 {
-	// Chip model ids of the buildings the code names.
+	// コードで名前を使う建物のチップモデルid
 	public enum ID
 	{
 		LAB = 204,

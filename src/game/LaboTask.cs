@@ -6,9 +6,8 @@ using Vector = java.util.Vector;
 
 namespace game
 {
-	// The work of a laboratory (type 0: raising a technology, target_ = it) or a training room
-	// (type 1: mechanics in training); -1 = idle. Each work task is
-	// {kind, time (ms), technology id, 0, 0, 0, 0, 0, character id}; all run together from Start.
+	// 研究所(type 0: 技術を上げる, target_=その技術)か訓練室(type 1: メカニックの訓練)の作業、-1=空き
+	// 作業タスクは{種類, 時間(ms), 技術id, 0, 0, 0, 0, 0, キャラid}、Startから全部同時に進む
 	public class LaboTask
 	{
 		public int type_ = -1;
@@ -17,7 +16,7 @@ namespace game
 		public long startTime_;
 		public long totalTime_;
 		public game.map.Building building_;
-		// {character id, training amount} of the trainees finished so far, shown together once all are done.
+		// 終わった訓練生の{キャラid, 訓練量}、全員終わったらまとめて表示
 		private readonly System.Collections.Generic.List<int[]> trained_ = new System.Collections.Generic.List<int[]>();
 
 		public long passageTime_
@@ -50,7 +49,7 @@ namespace game
 			workTask_.AddElement(new int[] { 1, time, -1, 0, 0, 0, 0, 0, chara.id_ });
 		}
 
-		// A technology's work is paid on starting with its level-up cost in GP medals (itemData_[200]).
+		// 技術の作業は開始時にレベルアップ費用をGPメダル(itemData_[200])で払う
 		public void Start()
 		{
 			TechnologyData t = type_ == 0 && target_ != null ? target_.Get<TechnologyData>() : null;
@@ -65,9 +64,8 @@ namespace game
 			return type_ == -1 ? 0 : totalTime_ - passageTime_;
 		}
 
-		// Finishes the first work task: the technology goes up a level; a trainee gets the room's training
-		// amount (its value plus environment bonus) as experience through the training result screen,
-		// shown when the last trainee is done.
+		// 先頭の作業タスクを終える: 技術はレベル+1、訓練生は部屋の訓練量(値+環境ボーナス)を
+		// 訓練結果画面で経験値として得る(最後の一人が終わったら表示)
 		public void EndWorkTask()
 		{
 			if (workTask_.Size() == 0) return;

@@ -44,7 +44,7 @@ namespace game
 			view_.ProcessInput();
 			screen_.Reset();
 			form.FormManager.GetInstance().RunFrame(screen_);
-			// The short messages (Toast.Add) rise over the forms.
+			// トースト(Toast.Add)はフォームの上に出る
 			ui.Toast.Draw(screen_);
 			surface.GameFront.GetInstance().Update();
 			screen_.Reset();

@@ -2,9 +2,8 @@ using kairo.unity.ui;
 
 namespace game
 {
-	// A small animated thing of a screen effect (MyObjectManager keeps them): position, height,
-	// sprite sheet and frame, a counter and a state; an animated one (wait >= 0) steps one frame
-	// every wait + 1 updates and is killed after its last frame.
+	// 画面エフェクトの小さなアニメ物(MyObjectManagerが持つ): 位置, 高さ, 絵とコマ, カウンタ, 状態
+	// アニメするもの(wait >= 0)は更新wait+1回ごとに1コマ進み、最後のコマで消える
 	public class MyObject
 	{
 		public int type;

@@ -6,7 +6,7 @@ using main;
 
 namespace game
 {
-	// The team owner: gender, head, career and the skill gauge that fills over time.
+	// チームのオーナー: 性別, 頭, 経歴, 時間で溜まるスキルゲージ
 	public class Owner
 	{
 		public const long SKILL_GAUGE_UNIT = 100;
@@ -48,7 +48,7 @@ namespace game
 			return SKILL_GAUGE_TIME;
 		}
 
-		// Adds the share of the gauge earned since skillTime_, keeping the remainder.
+		// skillTime_から溜まった分をゲージに足し、端数は残す
 		public void UpdateSkillGague()
 		{
 			long now = AppData.GetTimeMillis();

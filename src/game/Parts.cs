@@ -7,8 +7,8 @@ using main;
 
 namespace game
 {
-	// One part the team owns: its model (a PartsData), level, experience, grade and feature.
-	// Its performances are the model's, raised by level and grade.
+	// チームのパーツ1個: モデル(PartsData), レベル, 経験値, グレード, 特性
+	// 性能はモデルの値をレベルとグレードで上げたもの
 	public class Parts
 	{
 		public const int GRADE_LIMIT = 3;
@@ -117,7 +117,7 @@ namespace game
 			level_ = Math.Min(level_, GetLevelMax());
 		}
 
-		// Grade 0 to 3 at falling odds, raised by the bonus (percent).
+		// グレード0〜3、上ほど出にくい。bonus(%)で上がる
 		public void SetRandomGrade(int bonus)
 		{
 			int r = Util.Random(100) - bonus;
@@ -137,7 +137,7 @@ namespace game
 			return 50 * level * (GetData().rare_ + 2);
 		}
 
-		// Levels gained and the experience left when exp is added.
+		// expを足したときに上がるレベル数と残りの経験値
 		public int[] GetLevelUpInfo(int exp)
 		{
 			int level = level_;
@@ -173,7 +173,7 @@ namespace game
 			return (v > 0 ? "+" : "") + v;
 		}
 
-		// Every performance by its id (the index in PartsData.PERPARAMS).
+		// 全性能を性能id順に(PartsData.PERPARAMSの添字)
 		public int[] GetPerformances(Character driver)
 		{
 			int[] r = new int[PartsData.PERPARAMS.Length];
@@ -201,7 +201,7 @@ namespace game
 			return null;
 		}
 
-		// Same-model parts in the store that can be used up to raise this one's grade.
+		// このパーツのグレード上げに使える倉庫の同じモデルのパーツ
 		public List<DataPack> GetEvolutionParts()
 		{
 			List<DataPack> r = new List<DataPack>();

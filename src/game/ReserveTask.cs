@@ -7,8 +7,8 @@ using main;
 
 namespace game
 {
-	// A result decided on one screen and applied when its show ends (kept in the save meanwhile):
-	// a training (character, training; status gains, reward money) or a skill level-up (character, skill).
+	// ある画面で決まり演出の終わりに反映する結果(それまではセーブに持つ):
+	// 訓練(キャラ, 訓練; ステータス上昇, 報酬金)かスキルのレベルアップ(キャラ, スキル)
 	public class ReserveTask
 	{
 		public enum Type { Training, SkillLvup }

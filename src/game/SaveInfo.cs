@@ -1,6 +1,6 @@
 namespace game
 {
-	// Slots of the save the game's own code names (save_.lngs / save_.strs).
+	// コードで名前を使うセーブの枠(save_.lngs / save_.strs)
 	public static class SaveInfo
 	{
 		public const int IL_BK_MEC_COUNT_TIME = 25;

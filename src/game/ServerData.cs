@@ -1,4 +1,4 @@
-// This player's record on the game server: what still has to be sent there.
+// ゲームサーバー上のこのプレイヤーの記録: まだ送っていないもの
 using kairo.unity.system;
 
 namespace game

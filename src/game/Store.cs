@@ -7,8 +7,7 @@ using main;
 
 namespace game
 {
-	// The warehouse: items and parts in stock_, car kits in kits_. Stock beyond the capacity is
-	// garbage and is thrown away once the collect time has passed.
+	// 倉庫: アイテムとパーツはstock_、車キットはkits_。容量を超えた分はゴミで、回収時刻が過ぎたら捨てる
 	public class Store
 	{
 		public const long COLLECT_WAIT = 24L * 60 * 60 * 1000;
@@ -34,14 +33,14 @@ namespace game
 			collectTime_ = 0;
 		}
 
-		// Items take one place (one pack) each; their count is also the item's own stock.
+		// アイテムは1個1枠(1パック)、個数はアイテム自身の在庫でもある
 		public void Add(ItemData item, int num)
 		{
 			if (item == null || num <= 0) return;
 			item.AddStock(num);
-			if (item.id_ <= 5) return;	// a balance, not a thing in the store
+			if (item.id_ <= 5) return;	// 残高であって倉庫の物ではない
 			item.storeNew_ = true;
-			// Each pack is one piece (num_ 1): the store screens count a row's packs up from the first.
+			// 1パック1個(num_ 1): 倉庫画面は行のパックを先頭から数える
 			for (int i = 0; i < num; i++) stock_.Add(new DataPack(item).SetNum(1));
 		}
 
@@ -112,7 +111,7 @@ namespace game
 			return max_;
 		}
 
-		// Stock within the capacity, then the overflow.
+		// 容量内の在庫、次にあふれた分
 		public List<DataPack> GetStocks()
 		{
 			List<DataPack> r = stock_.GetRange(0, Math.Min(stock_.Count, GetMax()));
@@ -134,7 +133,7 @@ namespace game
 
 		public void Update()
 		{
-			// Items used up elsewhere leave the store too.
+			// 他で使い切ったアイテムは倉庫からも消す
 			Dictionary<ItemData, int> have = new Dictionary<ItemData, int>();
 			for (int i = stock_.Count - 1; i >= 0; i--) {
 				ItemData item = stock_[i].Get<ItemData>();
@@ -144,7 +143,7 @@ namespace game
 				have[item] = ++n;
 				if (n > item.GetStock()) stock_.RemoveAt(i);
 			}
-			// Items given elsewhere (gifts, AddStock) come into the store too.
+			// 他で得たアイテム(贈り物, AddStock)は倉庫にも入れる
 			foreach (ItemData item in AppData.GetInstance().itemData_ ?? new ItemData[0]) {
 				if (item == null) continue;
 				int n;
@@ -166,7 +165,7 @@ namespace game
 			}
 		}
 
-		// Items first by id, then parts by type, id, grade and level (highest first).
+		// アイテムはid順、次にパーツを種別・id・グレード・レベル順(高い方が先)
 		static int SortKey(DataPack d, int k)
 		{
 			if (d.type_ == DataPack.TYPE_ITEM) {
@@ -199,7 +198,7 @@ namespace game
 				Sort(kits_);
 				return;
 			}
-			// stable insertion sort
+			// 安定な挿入ソート
 			for (int i = 1; i < list.Count; i++) {
 				DataPack d = list[i];
 				int j = i - 1;
@@ -238,7 +237,7 @@ namespace game
 				d.Deserialize(stream);
 				if (d.data_ != null) kits_.Add(d);
 			}
-			// The store is read after the groups and the garage: the groups can find their cars now.
+			// 倉庫は部屋とガレージの後に読むので、ここで部屋が車を見つけられる
 			Group.RelinkAll();
 		}
 	}

@@ -246,7 +246,7 @@ namespace main
 			if (r <= 0) return 0;
 			if (r >= 1) return 1;
 			if (type == 0) return r;
-			// Positive types slow down toward the end, stronger as the type grows (100 = quadratic).
+			// 正の種別は終わりで減速、値が大きいほど強い(100=2次)
 			float p = 1 + Math.Abs(type) / 100f;
 			return type > 0 ? 1 - (float)Math.Pow(1 - r, p) : (float)Math.Pow(r, p);
 		}

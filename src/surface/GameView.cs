@@ -97,7 +97,7 @@ namespace surface
 		private void Register(TouchComponent c, bool background)
 		{
 			if (!registTouch) return;
-			// Flag 2 marks an area that lies behind the others drawn with it (a popup's back strip).
+			// フラグ2は一緒に描く他の領域の後ろにある領域(ポップアップの背景の帯)
 			c.background = background || c.option.Check(2);
 			c.owner = form.FormManager.GetInstance().GetCurrentForm();
 			areas_.Add(c);
@@ -147,7 +147,7 @@ namespace surface
 
 		private TouchComponent Hit(int x, int y)
 		{
-			// The areas of the top form come first: those of the forms beneath it are covered.
+			// 最前面のフォームの領域が先: その下のフォームの領域は隠れる
 			FormBase top = TopForm();
 			for (int pass = 0; pass < 4; pass++)
 			{

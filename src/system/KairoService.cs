@@ -1,6 +1,5 @@
-// The game's server, as a local stand-in on this machine: the players' records, match race logs and friends are kept in the
-// server folder (HostBridge.ServerDir, shared by the save folders that name it), this player's service flags in the save
-// folder; no network.
+// ゲームサーバーのローカルの代役: プレイヤーの記録・対戦ログ・フレンドはサーバーフォルダ(HostBridge.ServerDir、
+// それを指すセーブフォルダで共有)、サービスフラグはセーブフォルダに置く。通信なし
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -55,7 +54,7 @@ namespace system
 
 		public int GetFriendIdInt() { return KairoBase.GetInstance().GetFriendIdInt(); }
 
-		// ---- service flags (kept by the server for this player)
+		// ---- サービスフラグ(サーバーがこのプレイヤーの分を持つ)
 
 		public bool Check(int flag) { return (flags_ & flag) == flag; }
 		public void On(int flag) { flags_ |= flag; }
@@ -64,7 +63,7 @@ namespace system
 		public bool IsCheater() { return cheater_; }
 		public void SetCheater(bool cheater) { cheater_ = cheater; Save(); }
 
-		// ---- the block the game keeps in its own save
+		// ---- ゲーム自身のセーブに入れるブロック
 
 		public byte[] WriteGame()
 		{
@@ -82,12 +81,12 @@ namespace system
 			cheater_ |= StreamUtil.ReadBoolean(s);
 		}
 
-		// ---- version
+		// ---- バージョン
 
 		public void ConnectVersion() { latestVersion_ = APP_VERSION; }
 		public int GetLatestVersion() { return latestVersion_; }
 
-		// ---- player records
+		// ---- プレイヤーの記録
 
 		/**
 		 * Answers each record with the player's values (Exist() is false for an unknown player). A field
@@ -219,7 +218,7 @@ namespace system
 			return v;
 		}
 
-		// ---- match race logs
+		// ---- 対戦ログ
 
 		public void ConnectArenaLogInsert(BattleLog log)
 		{
@@ -257,7 +256,7 @@ namespace system
 			return c;
 		}
 
-		// ---- friends
+		// ---- フレンド
 
 		/** Makes this player and another player on the server friends (both ways); false for an unknown id or this player's own. */
 		public bool ConnectFriendAdd(int friendId)
@@ -292,7 +291,7 @@ namespace system
 			if (!list.Contains(friendId)) list.Add(friendId);
 		}
 
-		// ---- the files
+		// ---- ファイル
 
 		public void Save()
 		{

@@ -1,4 +1,4 @@
-// What the game knows of one friend: the record fetched from the game server.
+// フレンド一人についてゲームが知ること: ゲームサーバーから取った記録
 using java.io;
 using kairo.unity.util;
 

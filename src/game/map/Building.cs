@@ -113,7 +113,7 @@ namespace game.map
 		}
 		public int GetUpgradeCost(int level) { return model_.GetUpgradeCost(level < 0 ? level_ : level); }
 		public long GetUpgradeTime(int level) { return Math.Max(model_.GetBuildTime(), 60000L) * (level < 0 ? level_ : level); }
-		public bool IsUpgradePossible() { return model_.HasLevel() && level_ < model_.GetMaxLevel() && !isConstruct_; }  // also while upgrading: its medal skip button (SF.30)
+		public bool IsUpgradePossible() { return model_.HasLevel() && level_ < model_.GetMaxLevel() && !isConstruct_; }  // 強化中も: メダルで飛ばすボタン用(SF.30)
 		public bool CheckUpgradeCondition() { EntryData e; return CheckUpgradeCondition(out e); }
 		/// <summary>
 		/// A level beyond the room level + 2 wants the next race to conquer (entry): the first not yet won
@@ -296,7 +296,7 @@ namespace game.map
 					return true;
 				}
 			} else if (hen_.state_ == HenParam.State.Spawn && hen_.frame_ > 30) {
-				// the eggs drop beside the henhouse (state 0, falling by h_), then pop (state 1) into the store
+				// 卵は鶏舎の横に落ち(state 0, h_で落下)、弾けて(state 1)倉庫へ
 				foreach (int egg in hen_.eggs_) {
 					HenParam.LayEgg leg = new HenParam.LayEgg();
 					leg.x_ = 20 + Util.Random(20);

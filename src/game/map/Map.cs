@@ -61,7 +61,7 @@ namespace game.map
 		public int[][][] trafficLanes_ = new int[0][][];
 		public int[] roads_ = { 0 };
 		public int[] tire_ = { 0, 1 };
-		// race
+		// レース
 		public EntryData entry_;
 		public CourseNode[] course_ = new CourseNode[0];
 		public CheckPoint[] checkPoints_ = new CheckPoint[0];
@@ -147,7 +147,7 @@ namespace game.map
 			return CheckLot(x, y) && mapchips_[y][x][0] != null;
 		}
 
-		// ---------------------------------------------------------------- loading
+		// ---------------------------------------------------------------- 読み込み
 
 		public void Init(byte[] data, EntryData entry) { Load(data, entry, true); }
 		public void LoadMap(byte[] data, EntryData entry) { Load(data, entry, false); }
@@ -273,9 +273,9 @@ namespace game.map
 			buildings_.RemoveAllElements();
 		}
 
-		// ---------------------------------------------------------------- building
+		// ---------------------------------------------------------------- 建設
 
-		// A cell's stack is exactly as long as its chips (top first); an empty cell holds one null.
+		// セルのスタックはチップの数と同じ長さ(上が先頭)、空のセルはnullを1つ持つ
 		private void Push(MapChip chip)
 		{
 			MapChip[] s = mapchips_[chip.GetYi()][chip.GetXi()];
@@ -322,7 +322,7 @@ namespace game.map
 		public MapChipF Build(Building b, int x, int y)
 		{
 			if (b == null) return null;
-			// every room has its own factory: the old one is not carried over
+			// 部屋ごとに工場がある: 古い工場は持ち越さない
 			if (b.model_.id_ == CHIP_FACTORY && GetFactoryChip() != null) return GetFactoryChip().mapchip_;
 			MapChipF anchor = PlaceChips(b.model_.id_, x, y, b.frame_);
 			b.map_ = this;
@@ -455,7 +455,7 @@ namespace game.map
 			UpdateLinkGate();
 		}
 
-		// ---------------------------------------------------------------- routes
+		// ---------------------------------------------------------------- 経路
 
 		private bool Walkable(int x, int y)
 		{
@@ -567,7 +567,7 @@ namespace game.map
 			foreach (Building b in buildings_) b.UpdateAroundInfluence(all);
 		}
 
-		// ---------------------------------------------------------------- save
+		// ---------------------------------------------------------------- セーブ
 
 		public void Serialize(OutputStream os)
 		{
@@ -621,7 +621,7 @@ namespace game.map
 			}
 		}
 
-		// ---------------------------------------------------------------- race course
+		// ---------------------------------------------------------------- レースコース
 
 		/// <summary>Builds the course (straights and corners, check points, walls, grid) from the corner cells.</summary>
 		public void Setup(int stage, bool reverse)
@@ -659,7 +659,7 @@ namespace game.map
 			}
 			course_ = new CourseNode[n * 2];
 			checkPoints_ = new CheckPoint[n * 2];
-			// centre-line samples with their outward normals: x, z, nx, nz
+			// 中心線の標本と外向きの法線: x, z, nx, nz
 			List<float[]> edge = new List<float[]>();
 			int until = 0;
 			for (int k = 0; k < n; k++) {
@@ -686,7 +686,7 @@ namespace game.map
 				checkPoints_[k * 2] = cs;
 				edge.Add(new float[] { s[0], s[1], nx, nz });
 
-				// corner k at p[k], turning from dir[k] to dir[k+1]
+				// 角kはp[k]、dir[k]からdir[k+1]へ曲がる
 				float[] d2 = dir[(k + 1) % n];
 				float turn = theta[k] >= 0 ? 1 : -1;
 				float[] t1 = e;
@@ -752,7 +752,7 @@ namespace game.map
 					grids_[i] = FreeCell((int)(sx - d0[0] * back + first.normal_.GetX() * lat), (int)(sz - d0[1] * back + first.normal_.GetZ() * lat), i);
 				}
 			}
-			// walls: the closed lines at 'off' inside and outside the centre line, normals towards the track
+			// 壁: 中心線の内外off離れた閉じた線、法線はコース向き
 			List<WallObject>[] walls = { new List<WallObject>(), new List<WallObject>() };
 			courseLines_ = new int[2][][];
 			for (int w = 0; w < 2; w++) {

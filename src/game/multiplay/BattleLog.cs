@@ -1,4 +1,4 @@
-// One match race of the league: an attack this player made (Offence) or one made on this player (Defence).
+// リーグの対戦1回: 自分の攻撃(Offence)か自分が受けた攻撃(Defence)
 using java.io;
 using kairo.unity.util;
 

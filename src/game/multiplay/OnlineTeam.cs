@@ -1,4 +1,4 @@
-// A rival team of the match race league: what the league shows of another player's team.
+// 対戦リーグのライバルチーム: リーグに出る他プレイヤーのチーム
 using java.io;
 using kairo.unity.util;
 

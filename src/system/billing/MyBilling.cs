@@ -1,4 +1,4 @@
-// The game's billing: the products and the purchases. Every purchase ends unpaid (cancelled by the store stand-in).
+// 課金: 商品と購入。購入は全て未払いで終わる(ストアの代役がキャンセル)
 using System.Collections.Generic;
 using system.billing.ui;
 using UnityEngine.Purchasing;

@@ -1,4 +1,4 @@
-// One change of the medal balance.
+// メダル残高の変化1回分
 namespace system.coin
 {
 	public class CoinLogRecord

@@ -1,4 +1,4 @@
-// The medal balance: free medals plus medal lots bought with items; every change is logged and saved.
+// メダル残高: 無料メダルとアイテムで買ったメダルの束。変化は全部記録して保存
 using System.Collections.Generic;
 using system.billing.ui;
 using system.coin.ui;

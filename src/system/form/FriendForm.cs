@@ -1,5 +1,5 @@
-// The friend screens: the friend list with this player's friend id (a friend is added by the id of another player on the
-// server), and the friend bonus (medals from friends' ranks).
+// フレンド画面: 自分のフレンドid付きのフレンド一覧(サーバー上の他プレイヤーのidで追加)と
+// フレンドボーナス(フレンドのランクからメダル)
 using kairo.unity.ui;
 
 namespace system.form

@@ -1,4 +1,4 @@
-// A window of text lines with a close button, the base of the service screens (ranking, friends, install bonus).
+// 閉じるボタン付きの文章ウィンドウ、サービス画面(ランキング, フレンド, インストール特典)の基底
 using System.Collections.Generic;
 using form;
 using kairo.unity.surface;

@@ -1,4 +1,4 @@
-// The install bonus: medals for installing the maker's other apps; none are offered on this machine.
+// インストール特典: 作者の他アプリを入れるとメダル。この環境では何も出ない
 namespace system.form
 {
 	public class InstallForm : InfoForm

@@ -1,4 +1,4 @@
-// The ad offerwall: opens it, and turns the points earned there into medals.
+// 広告のオファーウォール: 開いて、そこで得たポイントをメダルに換える
 namespace system.form
 {
 	public static class TapjoyForm

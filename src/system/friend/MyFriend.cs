@@ -1,4 +1,4 @@
-// This player's friend list, kept by the local game server: the other players on it this player has added.
+// このプレイヤーのフレンド一覧(ローカルのゲームサーバーが持つ): 自分が追加した他プレイヤー
 namespace system.friend
 {
 	public class MyFriend

@@ -1,4 +1,4 @@
-// Values delivered by push notifications ("medal_<item>", "evt_<id>_<id>"); nothing is pushed to this machine.
+// プッシュ通知で届く値("medal_<item>", "evt_<id>_<id>")。この環境には何も届かない
 using System.Collections.Generic;
 
 namespace system.notification

@@ -1,4 +1,4 @@
-// Something the store or the server grants: "medal_<item>" for a paid medal item, "@<event>,<event>..." for event gifts.
+// ストアかサーバーが与えるもの: 有料メダルアイテムは"medal_<item>"、イベントの贈り物は"@<event>,<event>..."
 using kairo.unity.util;
 
 namespace system.billing.ui

@@ -1,4 +1,4 @@
-// A product of the app store: medals or a pack bought with real money.
+// アプリストアの商品: 実際のお金で買うメダルやパック
 namespace system.billing.ui
 {
 	public class BillingItem

@@ -1,4 +1,4 @@
-// The medal store of this device: the lots and the log, kept in the save folder.
+// この端末のメダル置き場: 束と記録をセーブフォルダに持つ
 using System.Collections.Generic;
 using System.IO;
 using java.io;

@@ -1,4 +1,4 @@
-// One lot of medals: bought with an item (ItemId), or free (ItemId -1).
+// メダルの束1つ: アイテム(ItemId)で買ったものか無料(ItemId -1)
 namespace system.coin.ui
 {
 	public class CoinSet

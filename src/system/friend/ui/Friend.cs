@@ -1,4 +1,4 @@
-// One entry of the friend list.
+// フレンド一覧の1件
 using kairo.unity.util;
 
 namespace system.friend.ui

@@ -1,4 +1,4 @@
-// The friend screens' state: whether the friend list changed since it was last shown.
+// フレンド画面の状態: 前回表示からフレンド一覧が変わったか
 namespace system.friend.ui
 {
 	public class FriendData
