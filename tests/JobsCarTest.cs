@@ -10,15 +10,6 @@ namespace tests
 		// Garage bar -> the first car's page.
 		static readonly string[] FirstCar = { "tap 24 385", "wait 10", "tap 100 130", "wait 3", "tap 100 130", "wait 10" };
 
-		static Play Start(bool staff = false)
-		{
-			Play play = Play.Factory();
-			if (staff && (int)play.AppData.groups_[0].GetMemberNum() == 0) play.AddFreeDriver();
-			if (staff) Assert.True((int)play.AppData.groups_[0].GetMemberNum() > 0);
-			return play;
-		}
-
-		static long Money(Play play) { return (long)play.AppData.save_.lngs[0]; }
 		static int Cars(Play play) { return (int)play.AppData.garage_.Count; }
 
 		// The figures of group 1's room that show its car.
@@ -44,18 +35,17 @@ namespace tests
 		[Fact]
 		public void DesignAndBuildCar()
 		{
-			using (Play play = Start(true))
+			using (Play play = Play.Team())
 			{
-				long money = Money(play);
+				long money = play.Money();
 				string design = Develop(play);
 				Assert.Contains("駆動方式の選択", design);
 				string screen = play.Run("tap 120 280", "wait 200", "tap 120 200", "wait 20");
 				Assert.Contains("車体設計中", screen);
-				Assert.DoesNotContain("Exception", screen);
 				Assert.Equal(2, Cars(play));
 				// The price paid is the one the drive choice showed.
-				Assert.Contains(string.Format("{0:N0}円", money - Money(play)), design);
-				Assert.True(Money(play) < money);
+				Assert.Contains(string.Format("{0:N0}円", money - play.Money()), design);
+				Assert.True(play.Money() < money);
 				Assert.Equal("スプリンター", (string)play.AppData.garage_[1].GetData().name_);
 				// The work ends: the result screen counts up to the built car's figures, a tap leaves it to the factory.
 				play.AppData.groups_[0].mecTime_ = play.AppData.groups_[0].mecMaxTime_;
@@ -74,7 +64,7 @@ namespace tests
 		[Fact]
 		public void NoCarForARaceGuidesToCarMaking()
 		{
-			using (Play play = Start())
+			using (Play play = Play.Factory())
 			{
 				play.AppData.garage_.Clear();
 				// ﾚｰｽ with no car: the secretary's talk (event 221) turns on the guide to car making (6).
@@ -90,7 +80,7 @@ namespace tests
 		[Fact]
 		public void DevelopWithTooLittleMoneyIsRefused()
 		{
-			using (Play play = Start())
+			using (Play play = Play.Factory())
 			{
 				play.AppData.save_.lngs[0] = 1000L;
 				string screen = Develop(play);
@@ -99,7 +89,7 @@ namespace tests
 				Assert.Matches(@"\) 39\n", screen);
 				Assert.DoesNotContain("駆動方式の選択", screen);
 				Assert.Equal(1, Cars(play));
-				Assert.Equal(1000L, Money(play));
+				Assert.Equal(1000L, play.Money());
 			}
 		}
 
@@ -107,7 +97,7 @@ namespace tests
 		public void SellCarAddsPriceAndRemovesCar()
 		{
 			string save;
-			using (Play play = Start(true))
+			using (Play play = Play.Team())
 			{
 				Assert.Contains("セーブしました", play.Run("tap 30 410", "wait 10", "tap 30 125", "wait 10", "tap 100 125", "wait 30"));
 				save = play.save_;
@@ -117,14 +107,14 @@ namespace tests
 				// Continued: group 1's room shows its car again, then the car is sold and its figure goes.
 				play.Run("wait 5", "tap 100 125", "wait 40");
 				Assert.Equal(1, Figures(play));
-				long money = Money(play);
+				long money = play.Money();
 				play.Run(FirstCar);
 				string screen = play.Run("tap 191 285", "wait 10");
 				Assert.Contains("ルーキー号を13,333円で", screen);
 				play.Run("tap 80 240", "wait 3", "tap 80 240", "wait 10");
 				Assert.Equal(0, Cars(play));
 				Assert.Contains("13,333円", screen);
-				Assert.Equal(money + 13333L, Money(play));
+				Assert.Equal(money + 13333L, play.Money());
 				Assert.Equal(0, Figures(play));
 			}
 		}
@@ -132,12 +122,11 @@ namespace tests
 		[Fact]
 		public void RepairWithNothingToRepairShowsMessage()
 		{
-			using (Play play = Start())
+			using (Play play = Play.Team())
 			{
-				// Group 1's repair order: refused with the game's reason (no member, or no damaged car).
-				bool staffed = (int)play.AppData.groups_[0].GetMemberNum() > 0;
+				// Group 1's repair order with no damaged car: refused with the game's reason.
 				string screen = play.Run("tap 40 385", "wait 10", "tap 170 225", "wait 10");
-				Assert.Contains(staffed ? "修理可能な車がありません" : "所属している人がいません", screen);
+				Assert.Contains("修理可能な車がありません", screen);
 				Assert.Equal(0, (int)play.AppData.groups_[0].mecWork_);
 			}
 		}
@@ -145,7 +134,7 @@ namespace tests
 		[Fact]
 		public void NitroChargeMovesStockToCar()
 		{
-			using (Play play = Start())
+			using (Play play = Play.Factory())
 			{
 				// Getting nitro (a stock of 50, as an analysis gives) opens the charge.
 				play.AppData.AddNitro(50, false);
@@ -163,7 +152,7 @@ namespace tests
 		[Fact]
 		public void AnalyseCarGivesResearchPoints()
 		{
-			using (Play play = Start(true))
+			using (Play play = Play.Team())
 			{
 				// The new game has analysis open; the car has raced (its analyse data).
 				play.AppData.garage_[0].analyzeData_ = 300;
@@ -178,10 +167,11 @@ namespace tests
 				string screen = play.Run("wait 150");
 				Assert.Contains("マシンの解析", screen);
 				int points = (int)play.AppData.GetPoint();
-				screen = play.Run("tap 120 200", "wait 20");
-				Assert.DoesNotContain("Exception", screen);
+				play.Run("tap 120 200", "wait 20");
 				Assert.Equal(0, Cars(play));
+				// The points the result counted up to are the points added.
 				Assert.True((int)play.AppData.GetPoint() > points);
+				Assert.Contains(") " + ((int)play.AppData.GetPoint() - points) + "\n", screen);
 			}
 		}
 	}

@@ -20,7 +20,6 @@ namespace tests
 		}
 
 
-		static long Money(Play play) { return (long)play.AppData.save_.lngs[0]; }
 		static int Cars(Play play) { return (int)play.AppData.garage_.Count; }
 
 		// The first material's add button, start, yes, and the result counted in; then the tap that closes it.
@@ -42,14 +41,14 @@ namespace tests
 				store.Add(fitted, true);
 				store.Add((dynamic)Activator.CreateInstance(pt, app.partsData_[0], null), true);
 				app.garage_[0].SetEquip(0, fitted);
-				long money = Money(play);
+				long money = play.Money();
 				play.Run(Compose);
 				// The part's tab, the spare engine as material.
 				string screen = play.Run("tap 137 94", "wait 20");
 				Assert.Contains("(33,121) ノーマルエンジン", screen);
 				screen = Merge(play);
 				Assert.Contains("230円", screen);
-				Assert.Equal(money - 230, Money(play));
+				Assert.Equal(money - 230, play.Money());
 				// A great success (1 in 8) doubles the 60 to 120: a level up, 20 over.
 				Assert.Equal((int)fitted.level_ == 1 ? 60 : 20, (int)fitted.exp_);
 				Assert.Same(fitted, app.garage_[0].parts_[0]);
@@ -62,25 +61,25 @@ namespace tests
 		{
 			using (Play play = Start(3))
 			{
-				long money = Money(play);
+				long money = play.Money();
 				string screen = play.Run(Compose);
 				Assert.Contains("合成素材を選びましょう", screen);
 				screen = Merge(play);
 				Assert.Contains("300円", screen);
 				Assert.Contains("素材を消費して、", screen);
 				Assert.Equal(2, Cars(play));
-				Assert.Equal(money - 300, Money(play));
+				Assert.Equal(money - 300, play.Money());
 				// 100 experience: level 2 (a critical merge, one in eight, doubles it).
 				int level = (int)play.AppData.garage_[0].level_;
 				Assert.True(level >= 2);
-				money = Money(play);
+				money = play.Money();
 				// The used car's row stays (none left of it): the second car is the next row.
 				screen = Merge(play, 1);
 				// The cost grows with the car's level: 300 + 10g + 5g² (g = level - 1), rounded.
 				long cost = level == 2 ? 320 : 340;
 				Assert.Contains(string.Format("{0:N0}円", cost), screen);
 				Assert.Equal(1, Cars(play));
-				Assert.Equal(money - cost, Money(play));
+				Assert.Equal(money - cost, play.Money());
 				Assert.True((int)play.AppData.garage_[0].level_ > level || (int)play.AppData.garage_[0].exp_ > 0);
 			}
 		}
@@ -99,7 +98,7 @@ namespace tests
 				Assert.Matches(@"\) 1\n", screen);
 				Assert.DoesNotContain("素材を消費して、", screen);
 				Assert.Equal(2, Cars(play));
-				Assert.Equal(299L, Money(play));
+				Assert.Equal(299L, play.Money());
 				Assert.Equal(1, (int)play.AppData.garage_[0].level_);
 			}
 		}
@@ -181,31 +180,6 @@ namespace tests
 			}
 		}
 
-		[Fact]
-		public void FameEventEntryAndList()
-		{
-			using (Play play = Start(2))
-			{
-				dynamic app = play.AppData;
-				app.ExecEvent(369);
-				// Race list -> grand prix tab -> the fame event.
-				string screen = play.Run("tap 30 410", "wait 10", "tap 30 40", "wait 10", "tap 118 149", "wait 10");
-				Assert.Contains("殿堂入りイベント", screen);
-				screen = play.Run("tap 100 180", "wait 3", "tap 100 180", "wait 30");
-				// No car in the hall yet, of the one model the team has; the hall of fame list.
-				Assert.Contains("殿堂(0/1台)", screen);
-				screen = play.Run("tap 174 284", "wait 30");
-				Assert.Contains("殿堂入りした車", screen);
-				Assert.Contains("ルーキー号", screen.Substring(screen.IndexOf("殿堂入りした車")));
-				// Enter: the car to run, decided; the event is the team's running grand prix.
-				screen = play.Run("key BACK", "wait 20", "tap 65 284", "wait 30");
-				Assert.Contains("出場するマシン", screen);
-				play.Run("tap 24 120", "wait 5", "tap 57 285", "wait 30");
-				Assert.Same(app.garage_[1], app.entryData_[23].fameCar_);
-				Assert.Equal(23, (int)app.save_.ints[23]);
-			}
-		}
-
 		// Race list -> grand prix tab -> the fame event's window.
 		static readonly string[] FameWindow = { "tap 30 410", "wait 10", "tap 30 40", "wait 10", "tap 118 149", "wait 10", "tap 100 180", "wait 3", "tap 100 180", "wait 30" };
 
@@ -217,15 +191,28 @@ namespace tests
 				dynamic app = play.AppData;
 				play.AddFreeDriver();
 				app.ExecEvent(369);
-				play.Run(FameWindow);
-				play.Run("tap 65 284", "wait 30", "tap 24 120", "wait 5", "tap 57 285", "wait 30", "key ENTER", "wait 20");
+				// Race list -> grand prix tab -> the fame event.
+				string screen = play.Run(FameWindow.Take(6).ToArray());
+				Assert.Contains("殿堂入りイベント", screen);
+				screen = play.Run(FameWindow.Skip(6).ToArray());
+				// No car in the hall yet, of the one model the team has; the hall of fame list.
+				Assert.Contains("殿堂(0/1台)", screen);
+				screen = play.Run("tap 174 284", "wait 30");
+				Assert.Contains("殿堂入りした車", screen);
+				Assert.Contains("ルーキー号", screen.Substring(screen.IndexOf("殿堂入りした車")));
+				// Enter: the car to run, decided; the event is the team's running grand prix.
+				screen = play.Run("key BACK", "wait 20", "tap 65 284", "wait 30");
+				Assert.Contains("出場するマシン", screen);
+				play.Run("tap 24 120", "wait 5", "tap 57 285", "wait 30");
 				dynamic car = app.garage_[1];
 				Assert.Same(car, app.entryData_[23].fameCar_);
+				Assert.Equal(23, (int)app.save_.ints[23]);
+				play.Run("key ENTER", "wait 20");
 				// A car far above the field; the event's countdown runs out and it is raced and won.
 				for (int i = 0; i < car.speck_.Length; i++) car.speck_[i] *= 20;
 				app.save_.lngs[3] += 600000L;
 				play.Run("wait 10");
-				string screen = play.RunToFactory("tap 120 269", "wait 5", "tap 120 269", "wait 200");
+				screen = play.RunToFactory("tap 120 269", "wait 5", "tap 120 269", "wait 200");
 				Assert.Contains("ルーキー号が登録されました!!", screen);
 				Assert.Equal(1, (int)app.entryData_[23].championCount_);
 				play.CloseTalk(10);

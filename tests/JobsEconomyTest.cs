@@ -8,11 +8,6 @@ namespace tests
 		// The first-boot talk closed; then the shop panel's tab at the right edge opened.
 		private static readonly string[] ShopPanel = { "tap 244 180", "wait 30" };
 
-		private static Play Start()
-		{
-			return Play.Factory();
-		}
-
 		// Key presses, each followed by a few frames: ("DOWN", 4, "ENTER", 1) presses DOWN four times, then ENTER.
 		private static string[] Keys(params object[] presses)
 		{
@@ -33,7 +28,7 @@ namespace tests
 		[Fact]
 		public void CarShopSellsItemsAndABuildingIntoStoreAndBuildStock()
 		{
-			using (Play play = Start())
+			using (Play play = Play.Factory())
 			{
 				long money = (long)play.AppData.save_.lngs[0];
 				play.Run(ShopPanel);
@@ -69,7 +64,7 @@ namespace tests
 		public void LotteryDrawsFreeItemLotAndRefusesPaidCarLotWithoutMedals()
 		{
 			string save;
-			using (Play play = Start())
+			using (Play play = Play.Factory())
 			{
 				play.Run(ShopPanel);
 				play.Run("tap 225 235", "wait 40");
@@ -96,7 +91,7 @@ namespace tests
 		[Fact]
 		public void LabResearchesAndWantsResearchData()
 		{
-			using (Play play = Start())
+			using (Play play = Play.Factory())
 			{
 				string screen = play.Run("tap 30 410", "wait 10", "tap 30 70", "wait 20");
 				Assert.Contains("基礎研究", screen);
@@ -122,7 +117,7 @@ namespace tests
 		[Fact]
 		public void TechnologyLevelUpWantsGpMedals()
 		{
-			using (Play play = Start())
+			using (Play play = Play.Factory())
 			{
 				string screen = play.Run("tap 30 410", "wait 10", "tap 30 98", "wait 20", "tap 110 182", "wait 30");
 				Assert.Contains("GT技術", screen);
@@ -137,7 +132,7 @@ namespace tests
 		[Fact]
 		public void NextDayGivesLoginBonus()
 		{
-			using (Play play = Start())
+			using (Play play = Play.Factory())
 			{
 				// The game's own clock offset moves on by a day: the next boot day.
 				play.AppData.save_.lngs[3] += 86400000L;

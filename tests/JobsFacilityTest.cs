@@ -1,4 +1,3 @@
-using System.Text.RegularExpressions;
 using Xunit;
 
 namespace tests
@@ -6,11 +5,6 @@ namespace tests
 	/// <summary>J8 facility upgrade / finish-now / list / parking, J9 factory extension, J29 sponsors, as the player drives them.</summary>
 	public class JobsFacilityTest
 	{
-		private static Play Start()
-		{
-			return Play.Factory();
-		}
-
 		/// <summary>Main menu "建築", a tab (貯蔵 120, 施設 170), a cell, then the map cell (each twice); the site is finished.</summary>
 		private static void Build(Play play, int tabX, int cellX, int cellY, int x, int y)
 		{
@@ -21,18 +15,6 @@ namespace tests
 			play.Run("wait 10");
 		}
 
-		/// <summary>Taps the middle of the last touch area id drawn on screen (the info window moves with its popup).</summary>
-		private static string Touch(Play play, string screen, int id, int value = 0, int taps = 1)
-		{
-			MatchCollection m = Regex.Matches(screen, @"\[touch " + id + " " + value + @"\] (-?\d+),(-?\d+) (\d+)\*(\d+)");
-			Assert.True(m.Count > 0, "touch " + id);
-			Match t = m[m.Count - 1];
-			string tap = "tap " + (int.Parse(t.Groups[1].Value) + int.Parse(t.Groups[3].Value) / 2) + " "
-				+ (int.Parse(t.Groups[2].Value) + int.Parse(t.Groups[4].Value) / 2);
-			return taps == 1 ? play.Run(tap, "wait 20") : play.Run(tap, "wait 3", tap, "wait 20");
-		}
-
-		private static long Money(Play play) { return (long)play.AppData.save_.lngs[0]; }
 
 		private static dynamic Site(Play play, int model) { return play.AppData.mapFactory_.modelBuildings_[model][0]; }
 
@@ -42,7 +24,7 @@ namespace tests
 		[Fact]
 		public void BeginnerCupUnlocksUpgradesThatFinishForMedalsAndByTime()
 		{
-			using (Play play = Start())
+			using (Play play = Play.Factory())
 			{
 				Build(play, 170, 60, 150, 180, 151);                // 回収所 (upgrades 300, 600)
 				Assert.DoesNotContain("[touch 33 ", play.Run("tap 180 151", "wait 20"));
@@ -52,24 +34,24 @@ namespace tests
 				Assert.Contains("施設のアップグレードができる", play.Run("wait 30"));
 				Assert.True((bool)play.AppData.Check(65536));
 				play.Run("key ENTER", "wait 10", "key ENTER", "wait 10");
-				long money = Money(play);
-				string screen = Touch(play, play.Run("tap 180 151", "wait 20"), 33);
+				long money = play.Money();
+				string screen = play.Tap(play.Run("tap 180 151", "wait 20"), 33, 0, 1, 20);
 				Assert.Contains("アップグレードしますか？", screen);
-				Touch(play, screen, 2, 1310720);
-				Assert.Equal(money - 300, Money(play));
+				play.Tap(screen, 2, 1310720, 1, 20);
+				Assert.Equal(money - 300, play.Money());
 				Assert.True((bool)Site(play, 202).isUpgrade_);
 				// Finish now: no medals, the game's own message; with medals it finishes at once.
-				screen = Touch(play, play.Run("tap 180 151", "wait 20"), 33);
+				screen = play.Tap(play.Run("tap 180 151", "wait 20"), 33, 0, 1, 20);
 				Assert.Contains("GPメダルが足りません", screen);
 				play.Run("key BACK", "wait 10");
 				play.AppData.AddMedal(10, 0);
-				Assert.Contains("すぐ終わらせます", Touch(play, play.Run("wait 5"), 33));
+				Assert.Contains("すぐ終わらせます", play.Tap(play.Run("wait 5"), 33, 0, 1, 20));
 				play.Run(Yes);
 				Assert.Equal(2, (int)Site(play, 202).level_);
 				Assert.True((int)play.AppData.GetMedal() < 10);
 				// The second upgrade runs out its time.
-				Touch(play, Touch(play, play.Run("wait 5"), 33), 2, 1310720);
-				Assert.Equal(money - 300 - 600, Money(play));
+				play.Tap(play.Tap(play.Run("wait 5"), 33, 0, 1, 20), 2, 1310720, 1, 20);
+				Assert.Equal(money - 300 - 600, play.Money());
 				play.Run("key BACK", "wait 10");
 				play.AppData.save_.lngs[3] += 121000L;
 				play.Run("wait 20");
@@ -88,12 +70,12 @@ namespace tests
 		[Fact]
 		public void UpgradeWantsMoneyAndSpeedUpWantsMedals()
 		{
-			using (Play play = Start())
+			using (Play play = Play.Factory())
 			{
 				Build(play, 170, 60, 150, 180, 151);
 				play.AppData.On(65536);
 				play.AppData.save_.lngs[0] = 100L;
-				Assert.Contains("お金が足りません", Touch(play, play.Run("tap 180 151", "wait 20"), 33));
+				Assert.Contains("お金が足りません", play.Tap(play.Run("tap 180 151", "wait 20"), 33, 0, 1, 20));
 				Assert.False((bool)Site(play, 202).isUpgrade_);
 				play.Run("key BACK", "wait 10");
 				// The speed-up popup under the window (it slides in by the clock): no medals, then 10.
@@ -117,7 +99,7 @@ namespace tests
 		[Fact]
 		public void HenHouseLaysEggsWithTime()
 		{
-			using (Play play = Start())
+			using (Play play = Play.Factory())
 			{
 				Build(play, 170, 80, 266, 180, 151);                // 鶏舎 (60 s; an egg: 5 grain, 12 s each)
 				play.AppData.save_.lngs[3] += 31000L;
@@ -139,12 +121,12 @@ namespace tests
 		[Fact]
 		public void ParkingLotShowsTheChosenCar()
 		{
-			using (Play play = Start())
+			using (Play play = Play.Factory())
 			{
 				Build(play, 120, 157, 212, 180, 151);               // 駐車場
-				string screen = Touch(play, play.Run("tap 180 151", "wait 20"), 2, 131072);
+				string screen = play.Tap(play.Run("tap 180 151", "wait 20"), 2, 131072, 1, 20);
 				Assert.Contains("展示車の選択", screen);
-				Touch(play, screen, 2);
+				play.Tap(screen, 2, 0, 1, 20);
 				Assert.Same(play.AppData.garage_[0], Site(play, 254).car_);
 			}
 		}
@@ -152,16 +134,16 @@ namespace tests
 		[Fact]
 		public void CarShopExtensionGrowsTheLot()
 		{
-			using (Play play = Start())
+			using (Play play = Play.Factory())
 			{
 				int[] lot = (int[])((int[])play.AppData.mapFactory_.lot_).Clone();
-				long money = Money(play);
+				long money = play.Money();
 				play.Run("tap 244 180", "wait 30", "tap 225 100", "wait 20");
 				for (int i = 0; i < 15; i++) play.Run("key DOWN", "wait 6");
 				Assert.Contains("敷地拡張", play.Run("wait 1"));
 				string screen = play.Run("key ENTER", "wait 80");
 				Assert.Contains("ファクトリーの敷地が広がりま", screen);
-				Assert.Equal(money - 20000L, Money(play));
+				Assert.Equal(money - 20000L, play.Money());
 				int[] now = (int[])play.AppData.mapFactory_.lot_;
 				Assert.Equal(lot[1] - 2, now[1]);
 				Assert.Equal(lot[3] + 2, now[3]);
@@ -181,7 +163,7 @@ namespace tests
 		/// <summary>Taps a tower, "スポンサーを探す" and the shown sponsor's command; returns the contract screen.</summary>
 		private static string Contract(Play play, int x, int y)
 		{
-			string screen = Touch(play, play.Run("tap " + x + " " + y, "wait 20"), 2);
+			string screen = play.Tap(play.Run("tap " + x + " " + y, "wait 20"), 2, 0, 1, 20);
 			Assert.Contains("ｽﾎﾟﾝｻｰ契約", screen);
 			return screen;
 		}
@@ -189,11 +171,11 @@ namespace tests
 		[Fact]
 		public void SponsorsSignLockPayAndCancel()
 		{
-			using (Play play = Start())
+			using (Play play = Play.Factory())
 			{
 				dynamic sponsors = play.AppData.sponsorData_;
 				Build(play, 120, 80, 212, 180, 151);                // 広告塔 A
-				Touch(play, Contract(play, 180, 151), 2);           // みどり食品 (5,000)
+				play.Tap(Contract(play, 180, 151), 2, 0, 1, 20);           // みどり食品 (5,000)
 				play.Run(Yes);
 				play.CloseTalks(10);                        // the sponsor's greeting (event 132)
 				Assert.Equal(2, (int)sponsors[0].state_);
@@ -204,7 +186,7 @@ namespace tests
 				string screen = Contract(play, 150, 106);
 				Assert.Contains("ハヤテ自動車", screen);
 				Assert.DoesNotContain("みどり食品", screen);
-				Touch(play, screen, 2);
+				play.Tap(screen, 2, 0, 1, 20);
 				play.Run(Yes);
 				play.CloseTalks(10);
 				Assert.Equal(2, (int)sponsors[1].state_);
@@ -218,15 +200,15 @@ namespace tests
 				for (int i = 0; i < 6 && !screen2.Contains("ｽﾎﾟﾝｻｰ料の支払い"); i++)     // the day's news first
 					screen2 = play.Run(i == 0 ? "wait 1" : "key BACK", "wait 60");
 				Assert.Contains("ｽﾎﾟﾝｻｰ料の支払い", screen2);
-				long money = Money(play);
+				long money = play.Money();
 				play.Run("key ENTER", "wait 20");
-				Assert.Equal(money + 5000 + 8000, Money(play));
+				Assert.Equal(money + 5000 + 8000, play.Money());
 				Assert.Contains("支給品", play.Run("wait 20"));            // みどり食品's fuel, page 2
 				for (int i = 0; i < 5 && (int)forms.GetTopForm().GetId() != 3; i++) play.Run("key ENTER", "wait 20");
 				// The lock is gone: tower A cancels its sponsor.
 				screen = Contract(play, 180, 151);
 				Assert.Contains("契約を解除する", screen);
-				Touch(play, screen, 2);
+				play.Tap(screen, 2, 0, 1, 20);
 				play.Run(Yes);
 				Assert.Equal(-1, (int)Site(play, 221).sponsor_);
 				Assert.NotEqual(2, (int)sponsors[0].state_);

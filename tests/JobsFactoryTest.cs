@@ -9,11 +9,6 @@ namespace tests
 		// Main menu "建築", then a tab of the build list (環境 70, 貯蔵 120, 施設 170) and a cell (twice: select, decide).
 		private static readonly string[] BuildMenu = { "tap 30 410", "wait 5", "tap 30 15", "wait 5" };
 
-		private static Play Start()
-		{
-			return Play.Factory();
-		}
-
 		private static string Build(Play play, int tabX, int cellX, int cellY)
 		{
 			play.Run(BuildMenu);
@@ -35,7 +30,6 @@ namespace tests
 
 		private static int Driver(Play play) { return (int)play.AppData.groups_[0].driver_; }
 
-		private static long Money(Play play) { return (long)play.AppData.save_.lngs[0]; }
 
 		private static int Count(Play play, int model) { return (int)play.AppData.mapFactory_.modelBuildings_[model].Count; }
 
@@ -88,9 +82,9 @@ namespace tests
 		[Fact]
 		public void BuildTreesFacilityAndDemolish()
 		{
-			using (Play play = Start())
+			using (Play play = Play.Factory())
 			{
-				long money = Money(play);
+				long money = play.Money();
 				Build(play, 120, 60, 150);                  // tree, 50
 				Place(play, 150, 106);
 				Place(play, 60, 91);
@@ -110,14 +104,14 @@ namespace tests
 				Place(play, 150, 106);
 				play.Run("key BACK", "wait 5");
 				Assert.Equal(1, play.Chips(8));
-				Assert.Equal(money - 50 - 50 - 500 - 10, Money(play));
+				Assert.Equal(money - 50 - 50 - 500 - 10, play.Money());
 			}
 		}
 
 		[Fact]
 		public void FacilityInfoWantsMedalsThenSiteFinishes()
 		{
-			using (Play play = Start())
+			using (Play play = Play.Factory())
 			{
 				Build(play, 170, 60, 150);
 				Place(play, 180, 151);
@@ -138,7 +132,7 @@ namespace tests
 		[Fact]
 		public void FlowerBedGrowsWithTime()
 		{
-			using (Play play = Start())
+			using (Play play = Play.Factory())
 			{
 				Build(play, 120, 157, 158);                 // 花壇, 300 (10 s; 50円 in its produce time, 60 s)
 				Place(play, 180, 151);
@@ -153,16 +147,16 @@ namespace tests
 				play.AppData.save_.lngs[3] += 30000L;
 				play.Run("wait 5");
 				Assert.Equal(25, (int)bed.stock_);
-				long money = Money(play);
+				long money = play.Money();
 				play.Run("tap 180 151", "wait 10");         // ready: the tap ships it
-				Assert.Equal(money + 25, Money(play));
+				Assert.Equal(money + 25, play.Money());
 			}
 		}
 
 		[Fact]
 		public void MoveFacilityThenPickAnother()
 		{
-			using (Play play = Start())
+			using (Play play = Play.Factory())
 			{
 				Build(play, 170, 60, 150);                  // 回収所
 				Place(play, 180, 151);
@@ -185,15 +179,15 @@ namespace tests
 		[Fact]
 		public void HireDriverThenApplicantsComeWithTheHours()
 		{
-			using (Play play = Start())
+			using (Play play = Play.Factory())
 			{
 				if (Driver(play) != -1) Fire(play);         // no driver: the game offers one
-				long start = Money(play);
+				long start = play.Money();
 				int id = Hire(play);
 				Assert.True(id >= 0);
 				long cost = (long)play.AppData.characters_[id].GetContractCost();
 				Assert.Equal(id, (int)play.AppData.groups_[0].driver_);
-				Assert.Equal(start - cost, Money(play));
+				Assert.Equal(start - cost, play.Money());
 				Assert.False((bool)play.AppData.characters_[id].CheckOfferList());
 				// The offers withdrawn: none, until the hours pass and new people apply.
 				foreach (dynamic c in play.AppData.characters_)
@@ -209,7 +203,7 @@ namespace tests
 		[Fact]
 		public void FireDriverFromGroupPopup()
 		{
-			using (Play play = Start())
+			using (Play play = Play.Factory())
 			{
 				if (Driver(play) == -1) Hire(play);
 				int id = Driver(play);
@@ -233,7 +227,7 @@ namespace tests
 		[Fact]
 		public void ContractRunsOutAndIsRenewed()
 		{
-			using (Play play = Start())
+			using (Play play = Play.Factory())
 			{
 				if (Driver(play) == -1) Hire(play);
 				dynamic driver = play.AppData.characters_[Driver(play)];
@@ -251,30 +245,30 @@ namespace tests
 				for (int i = 0; i < 10 && !screen.Contains("契約更新"); i++) screen = play.Run("key ENTER", "wait 40");
 				Assert.Contains("契約更新", screen);
 				// 再契約する, yes: the fee is paid and a new contract runs.
-				long money = Money(play) - (int)driver.GetReContractCost();
+				long money = play.Money() - (int)driver.GetReContractCost();
 				play.Run("tap 60 290", "wait 10", "tap 80 240", "wait 3", "tap 80 240", "wait 20");
 				Assert.Equal(30, (int)driver.contract_);
 				Assert.Equal((int)driver.id_, Driver(play));
-				Assert.Equal(money, Money(play));
+				Assert.Equal(money, play.Money());
 			}
 		}
 
 		[Fact]
 		public void TrainDriverNeedsAMember()
 		{
-			using (Play play = Start())
+			using (Play play = Play.Factory())
 			{
 				if (Driver(play) != -1) Fire(play);
 				string screen = play.Run("tap 40 385", "wait 5", "tap 70 222", "wait 10");
 				Assert.Contains("訓練可能なメンバーがいません", screen);
 				play.Run("key BACK", "wait 5", "key BACK", "wait 10");
 				Hire(play);
-				long money = Money(play);
+				long money = play.Money();
 				dynamic driver = play.AppData.characters_[Driver(play)];
 				int[] before = (int[])driver.status_.Clone();
 				screen = play.Run("tap 40 385", "wait 5", "tap 70 222", "wait 10", "tap 120 175", "wait 3", "tap 120 175", "wait 30");
 				Assert.Contains("ランニング中", screen);
-				Assert.True(Money(play) < money);          // the training's fee
+				Assert.True(play.Money() < money);          // the training's fee
 				play.Run("wait 60", "key ENTER", "wait 80", "key ENTER", "wait 10", "key BACK", "wait 10", "key BACK", "wait 10");
 				// The training's gains land in the status.
 				int gained = 0;
@@ -308,18 +302,18 @@ namespace tests
 			using (Play play = Play.Team())
 			{
 				play.AppData.characters_[1].energy_ = 0;
-				long money = Money(play);
+				long money = play.Money();
 				string screen = play.Run("tap 40 385", "wait 5", "tap 70 222", "wait 10", "tap 120 175", "wait 3", "tap 120 175", "wait 30");
 				Assert.Contains("体力が足りません", screen);        // the driver says so (event 140)
 				Assert.DoesNotContain("ランニング中", screen);
-				Assert.Equal(money, Money(play));
+				Assert.Equal(money, play.Money());
 			}
 		}
 
 		[Fact]
 		public void MechanicTrainingWantsAMechanic()
 		{
-			using (Play play = Start())
+			using (Play play = Play.Factory())
 			{
 				string screen = play.Run("tap 205 300", "wait 10");  // the training room (208)
 				Assert.Contains("トレーニング室", screen);

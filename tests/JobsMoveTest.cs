@@ -9,11 +9,10 @@ namespace tests
 		public void RankFourMovesTheFactoryAndKeepsTheBuildings()
 		{
 			string screen;
+			long money;
 			string save = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-test-" + System.Guid.NewGuid());
-			using (Play play = new Play(save))
+			using (Play play = Play.Factory(save))
 			{
-				play.NewGame();
-				play.Run("key ENTER", "wait 5", "key ENTER", "wait 5", "key ENTER", "wait 5", "key ENTER", "wait 10");
 				// Build menu, tab 貯蔵, a tree placed on the lot.
 				play.Run("tap 30 410", "wait 5", "tap 30 15", "wait 5", "tap 120 122", "wait 3", "tap 120 122", "wait 5",
 					"tap 60 150", "wait 3", "tap 60 150", "wait 10", "tap 150 106", "wait 10", "tap 150 106", "wait 10",
@@ -48,19 +47,22 @@ namespace tests
 				for (int i = 0; i < 6; i++) screen += play.Run("key ENTER", "wait 25");
 				play.AppData.AddRankPoint(400);
 				screen += play.Run("wait 30", "key ENTER", "wait 20", "key ENTER", "wait 20");
-				Assert.DoesNotContain("Exception", screen);
+				Assert.Contains("ﾁｰﾑのﾗﾝｸが上がりました!!", screen);
+				Assert.Equal(5, (int)play.AppData.save_.ints[53]);
 				Assert.Equal(1, (int)play.AppData.save_.ints[40]);
 				// the rank-up talks (events 412, 413) close too
 				dynamic forms = play.Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null);
 				for (int i = 0; i < 10 && (int)forms.GetTopForm().GetId() != 3; i++) play.Run("key ENTER", "wait 20");
 				// System menu, save.
+				money = play.Money();
 				Assert.Contains("セーブしました", play.Run("tap 30 410", "wait 10", "tap 30 125", "wait 10", "tap 100 125", "wait 30"));
 			}
 			using (Play play = new Play(save))
 			{
 				// つづきから: the moved factory comes back.
 				screen = play.Run("wait 5", "tap 100 125", "wait 40");
-				Assert.DoesNotContain("Exception", screen);
+				Assert.Contains(money.ToString("N0", System.Globalization.CultureInfo.InvariantCulture) + "円", screen);
+				Assert.Equal(5, (int)play.AppData.save_.ints[53]);
 				Assert.Equal(1, (int)play.AppData.save_.ints[40]);
 				Assert.Equal(2, (int)play.AppData.groups_.Length);
 				Assert.Equal(1, (int)play.AppData.mapFactory_.modelBuildings_[202].Count);

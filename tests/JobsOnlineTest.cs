@@ -1,4 +1,3 @@
-using System.Text.RegularExpressions;
 using Xunit;
 
 namespace tests
@@ -6,36 +5,18 @@ namespace tests
 	/// <summary>The jobs that go to the outside services: billing, ads, server (match races, ranking, friends, share).</summary>
 	public class JobsOnlineTest
 	{
-		/// <summary>New team, the four talks of the first boot.</summary>
-		private static Play Start()
-		{
-			return Play.Factory();
-		}
-
-		/// <summary>Taps the middle of the last touch area id/value the screen printed (twice for a list row).</summary>
-		private static string Tap(Play play, string screen, int id, int value, int times = 1, int wait = 10)
-		{
-			MatchCollection m = Regex.Matches(screen, @"\[touch " + id + " " + value + @"\] (-?\d+),(-?\d+) (\d+)\*(\d+)");
-			Assert.True(m.Count > 0, "no touch " + id + " " + value);
-			GroupCollection g = m[m.Count - 1].Groups;
-			string tap = "tap " + (int.Parse(g[1].Value) + int.Parse(g[3].Value) / 2) + " " + (int.Parse(g[2].Value) + int.Parse(g[4].Value) / 2);
-			string s = "";
-			for (int i = 0; i < times; i++) s += play.Run(tap, "wait " + (i + 1 < times ? 3 : wait));
-			return s;
-		}
-
 		[Fact]
 		public void BuyMedalsEndsUnpaidWithErrorScreen()
 		{
-			using (Play play = Start())
+			using (Play play = Play.Factory())
 			{
 				long medals = (long)play.AppData.GetMedal();
 				// Shop panel tab, treasure shop, the 100-medal pack, the real-money talks, "買いに行く".
 				string screen = play.Run("tap 247 183", "wait 40");
-				screen = Tap(play, screen, 35, 2, 1, 20);
-				screen = Tap(play, screen, 11, 131072, 2);
+				screen = play.Tap(screen, 35, 2, 1, 20);
+				screen = play.Tap(screen, 11, 131072, 2);
 				Assert.Contains("アイテムの購入", screen);
-				screen = Tap(play, screen, 3, 131073, 2);
+				screen = play.Tap(screen, 3, 131073, 2);
 				Assert.Contains("通信を許可し電波を確認して", screen);
 				Assert.Equal(medals, (long)play.AppData.GetMedal());
 				// 了解 closes the error; a retry from the buy screen fails the same way.
@@ -48,7 +29,7 @@ namespace tests
 		[Fact]
 		public void ParadeTruckAdGivesMedals()
 		{
-			using (Play play = Start())
+			using (Play play = Play.Factory())
 			{
 				dynamic app = play.AppData;
 				long medals = (long)app.GetMedal();
@@ -80,14 +61,14 @@ namespace tests
 		private static string Menu(Play play, int row, int subRow)
 		{
 			string screen = play.Run("tap 30 410", "wait 20");
-			screen = Tap(play, screen, 8, 131072 + row, 1, 20);
-			return subRow < 0 ? screen : Tap(play, screen, 9, 131072 + subRow, 1, 20);
+			screen = play.Tap(screen, 8, 131072 + row, 1, 20);
+			return subRow < 0 ? screen : play.Tap(screen, 9, 131072 + subRow, 1, 20);
 		}
 
 		[Fact]
 		public void PlayPointsRegisterToNetRanking()
 		{
-			using (Play play = Start())
+			using (Play play = Play.Factory())
 			{
 				// With no money and no car type a new team (rank 1) has no play points: the game refuses to register them.
 				foreach (dynamic c in play.AppData.carData_) if (c != null) c.acquired_ = false;
@@ -118,78 +99,55 @@ namespace tests
 		[Fact]
 		public void ShareGivesMedalsOncePerDay()
 		{
-			using (Play play = Start())
+			using (Play play = Play.Factory())
 			{
 				long medals = (long)play.AppData.GetMedal();
 				// The share button of the main menu: the first tap explains, the next shares.
 				string menu = play.Run("tap 30 410", "wait 20");
-				Assert.Contains("スクリーンショットを", Tap(play, menu, 58, 0, 1, 20));
+				Assert.Contains("スクリーンショットを", play.Tap(menu, 58, 0, 1, 20));
 				play.CloseTalks(10);
-				string screen = Tap(play, menu, 58, 0, 1, 30);
+				string screen = play.Tap(menu, 58, 0, 1, 30);
 				Assert.Contains("シェアしてくれてありがとう!", screen);
 				Assert.Contains("メダル5枚をどうぞ!", play.Run("key ENTER", "wait 10"));
 				play.Run("key ENTER", "wait 10");
 				Assert.Equal(medals + 5, (long)play.AppData.GetMedal());
 				// A second share the same day gives nothing.
 				screen = play.Run("tap 30 410", "wait 20");
-				screen = Tap(play, screen, 58, 0, 1, 30);
+				screen = play.Tap(screen, 58, 0, 1, 30);
 				Assert.DoesNotContain("シェアしてくれてありがとう!", screen);
 				Assert.Equal(medals + 5, (long)play.AppData.GetMedal());
 			}
 		}
 
-		/// <summary>Start with the free driver in group 1, then the entry list's match tab (the first search is free).</summary>
-		private static Play MatchTab()
+		/// <summary>The free driver in group 1, then the entry list's match tab (the first search is free); returns its screen.</summary>
+		private static string MatchTab(Play play)
 		{
-			Play play = Start();
-			play.AppData.groups_[0].Emproy(play.AppData.characters_[1]);
-			play.Run("tap 30 410", "wait 10", "tap 30 40", "wait 10", "tap 180 149", "wait 20");
-			return play;
+			play.AddFreeDriver();
+			return play.Run("tap 30 410", "wait 10", "tap 30 40", "wait 10", "tap 180 149", "wait 20");
 		}
 
-		[Fact]
-		public void MatchRaceWinAddsLeaguePointsLogAndRanking()
+		/// <summary>From the race-ready screen: the car made fast enough to win, departed, raced and pressed on to the factory.</summary>
+		private static string WinRace(Play play)
 		{
-			using (Play play = MatchTab())
-			{
-				// The first found team, its entry form, the race-ready screen; the car is made fast enough to win.
-				string screen = play.Run("tap 120 203", "wait 3", "tap 120 203", "wait 30");
-				Assert.Contains("ﾏｯﾁﾚｰｽ ｴﾝﾄﾘｰ", screen);
-				Assert.Contains("出場者の登録", play.Run("key ENTER", "wait 20"));
-				for (int i = 1; i < 4; i++) play.AppData.garage_[0].speck_[i] *= 4;
-				play.Run("tap 120 269", "wait 5");
-				play.CloseTalks(5);
-				play.Run("tap 120 269", "wait 200");
-				dynamic forms = play.Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null);
-				for (int i = 0; i < 60 && (int)forms.GetCurrentForm().GetId() != 3; i++) screen += play.Run("key ENTER", "wait 60");
-				Assert.Contains("勝利しました", screen);
-				int points = (int)play.AppData.save_.ints[82];
-				Assert.True(points > 0);
-				Assert.Equal(1, (int)play.AppData.matchLog_[1].Count);
-				Assert.Equal(points, (int)play.AppData.matchLog_[1][0].myScore_);
-				// The league bar opens the match log, then its ranking page.
-				play.CloseTalk(10);
-				screen = play.Run("wait 30", "tap 25 37", "wait 40");
-				Assert.Contains("+" + points + "pt", screen);
-				screen = play.Run("key RIGHT", "wait 20");
-				Assert.Contains("Test Racing", screen);
-				Assert.Contains(points + "pt", screen);
-			}
+			for (int i = 1; i < 4; i++) play.AppData.garage_[0].speck_[i] *= 4;
+			play.Run("tap 120 269", "wait 5");
+			play.CloseTalks(5);
+			string screen = play.Run("tap 120 269", "wait 200");
+			dynamic forms = play.Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null);
+			for (int i = 0; i < 60 && (int)forms.GetCurrentForm().GetId() != 3; i++) screen += play.Run("key ENTER", "wait 60");
+			return screen;
 		}
 
 		[Fact]
 		public void RivalRaceWinClosesItsResultAndEndsTheRival()
 		{
-			using (Play play = MatchTab())
+			using (Play play = Play.Factory())
 			{
 				// The rival entry (first row of the match tab), won with a fast car; the result screen 150 closes on enter.
+				MatchTab(play);
 				play.Run("tap 120 163", "wait 3", "tap 120 163", "wait 30", "key ENTER", "wait 20");
-				for (int i = 1; i < 4; i++) play.AppData.garage_[0].speck_[i] *= 4;
-				play.Run("tap 120 269", "wait 5");
-				play.CloseTalks(5);
-				string screen = play.Run("tap 120 269", "wait 200");
+				string screen = WinRace(play);
 				dynamic forms = play.Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null);
-				for (int i = 0; i < 60 && (int)forms.GetCurrentForm().GetId() != 3; i++) screen += play.Run("key ENTER", "wait 60");
 				Assert.Contains("勝利しました!!", screen);
 				Assert.Equal(4, (int)play.AppData.entryData_[15].state_);
 				for (int i = 0; i < forms.GetFormsNum(); i++) Assert.NotEqual(150, (int)(forms.GetForm(i).GetId() == 5 ? forms.GetForm(i).type_ : -1));
@@ -199,8 +157,9 @@ namespace tests
 		[Fact]
 		public void NewMatchSearchCostsMoney()
 		{
-			using (Play play = MatchTab())
+			using (Play play = Play.Factory())
 			{
+				MatchTab(play);
 				long money = (long)play.AppData.save_.lngs[0];
 				// The last row searches again for 500.
 				string screen = play.Run("key DOWN", "wait 3", "key DOWN", "wait 3", "key DOWN", "wait 3", "key DOWN", "wait 3", "key ENTER", "wait 20");
@@ -263,21 +222,27 @@ namespace tests
 			{
 				me = (int)((dynamic)play.Type("system.KairoService").GetMethod("GetInstance").Invoke(null, null)).GetFriendIdInt();
 				// The match tab's first search: the other player comes first after the rival (money 1000 + 0 points).
-				play.AppData.groups_[0].Emproy(play.AppData.characters_[1]);
-				string screen = play.Run("tap 30 410", "wait 10", "tap 30 40", "wait 10", "tap 180 149", "wait 20");
-				Assert.Contains("(134,206) 1,000円", screen);
-				Assert.Contains("Rival Team", play.Run("tap 120 203", "wait 3", "tap 120 203", "wait 30"));
-				play.Run("key ENTER", "wait 20");
-				for (int i = 1; i < 4; i++) play.AppData.garage_[0].speck_[i] *= 4;
-				play.Run("tap 120 269", "wait 5");
-				play.CloseTalks(5);
-				play.Run("tap 120 269", "wait 200");
-				dynamic forms = play.Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null);
-				for (int i = 0; i < 60 && (int)forms.GetCurrentForm().GetId() != 3; i++) screen += play.Run("key ENTER", "wait 60");
+				Assert.Contains("(134,206) 1,000円", MatchTab(play));
+				// Its entry form, the race-ready screen; won with a fast car.
+				string screen = play.Run("tap 120 203", "wait 3", "tap 120 203", "wait 30");
+				Assert.Contains("ﾏｯﾁﾚｰｽ ｴﾝﾄﾘｰ", screen);
+				Assert.Contains("Rival Team", screen);
+				Assert.Contains("出場者の登録", play.Run("key ENTER", "wait 20"));
+				screen = WinRace(play);
 				Assert.Contains("勝利しました", screen);
+				int points = (int)play.AppData.save_.ints[82];
+				Assert.True(points > 0);
+				Assert.Equal(1, (int)play.AppData.matchLog_[1].Count);
+				Assert.Equal(points, (int)play.AppData.matchLog_[1][0].myScore_);
 				// Back in the factory the sync thread sends the result.
 				play.CloseTalk(10);
 				Assert.False((bool)play.AppData.IsSendMatch());
+				// The league bar opens the match log, then its ranking page.
+				screen = play.Run("wait 30", "tap 25 37", "wait 40");
+				Assert.Contains("+" + points + "pt", screen);
+				screen = play.Run("key RIGHT", "wait 20");
+				Assert.Contains("Test Racing", screen);
+				Assert.Contains(points + "pt", screen);
 			}
 			// The attacked player continues its game: the first sync fetches the attack as a defence log.
 			using (Play play = new Play(otherSave, server))

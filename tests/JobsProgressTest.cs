@@ -5,11 +5,6 @@ namespace tests
 	/// <summary>J13 mechanic offers and training, J21 technology with grand prix medals, J37 news, presents and gifts.</summary>
 	public class JobsProgressTest
 	{
-		private static Play Start()
-		{
-			return Play.Factory();
-		}
-
 		/// <summary>Bottom bar "groups", then, once the popup has slid in, its Employ icon.</summary>
 		private static string Employ(Play play)
 		{
@@ -33,7 +28,6 @@ namespace tests
 			for (int i = 0; i < 10 && (int)forms.GetTopForm().GetId() != 3; i++) play.Run("key " + key, "wait 20");
 		}
 
-		private static long Money(Play play) { return (long)play.AppData.save_.lngs[0]; }
 
 		// A race's result runs event 163 (RaceForm.6): now and then a mechanic applies, and fans' presents come.
 		private static void RaceResult(Play play) { play.AppData.ExecEvent(163, "4\t0", null); }
@@ -43,18 +37,18 @@ namespace tests
 		{
 			string save;
 			int id;
-			using (Play play = Start())
+			using (Play play = Play.Factory())
 			{
 				dynamic app = play.AppData;
 				for (int i = 0; i < 2; i++)
 				{
 					RaceResult(play);
-					long money = Money(play);
+					long money = play.Money();
 					Offer(play, "整備士");
 					Settle(play, "BACK");
 					Assert.Equal(i + 1, (int)app.groups_[0].mechanic_.Size());
 					int m = (int)app.groups_[0].mechanic_.ElementAt(i).IntValue();
-					Assert.Equal(money - (int)app.characters_[m].GetContractCost(), Money(play));
+					Assert.Equal(money - (int)app.characters_[m].GetContractCost(), play.Money());
 				}
 				// The training room's registration (soft keys クリア, 戻る): starting with no mechanic registered is refused.
 				string screen = play.Run("key BACK", "wait 10", "tap 205 300", "wait 10", "key ENTER", "wait 10");
@@ -63,10 +57,10 @@ namespace tests
 				Assert.Contains(") クリア", screen.Substring(screen.LastIndexOf("== frame")));
 				Assert.Contains("メカニックをタッチして", play.Run("tap 120 298", "wait 10"));
 				play.Run("key ENTER", "wait 10");
-				long before = Money(play);
+				long before = play.Money();
 				play.Run("tap 100 152", "wait 3", "tap 100 152", "wait 10", "tap 120 298", "wait 10");
 				dynamic room = app.mapFactory_.modelBuildings_[208][0];
-				Assert.Equal(before - (int)room.GetTrainingCost(), Money(play));
+				Assert.Equal(before - (int)room.GetTrainingCost(), play.Money());
 				id = (int)((int[])room.laboTask_.workTask_.ElementAt(0))[8];
 				// Saved and continued: the paid training goes on.
 				play.Run("key BACK", "wait 10", "key BACK", "wait 10");
@@ -99,7 +93,7 @@ namespace tests
 		[Fact]
 		public void GrandPrixMedalsLevelATechnology()
 		{
-			using (Play play = Start())
+			using (Play play = Play.Factory())
 			{
 				dynamic app = play.AppData;
 				// Winning the Japan GP's final: RaceResult (GameForm.9) runs event 446 with its prizes.
@@ -132,7 +126,7 @@ namespace tests
 		[Fact]
 		public void NewDayShowsNoticesAndGrandPrixEntryTheNewspaper()
 		{
-			using (Play play = Start())
+			using (Play play = Play.Factory())
 			{
 				dynamic app = play.AppData;
 				int points = (int)app.GetPoint();
@@ -159,7 +153,7 @@ namespace tests
 		[Fact]
 		public void FansPresentsComeByTheTransporterIntoMoneyAndStore()
 		{
-			using (Play play = Start())
+			using (Play play = Play.Factory())
 			{
 				dynamic app = play.AppData;
 				object money = System.Activator.CreateInstance(play.Type("game.DataPack"), new object[] { (object)app.itemData_[0] });
@@ -175,13 +169,13 @@ namespace tests
 				form.camX_ = r[0] - 120;
 				form.camY_ = r[1] - 180;
 				play.Run("wait 2");
-				long before = Money(play);
+				long before = play.Money();
 				int stock = (int)gift.data_.GetStock();
 				string screen = play.Run("tap " + (r[0] + 16 - (int)form.camX_) * (int)form.scale_ / 100 + " " + ((r[1] + 16 - (int)form.camY_) * (int)form.scale_ / 100 + 30), "wait 90");
 				Assert.Contains("送り主", screen);
 				Assert.Contains("資金 x500", screen);
 				Settle(play);
-				Assert.Equal(before + 500, Money(play));
+				Assert.Equal(before + 500, play.Money());
 				Assert.Equal(stock + 1, (int)gift.data_.GetStock());
 				Assert.Equal(0, (int)app.audienceGifts_.Count);
 			}
@@ -190,7 +184,7 @@ namespace tests
 		[Fact]
 		public void TooLittleMoneyIsBoughtWithMedalsOnlyWhenThereAreEnough()
 		{
-			using (Play play = Start())
+			using (Play play = Play.Factory())
 			{
 				dynamic app = play.AppData;
 				RaceResult(play);
@@ -199,7 +193,7 @@ namespace tests
 				// "yes" to buying the shortfall: no medals.
 				string refused = play.Run("key ENTER", "wait 30");
 				Assert.True(refused.Contains("GPメダルが足りません"), refused);
-				Assert.Equal(5000L, Money(play));
+				Assert.Equal(5000L, play.Money());
 				for (int i = 0; i < 6 && !play.Run("key BACK", "wait 10").Contains("メニュー"); i++) { }
 				app.AddMedal(100, 0);
 				Offer(play, "整備士");
@@ -207,7 +201,7 @@ namespace tests
 				Assert.Contains("ワイロ商会", screen);
 				play.Run("key ENTER", "wait 20");
 				Assert.True((int)app.GetMedal() < 100);
-				Assert.True(Money(play) > 5000L);
+				Assert.True(play.Money() > 5000L);
 				// Now the offer can be taken.
 				play.Run("key ENTER", "wait 20");
 				Settle(play, "BACK");

@@ -16,6 +16,10 @@ namespace tests
 				for (int i = 0; i < 40 && !screen.Contains("ファンの獲得"); i++) screen += play.Run("key ENTER", "wait 60");
 				screen += play.Run("wait 30");
 				string fans = screen.Substring(screen.IndexOf("ファンの獲得"));
+				// the beginner cup's audiences (entryData.txt): the boy and the girl fans, the cameraman, the reporter, the old gentleman
+				Assert.Equal(new[] { 18, 19, 20, 21, 31 }, (int[])play.AppData.entryData_[0].audiences_);
+				Assert.Contains("ファンの\n(48,184) 少年", fans);
+				Assert.Contains("老紳士", fans);
 				foreach (int id in play.AppData.entryData_[0].audiences_)
 				{
 					string name = play.AppData.characters_[id].name_;

@@ -81,30 +81,19 @@ namespace tests
 				string menu = play.Run("wait 100", "tap 30 410", "wait 10");
 				Assert.Contains("リタイア", menu);
 				Assert.Contains("レースを棄権します", play.Run("tap 40 95", "wait 10"));
-				string screen = play.RunToFactory("tap 80 240", "wait 3", "tap 80 240", "wait 150");
-				Assert.Contains("ﾘﾀｲｱ", screen);
-				// a retired team takes part all the same: its participation prize (fuel 10)
-				Assert.Equal(495, (int)play.AppData.GetFuel());
-			}
-		}
-
-		[Fact]
-		public void RetryAfterALossNeedsMedals()
-		{
-			using (Play play = Play.Team())
-			{
-				play.Run(ToEntryList);
-				play.Run(BeginnerCup);
-				play.Run(Depart);
-				// retire: last place, so the results offer a retry
-				for (int i = 0; i < 5; i++) play.Run("key ENTER", "wait 60");
-				play.Run("wait 100", "tap 30 410", "wait 10", "tap 40 95", "wait 10", "tap 80 240", "wait 3", "tap 80 240", "wait 150");
-				play.CloseTalks(30);                        // 棄権しました (event 138)
-				string screen = play.Run("key ENTER", "wait 60");
+				string screen = play.Run("tap 80 240", "wait 3", "tap 80 240", "wait 150");
+				screen += play.CloseTalks(30);              // 棄権しました (event 138)
+				// last place, so the results offer a retry: it needs medals
+				screen += play.Run("key ENTER", "wait 60");
 				Assert.Contains("やり直す？", screen);
 				Assert.Contains("GPメダルが足りません", play.Run("tap 120 375", "wait 10"));
 				Assert.Equal(0, (int)play.AppData.GetMedal());
 				Assert.Equal(485, (int)play.AppData.GetFuel());
+				// back from the medal shop, on through the results
+				screen += play.RunToFactory("key BACK", "wait 10");
+				Assert.Contains("ﾘﾀｲｱ", screen);
+				// a retired team takes part all the same: its participation prize (fuel 10)
+				Assert.Equal(495, (int)play.AppData.GetFuel());
 			}
 		}
 

@@ -16,11 +16,6 @@ namespace tests
 			return (int)fm.GetFormsNum();
 		}
 
-		private static Play Start(string save = null)
-		{
-			return Play.Factory(save);
-		}
-
 		/// <summary>Group 1's popup, 雇用, the first applicant, 契約: the driver of the training and race paths.</summary>
 		private static void Staff(Play play)
 		{
@@ -60,7 +55,8 @@ namespace tests
 			{
 				Assert.Contains("[browser] ", Log(play, "wait 5", "tap 110 190", "wait 5"));
 				Assert.Contains("同意してスタート", play.screen_.ToString());
-				play.Run("tap 118 222", "wait 5");
+				Assert.Contains("はじめから", play.Run("tap 118 222", "wait 5"));
+				Assert.Equal(1, (int)play.AppData.sysSave_.ints[23]);
 			}
 			using (Play play = new Play(save))
 			{
@@ -73,7 +69,7 @@ namespace tests
 		[Fact]
 		public void TripToARaceShowsTheLoadingHint()
 		{
-			using (Play play = Start())
+			using (Play play = Play.Factory())
 			{
 				Staff(play);
 				// ﾚｰｽ, ビギナーカップ, 参加する, 出発する, the circuit chart: the race loads behind a hint.
@@ -116,7 +112,7 @@ namespace tests
 		public void SaveContinueOverwriteAndErase()
 		{
 			string save = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid());
-			using (Play play = Start(save))
+			using (Play play = Play.Factory(save))
 			{
 				play.AppData.save_.lngs[0] = 123456L;
 				string screen = play.Run(SystemMenu);
@@ -161,7 +157,7 @@ namespace tests
 		public void SettingsChangeAndStayInSystemSave()
 		{
 			string save = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid());
-			using (Play play = Start(save))
+			using (Play play = Play.Factory(save))
 			{
 				play.Run(SystemMenu);
 				string screen = play.Run("tap 100 155", "wait 10");
@@ -184,7 +180,7 @@ namespace tests
 		[Fact]
 		public void HowToPageAndStatusHints()
 		{
-			using (Play play = Start())
+			using (Play play = Play.Factory())
 			{
 				play.Run(SystemMenu);
 				Assert.Contains("[browser] http://howto.example/", Log(play, "tap 100 180", "wait 10"));
@@ -200,7 +196,7 @@ namespace tests
 		[Fact]
 		public void FactoryLivesAndItsBarAndMenusOpen()
 		{
-			using (Play play = Start())
+			using (Play play = Play.Factory())
 			{
 				string screen = play.Run("wait 200");
 				Assert.True((int)play.AppData.allHumans_.Size() > 0);
@@ -239,6 +235,10 @@ namespace tests
 			{
 				string screen = play.NewGame();
 				Assert.Contains("ようこそ Test Racing へ!", screen);
+				Assert.Contains(play.Money().ToString("N0", System.Globalization.CultureInfo.InvariantCulture) + "円", screen);
+				Assert.Equal("Test Racing", (string)play.AppData.save_.strs[0]);
+				Assert.Equal(1, (int)play.AppData.garage_.Count);
+				Assert.True(File.Exists(Path.Combine(play.save_, "game.sav")));
 				Assert.Contains("わたしは秘書のミキです。", play.Run("key ENTER", "wait 5"));
 				Assert.Contains("まずはマシンを作ってレースに", play.Run("key ENTER", "wait 5"));
 				Assert.Contains("わからないことがあれば何でも", play.Run("key ENTER", "wait 5"));

@@ -10,18 +10,6 @@ namespace tests
 		// Garage bar -> the first car's page; on it the part slots (y 245) and the repair command (106,285).
 		static readonly string[] FirstCar = { "tap 24 385", "wait 10", "tap 100 130", "wait 3", "tap 100 130", "wait 10" };
 
-		static Play Start(bool staff = false, string save = null)
-		{
-			Play play = Play.Factory(save);
-			// Group 1 needs a member for its work (hiring is another job's): the free driver joins it.
-			if (staff)
-			{
-				play.AppData.groups_[0].Emproy(play.AppData.characters_[1]);
-				play.AppData.ResetRoomObjects(0);
-			}
-			return play;
-		}
-
 		// The garage list, once its bottom panel (paint, tune, lock) has opened.
 		static void GarageList(Play play)
 		{
@@ -34,7 +22,7 @@ namespace tests
 		[Fact]
 		public void RepairDamagedCarForPointsShortOfPointsRefused()
 		{
-			using (Play play = Start())
+			using (Play play = Play.Factory())
 			{
 				Car(play).durability_ = 10;
 				int cost = (int)Car(play).GetRepairPoint();
@@ -56,7 +44,7 @@ namespace tests
 		[Fact]
 		public void GroupRepairOrderThenIdleRepairFinishes()
 		{
-			using (Play play = Start(true))
+			using (Play play = Play.Team())
 			{
 				Car(play).durability_ = 40;
 				// Group 1's page -> 修理の指示 -> the repair list (修理するマシン) -> 修理する.
@@ -83,7 +71,7 @@ namespace tests
 		{
 			string save = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid());
 			int colour;
-			using (Play play = Start(false, save))
+			using (Play play = Play.Factory(save))
 			{
 				colour = ((int)Car(play).color_ + 1) % 9;
 				// Garage list, the car row, the panel's paint box, then a colour of the grid (3 x 3).
@@ -105,7 +93,7 @@ namespace tests
 		[Fact]
 		public void ResearchTuneKitThenTuneTwiceSecondShortOfPoints()
 		{
-			using (Play play = Start(true))
+			using (Play play = Play.Team())
 			{
 				play.AppData.AddPoint(500 - Points(play));
 				// Lab: the tune-up kit research (200 points); an hour later the group has it.
@@ -147,7 +135,7 @@ namespace tests
 		[Fact]
 		public void FitTwoPartsThenSellOne()
 		{
-			using (Play play = Start())
+			using (Play play = Play.Factory())
 			{
 				dynamic store = play.Type("game.Store").GetMethod("GetInstance").Invoke(null, null);
 				dynamic parts = play.AppData.partsData_;

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Runtime.Loader;
 
 namespace tests
@@ -90,11 +91,29 @@ namespace tests
 		}
 
 		/// <summary>A new team at the factory with the free driver in group 1 (hiring is the factory's job).</summary>
-		public static Play Team()
+		public static Play Team(string save = null)
 		{
-			Play play = Factory();
-			play.AppData.groups_[0].Emproy(play.AppData.characters_[1]);
+			Play play = Factory(save);
+			play.AddFreeDriver();
 			return play;
+		}
+
+		/// <summary>The team's money.</summary>
+		public long Money()
+		{
+			return (long)AppData.save_.lngs[0];
+		}
+
+		/// <summary>Taps the middle of the last touch area id/value the screen printed (twice for a list row), then waits.</summary>
+		public string Tap(string screen, int id, int value = 0, int times = 1, int wait = 10)
+		{
+			MatchCollection m = Regex.Matches(screen, @"\[touch " + id + " " + value + @"\] (-?\d+),(-?\d+) (\d+)\*(\d+)");
+			if (m.Count == 0) throw new ArgumentException("no touch " + id + " " + value);
+			GroupCollection g = m[m.Count - 1].Groups;
+			string tap = "tap " + (int.Parse(g[1].Value) + int.Parse(g[3].Value) / 2) + " " + (int.Parse(g[2].Value) + int.Parse(g[4].Value) / 2);
+			string s = "";
+			for (int i = 0; i < times; i++) s += Run(tap, "wait " + (i + 1 < times ? 3 : wait));
+			return s;
 		}
 
 		/// <summary>Presses on through the talk, the setup, the race and the result pages until the factory settled the race.</summary>
