@@ -133,6 +133,17 @@ namespace tests
 			}
 			using (Play play = new Play(save))
 			{
+				// はじめから on a save: the save menu; BACK is the title again, 続きから the saved team's factory.
+				play.Run("wait 5", "tap 100 150", "wait 10", "key BACK", "wait 10");
+				Assert.Equal(1, Forms(play));
+				Assert.Contains("続きから", play.Run("tap 100 150", "wait 10"));
+				play.Run("tap 40 95", "wait 40");
+				dynamic fm = play.Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null);
+				Assert.Equal(3, (int)fm.GetCurrentForm().GetId());
+				Assert.Equal(123456L, (long)play.AppData.save_.lngs[0]);
+			}
+			using (Play play = new Play(save))
+			{
 				// はじめから on a save: the save menu; 削除する, いいえ keeps the save.
 				string screen = play.Run("wait 5", "tap 100 150", "wait 10");
 				Assert.Contains("削除する", screen);

@@ -1,6 +1,6 @@
 /*
  * The title. The terms (KIYAKU) come first until they are accepted; then "continue" loads the save and
- * "new game" makes a team, asking first through the save menu when a save exists (back, overwrite, erase).
+ * "new game" makes a team, asking first through the save menu when a save exists (continue, overwrite, erase).
  * A loaded or a new team goes on to the factory.
  */
 using kairo.unity.ui;
@@ -38,6 +38,11 @@ namespace form
 				sub_ = null;
 				if (sub.type_ == SubForm.TYPE_SAVE_MENU)
 				{
+					// 続きから: the game loaded for the menu goes on (BACK leaves result -1 and stays here)
+					if (sub.result_ == 0)
+					{
+						return formMan_.ChangeCurrentForm(apdat_.frmGame_, false);
+					}
 					if (sub.result_ == 1)
 					{
 						return PushSub(SubForm.TYPE_MAKE_TEAM);
