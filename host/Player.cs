@@ -46,6 +46,12 @@ namespace host
 			return HostBridge.drawn_;
 		}
 
+		/** The app is closed: the engine's quit goes to the components. */
+		public void Quit()
+		{
+			Call("OnApplicationQuit");
+		}
+
 		/** Keeps the clock in the save folder: the next run on it starts no earlier. */
 		public void StopClock()
 		{

@@ -21,7 +21,10 @@ namespace host
 			}
 			string[] lines = script != null ? File.ReadAllLines(script) : new string[] { "wait " + (frames < 0 ? 60 : frames) };
 			kairo.unity.HostBridge.serverDir_ = server;
-			new Script(new Player(save), Console.Out, frames).Run(lines);
+			Player player = new Player(save);
+			new Script(player, Console.Out, frames).Run(lines);
+			// At quit or the end of the script the app is closed.
+			player.Quit();
 			return 0;
 		}
 	}

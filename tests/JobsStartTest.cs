@@ -242,7 +242,8 @@ namespace tests
 		[Fact]
 		public void FirstBootTalkPagesChainAndSetFlags()
 		{
-			using (Play play = new Play())
+			string save = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid());
+			using (Play play = new Play(save))
 			{
 				string screen = play.NewGame();
 				Assert.Contains("ようこそ Test Racing へ!", screen);
@@ -256,6 +257,15 @@ namespace tests
 				play.Run("key ENTER", "wait 10");
 				Assert.Equal(1, (int)play.AppData.eventNum_[100]);
 				Assert.Equal(54662921, (int)play.AppData.save_.ints[6] & 54662921);
+				// The app is closed at the factory: it saves what came after the last autosave, and the talk is not told again.
+				play.AppData.save_.lngs[0] = 123456L;
+				play.Quit();
+			}
+			using (Play play = new Play(save))
+			{
+				Assert.DoesNotContain("会話ウィンドウ", play.Run("wait 5", "tap 100 125", "wait 40"));
+				Assert.Equal(1, (int)play.AppData.eventNum_[100]);
+				Assert.Equal(123456L, (long)play.AppData.save_.lngs[0]);
 				// The quit question: いいえ keeps the game, はい closes every form.
 				play.Run(SystemMenu);
 				Assert.Contains("ゲームを終了します", play.Run("tap 100 265", "wait 10"));

@@ -51,6 +51,12 @@ namespace tests
 			return w.ToString();
 		}
 
+		/// <summary>Closes the app as the engine does (its quit event).</summary>
+		public void Quit()
+		{
+			player_.GetType().GetMethod("Quit").Invoke(player_, null);
+		}
+
 		public dynamic AppData
 		{
 			get { return Type("main.AppData").GetMethod("GetInstance").Invoke(null, null); }

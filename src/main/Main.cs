@@ -36,6 +36,17 @@ namespace main
 			}
 		}
 
+		/** The engine's pause and quit go to the forms as the framework's events (the factory saves on them). */
+		void OnApplicationPause(bool pause)
+		{
+			surface_.PostEvent(pause ? kairo.unity.AppEventType.BACKGROUND_STOP : kairo.unity.AppEventType.RESUME);
+		}
+
+		void OnApplicationQuit()
+		{
+			surface_.PostEvent(kairo.unity.AppEventType.TASK_KILL);
+		}
+
 		/** Holds the jingle playing now, for wait frames. */
 		public static void SetJingle(SoundBase sound, int wait)
 		{
