@@ -266,7 +266,9 @@ namespace tests
 				long money = play.Money();
 				dynamic driver = play.AppData.characters_[Driver(play)];
 				int[] before = (int[])driver.status_.Clone();
-				screen = play.Run("tap 40 385", "wait 5", "tap 70 222", "wait 10", "tap 120 175", "wait 3", "tap 120 175", "wait 30");
+				play.Run("tap 40 385", "wait 5", "tap 70 222", "wait 10");
+				play.CloseTalks(10);
+				screen = play.Run("tap 120 175", "wait 3", "tap 120 175", "wait 30");
 				Assert.Contains("ランニング中", screen);
 				Assert.True(play.Money() < money);          // the training's fee
 				play.Run("wait 60", "key ENTER", "wait 80", "key ENTER", "wait 10", "key BACK", "wait 10", "key BACK", "wait 10");
@@ -303,7 +305,9 @@ namespace tests
 			{
 				play.AppData.characters_[1].energy_ = 0;
 				long money = play.Money();
-				string screen = play.Run("tap 40 385", "wait 5", "tap 70 222", "wait 10", "tap 120 175", "wait 3", "tap 120 175", "wait 30");
+				play.Run("tap 40 385", "wait 5", "tap 70 222", "wait 10");
+				play.CloseTalks(10);                        // the training's hint (event 361)
+				string screen = play.Run("tap 120 175", "wait 3", "tap 120 175", "wait 30");
 				Assert.Contains("体力が足りません", screen);        // the driver says so (event 140)
 				Assert.DoesNotContain("ランニング中", screen);
 				Assert.Equal(money, play.Money());

@@ -198,7 +198,9 @@ namespace tests
 				Assert.Equal(1, Forms(play));
 				Staff(play);
 				// Group 1, 訓練する, the ヘルプ soft key: the status hints; a status tells about itself in a talk.
-				Assert.Contains("能力について", play.Run("tap 40 385", "wait 10", "tap 70 222", "wait 10", "tap 30 410", "wait 10"));
+				play.Run("tap 40 385", "wait 10", "tap 70 222", "wait 10");
+				play.CloseTalks(10);                        // the training's hint (event 361)
+				Assert.Contains("能力について", play.Run("tap 30 410", "wait 10"));
 				Assert.Contains("技術が高いとコーナーを速く走", play.Run("tap 100 165", "wait 3", "tap 100 165", "wait 10"));
 				Assert.Contains("知りたい項目をタッチしてください", play.Run("key ENTER", "wait 10"));
 			}
