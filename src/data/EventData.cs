@@ -10,33 +10,33 @@ namespace data
 {
 	public class EventData : BaseData
 	{
-		// actions: [op, id, amount]
-		public const int SCR_TALK = 0;		// 0,talkId        : talk form of AppData.talks_[talkId] (args substituted)
-		public const int SCR_NEWS = 1;		// 1,newsId        : news form of AppData.newsTexts_[newsId]
-		public const int SCR_MONEY = 2;		// 2,0,n           : add n money
-		public const int SCR_MEDAL = 3;		// 3,0,n           : add n medals
-		public const int SCR_POINT = 4;		// 4,0,n           : add n research points
-		public const int SCR_ITEM = 5;		// 5,itemId,n      : add n of itemData_[itemId] to the store
-		public const int SCR_EVENT = 6;		// 6,eventId       : run another event
-		public const int SCR_FIND = 7;		// 7,table,id      : Find() record id of GetDataList table (2 item, 3 parts, 7 car, 9 entry ...)
+		// 命令: [op, id, 量]
+		public const int SCR_TALK = 0;		// 0,talkId        : AppData.talks_[talkId]の会話(引数を置換)
+		public const int SCR_NEWS = 1;		// 1,newsId        : AppData.newsTexts_[newsId]のニュース
+		public const int SCR_MONEY = 2;		// 2,0,n           : お金をn加算
+		public const int SCR_MEDAL = 3;		// 3,0,n           : メダルをn加算
+		public const int SCR_POINT = 4;		// 4,0,n           : 研究ポイントをn加算
+		public const int SCR_ITEM = 5;		// 5,itemId,n      : itemData_[itemId]をn個倉庫へ
+		public const int SCR_EVENT = 6;		// 6,eventId       : 別のイベントを実行
+		public const int SCR_FIND = 7;		// 7,table,id      : GetDataListの表tableのidをFind()(2アイテム 3パーツ 7車 9エントリー...)
 		public const int SCR_SAVE = 8;		// 8,index,value   : save_.ints[index] = value
-		public const int SCR_PACK = 9;		// 9,packed        : add the element packed by PackElements (-1: each packed,count pair of argi, the prizes)
-		public const int SCR_BUILD = 10;	// 10,chipModelId,n: building item (n buildings)
-		public const int SCR_WAIT = 11;		// 11,frames       : wait form
-		public const int SCR_EXTEND = 12;	// 12,cells        : factory extension (mapFactory_.Extention)
-		public const int SCR_FLAG = 13;		// 13,bits         : switch on game progress flags (AppData.Check(bits))
-		public const int SCR_TECHNOLOGY = 14;	// 14,0,n          : level-up screen of technologyData_[n] (TECHNOLOGY_LVUP)
-		public const int SCR_MOVE = 15;		// 15,level        : the team moves to the factory of room level `level` (RoomLevelUp), when below it
-		public const int SCR_SCENE = 16;	// 16,talkId       : event screen (SubForm 8) of talks_[talkId], written "image&text" a page, tab between pages
-		public const int SCR_GUIDE = 17;	// 17,guideId      : tutorial touch guide on (AppData.SetTouchGuide)
-		public const int SCR_ITEM_GET = 30;	// 30,itemId,n     : as 5 (the race's participation and match prizes)
-		// terms (CheckTermScript: true when every command holds)
-		public const int TRM_RANK = 100;	// 100,n           : team rank >= n
-		public const int TRM_MONEY = 101;	// 101,n           : money >= n
-		public const int TRM_EVENT = 102;	// 102,eventId     : event already run
+		public const int SCR_PACK = 9;		// 9,packed        : PackElementsの要素を加算(-1: argiの要素,個数の組すべて=賞品)
+		public const int SCR_BUILD = 10;	// 10,chipModelId,n: 建物アイテム(n棟)
+		public const int SCR_WAIT = 11;		// 11,frames       : 待ちフォーム
+		public const int SCR_EXTEND = 12;	// 12,cells        : 工場の拡張(mapFactory_.Extention)
+		public const int SCR_FLAG = 13;		// 13,bits         : 進行フラグを立てる(AppData.Check(bits))
+		public const int SCR_TECHNOLOGY = 14;	// 14,0,n          : technologyData_[n]のレベルアップ画面(TECHNOLOGY_LVUP)
+		public const int SCR_MOVE = 15;		// 15,level        : 部屋レベルlevel未満ならその工場へ移転(RoomLevelUp)
+		public const int SCR_SCENE = 16;	// 16,talkId       : talks_[talkId]のイベント画面(SubForm 8)、1ページ"画像&文"、ページ間はタブ
+		public const int SCR_GUIDE = 17;	// 17,guideId      : タッチガイドを出す(AppData.SetTouchGuide)
+		public const int SCR_ITEM_GET = 30;	// 30,itemId,n     : 5と同じ(レースの参加賞・対戦の賞品)
+		// 条件(CheckTermScript: 全部満たせばtrue)
+		public const int TRM_RANK = 100;	// 100,n           : チームランク >= n
+		public const int TRM_MONEY = 101;	// 101,n           : お金 >= n
+		public const int TRM_EVENT = 102;	// 102,eventId     : 実行済みのイベント
 		public const int TRM_SAVE = 103;	// 103,index,value : save_.ints[index] >= value
-		public const int TRM_FOUND = 104;	// 104,table,id    : record found (state_ != 0)
-		public const int TRM_NEVER = 105;	// 105             : never holds
+		public const int TRM_FOUND = 104;	// 104,table,id    : レコードが見つかっている(state_ != 0)
+		public const int TRM_NEVER = 105;	// 105             : 常に偽
 		public const int TRM_FLAG = 106;	// 106,bits        : AppData.Check(bits)
 
 		public int[][] execsScript_;

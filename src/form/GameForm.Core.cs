@@ -25,7 +25,7 @@ namespace form
 		public const int TOUCH_CIRCUIT = 3;
 		public const int TOUCH_LEAGUE = 43;
 
-		// Soft labels per state: {left, right} indices into AppData.softLabels_ (0 none, 3 back, 8 menu).
+		// 状態ごとのソフトキー: {左, 右} AppData.softLabels_の添字(0なし 3戻る 8メニュー)
 		public static readonly int[][] softLabels_ = {
 			null,
 			new int[] { 8, 0 },
@@ -53,7 +53,7 @@ namespace form
 		public int bootDayCheckFrame_;
 		public int eventWait_;
 		private bool wasActive_;
-		private SubForm raceReady_;	// the entered grand prix's round due (RACE_READY 20), till it closes
+		private SubForm raceReady_;	// エントリーしたGPの開催待ちラウンド(RACE_READY 20)、閉じるまで
 
 		public ShopPanel shopPanel_;
 		public Offscreen offGameScreen_;
@@ -64,7 +64,7 @@ namespace form
 		public List<Human> passerCars_ { get { if (passerCars__.Count == 0) MakePasserCars(); return passerCars__; } }
 		public int[] log_ = new int[4];
 
-		// Building placement.
+		// 建物の配置
 		public int buildNo_ = -1;
 		public int buildFrame_;
 		public bool buildRotate_;
@@ -86,7 +86,7 @@ namespace form
 		public int touchBuildDragFrame_;
 		public int[] getCurCellLocation_tmp = new int[2];
 
-		// Camera, cursor and touch.
+		// カメラ・カーソル・タッチ
 		public MapChip catchMapChip_;
 		public int catchStartCursorX_;
 		public int catchStartCursorY_;
@@ -98,12 +98,12 @@ namespace form
 		public bool touchCursorRevision_;
 		public bool touchSkip_;
 
-		// Top bar counters (points, fuel, nitro, grain) easing toward their live values.
+		// 上部バーの数値(ポイント, 燃料, ニトロ, 穀物)、実際の値へ近づける
 		public int[] displayValue_ = new int[4];
 		public int[] displayBegin_ = new int[4];
 		public long[] displayTime_ = new long[4];
 
-		// Bottom info bar, car status popups.
+		// 下部情報バー、車状態のポップアップ
 		public int pullFactoryInfoFrame_;
 		public int[][] showCarStatus_;
 		public int[][] showCarStatusAdd_;
@@ -111,7 +111,7 @@ namespace form
 		public int vsTime_;
 		public int vsFriendId_ = -1;
 
-		// Circuit chart (state 2) and transport (state 3).
+		// サーキット図(state 2)と輸送(state 3)
 		public int selectCircuit_;
 		public int mapViewX_;
 		public int mapViewY_;
@@ -120,16 +120,16 @@ namespace form
 		public int movingMode_;
 		public int movingFrame_;
 
-		// Factory extension (state 11).
+		// 工場の拡張(state 11)
 		public int[] extentionRange_ = new int[3];
 		public int extentionLines_;
 
-		// Passers.
+		// 通行人
 		public long appearTimeBegin_;
 		public long appearTime_;
 		public long appearTimeCount_;
 
-		// Threads (GameForm.Run) and the version check.
+		// スレッド(GameForm.Run)とバージョン確認
 		public JThread th_;
 		public volatile int thMode_;
 		public volatile int thState_;
@@ -146,7 +146,7 @@ namespace form
 			state_ = 0;
 			drawMapChips_ = new List<MapChip>();
 			gameObjects_ = new List<GameObject>();
-			// Menus drawn over the title (the save menu) draw the factory's shop panel and bar.
+			// タイトル上のメニュー(セーブメニュー)も工場のショップパネルとバーを描く
 			shopPanel_ = new ShopPanel();
 			popupPanel_ = new PopupPanel();
 			store_ = Store.GetInstance();
@@ -184,8 +184,7 @@ namespace form
 			}
 			if (apdat_.mapFactory_ != null && (apdat_.allHumans_ == null || apdat_.allHumans_.Size() == 0))
 			{
-				// The people of the factory are gone after a race (or were never made): rebuild
-				// the rooms, the factory's own objects and the passing traffic.
+				// レース後(または未生成)は工場の人がいない: 部屋・工場の物・通行人を作り直す
 				gameObjects_.RemoveAll(go => go.type_ == 7);
 				RebuildHumanBsp();
 				for (int gi = 0; gi < groups; gi++) apdat_.ResetRoomObjects(gi, false);
@@ -217,8 +216,8 @@ namespace form
 			ResetOffscreen();
 			if (backRace_)
 			{
-				// Coming back from a race: settle the results, then fade in (state 4, mode 1).
-				// The race's 3D effects are dropped: their art left with the race.
+				// レースから戻った: 結果を清算してフェードイン(state 4, mode 1)
+				// レースの3Dエフェクトは絵がもうないので捨てる
 				backRace_ = false;
 				apdat_.objects_.Clear();
 				RaceResult();
@@ -273,7 +272,7 @@ namespace form
 			if (apdat_.allHumans_ == null) return;
 			for (int i = 0; i < apdat_.allHumans_.Size(); i++)
 			{
-				// Placed by position (the bounding-circle form of Add reads the race course).
+				// 位置で登録(Addの外接円版はレースコースを読む)
 				Human h = (Human)apdat_.allHumans_.ElementAt(i);
 				bspHuman_.Add(h, h.x_ - 12f, h.y_ - 12f, 24f, 24f);
 			}
@@ -291,8 +290,8 @@ namespace form
 				ReserveAutoSave = false;
 				apdat_.AutoSave();
 			}
-			// The match race sync (Run mode 2): the attacks on this team are fetched once after each start or
-			// return from the background (initialMatchUpdate_), the results still unsent go whenever the factory is on top.
+			// 対戦の同期(Run mode 2): 受けた攻撃は起動・復帰ごとに一度取得(initialMatchUpdate_)、
+			// 未送信の結果は工場が最前面のとき送る
 			if (thState_ >= 2)
 			{
 				thState_ = 0;
@@ -300,7 +299,7 @@ namespace form
 			}
 			if (state_ == 1 && thState_ == 0 && Active() && (!initialMatchUpdate_ || apdat_.IsSendMatch())) ThreadStart(2);
 
-			// The factory catches up one extra step on a skipped frame, but only while it is on top.
+			// 飛ばしたフレームは最前面のときだけ1回多く進める
 			int steps = 1;
 			if (formMan_.IsFrameSkipped() && Active()) steps = 2;
 			bool result = true;
@@ -309,7 +308,7 @@ namespace form
 				result = _update(i);
 				if (!result) break;
 			}
-			// Humans added or removed by this frame's update are drawn from a fresh BSP.
+			// このフレームで増減した人は新しいBSPで描く
 			RebuildHumanBsp();
 
 			if (state_ == 0)
@@ -346,7 +345,7 @@ namespace form
 				}
 				else if (canvas_.CheckKeyPulse(1048576) && !shopPanel_.IsOpen() && !popupPanel_.IsOpen())
 				{
-					// The decide key acts on what is under the cursor, like a tap there.
+					// 決定キーはカーソル位置のタップと同じ
 					object ob = GetTouchObject(apdat_.save_.ints[4], apdat_.save_.ints[5]);
 					if (ob is MapChipF)
 					{
@@ -496,7 +495,7 @@ namespace form
 				if (model == null || !target.Check(1 << 8)) return;
 				if (BitUtil.Check(model.flag_, 2097152L))
 				{
-					// Roads are removed along a line: first the start, then the far end.
+					// 道路は線で撤去: 始点、次に終点
 					if (buildRoadStartX_ == -1)
 					{
 						buildRoadStartX_ = cursor.GetXi();
@@ -561,7 +560,7 @@ namespace form
 			}
 			if (id == TOUCH_LEAGUE && state_ == 1)
 			{
-				// The league bar under the top bar opens the match-race log.
+				// 上部バーの下のリーグバーで対戦ログを開く
 				if (e.type == (int)TouchEvent.Type.Up) Push(new SubForm(129));
 				return false;
 			}
@@ -648,7 +647,7 @@ namespace form
 			transportFade_ = 0;
 			apdat_.RemoveAllMenuForms();
 			ChangeState(3);
-			// after the change: InitMapView reads the chart entry of state 3
+			// InitMapViewは変更後のstate 3の図のエントリーを読む
 			InitMapView();
 		}
 

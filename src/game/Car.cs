@@ -8,8 +8,8 @@ using main;
 
 namespace game
 {
-	// A car of the garage (or a sample, rival or lottery car): its model (a CarData), its own
-	// performance figures, level, grade, damage, fuel, nitro and KERS, and the parts fitted to it.
+	// ガレージの車(見本・ライバル・くじの車も): モデル(CarData)と自分の性能値・レベル・グレード・
+	// ダメージ・燃料・ニトロ・KERS、装着パーツ
 	public class Car
 	{
 		public const int SPECK_NUM = 28;
@@ -31,13 +31,13 @@ namespace game
 		public const int NITRO_TANK_CAPACITY = 90;
 		public const int KERS_CAPACITY = 100;
 
-		// Exhaust offset per facing (0 = east, then clockwise), behind and a little above the car.
+		// 向きごとの排気位置(0=東から時計回り)、車の後ろの少し上
 		public static readonly int[][] NITROBOOST = new int[][] {
 			new int[] { -10, -4 }, new int[] { -7, -8 }, new int[] { 0, -10 }, new int[] { 7, -8 },
 			new int[] { 10, -4 }, new int[] { 7, 0 }, new int[] { 0, 2 }, new int[] { -7, 0 },
 		};
 
-		// The equip category of each slot (a parts type id); -1 takes any addable type.
+		// スロットごとの装着種別(パーツ種別id)、-1は追加できる種別なら何でも
 		static readonly int[] EQUIP_CATEGORY = { 0, 1, 2, 4, -1, -1, -1, -1 };
 
 		public int id_ = -1;
@@ -165,10 +165,9 @@ namespace game
 			return data.GetName(grade);
 		}
 
-		// ---- performance ----
+		// ---- 性能 ----
 
-		// speck index -> its value: the car's own figure, raised by level and grade (bonus),
-		// plus what the fitted parts add (parts).
+		// スペック値: 車自身の値をレベルとグレードで上げ(bonus)、装着パーツの分を足す(parts)
 		public int GetSpeck(int index, bool withParts = true, bool withBonus = true)
 		{
 			if (index < 0 || index >= speck_.Length) return 0;
@@ -186,7 +185,7 @@ namespace game
 			return v;
 		}
 
-		// As GetSpeck, with the parts' features as they work in a race.
+		// GetSpeckと同じ、パーツの特性はレース中の効き方で
 		public int GetSpeck2(int index, bool withParts, bool withBonus)
 		{
 			int v = GetSpeck(index, withParts, withBonus);
@@ -201,7 +200,7 @@ namespace game
 			return v;
 		}
 
-		// The sum of the fitted parts' performances, by performance id.
+		// 装着パーツの性能の合計(性能id順)
 		public int[] GetPartsPerformance(Character driver)
 		{
 			int[] r = new int[PartsData.PERPARAMS.Length];
@@ -247,7 +246,7 @@ namespace game
 			return KERS_CAPACITY;
 		}
 
-		// ---- state ----
+		// ---- 状態 ----
 
 		public void ChangeState(int state)
 		{
@@ -280,7 +279,7 @@ namespace game
 			return -1;
 		}
 
-		// Adds repair progress; the fraction is kept in repair_ until it makes a whole point.
+		// 修理を進める。端数は1ポイントになるまでrepair_に持つ
 		public void Repair(float amount, bool carry)
 		{
 			int max = GetSpeck(SP_MAX_DURABILITY, true, true);
@@ -302,7 +301,7 @@ namespace game
 			return 1 + GetRank();
 		}
 
-		// ---- level and grade ----
+		// ---- レベルとグレード ----
 
 		public int GetLevelMax()
 		{
@@ -351,7 +350,7 @@ namespace game
 			grade_ = Math.Max(0, Math.Min(grade, GetGradeLimit()));
 		}
 
-		// Cars of the same model in the garage and kits of it in the store, usable as material.
+		// 素材にできる同じモデルの車(ガレージ)とキット(倉庫)
 		public List<DataPack> GetEvolutionCars()
 		{
 			List<DataPack> r = new List<DataPack>();
@@ -375,7 +374,7 @@ namespace game
 			return Ap.GetEvolutionTime(new DataPack(this));
 		}
 
-		// ---- money ----
+		// ---- お金 ----
 
 		public long GetPrice()
 		{
@@ -388,7 +387,7 @@ namespace game
 			return (int)(GetPrice() * (100 + (level_ - 1) * 5) / 300);
 		}
 
-		// ---- analysis ----
+		// ---- 解析 ----
 
 		public int GetAnalysisProgressMax()
 		{
@@ -406,7 +405,7 @@ namespace game
 			return group == null ? v : v + v * group.GetAnalysys(-1) / 100;
 		}
 
-		// ---- parts ----
+		// ---- パーツ ----
 
 		public int GetPartsMax()
 		{
@@ -426,7 +425,7 @@ namespace game
 			return t.Check(8) && !t.Check(16);
 		}
 
-		// A free slot can take a part that is in the store.
+		// 空きスロットには倉庫にあるパーツを付けられる
 		public bool IsPartsChangePossible(int slot)
 		{
 			if (slot >= GetPartsMax() || state_ != OWN) return false;
@@ -442,7 +441,7 @@ namespace game
 			return parts != null && parts.GetData().rare_ >= GetData().rare_ && parts.grade_ >= grade_;
 		}
 
-		// Records the durability ceiling before the parts change.
+		// パーツ交換前の耐久上限を記録
 		public void BeginEquip()
 		{
 			equipMax_ = GetSpeck(SP_MAX_DURABILITY, true, true);
@@ -453,7 +452,7 @@ namespace game
 			BeginEquip();
 		}
 
-		// Durability and ceiling if the slot held the candidate: the damage taken stays the same.
+		// 候補をスロットに付けたときの耐久と上限(受けたダメージはそのまま)
 		public int[] GetEquipDurability(int slot, Parts candidate)
 		{
 			int oldMax = GetSpeck(SP_MAX_DURABILITY, true, true);
@@ -466,8 +465,7 @@ namespace game
 			return new int[] { d, max };
 		}
 
-		// Fits the part (taken from the store or from another car) or, with null, returns the
-		// slot's part to the store.
+		// パーツを付ける(倉庫か他の車から)。nullならスロットのパーツを倉庫へ戻す
 		public void SetEquip(int slot, Parts parts)
 		{
 			if (equipMax_ < 0) BeginEquip();
@@ -491,7 +489,7 @@ namespace game
 			}
 		}
 
-		// ---- save ----
+		// ---- セーブ ----
 
 		public void Serialize(OutputStream os)
 		{
@@ -569,7 +567,7 @@ namespace game
 			}
 		}
 
-		// What a rival sees of the car in an online match: model, looks, figures and parts.
+		// オンライン対戦で相手に見せる車: モデル, 外見, 性能値, パーツ
 		public void SerializeUpload(OutputStream os)
 		{
 			StreamUtil.WriteInt(os, base_);

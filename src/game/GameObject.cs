@@ -5,9 +5,8 @@ using form;
 
 namespace game
 {
-	// A touchable thing of the factory room: the desk (0), the garbage box (4), a person (7,
-	// data = the Human), the gift transporter (8) and the race girl with the race countdown (10).
-	// state_ 1 = to be removed.
+	// 工場の部屋のタッチできる物: 机(0), ゴミ箱(4), 人(7, data=Human), 贈り物の輸送車(8),
+	// レースの秒読みのレースガール(10)。state_ 1は削除予定
 	public class GameObject
 	{
 		public const int TYPE_DESK = 0;
@@ -66,12 +65,12 @@ namespace game
 		public bool IsTouchEnable()
 		{
 			if (state_ != 0) return false;
-			// The parade troupe is tapped as a whole (GameForm.CheckTouchChindon); of the people only the team's members have a page.
+			// チンドン屋は一団でタップ(GameForm.CheckTouchChindon)、人はチームの者だけページがある
 			if (type_ == TYPE_HUMAN) return GetHuman() != null && GetHuman().type_ != Human.TYPE_CHINDON && GetHuman().GetCharacter() != null && GetHuman().GetCharacter().GetGroup() != -1;
 			return true;
 		}
 
-		// {x, y, width, height} in room coordinates.
+		// 部屋座標の{x, y, 幅, 高さ}
 		public int[] GetTouchRect()
 		{
 			if (type_ == TYPE_HUMAN) {
@@ -81,7 +80,7 @@ namespace game
 			return new int[] { X - 16, Y - 32, 32, 32 };
 		}
 
-		// Puts the object in the room's draw list (people draw themselves).
+		// 部屋の描画リストに入れる(人は自分で描く)
 		public void Render(int[] frontClips)
 		{
 			GameForm gf = AppData.GetInstance().frmGame_;
@@ -95,7 +94,7 @@ namespace game
 			}
 		}
 
-		// The tap: the person's details, the owner's desk, the garbage, the gifts or the entries.
+		// タップ: 人の詳細, オーナーの机, ゴミ, 贈り物, エントリー
 		public void Talk()
 		{
 			SubForm f = null;

@@ -57,7 +57,7 @@ namespace main
 				return;
 			}
 			booted_ = true;
-			// A blank game until one is made or loaded: the menus over the title read it.
+			// 作るか読むまでは空のゲーム: タイトル上のメニューが読む
 			save_ = NewSaveData();
 			LoadSystem();
 			LoadDataTables();
@@ -325,7 +325,7 @@ namespace main
 		/** The game in progress (passed to the save recorder). */
 		public SaveData save_;
 
-		// data tables (GetDataList)
+		// データ表(GetDataList)
 		public Character[] characters_;
 		public EventData[] eventData_;
 		public ItemData[] itemData_;
@@ -352,7 +352,7 @@ namespace main
 		public HintData[] hintData_;
 		public LimitedLotteryData[] limitedLotData_;
 
-		// tables built from the loaded ones
+		// 読んだ表から作る表
 		public ItemData[] eggItemData_ = new ItemData[0];
 		public ItemData[] useItemData_ = new ItemData[0];
 		public ItemData[] aubItemData_ = new ItemData[0];
@@ -366,7 +366,7 @@ namespace main
 		public int charaNationalStaff_ = 2;
 		public int[][][] mapInfo_ = MakeMapInfo();
 
-		// text tables
+		// テキスト表
 		public static string[] talks_ = new string[0];
 		public string[] newsTexts_ = new string[0];
 		public static string[] softLabels_ = {
@@ -377,7 +377,7 @@ namespace main
 			"トレーニング", "スキル", "名前", "並び替え", "全て", "受け取る", "送る", "招待",
 		};
 
-		// game state
+		// ゲームの状態
 		public game.Group[] groups_ = new game.Group[0];
 		public List<Car> garage_ = new List<Car>();
 		public Store store_;
@@ -418,13 +418,13 @@ namespace main
 		public int[][] takeParts_ = new int[0][];
 		public int[][] takeCharas_ = new int[0][];
 
-		// script arguments of the current frame
+		// 今のフレームのスクリプト引数
 		public int scriptArgCharacter_ = -1;
 		public MapChip scriptArgMapChip_;
 		public int scriptArgVisitMoney_ = -1;
 		public int scriptArgVisitSatisfaction_ = -1;
 
-		// humans, effects and z-sorted objects
+		// 人, エフェクト, Zソートした物
 		public Vector allHumans_ = new Vector();
 		public Vector[] humans_ = MakeVectors(16);
 		public Vector updateResourceHumans_ = new Vector();
@@ -437,12 +437,12 @@ namespace main
 		public List<int[]>[] gameObjectColors_ = MakeColorLists();
 		public int[] gameObjectColorSize_ = new int[ZLIST_MAX];
 
-		// forms
+		// フォーム
 		public FormBase frmTitle_;
 		public GameForm frmGame_;
 		public RaceForm frmRace_;
 
-		// resources
+		// リソース
 		public ResourceManager resCom_, resGame_, resTitle_, resChart_, resBody_, resHead_, resCaps_, resOwnerCaps_;
 		public ResourceManager resResident_, resVehicle_, resDevCar_, resShare_, resBilling_, resConnect_, resParts_;
 		public ResourceManager resRace_, resLottery_, resSociety_, resCeremony_, resPrize_;
@@ -455,7 +455,7 @@ namespace main
 		public Image imgOutline1_, imgOutline2_, imgTemporary_;
 		public Graphics graOutline1_, graOutline2_, bakTemporary_;
 
-		// scratch arrays the parts fill and return
+		// 各処理が埋めて返す作業用配列
 		public int[] DrawParts_Result = new int[4];
 		public int[] GetArenaScores_Result = new int[4];
 		public int[] GetBoostPosition_Result = new int[2];
@@ -532,7 +532,7 @@ namespace main
 		public const int FLAG_SPECIAL_RACE = 1 << 21;
 		public const int FLAG_RACELVUP = 1 << 27;
 
-		// events (ids of eventData_ no literal use takes)
+		// イベント(リテラルで使われないeventData_のid)
 		public const int EVENT_GET_NITRO = 141;
 		public const int EVENT_APPEAR_LICENSE = 151;
 		public const int EVENT_START_SUPER_GP = 152;
@@ -541,7 +541,7 @@ namespace main
 		public const int EVENT_FIRST_RACE_CHAMP = 255;
 		public const int EVENT_FIRST_CAR_DRIVE = 360;
 
-		// chip models and tanks
+		// チップモデルとタンク
 		public const int CHIP_GRAIN_TANK = 208;
 		public const int CHIP_CARPENTER_OFFICE = 246;
 		/** A colour component (blue of a highlight). */
@@ -551,7 +551,7 @@ namespace main
 		/** Days of a year (12 months of 28 days). */
 		public const int CHIP_SNOW_POUDER = 336;
 
-		// sprite banks of resCom_
+		// resCom_のスプライト
 		public const int RESCOM_AUB = 163;
 		public const int IMG_CARPARTS = 164;
 		public const int IMG_CAR_LEVEL = 165;
@@ -564,7 +564,7 @@ namespace main
 		public const int MOVING_COST1 = 3;
 		public const int TIME_HOUR = 60 * 60 * 1000;
 
-		// colours (0xAARRGGBB)
+		// 色(0xAARRGGBB)
 		public static readonly int COLOR_COMMAND_BG = unchecked((int)0xFF3C64C8);
 		public static readonly int COLOR_COMMAND_TEXT = unchecked((int)0xFFFFFFFF);
 		public static readonly int COLOR_FONT_BLACK = unchecked((int)0xFF1E1E1E);
@@ -664,7 +664,7 @@ namespace main
 		/** Chart positions by course and stage: { x, y, laps }. */
 		private static int[][][] MakeMapInfo()
 		{
-			// per course and stage: { map scale (1/1000 of a world unit per pixel), chart x, y, width, height }
+			// コース・ステージごと: { 地図の縮尺(1ピクセルあたりワールド単位の1/1000), 図のx, y, 幅, 高さ }
 			int[][][] res = new int[16][][];
 			for (int i = 0; i < res.Length; i++)
 			{
@@ -757,12 +757,12 @@ namespace main
 			history_ = new History();
 			save_.ints[NEXT_CAR_ID] = 1;
 			save_.ints[SLOT_RANK] = RANK_START;
-			// no race entered, no grand prix running, no licence course run, no group/car entered, no finish place yet
+			// レース未エントリー, GPなし, ライセンス未走行, 組・車未選択, 着順なし
 			save_.ints[17] = save_.ints[22] = save_.ints[23] = save_.ints[24] = save_.ints[122] = save_.ints[147] = -1;
 			save_.ints[25] = save_.ints[26] = save_.ints[27] = save_.ints[28] = -1;
-			// never booted yet: the first boot-day check starts the day count (GameForm.UpdateBootDays)
+			// 未起動: 最初の起動日チェックで日数を数え始める(GameForm.UpdateBootDays)
 			save_.lngs[8] = -1;
-			// the factory's own fuel tank starts full, for the first races
+			// 最初のレースのため工場の燃料タンクは満タンで始める
 			SetFactoryTankTotal(206, GetFactoryTankMax(206));
 			mapFactory_ = LoadMap("factory00.mab", true, null);
 			mapFactory_.Setup(0, false);
@@ -789,14 +789,14 @@ namespace main
 			AutoSave();
 		}
 
-		// save_.ints slots of the core (past every slot the code names)
-		public const int SLOT_POINT = 21;	// research points: the tune, skill and shop screens read save_.ints[21]
+		// 本体のsave_.ints枠(コードで名前のある枠より後)
+		public const int SLOT_POINT = 21;	// 研究ポイント: チューン・スキル・ショップ画面がsave_.ints[21]を読む
 		public const int NEXT_CAR_ID = 451;
-		public const int SLOT_RANK_POINT = 56;	// the rank gauges read save_.ints[56] (SubForm.TYPE_LAYOFF)
-		public const int SLOT_RANK = 53;	// the team rank counts up from 1 (the history page lists every tenth, friends' ranks are read by tens; the share screen, play points and restock read save_.ints[53])
+		public const int SLOT_RANK_POINT = 56;	// ランクゲージがsave_.ints[56]を読む(SubForm.TYPE_LAYOFF)
+		public const int SLOT_RANK = 53;	// チームランクは1から上がる(履歴は10ごと、フレンドは10単位で読む; シェア画面・プレイポイント・入荷がsave_.ints[53]を読む)
 		public const int RANK_START = 1;
 		public const int SLOT_FRIEND_AUB = 454;
-		// save_.lngs slots
+		// save_.lngsの枠
 		public const int LNG_PLAY_TIME = 7;
 		public const int LNG_LAST_TIME = 60;
 		public const int LNG_WAKE_TIME = 61;
@@ -817,7 +817,7 @@ namespace main
 			if (save_ != null)
 			{
 				save_.lngs[LNG_LAST_TIME] = ClockTime.GetTime();
-				// The run counts of the events (first-boot talk and the like) go with the save.
+				// イベントの実行回数(初回起動の会話など)もセーブする
 				save_.bins[BIN_EVENT_NUM] = new byte[eventNum_.Length * 4];
 				System.Buffer.BlockCopy(eventNum_, 0, save_.bins[BIN_EVENT_NUM], 0, eventNum_.Length * 4);
 			}
@@ -1097,7 +1097,7 @@ namespace main
 				playPointHighScore_ = StreamUtil.ReadLong(ins);
 				return;
 			}
-			// The table blocks of GetDataList: length, count, then index, size and bytes per record.
+			// GetDataListの表ブロック: 長さ, 件数, 各レコードの添字・サイズ・バイト列
 			object[][] dataList = GetDataList();
 			for (int i = 0; i < dataList.Length; ++i)
 			{
@@ -1165,8 +1165,7 @@ namespace main
 				return null;
 			}
 			List<SubForm> forms = new List<SubForm>();
-			// A single number given to the event (a reward count) fills the talk's <0> in place of the team name;
-			// prize lists (packed, count pairs) and the caller's own text leave the talk's own arguments.
+			// 数ひとつ(報酬の数)はチーム名の代わりに<0>へ入れる; 賞品リストや呼び出し側の文はそのまま
 			if (argi != null && argi.Length == 1 && (args == null || save_ != null && args == save_.strs[0]))
 			{
 				args = argi[0].ToString();
@@ -1235,7 +1234,7 @@ namespace main
 					break;
 				}
 				case EventData.SCR_BUILD:
-					// A building goes to the stock of its chip model (the build menu), as a building gift does.
+					// 建物は贈り物と同じくそのチップモデルの在庫へ(建設メニュー)
 					if (chipModels_ != null && a >= 0 && a < chipModels_.Length && chipModels_[a] != null)
 					{
 						for (int k = 0; k < (b == 0 ? 1 : b); k++) chipModels_[a].PushStock(0, 0L, string.Empty);
@@ -1248,7 +1247,7 @@ namespace main
 					{
 						itemData_[Item.FACTORY_BASE].shopSale_ = false;
 					}
-					// On the factory the rows grow one by one before the player (GameForm state 11).
+					// 工場では行が一つずつ伸びる(GameForm state 11)
 					if (popup && frmGame_ != null && mapFactory_ != null) frmGame_.StartExtention(a);
 					else if (mapFactory_ != null) mapFactory_.Extention(a, -1);
 					break;
@@ -1585,7 +1584,7 @@ namespace main
 					}
 				}
 			}
-			// The team moves at ranks 4 and 7 (events 384, 385: RoomLevelUp and its talk).
+			// ランク4と7で移転(イベント384, 385: RoomLevelUpと会話)
 			if (save_.ints[SLOT_RANK] >= 4 && !CheckAlreadyEvent(384)) ExecEvent(384);
 			if (save_.ints[SLOT_RANK] >= 7 && !CheckAlreadyEvent(385)) ExecEvent(385);
 		}
@@ -1742,7 +1741,7 @@ namespace main
 
 		#region packed elements and data packs
 
-		// A packed element: kind * 10000000 + id * 100 + option (grade or count below 100).
+		// 詰めた要素: 種類*10000000 + id*100 + オプション(100未満のグレードか個数)
 		public int PackElements(DataPack pack)
 		{
 			if (pack == null) return -1;
@@ -1856,7 +1855,7 @@ namespace main
 			allHumans_.RemoveElement(h);
 			foreach (Vector v in humans_) v.RemoveElement(h);
 			updateResourceHumans_.RemoveElement(h);
-			// A figure removed after the factory's update (by a screen over it) must not be drawn.
+			// 工場の更新後に(上の画面で)消えた人は描かない
 			if (frmGame_ != null && frmGame_.bspHuman_ != null) frmGame_.bspHuman_.Remove(h);
 		}
 
@@ -2056,7 +2055,7 @@ namespace main
 		public int GetFriendInviteMax() { return 5; }
 		public int GetFriendInviteRemainDays() { return 30; }
 
-		// medal prices: one medal per unit of each kind
+		// メダル価格: 種類ごとの単位につき1枚
 		public int GetMedalOfMoney(long money) { return (int)ClampMin((money + 999) / 1000, 1); }
 		public int GetMedalOfPoint(long point) { return (int)ClampMin((point + 99) / 100, 1); }
 		public int GetMedalOfFuel(int fuel) { return ClampMin((fuel + 9) / 10, 1); }
