@@ -46,7 +46,14 @@ namespace kairo.unity.util
 		/** The table's text for text; a text missing from the table comes back unchanged, or null when keep is false. */
 		public static string TranslateText(string text, bool keep) { return Find(texts_, text, keep); }
 
-		/** The translated text with args[i] in place of each placeholder <i>. */
-		public static string LT(string text, params object[] args) { return StringUtil.ReplaceArgs(TranslateText(text, true), args); }
+		/** The translated text with args[i] in place of each placeholder <i>; string.Empty alone is no argument (the placeholders stay). */
+		public static string LT(string text, params object[] args)
+		{
+			if (args != null && args.Length == 1 && string.Empty.Equals(args[0]))
+			{
+				return TranslateText(text, true);
+			}
+			return StringUtil.ReplaceArgs(TranslateText(text, true), args);
+		}
 	}
 }
