@@ -2,7 +2,8 @@
  * The game's view: the touch areas. Forms register areas while drawing (AddTouch); the areas of the last drawn
  * frame are matched against the host's tap at the start of the next frame (ProcessInput). A touch sends Down to
  * the top form (and sets the area's value through SetTouchValue), its release sends Up, Click and Cancel (or
- * Leave when released elsewhere) and then clicks the area's keys: its option keys; ENTER for button areas
+ * Leave when released elsewhere) and then clicks the area's keys: its option keys; LEFT/RIGHT for the arrows
+ * (ids 24/25); ENTER for button areas
  * (ids 2, 4, 5, 8, 9, or a button/command flag); for other areas with a value, ENTER when the area was
  * already marked by the previous tap (a first tap marks, a second one decides).
  */
@@ -234,6 +235,12 @@ namespace surface
 				return;
 			}
 			if (c.option.drag || c.option.dragRange != null) return;
+			// 矢印 (24 左, 25 右) はキーの左右
+			if (c.id == 24 || c.id == 25)
+			{
+				canvas.KeyClick(c.id == 24 ? Canvas.KEY_AROW_LEFT : Canvas.KEY_AROW_RIGHT);
+				return;
+			}
 			if (System.Array.IndexOf(DECIDE_IDS, c.id) >= 0 || c.option.IsDecide())
 			{
 				canvas.KeyClick(Canvas.KEY_ENTER);
