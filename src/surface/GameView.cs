@@ -1,6 +1,7 @@
 /*
  * The game's view: the touch areas. Forms register areas while drawing (AddTouch); the areas of the last drawn
- * frame are matched against the host's tap at the start of the next frame (ProcessInput). A touch sends Down to
+ * frame are matched against the host's tap at the start of the next frame (ProcessInput; on the soft-key bar under
+ * the game screen only the soft keys are matched). A touch sends Down to
  * the top form (and sets the area's value through SetTouchValue), its release sends Up, Click and Cancel (or
  * Leave when released elsewhere) and then clicks the area's keys: its option keys; LEFT/RIGHT for the arrows
  * (ids 24/25); ENTER for button areas
@@ -150,11 +151,14 @@ namespace surface
 		{
 			// 最前面のフォームの領域が先: その下のフォームの領域は隠れる
 			FormBase top = TopForm();
+			// ソフトキーの帯 (ゲーム画面の下) はソフトキーだけ: はみ出した領域は取らない
+			bool bar = y >= GetGameHeight();
 			for (int pass = 0; pass < 4; pass++)
 			{
 				for (int i = prevAreas_.Count - 1; i >= 0; i--)
 				{
 					TouchComponent c = prevAreas_[i];
+					if (bar != (c.id >= Canvas.SOFT_KEY_ID && c.id < Canvas.SOFT_KEY_ID + 4)) continue;
 					if ((c.owner == top) == (pass < 2) && c.background == (pass % 2 == 1) && c.Contains(x, y)) return c;
 				}
 			}
