@@ -43,8 +43,9 @@ namespace tests
 				app.garage_[0].SetEquip(0, fitted);
 				long money = play.Money();
 				play.Run(Compose);
+				play.CloseTalks(10);
 				// The part's tab, the spare engine as material.
-				string screen = play.Run("tap 137 94", "wait 20");
+				string screen = play.Run("tap 137 94", "wait 20") + play.CloseTalks(10);
 				Assert.Contains("(33,121) ノーマルエンジン", screen);
 				screen = Merge(play);
 				Assert.Contains("230円", screen);
@@ -62,7 +63,7 @@ namespace tests
 			using (Play play = Start(3))
 			{
 				long money = play.Money();
-				string screen = play.Run(Compose);
+				string screen = play.Run(Compose) + play.CloseTalks(10);
 				Assert.Contains("合成素材を選びましょう", screen);
 				screen = Merge(play);
 				Assert.Contains("300円", screen);
@@ -91,6 +92,7 @@ namespace tests
 			{
 				play.AppData.save_.lngs[0] = 299L;
 				play.Run(Compose);
+				play.CloseTalks(10);
 				string screen = play.Run("tap 170 177", "wait 10", "tap 120 306", "wait 10");
 				Assert.Contains("300円", screen);
 				// The game's shortage dialog with the money missing (1).
@@ -180,8 +182,8 @@ namespace tests
 			}
 		}
 
-		// Race list -> grand prix tab -> the fame event's window.
-		static readonly string[] FameWindow = { "tap 30 410", "wait 10", "tap 30 40", "wait 10", "tap 118 149", "wait 10", "tap 100 180", "wait 3", "tap 100 180", "wait 30" };
+		// Race list's grand prix tab -> the fame event's window.
+		static readonly string[] FameWindow = { "tap 118 149", "wait 10", "tap 100 180", "wait 3", "tap 100 180", "wait 30" };
 
 		[Fact]
 		public void FameEventWinPutsTheCarInTheHall()
@@ -192,9 +194,10 @@ namespace tests
 				play.AddFreeDriver();
 				app.ExecEvent(369);
 				// Race list -> grand prix tab -> the fame event.
-				string screen = play.Run(FameWindow.Take(6).ToArray());
+				play.EntryList();
+				string screen = play.Run(FameWindow.Take(2).ToArray());
 				Assert.Contains("殿堂入りイベント", screen);
-				screen = play.Run(FameWindow.Skip(6).ToArray());
+				screen = play.Run(FameWindow.Skip(2).ToArray());
 				// No car in the hall yet, of the one model the team has; the hall of fame list.
 				Assert.Contains("殿堂(0/1台)", screen);
 				screen = play.Run("tap 174 284", "wait 30");
@@ -218,6 +221,7 @@ namespace tests
 				play.CloseTalk(10);
 				Assert.Equal((int)app.groups_[0].driver_, (int)app.carData_[0].fameRecord_.driver_);
 				// The list is longer now (the licence row): its grand prix tab sits higher.
+				play.EntryList();
 				screen = play.Run(FameWindow.Select(l => l == "tap 118 149" ? "tap 118 130" : l).ToArray());
 				Assert.Contains("殿堂(1/1台)", screen);
 				screen = play.Run("tap 174 284", "wait 30");

@@ -19,6 +19,12 @@ namespace tests
 			return lines.ToArray();
 		}
 
+		// Rows down in a shop, then buy; the shop's thanks (its talk) closed.
+		private static string Buy(Play play, int downs)
+		{
+			return play.Run(Keys("DOWN", downs, "ENTER", 1)) + play.CloseTalks(10);
+		}
+
 		private static dynamic Top(Play play)
 		{
 			dynamic man = play.Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null);
@@ -32,26 +38,29 @@ namespace tests
 			{
 				long money = (long)play.AppData.save_.lngs[0];
 				play.Run(ShopPanel);
-				string screen = play.Run("tap 225 100", "wait 20");
+				string screen = play.Run("tap 225 100", "wait 20") + play.CloseTalks(10);
 				Assert.Contains("カーショップ", screen);
 				// The nitro refill: 30% of the empty 500 L tank, 150 L for 15 medals, none held; then with 20.
 				Assert.Contains("15枚不足", play.Run(Keys("DOWN", 2, "ENTER", 1)));
 				play.Run("key BACK", "wait 10");
 				play.AppData.AddMedal(20, 0);
-				play.Run(Keys("ENTER", 1));
+				Buy(play, 0);
 				Assert.Equal(5, (int)play.AppData.GetMedal());
 				Assert.Equal(150, (int)play.AppData.GetNitro());
 				// The full fuel tank has left the list: drink (1,000) a row down, then the textbook (1,500).
-				play.Run(Keys("DOWN", 1, "ENTER", 1, "DOWN", 1, "ENTER", 1));
+				Buy(play, 1);
+				Buy(play, 1);
 				Assert.Equal(money - 2500L, (long)play.AppData.save_.lngs[0]);
 				Assert.Equal(1, (int)play.AppData.itemData_[10].stock_);
 				Assert.Equal(1, (int)play.AppData.itemData_[11].stock_);
 				// Five rows down the advertising tower (8,000): a building for the build menu.
-				play.Run(Keys("DOWN", 5, "ENTER", 1));
+				Buy(play, 5);
 				Assert.Equal(money - 10500L, (long)play.AppData.save_.lngs[0]);
 				Assert.Equal(1, (int)play.AppData.chipModels_[221].stocks_.Count);
 				// The store on the bottom bar (id 47 value 0) lists them.
-				screen = play.Run("key BACK", "wait 10", "tap 8 385", "wait 20");
+				play.Run("key BACK", "wait 10");
+				play.CloseTalks(10);
+				screen = play.Run("tap 8 385", "wait 20");
 				Assert.Contains("持ち物", screen);
 				Assert.Contains("ドリンク", screen);
 				Assert.Contains("教本", screen);

@@ -9,8 +9,9 @@ namespace tests
 		private static void Build(Play play, int tabX, int cellX, int cellY, int x, int y)
 		{
 			play.Run("tap 30 410", "wait 5", "tap 30 15", "wait 5", "tap " + tabX + " 122", "wait 3", "tap " + tabX + " 122", "wait 5",
-				"tap " + cellX + " " + cellY, "wait 3", "tap " + cellX + " " + cellY, "wait 10",
-				"tap " + x + " " + y, "wait 10", "tap " + x + " " + y, "wait 10", "key BACK", "wait 5");
+				"tap " + cellX + " " + cellY, "wait 3", "tap " + cellX + " " + cellY, "wait 10");
+			play.CloseTalks(10);
+			play.Run("tap " + x + " " + y, "wait 10", "tap " + x + " " + y, "wait 10", "key BACK", "wait 5");
 			play.AppData.save_.lngs[3] += 31000L;
 			play.Run("wait 10");
 		}
@@ -84,7 +85,7 @@ namespace tests
 					screen = play.Run("wait 100", "tap 120 372", "wait 5", "tap 120 372", "wait 20");
 				Assert.Contains("GPメダルが足りません", screen);
 				// Its default button opens the treasure shop; leaving the shop gives no speed-up.
-				Assert.Contains("お宝ショップ", play.Run("key ENTER", "wait 20"));
+				Assert.Contains("お宝ショップ", play.Run("key ENTER", "wait 20") + play.CloseTalks(10));
 				Assert.DoesNotContain("スピードがアップ", play.Run("key BACK", "wait 20"));
 				Assert.False((bool)Site(play, 202).speedUp_);
 				play.AppData.AddMedal(10, 0);
@@ -139,6 +140,7 @@ namespace tests
 				int[] lot = (int[])((int[])play.AppData.mapFactory_.lot_).Clone();
 				long money = play.Money();
 				play.Run("tap 244 180", "wait 30", "tap 225 100", "wait 20");
+				play.CloseTalks(10);
 				for (int i = 0; i < 15; i++) play.Run("key DOWN", "wait 6");
 				Assert.Contains("敷地拡張", play.Run("wait 1"));
 				string screen = play.Run("key ENTER", "wait 80");
@@ -148,12 +150,14 @@ namespace tests
 				Assert.Equal(lot[1] - 2, now[1]);
 				Assert.Equal(lot[3] + 2, now[3]);
 				Assert.True((bool)play.AppData.mapFactory_.CheckLot(lot[0], lot[1] - 2));
-				Assert.Contains("カーショップ", play.Run("key ENTER", "wait 20"));   // back to the shop
+				Assert.Contains("カーショップ", play.Run("key ENTER", "wait 20") + play.CloseTalks(10));   // back to the shop
 				string shop = "";
 				for (int i = 0; i < 15; i++) shop += play.Run("key DOWN", "wait 6");
 				Assert.DoesNotContain("敷地拡張", shop);                          // the lot is full: it left the shop
 				// Build mode over the new rows draws (the map's margin is there for the build outline).
-				play.Run("key BACK", "wait 20", "key BACK", "wait 20");
+				play.Run("key BACK", "wait 20");
+				play.CloseTalks(10);
+				play.Run("key BACK", "wait 20");
 				string build = play.Run("tap 30 410", "wait 5", "tap 30 15", "wait 5", "tap 120 122", "wait 3", "tap 120 122", "wait 5",
 					"tap 60 150", "wait 3", "tap 60 150", "wait 10");
 				Assert.Contains("住所", build);

@@ -13,7 +13,7 @@ namespace tests
 		{
 			play.Run(BuildMenu);
 			return play.Run("tap " + tabX + " 122", "wait 3", "tap " + tabX + " 122", "wait 5",
-				"tap " + cellX + " " + cellY, "wait 3", "tap " + cellX + " " + cellY, "wait 10");
+				"tap " + cellX + " " + cellY, "wait 3", "tap " + cellX + " " + cellY, "wait 10") + play.CloseTalks(10);
 		}
 
 		/// <summary>A tap moves the build cursor to a cell, a second tap on it decides.</summary>
@@ -135,7 +135,7 @@ namespace tests
 			using (Play play = Play.Factory())
 			{
 				Build(play, 120, 157, 158);                 // 花壇, 300 (10 s; 50円 in its produce time, 60 s)
-				Place(play, 180, 151);
+				Assert.Contains("花壇ができました", Place(play, 180, 151) + play.CloseTalks(10));
 				play.Run("key BACK", "wait 5");
 				play.AppData.save_.lngs[3] += 11000L;
 				play.Run("wait 10");

@@ -12,7 +12,8 @@ namespace tests
 			{
 				dynamic app = play.AppData;
 				// main menu -> race list -> GP tab -> Japan GP -> enter -> yes; then the news closes
-				play.Run("tap 30 410", "wait 10", "tap 30 40", "wait 10", "tap 118 149", "wait 10");
+				play.EntryList();
+				play.Run("tap 118 149", "wait 10");
 				Assert.Contains("ｸﾞﾗﾝﾌﾟﾘに参加する", play.Run("tap 100 174", "wait 3", "tap 100 174", "wait 10"));
 				Assert.Contains("ｴﾝﾄﾘｰします", play.Run("tap 120 282", "wait 10"));
 				play.Run("tap 72 238", "wait 30", "key ENTER", "wait 20", "tap 120 269", "wait 20");

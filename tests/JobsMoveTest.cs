@@ -15,8 +15,9 @@ namespace tests
 			{
 				// Build menu, tab 貯蔵, a tree placed on the lot.
 				play.Run("tap 30 410", "wait 5", "tap 30 15", "wait 5", "tap 120 122", "wait 3", "tap 120 122", "wait 5",
-					"tap 60 150", "wait 3", "tap 60 150", "wait 10", "tap 150 106", "wait 10", "tap 150 106", "wait 10",
-					"key BACK", "wait 5", "key BACK", "wait 5");
+					"tap 60 150", "wait 3", "tap 60 150", "wait 10");
+				play.CloseTalks(10);
+				play.Run("tap 150 106", "wait 10", "tap 150 106", "wait 10", "key BACK", "wait 5", "key BACK", "wait 5");
 				// Tab 施設, 回収所 placed (a site the carpenter builds).
 				play.Run("tap 30 410", "wait 5", "tap 30 15", "wait 5", "tap 170 122", "wait 3", "tap 170 122", "wait 5",
 					"tap 60 150", "wait 3", "tap 60 150", "wait 10", "tap 180 151", "wait 10", "tap 180 151", "wait 10", "key BACK", "wait 5");

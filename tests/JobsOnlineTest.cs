@@ -13,7 +13,7 @@ namespace tests
 				long medals = (long)play.AppData.GetMedal();
 				// Shop panel tab, treasure shop, the 100-medal pack, the real-money talks, "買いに行く".
 				string screen = play.Run("tap 247 183", "wait 40");
-				screen = play.Tap(screen, 35, 2, 1, 20);
+				screen = play.Tap(screen, 35, 2, 1, 20) + play.CloseTalks(10);
 				screen = play.Tap(screen, 11, 131072, 2);
 				Assert.Contains("アイテムの購入", screen);
 				screen = play.Tap(screen, 3, 131073, 2);
@@ -123,7 +123,8 @@ namespace tests
 		private static string MatchTab(Play play)
 		{
 			play.AddFreeDriver();
-			return play.Run("tap 30 410", "wait 10", "tap 30 40", "wait 10", "tap 180 149", "wait 20");
+			play.EntryList();
+			return play.Run("tap 180 149", "wait 20");
 		}
 
 		/// <summary>From the race-ready screen: the car made fast enough to win, departed, raced and pressed on to the factory.</summary>

@@ -141,7 +141,8 @@ namespace tests
 				Assert.Equal(points + 2, (int)app.GetPoint());
 				// The grand prix tab of the entry list, the Japan GP, "ｸﾞﾗﾝﾌﾟﾘに参加する", yes.
 				app.groups_[0].Emproy(app.characters_[1]);
-				play.Run("tap 30 410", "wait 10", "tap 30 40", "wait 10", "tap 118 149", "wait 10", "tap 100 175", "wait 3", "tap 100 175", "wait 10");
+				play.EntryList();
+				play.Run("tap 118 149", "wait 10", "tap 100 175", "wait 3", "tap 100 175", "wait 10");
 				screen = play.Run("tap 120 282", "wait 10", "key ENTER", "wait 20");
 				Assert.Contains("ﾃﾞｲﾘｰｸﾞﾗﾝﾌﾟﾘ", screen);
 				Assert.Contains("ジャパンGPが開幕!", screen);

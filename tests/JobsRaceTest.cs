@@ -5,8 +5,7 @@ namespace tests
 	/// <summary>J23-J27: entering a race, the race, its results, team info and licences, as the player drives them.</summary>
 	public class JobsRaceTest
 	{
-		// main menu: soft key 1, then "ﾚｰｽ"; the entry list's rows; the race-ready screen's depart button
-		private static readonly string[] ToEntryList = { "tap 30 410", "wait 10", "tap 30 40", "wait 10" };
+		// the entry list's rows; the race-ready screen's depart button
 		private static readonly string[] BeginnerCup = { "tap 100 231", "wait 3", "tap 100 231", "wait 10", "tap 120 303", "wait 10" };
 		// The first 出発する shows the advice on the new car's road (event 444, two pages), the second departs.
 		private static readonly string[] Depart = { "tap 120 269", "wait 5", "key ENTER", "wait 5", "key ENTER", "wait 5", "tap 120 269", "wait 200" };
@@ -16,7 +15,7 @@ namespace tests
 		{
 			using (Play play = Play.Team())
 			{
-				play.Run(ToEntryList);
+				play.EntryList();
 				dynamic driver = play.AppData.characters_[1];
 				int level = (int)driver.level_, exp = (int)driver.exp_;
 				long money = (long)play.AppData.save_.lngs[0];
@@ -48,7 +47,7 @@ namespace tests
 		{
 			using (Play play = Play.Team())
 			{
-				play.Run(ToEntryList);
+				play.EntryList();
 				play.Run(BeginnerCup);
 				string screen = play.Run(Depart);
 				// taps on the screen; once the set-up window has closed the race waits on its 決定 soft key
@@ -74,7 +73,7 @@ namespace tests
 		{
 			using (Play play = Play.Team())
 			{
-				play.Run(ToEntryList);
+				play.EntryList();
 				play.Run(BeginnerCup);
 				play.Run(Depart);
 				for (int i = 0; i < 5; i++) play.Run("key ENTER", "wait 60");
@@ -104,14 +103,14 @@ namespace tests
 			{
 				dynamic driver = play.AppData.characters_[1];
 				play.AppData.groups_[0].Layoff(driver);
-				play.Run(ToEntryList);
+				play.EntryList();
 				play.Run(BeginnerCup);
 				string screen = play.Run("tap 120 269", "wait 5", "tap 120 269", "wait 10");
 				Assert.Contains("出場するレーサーが", screen);
 				play.Run("key ENTER", "wait 5", "key BACK", "wait 5", "key BACK", "wait 5", "key BACK", "wait 5");
 				play.AppData.groups_[0].Emproy(driver);
 				play.AppData.SetFactoryTankTotal(206, 0);
-				play.Run(ToEntryList);
+				play.EntryList();
 				play.Run(BeginnerCup);
 				screen = play.Run(Depart);
 				Assert.DoesNotContain("公式予選", screen);
@@ -126,7 +125,7 @@ namespace tests
 			using (Play play = Play.Team())
 			{
 				long money = (long)play.AppData.save_.lngs[0];
-				play.Run(ToEntryList);
+				play.EntryList();
 				string screen = play.Run("tap 100 174", "wait 3", "tap 100 174", "wait 10");
 				Assert.Contains("C級ライセンス", screen);
 				Assert.Contains("5,000円", screen);
@@ -144,7 +143,7 @@ namespace tests
 			using (Play play = Play.Factory(save))
 			{
 				play.AppData.groups_[0].Emproy(play.AppData.characters_[1]);
-				play.Run(ToEntryList);
+				play.EntryList();
 				play.Run(BeginnerCup);
 				play.RunToFactory(Depart);
 				// System menu, save

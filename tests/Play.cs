@@ -87,6 +87,13 @@ namespace tests
 			return screen;
 		}
 
+		/// <summary>Main menu soft key 1, then "ﾚｰｽ": the entry list, its first hint (event 207) closed.</summary>
+		public string EntryList()
+		{
+			string screen = Run("tap 30 410", "wait 10", "tap 30 40", "wait 10");
+			return screen + CloseTalks(10);
+		}
+
 		/// <summary>A new team at the factory, its opening talk (four pages) closed.</summary>
 		public static Play Factory(string save = null, string server = null, string name = "Test Racing")
 		{

@@ -533,7 +533,7 @@ namespace main
 		public const int FLAG_RACELVUP = 1 << 27;
 
 		// イベント(リテラルで使われないeventData_のid)
-		public const int EVENT_GET_NITRO = 141;
+		public const int EVENT_GET_NITRO = 155;
 		public const int EVENT_APPEAR_LICENSE = 151;
 		public const int EVENT_START_SUPER_GP = 152;
 		public const int EVENT_START_ULTRA_GP = 153;
