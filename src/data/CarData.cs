@@ -70,7 +70,10 @@ namespace data
 		private static int[][] MakeParams()
 		{
 			int[][] p = new int[28][];
-			for (int i = 0; i < p.Length; i++) p[i] = new int[] { 0, 999, 0, 0, (i >= 10 && i <= 12) || i >= 14 ? 4 : 0 };
+			for (int i = 0; i < p.Length; i++)
+			{
+				p[i] = new int[] { 0, 999, 0, 0, (i >= 10 && i <= 12) || i >= 14 ? 4 : 0 };
+			}
 			p[7][4] = 1024;
 			return p;
 		}
@@ -183,7 +186,10 @@ namespace data
 			{
 				for (int i = 0; i < TUNESTATUS.Length; i++)
 				{
-					if (TUNESTATUS[i] == speck) v += v * tuneCount_[i] / 20;	// チューン1回につき5%
+					if (TUNESTATUS[i] == speck)
+					{
+						v += v * tuneCount_[i] / 20; // チューン1回につき5%
+					}
 				}
 			}
 			return v;
@@ -212,7 +218,10 @@ namespace data
 		public int GetTuneRatio()
 		{
 			int sum = 0;
-			foreach (int c in tuneCount_) sum += c;
+			foreach (int c in tuneCount_)
+			{
+				sum += c;
+			}
 			return sum * 100 / System.Math.Max(1, tuneMax_ * tuneCount_.Length);
 		}
 

@@ -181,7 +181,10 @@ namespace data
 			Util.ArrayInit(skillLevels_, -1);
 			foreach (int[] s in skills_)
 			{
-				if (s.Length > 1 && s[0] < skillLevels_.Length) skillLevels_[s[0]] = s[1];
+				if (s.Length > 1 && s[0] < skillLevels_.Length)
+				{
+					skillLevels_[s[0]] = s[1];
+				}
 			}
 			energy_ = GetEnergyMax();
 			tension_ = 2;
@@ -220,11 +223,20 @@ namespace data
 			for (int i = 0; i < apdat_.groups_.Length; i++)
 			{
 				Group g = apdat_.groups_[i];
-				if (g == null) continue;
-				if (g.driver_ == id_) return i;
+				if (g == null)
+				{
+					continue;
+				}
+				if (g.driver_ == id_)
+				{
+					return i;
+				}
 				for (int j = 0; j < g.mechanic_.Size(); j++)
 				{
-					if (((java.lang.JInteger)g.mechanic_.ElementAt(j)).IntValue() == id_) return i;
+					if (((java.lang.JInteger)g.mechanic_.ElementAt(j)).IntValue() == id_)
+					{
+						return i;
+					}
 				}
 			}
 			return -1;
@@ -339,7 +351,10 @@ namespace data
 			List<ItemData> list = new List<ItemData>();
 			foreach (ItemData item in apdat_.itemData_)
 			{
-				if (item != null && item.Check(ItemData.FLG_GIFT)) list.Add(item);
+				if (item != null && item.Check(ItemData.FLG_GIFT))
+				{
+					list.Add(item);
+				}
 			}
 			if (list.Count == 0)
 			{
@@ -359,8 +374,14 @@ namespace data
 		/** angle 0..359 as a random draw: low angles lift the tension, high ones drop it. */
 		public void AddTensionR(int angle)
 		{
-			if (angle < 120) tension_ = AppData.ClampMax(tension_ + 1, 4);
-			else if (angle >= 300) tension_ = AppData.ClampMin(tension_ - 1, 0);
+			if (angle < 120)
+			{
+				tension_ = AppData.ClampMax(tension_ + 1, 4);
+			}
+			else if (angle >= 300)
+			{
+				tension_ = AppData.ClampMin(tension_ - 1, 0);
+			}
 		}
 
 		public void AddTensionRevise(int grade)
@@ -373,7 +394,10 @@ namespace data
 			List<int> list = new List<int>();
 			for (int i = 0; i < skillLevels_.Length; i++)
 			{
-				if (skillLevels_[i] > 0) list.Add(i);
+				if (skillLevels_[i] > 0)
+				{
+					list.Add(i);
+				}
 			}
 			return list.ToArray();
 		}
@@ -414,7 +438,10 @@ namespace data
 		/** Whether skill may trigger again: at least 30 seconds since it last did. */
 		public bool CheckPutInterval(SkillData skill)
 		{
-			if (lastPutSkillTime_ == null || skill.id_ >= lastPutSkillTime_.Length) return true;
+			if (lastPutSkillTime_ == null || skill.id_ >= lastPutSkillTime_.Length)
+			{
+				return true;
+			}
 			return AppData.GetTimeMillis() - lastPutSkillTime_[skill.id_] >= 30000L;
 		}
 
@@ -435,8 +462,14 @@ namespace data
 				return;
 			}
 			int next = level >= 0 ? level : AppData.ClampMax(auraLevel_ + 1, 4);
-			if (delay) delayAuraLevel_ = next;
-			else auraLevel_ = next;
+			if (delay)
+			{
+				delayAuraLevel_ = next;
+			}
+			else
+			{
+				auraLevel_ = next;
+			}
 		}
 
 		public void UseAura(int type)

@@ -21,7 +21,13 @@ namespace data
 			public int Level;
 			public long Date;
 			public string Name;
-			public Stock(int level, long date, string name) { Level = level; Date = date; Name = name; }
+
+			public Stock(int level, long date, string name)
+			{
+				Level = level;
+				Date = date;
+				Name = name;
+			}
 		}
 
 		public const long FLAG_FLOOR = 2L;
@@ -103,35 +109,83 @@ namespace data
 			geology_ = JInteger.ParseInt(a[i++]);
 			sebId_ = JInteger.ParseInt(a[i++]);
 			sebNight_ = JInteger.ParseInt(a[i++]);
-			if (i < a.Length) values_ = Ints(a[i++]);
-			if (i < a.Length) upgradeCosts_ = Ints(a[i++]);
-			if (i < a.Length) environments_ = Ints(a[i++]);
-			if (i < a.Length) cropItem_ = JInteger.ParseInt(a[i++]);
-			if (i < a.Length) effUnit_ = Text(a[i++]);
-			if (i < a.Length) effOmit_ = Text(a[i++]);
-			if (i < a.Length) initStock_ = JInteger.ParseInt(a[i++]);
-			if (i < a.Length) explain_ = Text(a[i++]);
-			if (i < a.Length) effName_ = Text(a[i++]);
-			if (i < a.Length) productTime_ = JInteger.ParseInt(a[i++]) * 1000L;
-			if (i < a.Length) stockItem_ = JInteger.ParseInt(a[i++]);
+			if (i < a.Length)
+			{
+				values_ = Ints(a[i++]);
+			}
+			if (i < a.Length)
+			{
+				upgradeCosts_ = Ints(a[i++]);
+			}
+			if (i < a.Length)
+			{
+				environments_ = Ints(a[i++]);
+			}
+			if (i < a.Length)
+			{
+				cropItem_ = JInteger.ParseInt(a[i++]);
+			}
+			if (i < a.Length)
+			{
+				effUnit_ = Text(a[i++]);
+			}
+			if (i < a.Length)
+			{
+				effOmit_ = Text(a[i++]);
+			}
+			if (i < a.Length)
+			{
+				initStock_ = JInteger.ParseInt(a[i++]);
+			}
+			if (i < a.Length)
+			{
+				explain_ = Text(a[i++]);
+			}
+			if (i < a.Length)
+			{
+				effName_ = Text(a[i++]);
+			}
+			if (i < a.Length)
+			{
+				productTime_ = JInteger.ParseInt(a[i++]) * 1000L;
+			}
+			if (i < a.Length)
+			{
+				stockItem_ = JInteger.ParseInt(a[i++]);
+			}
 			environment_ = environments_.Length > 0 ? environments_[0] : 0;
 			productType_ = cropItem_ < 0 ? 0 : 1;
 			// モデルのコマの上に描くアニメ・作業・観客のコマの分も確保
 			depthLayers_ = new int[frames_ + 48][][];
-			for (int f = 0; f < depthLayers_.Length; f++) depthLayers_[f] = ONE_LAYER;
+			for (int f = 0; f < depthLayers_.Length; f++)
+			{
+				depthLayers_[f] = ONE_LAYER;
+			}
 			rotate_ = new int[frames_][];
-			for (int f = 0; f < frames_; f++) rotate_[f] = new int[] { f % 2, f };
+			for (int f = 0; f < frames_; f++)
+			{
+				rotate_[f] = new int[] { f % 2, f };
+			}
 			sort_ = id_;
 		}
 
-		private static string Text(string s) { return s == "-" ? string.Empty : s; }
+		private static string Text(string s)
+		{
+			return s == "-" ? string.Empty : s;
+		}
 
 		private static int[] Ints(string s)
 		{
-			if (s == null || s.Length == 0 || s == "-") return new int[0];
+			if (s == null || s.Length == 0 || s == "-")
+			{
+				return new int[0];
+			}
 			string[] p = s.Split(',');
 			int[] r = new int[p.Length];
-			for (int k = 0; k < p.Length; k++) r[k] = int.Parse(p[k].Trim());
+			for (int k = 0; k < p.Length; k++)
+			{
+				r[k] = int.Parse(p[k].Trim());
+			}
 			return r;
 		}
 
@@ -140,7 +194,10 @@ namespace data
 			new_ = false;
 			state_ = category_ >= 0 && Check(128L) ? 1 : 0;
 			stocks_.Clear();
-			for (int k = 0; k < initStock_; k++) PushStock(1, 0L, string.Empty);
+			for (int k = 0; k < initStock_; k++)
+			{
+				PushStock(1, 0L, string.Empty);
+			}
 		}
 
 		public override void Serialize(OutputStream os)
@@ -168,45 +225,156 @@ namespace data
 			}
 		}
 
-		public void ChangeState(int state) { state_ = state; }
-		public bool CheckRotate() { return frames_ >= 2 && Check(128L); }
-		public int GetWidthNum() { return sizeWidth_; }
-		public int GetHeightNum() { return sizeHeight_; }
-		public long GetBuildTime() { return buildTime_; }
-		public bool IsProduct() { return cropItem_ != -1 || Check(16777216L); }
-		public bool HasLevel() { return upgradeCosts_.Length > 0; }
-		public int GetStockNum() { return stocks_.Count; }
-		public void PushStock(int level, long date, string name) { stocks_.Add(new Stock(level, date, name)); }
+		public void ChangeState(int state)
+		{
+			state_ = state;
+		}
+
+		public bool CheckRotate()
+		{
+			return frames_ >= 2 && Check(128L);
+		}
+
+		public int GetWidthNum()
+		{
+			return sizeWidth_;
+		}
+
+		public int GetHeightNum()
+		{
+			return sizeHeight_;
+		}
+
+		public long GetBuildTime()
+		{
+			return buildTime_;
+		}
+
+		public bool IsProduct()
+		{
+			return cropItem_ != -1 || Check(16777216L);
+		}
+
+		public bool HasLevel()
+		{
+			return upgradeCosts_.Length > 0;
+		}
+
+		public int GetStockNum()
+		{
+			return stocks_.Count;
+		}
+
+		public void PushStock(int level, long date, string name)
+		{
+			stocks_.Add(new Stock(level, date, name));
+		}
+
 		public Stock PopStock()
 		{
-			if (stocks_.Count == 0) return null;
+			if (stocks_.Count == 0)
+			{
+				return null;
+			}
 			Stock s = stocks_[0];
 			stocks_.RemoveAt(0);
 			return s;
 		}
-		public int GetSebId(int kind) { return kind == 1 ? sebId_ : sebId_ + kind * 1000; }
-		public int GetSebId() { return sebId_; }
-		public int GetBuildSebId() { return 60 + System.Math.Min(sizeWidth_ * sizeHeight_ - 1, 3); }
-		public int GetCropSebId() { return 96; }
-		public ItemData GetCropItem() { return cropItem_ < 0 ? null : AppData.GetInstance().itemData_[cropItem_]; }
-		public int GetFacilEnvironment(int level) { return environments_.Length == 0 ? 0 : environments_[AppData.Clamp(level - 1, 0, environments_.Length - 1)]; }
-		public int GetValue(int level) { return values_.Length == 0 ? 0 : values_[AppData.Clamp(level - 1, 0, values_.Length - 1)]; }
-		public int GetUpgradeCost(int level) { return upgradeCosts_.Length == 0 ? 0 : upgradeCosts_[AppData.Clamp(level - 1, 0, upgradeCosts_.Length - 1)]; }
-		public int GetMaxLevel() { return upgradeCosts_.Length + 1; }
-		public int GetLevelMax() { return GetMaxLevel(); }
-		public long GetProductTime(int level) { return productTime_ / System.Math.Max(1, level); }
-		public ItemData GetStockItem() { return stockItem_ < 0 ? null : AppData.GetInstance().itemData_[stockItem_]; }
-		public CarRecord GetWinningRecord() { return winningRecord_; }
-		public int GetMecTrainings() { return System.Math.Max(1, GetMaxLevel()); }
-		public int GetRotateDirect(int frame) { return frame % 2; }
-		public int GetAttentionLevel(int frame) { return AppData.Clamp(frame % 10, 0, 3); }
+
+		public int GetSebId(int kind)
+		{
+			return kind == 1 ? sebId_ : sebId_ + kind * 1000;
+		}
+
+		public int GetSebId()
+		{
+			return sebId_;
+		}
+
+		public int GetBuildSebId()
+		{
+			return 60 + System.Math.Min(sizeWidth_ * sizeHeight_ - 1, 3);
+		}
+
+		public int GetCropSebId()
+		{
+			return 96;
+		}
+
+		public ItemData GetCropItem()
+		{
+			return cropItem_ < 0 ? null : AppData.GetInstance().itemData_[cropItem_];
+		}
+
+		public int GetFacilEnvironment(int level)
+		{
+			return environments_.Length == 0 ? 0 : environments_[AppData.Clamp(level - 1, 0, environments_.Length - 1)];
+		}
+
+		public int GetValue(int level)
+		{
+			return values_.Length == 0 ? 0 : values_[AppData.Clamp(level - 1, 0, values_.Length - 1)];
+		}
+
+		public int GetUpgradeCost(int level)
+		{
+			return upgradeCosts_.Length == 0 ? 0 : upgradeCosts_[AppData.Clamp(level - 1, 0, upgradeCosts_.Length - 1)];
+		}
+
+		public int GetMaxLevel()
+		{
+			return upgradeCosts_.Length + 1;
+		}
+
+		public int GetLevelMax()
+		{
+			return GetMaxLevel();
+		}
+
+		public long GetProductTime(int level)
+		{
+			return productTime_ / System.Math.Max(1, level);
+		}
+
+		public ItemData GetStockItem()
+		{
+			return stockItem_ < 0 ? null : AppData.GetInstance().itemData_[stockItem_];
+		}
+
+		public CarRecord GetWinningRecord()
+		{
+			return winningRecord_;
+		}
+
+		public int GetMecTrainings()
+		{
+			return System.Math.Max(1, GetMaxLevel());
+		}
+
+		public int GetRotateDirect(int frame)
+		{
+			return frame % 2;
+		}
+
+		public int GetAttentionLevel(int frame)
+		{
+			return AppData.Clamp(frame % 10, 0, 3);
+		}
+
 		public Seb GetSeb()
 		{
 			ResourceManager r = GetResource();
-			if (r == null || r.seb == null || r.seb.Length == 0) return null;
+			if (r == null || r.seb == null || r.seb.Length == 0)
+			{
+				return null;
+			}
 			return r.seb[AppData.Clamp(sebId_ % 1000, 0, r.seb.Length - 1)];
 		}
-		public ResourceManager GetResource() { return AppData.GetInstance().resGame_; }
+
+		public ResourceManager GetResource()
+		{
+			return AppData.GetInstance().resGame_;
+		}
 
 		/// <summary>The cells around the footprint (one-cell margin) from which the facility is entered.</summary>
 		public bool[][] GetWayMap(int frame)

@@ -51,8 +51,14 @@ namespace data
 			check_ = t.Int();
 			entrySE_ = t.Int(-1);
 			flag_ = t.Long();
-			if (stageCurves_.Length < 2) stageCurves_ = new int[] { 4, 4 };
-			if (stageRoads_.Length < 3) stageRoads_ = new int[] { 0, 1, 2 };
+			if (stageCurves_.Length < 2)
+			{
+				stageCurves_ = new int[] { 4, 4 };
+			}
+			if (stageRoads_.Length < 3)
+			{
+				stageRoads_ = new int[] { 0, 1, 2 };
+			}
 		}
 
 		public override void NewGame()

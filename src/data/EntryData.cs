@@ -231,7 +231,10 @@ namespace data
 		private void NewRecord()
 		{
 			int[] teams = new int[racers_.Length + 1];
-			for (int i = 0; i < racers_.Length; i++) teams[i + 1] = racers_[i][0];
+			for (int i = 0; i < racers_.Length; i++)
+			{
+				teams[i + 1] = racers_[i][0];
+			}
 			record_ = new record.EntryRecord(circuits_.Length, teams);
 		}
 
@@ -309,7 +312,10 @@ namespace data
 			speckUp_ = 0;
 			// GPのラウンドはエントリー時から数える(GameForm.StartGrandPrixRound)
 			lastRaceTime_ = AppData.GetTimeMillis();
-			if (type_ == 1 || type_ == 7) apdat_.save_.ints[23] = id_;
+			if (type_ == 1 || type_ == 7)
+			{
+				apdat_.save_.ints[23] = id_;
+			}
 			NewRecord();
 			ResetWeather();
 		}
@@ -318,7 +324,10 @@ namespace data
 		public void EntryFinish()
 		{
 			nextCircuit_ = 0;
-			if (apdat_.save_.ints[23] == id_) apdat_.save_.ints[23] = -1;
+			if (apdat_.save_.ints[23] == id_)
+			{
+				apdat_.save_.ints[23] = -1;
+			}
 		}
 
 		public void Retire()

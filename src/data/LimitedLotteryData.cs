@@ -65,7 +65,10 @@ namespace data
 			main.AppData ap = main.AppData.GetInstance();
 			foreach (int[] c in contents_)
 			{
-				if (c.Length > 0 && c[0] < ap.carData_.Length && ap.carData_[c[0]] != null) return true;
+				if (c.Length > 0 && c[0] < ap.carData_.Length && ap.carData_[c[0]] != null)
+				{
+					return true;
+				}
 			}
 			return false;
 		}

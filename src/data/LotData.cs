@@ -27,7 +27,10 @@ namespace data
 			ticket_ = t.Int(-1);
 			explain_ = t.Str();
 			flag_ = t.Long();
-			if (ratios_.Length == 0) ratios_ = new int[] { 0 };
+			if (ratios_.Length == 0)
+			{
+				ratios_ = new int[] { 0 };
+			}
 		}
 
 		public override void NewGame()

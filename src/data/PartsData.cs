@@ -82,7 +82,10 @@ namespace data
 			isLottery_ = Check(32L);
 			evolItems_ = new ItemData[0];
 			displayPerformances_ = new int[performance_.Length];
-			for (int i = 0; i < performance_.Length; i++) displayPerformances_[i] = i;	// performance_の添字(SF.31がperformance_[displayPerformances_[i]]を読む)
+			for (int i = 0; i < performance_.Length; i++)
+			{
+				displayPerformances_[i] = i; // performance_の添字(SF.31がperformance_[displayPerformances_[i]]を読む)
+			}
 		}
 
 		public override void NewGame()
@@ -130,7 +133,10 @@ namespace data
 		{
 			foreach (int[] p in performance_)
 			{
-				if (p[0] == perf) return p[1];
+				if (p[0] == perf)
+				{
+					return p[1];
+				}
 			}
 			return 0;
 		}

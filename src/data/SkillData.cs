@@ -39,7 +39,10 @@ namespace data
 
 		public int GetValue(int level)
 		{
-			if (level <= 0 || values_.Length == 0) return 0;
+			if (level <= 0 || values_.Length == 0)
+			{
+				return 0;
+			}
 			return values_[System.Math.Min(level, values_.Length) - 1];
 		}
 

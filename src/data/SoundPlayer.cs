@@ -15,21 +15,33 @@ namespace data
 
 		public void Play(SoundBase sound)
 		{
-			if (sound == null) return;
-			if (!playing_.Contains(sound)) playing_.Add(sound);
+			if (sound == null)
+			{
+				return;
+			}
+			if (!playing_.Contains(sound))
+			{
+				playing_.Add(sound);
+			}
 			sound.state_ = 2;
 		}
 
 		public void Stop(SoundBase sound)
 		{
-			if (sound == null) return;
+			if (sound == null)
+			{
+				return;
+			}
 			playing_.Remove(sound);
 			sound.state_ = 0;
 		}
 
 		public void StopAll()
 		{
-			foreach (SoundBase s in playing_) s.state_ = 0;
+			foreach (SoundBase s in playing_)
+			{
+				s.state_ = 0;
+			}
 			playing_.Clear();
 		}
 	}

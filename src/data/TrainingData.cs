@@ -45,7 +45,10 @@ namespace data
 			findScript_ = t.Ints2();
 			flag_ = t.Long();
 			// x, y, yの持ち上げ: 訓練画面は3つ読む
-			if (offset_.Length < 3) System.Array.Resize(ref offset_, 3);
+			if (offset_.Length < 3)
+			{
+				System.Array.Resize(ref offset_, 3);
+			}
 		}
 
 		public override void NewGame()

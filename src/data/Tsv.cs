@@ -57,37 +57,64 @@ namespace data
 		public static void Ints(java.io.OutputStream os, int[] a)
 		{
 			kairo.unity.util.StreamUtil.WriteInt(os, a == null ? -1 : a.Length);
-			if (a != null) foreach (int v in a) kairo.unity.util.StreamUtil.WriteInt(os, v);
+			if (a != null)
+			{
+				foreach (int v in a)
+				{
+					kairo.unity.util.StreamUtil.WriteInt(os, v);
+				}
+			}
 		}
 
 		public static int[] Ints(java.io.InputStream s)
 		{
 			int n = kairo.unity.util.StreamUtil.ReadInt(s);
-			if (n < 0) return null;
+			if (n < 0)
+			{
+				return null;
+			}
 			int[] a = new int[n];
-			for (int i = 0; i < n; i++) a[i] = kairo.unity.util.StreamUtil.ReadInt(s);
+			for (int i = 0; i < n; i++)
+			{
+				a[i] = kairo.unity.util.StreamUtil.ReadInt(s);
+			}
 			return a;
 		}
 
 		public static void Ints2(java.io.OutputStream os, int[][] a)
 		{
 			kairo.unity.util.StreamUtil.WriteInt(os, a == null ? -1 : a.Length);
-			if (a != null) foreach (int[] v in a) Ints(os, v);
+			if (a != null)
+			{
+				foreach (int[] v in a)
+				{
+					Ints(os, v);
+				}
+			}
 		}
 
 		public static int[][] Ints2(java.io.InputStream s)
 		{
 			int n = kairo.unity.util.StreamUtil.ReadInt(s);
-			if (n < 0) return null;
+			if (n < 0)
+			{
+				return null;
+			}
 			int[][] a = new int[n][];
-			for (int i = 0; i < n; i++) a[i] = Ints(s);
+			for (int i = 0; i < n; i++)
+			{
+				a[i] = Ints(s);
+			}
 			return a;
 		}
 
 		/** Copies the saved values over the current ones, as far as both reach. */
 		public static void Over(int[] dst, int[] src)
 		{
-			if (dst != null && src != null) System.Array.Copy(src, dst, System.Math.Min(dst.Length, src.Length));
+			if (dst != null && src != null)
+			{
+				System.Array.Copy(src, dst, System.Math.Min(dst.Length, src.Length));
+			}
 		}
 	}
 }

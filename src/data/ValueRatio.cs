@@ -9,7 +9,10 @@ namespace data
 
 		public static int GetRatio(Type type, int value, bool premium)
 		{
-			if (value < 0 || value >= RATIO.Length) return 0;
+			if (value < 0 || value >= RATIO.Length)
+			{
+				return 0;
+			}
 			int r = RATIO[value];
 			return premium && value >= 3 ? r * 2 : r;
 		}

@@ -13,9 +13,18 @@ namespace form
 		public override bool Update()
 		{
 			base.Update();
-			if (!Active()) return true;
-			if (canvas_.CheckKeyPulse(65536)) offscreenMode_ = (offscreenMode_ + 2) % 3;
-			else if (canvas_.CheckKeyPulse(262144)) offscreenMode_ = (offscreenMode_ + 1) % 3;
+			if (!Active())
+			{
+				return true;
+			}
+			if (canvas_.CheckKeyPulse(65536))
+			{
+				offscreenMode_ = (offscreenMode_ + 2) % 3;
+			}
+			else if (canvas_.CheckKeyPulse(262144))
+			{
+				offscreenMode_ = (offscreenMode_ + 1) % 3;
+			}
 			else if (canvas_.CheckKeyPulse(4) || canvas_.CheckKeyPulse(1048576))
 			{
 				apdat_.frmGame_.ResetOffscreen();

@@ -32,14 +32,20 @@ namespace form
 
 		public override bool Push(FormBase form)
 		{
-			if (updating_ && form != null) fresh_.Add(form);
+			if (updating_ && form != null)
+			{
+				fresh_.Add(form);
+			}
 			return base.Push(form);
 		}
 
 		/** Moves form to the top of the stack (the counterpart of MoveToDown), without a new Init. */
 		public void MoveToUp(FormBase form)
 		{
-			if (stack_.Remove(form)) stack_.Add(form);
+			if (stack_.Remove(form))
+			{
+				stack_.Add(form);
+			}
 		}
 
 		public override void Update()
@@ -48,7 +54,10 @@ namespace form
 			foreach (FormBase f in stack_)
 			{
 				SubForm sf = f as SubForm;
-				if (sf != null) sf.loopCounter_ = (sf.loopCounter_ + 1) % int.MaxValue;
+				if (sf != null)
+				{
+					sf.loopCounter_ = (sf.loopCounter_ + 1) % int.MaxValue;
+				}
 			}
 			fresh_.Clear();
 			updating_ = true;
@@ -82,7 +91,10 @@ namespace form
 				foreach (FormBase f in stack_.ToArray())
 				{
 					drawing_ = f;
-					if (stack_.Contains(f) && !fresh_.Contains(f)) f.Draw(g);
+					if (stack_.Contains(f) && !fresh_.Contains(f))
+					{
+						f.Draw(g);
+					}
 				}
 			}
 			finally { drawing_ = null; }

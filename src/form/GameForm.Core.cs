@@ -152,7 +152,10 @@ namespace form
 			store_ = Store.GetInstance();
 		}
 
-		public override int GetId() { return 3; }
+		public override int GetId()
+		{
+			return 3;
+		}
 
 		public override bool Init()
 		{
@@ -162,8 +165,14 @@ namespace form
 			VIEW_W = view_.GetGameWidth() - VIEW_X;
 			VIEW_H = view_.GetGameHeight() - VIEW_Y;
 			store_ = Store.GetInstance();
-			if (shopPanel_ == null) shopPanel_ = new ShopPanel();
-			if (popupPanel_ == null) popupPanel_ = new PopupPanel();
+			if (shopPanel_ == null)
+			{
+				shopPanel_ = new ShopPanel();
+			}
+			if (popupPanel_ == null)
+			{
+				popupPanel_ = new PopupPanel();
+			}
 			if (offGameScreen_ == null)
 			{
 				offGameScreen_ = Offscreen.CreateOffscreen(new Offscreen.RenderMethod(RenderGameScreen),
@@ -187,7 +196,10 @@ namespace form
 				// レース後(または未生成)は工場の人がいない: 部屋・工場の物・通行人を作り直す
 				gameObjects_.RemoveAll(go => go.type_ == 7);
 				RebuildHumanBsp();
-				for (int gi = 0; gi < groups; gi++) apdat_.ResetRoomObjects(gi, false);
+				for (int gi = 0; gi < groups; gi++)
+				{
+					apdat_.ResetRoomObjects(gi, false);
+				}
 				UpdateFactoryObjects();
 				ResetPasser();
 			}
@@ -211,8 +223,14 @@ namespace form
 			cursorHideWait_ = 40;
 			transportFrame_ = 0;
 			transportFade_ = 0;
-			if (apdat_.save_.ints[4] == 0 && apdat_.save_.ints[5] == 0) ResetCamera();
-			else SetCursor(apdat_.save_.ints[4], apdat_.save_.ints[5]);
+			if (apdat_.save_.ints[4] == 0 && apdat_.save_.ints[5] == 0)
+			{
+				ResetCamera();
+			}
+			else
+			{
+				SetCursor(apdat_.save_.ints[4], apdat_.save_.ints[5]);
+			}
 			ResetOffscreen();
 			if (backRace_)
 			{
@@ -238,10 +256,22 @@ namespace form
 		/// <summary>The live value of top-bar counter i (points, fuel, nitro, grain).</summary>
 		private int GetDisplayTarget(int i)
 		{
-			if (i == 0) return apdat_.GetPoint();
-			if (i == 1) return apdat_.GetFuel();
-			if (i == 2) return apdat_.GetNitro();
-			if (i == 3) return apdat_.GetGrain();
+			if (i == 0)
+			{
+				return apdat_.GetPoint();
+			}
+			if (i == 1)
+			{
+				return apdat_.GetFuel();
+			}
+			if (i == 2)
+			{
+				return apdat_.GetNitro();
+			}
+			if (i == 3)
+			{
+				return apdat_.GetGrain();
+			}
 			return 0;
 		}
 
@@ -253,10 +283,16 @@ namespace form
 		{
 			data.CarData[] cars = apdat_.carData_;
 			int colors = AppData.TEAMCOLOR_NAME.Length;
-			if (cars == null) return;
+			if (cars == null)
+			{
+				return;
+			}
 			for (int i = 0; i < cars.Length; i++)
 			{
-				if (cars[i] == null) continue;
+				if (cars[i] == null)
+				{
+					continue;
+				}
 				Human h = new Human();
 				h.type_ = 1;
 				h.characterIndex_ = i;
@@ -269,7 +305,10 @@ namespace form
 		private void RebuildHumanBsp()
 		{
 			bspHuman_ = new BspMap<Human>(120, 120);
-			if (apdat_.allHumans_ == null) return;
+			if (apdat_.allHumans_ == null)
+			{
+				return;
+			}
 			for (int i = 0; i < apdat_.allHumans_.Size(); i++)
 			{
 				// 位置で登録(Addの外接円版はレースコースを読む)
@@ -297,33 +336,57 @@ namespace form
 				thState_ = 0;
 				SetStateSoftLabel(state_);
 			}
-			if (state_ == 1 && thState_ == 0 && Active() && (!initialMatchUpdate_ || apdat_.IsSendMatch())) ThreadStart(2);
+			if (state_ == 1 && thState_ == 0 && Active() && (!initialMatchUpdate_ || apdat_.IsSendMatch()))
+			{
+				ThreadStart(2);
+			}
 
 			// 飛ばしたフレームは最前面のときだけ1回多く進める
 			int steps = 1;
-			if (formMan_.IsFrameSkipped() && Active()) steps = 2;
+			if (formMan_.IsFrameSkipped() && Active())
+			{
+				steps = 2;
+			}
 			bool result = true;
 			for (int i = 0; i < steps; i++)
 			{
 				result = _update(i);
-				if (!result) break;
+				if (!result)
+				{
+					break;
+				}
 			}
 			// このフレームで増減した人は新しいBSPで描く
 			RebuildHumanBsp();
 
 			if (state_ == 0)
 			{
-				if (startFrame_ > 6) ChangeState(1);
+				if (startFrame_ > 6)
+				{
+					ChangeState(1);
+				}
 			}
 			else if (state_ == 5)
 			{
-				if (frame_ >= 5) ChangeState(1);
+				if (frame_ >= 5)
+				{
+					ChangeState(1);
+				}
 			}
 			bool active = Active();
-			if (active && state_ == 1 && StartGrandPrixRound()) return result;
-			if (active && !wasActive_) SetStateSoftLabel(state_);
+			if (active && state_ == 1 && StartGrandPrixRound())
+			{
+				return result;
+			}
+			if (active && !wasActive_)
+			{
+				SetStateSoftLabel(state_);
+			}
 			wasActive_ = active;
-			if (!active || dialog_ != null) return result;
+			if (!active || dialog_ != null)
+			{
+				return result;
+			}
 			ProcessInput();
 			return result;
 		}
@@ -340,8 +403,14 @@ namespace form
 				}
 				else if (canvas_.CheckKeyPulse(4))
 				{
-					if (shopPanel_.IsOpen()) shopPanel_.Close(false);
-					else if (popupPanel_.IsOpen()) popupPanel_.Close(false);
+					if (shopPanel_.IsOpen())
+					{
+						shopPanel_.Close(false);
+					}
+					else if (popupPanel_.IsOpen())
+					{
+						popupPanel_.Close(false);
+					}
 				}
 				else if (canvas_.CheckKeyPulse(1048576) && !shopPanel_.IsOpen() && !popupPanel_.IsOpen())
 				{
@@ -396,7 +465,10 @@ namespace form
 				}
 				else if (apdat_.IsPushSoftLabel(28))
 				{
-					if (buildNo_ != -1) RotateBuildModel();
+					if (buildNo_ != -1)
+					{
+						RotateBuildModel();
+					}
 				}
 				else if (canvas_.CheckKeyPulse(1048576))
 				{
@@ -431,15 +503,24 @@ namespace form
 					}
 					return;
 				}
-				if (cursor == null || buildNo_ == -1) return;
+				if (cursor == null || buildNo_ == -1)
+				{
+					return;
+				}
 				if (!IsBuildPossible(buildNo_, cursor.GetXi(), cursor.GetYi()))
 				{
 					int info = GetBuildPossible(buildNo_, cursor.GetXi(), cursor.GetYi());
 					string msg = GetBuildImpossibleExplain(info);
-					if (msg.Length > 0) Push(msg);
+					if (msg.Length > 0)
+					{
+						Push(msg);
+					}
 					return;
 				}
-				if (state_ == 9 && cursor.GetXi() == replaceFromX_ && cursor.GetYi() == replaceFromY_) return;
+				if (state_ == 9 && cursor.GetXi() == replaceFromX_ && cursor.GetYi() == replaceFromY_)
+				{
+					return;
+				}
 				if (state_ == 6 && apdat_.chipModels_[buildNo_].buildCost_ > apdat_.save_.lngs[0])
 				{
 					Push(LT("お金が足りません"));
@@ -453,7 +534,10 @@ namespace form
 				if (buildRoadStartX_ == -1)
 				{
 					int[] loc = GetCurCellLocation();
-					if (!apdat_.mapFactory_.CheckDataRange(loc[0], loc[1])) return;
+					if (!apdat_.mapFactory_.CheckDataRange(loc[0], loc[1]))
+					{
+						return;
+					}
 					buildRoadStartX_ = loc[0];
 					buildRoadStartY_ = loc[1];
 					SetStateSoftLabel(state_);
@@ -470,10 +554,16 @@ namespace form
 				for (int i = 0; i < list.Size(); i++)
 				{
 					int[] p = (int[])list.ElementAt(i);
-					if (!IsBuildPossible(buildNo_, p[0], p[1])) continue;
+					if (!IsBuildPossible(buildNo_, p[0], p[1]))
+					{
+						continue;
+					}
 					MapChip chip = apdat_.mapFactory_.Build(buildNo_, p[0], p[1], null, false, buildFrame_);
 					Building b = chip == null ? null : ((MapChipF)chip).GetBuilding();
-					if (b != null && b.IsConstructing()) apdat_.StartConstruction(b);
+					if (b != null && b.IsConstructing())
+					{
+						apdat_.StartConstruction(b);
+					}
 					built++;
 				}
 				if (built > 0)
@@ -489,10 +579,16 @@ namespace form
 			}
 			else if (state_ == 8)
 			{
-				if (cursor == null) return;
+				if (cursor == null)
+				{
+					return;
+				}
 				MapChipF target = cursor.GetParent();
 				ChipModel model = target.GetModel();
-				if (model == null || !target.Check(1 << 8)) return;
+				if (model == null || !target.Check(1 << 8))
+				{
+					return;
+				}
 				if (BitUtil.Check(model.flag_, 2097152L))
 				{
 					// 道路は線で撤去: 始点、次に終点
@@ -515,9 +611,15 @@ namespace form
 					{
 						int[] p = (int[])list.ElementAt(i);
 						MapChip chip = apdat_.mapFactory_.mapchips_[p[1]][p[0]][0];
-						if (chip.GetModelId() == destructRoadModel_) apdat_.mapFactory_.Destruct(chip, true, false, false);
+						if (chip.GetModelId() == destructRoadModel_)
+						{
+							apdat_.mapFactory_.Destruct(chip, true, false, false);
+						}
 					}
-					if (price > 0) apdat_.SubMoney(price, true);
+					if (price > 0)
+					{
+						apdat_.SubMoney(price, true);
+					}
 					buildRoadStartX_ = -1;
 					buildRoadStartY_ = -1;
 					destructRoadModel_ = -1;
@@ -530,7 +632,10 @@ namespace form
 						return;
 					}
 					apdat_.mapFactory_.Destruct(target, true, false, false);
-					if (model.removalCost_ > 0) apdat_.SubMoney(model.removalCost_, true);
+					if (model.removalCost_ > 0)
+					{
+						apdat_.SubMoney(model.removalCost_, true);
+					}
 				}
 				apdat_.PlaySe(49);
 				BuildAfter();
@@ -541,9 +646,18 @@ namespace form
 
 		public override bool OnTouchEvent(TouchEvent e)
 		{
-			if (popupPanel_ != null && popupPanel_.IsOpen() && !popupPanel_.OnTouchEvent(e)) return false;
-			if (shopPanel_ != null && !OnTouchShopPanel(e)) return false;
-			if (state_ == 1 && !OnTouchFactoryInfo(e)) return false;
+			if (popupPanel_ != null && popupPanel_.IsOpen() && !popupPanel_.OnTouchEvent(e))
+			{
+				return false;
+			}
+			if (shopPanel_ != null && !OnTouchShopPanel(e))
+			{
+				return false;
+			}
+			if (state_ == 1 && !OnTouchFactoryInfo(e))
+			{
+				return false;
+			}
 			int id = e.component.id;
 			if (id == TOUCH_CIRCUIT && state_ == 2)
 			{
@@ -561,7 +675,10 @@ namespace form
 			if (id == TOUCH_LEAGUE && state_ == 1)
 			{
 				// 上部バーの下のリーグバーで対戦ログを開く
-				if (e.type == (int)TouchEvent.Type.Up) Push(new SubForm(129));
+				if (e.type == (int)TouchEvent.Type.Up)
+				{
+					Push(new SubForm(129));
+				}
 				return false;
 			}
 			if (id == TOUCH_CAMERA)
@@ -610,10 +727,19 @@ namespace form
 				apdat_.save_.ints[24] = -1;
 			}
 			int gp = apdat_.save_.ints[23];
-			if (gp == -1 || apdat_.save_.ints[24] != -1) return false;
+			if (gp == -1 || apdat_.save_.ints[24] != -1)
+			{
+				return false;
+			}
 			data.EntryData entry = apdat_.entryData_[gp];
-			if (entry.nextCircuit_ >= entry.circuits_.Length) return false;
-			if (entry.circuits_[entry.nextCircuit_][4] - (AppData.GetTimeMillis() - entry.lastRaceTime_) > 0) return false;
+			if (entry.nextCircuit_ >= entry.circuits_.Length)
+			{
+				return false;
+			}
+			if (entry.circuits_[entry.nextCircuit_][4] - (AppData.GetTimeMillis() - entry.lastRaceTime_) > 0)
+			{
+				return false;
+			}
 			apdat_.save_.ints[24] = gp;
 			raceReady_ = new SubForm(SubForm.TYPE_RACE_READY);
 			Push(raceReady_);
@@ -654,9 +780,18 @@ namespace form
 		private data.EntryData GetChartEntry(int state)
 		{
 			int index;
-			if (state == 2) index = apdat_.save_.ints[23] != -1 ? apdat_.save_.ints[23] : apdat_.save_.ints[22];
-			else index = apdat_.save_.ints[24];
-			if (index < 0 || index >= apdat_.entryData_.Length) return null;
+			if (state == 2)
+			{
+				index = apdat_.save_.ints[23] != -1 ? apdat_.save_.ints[23] : apdat_.save_.ints[22];
+			}
+			else
+			{
+				index = apdat_.save_.ints[24];
+			}
+			if (index < 0 || index >= apdat_.entryData_.Length)
+			{
+				return null;
+			}
 			return apdat_.entryData_[index];
 		}
 
@@ -666,12 +801,18 @@ namespace form
 			mapViewX_ = 0;
 			mapViewY_ = 0;
 			data.EntryData entry = GetChartEntry(state_ == 3 ? 3 : 2);
-			if (entry == null) return;
+			if (entry == null)
+			{
+				return;
+			}
 			int courses = 0, stages = 0;
 			for (int i = 0; i < apdat_.circuitData_.Length; i++)
 			{
 				data.CircuitData c = apdat_.circuitData_[i];
-				if (c == null) continue;
+				if (c == null)
+				{
+					continue;
+				}
 				courses = System.Math.Max(courses, c.course_ + 1);
 				stages = System.Math.Max(stages, c.stage_ + 1);
 			}
@@ -679,7 +820,10 @@ namespace form
 			{
 				DisposeChart();
 				imgCircuits_ = new kairo.unity.ui.Image[courses][];
-				for (int i = 0; i < courses; i++) imgCircuits_[i] = new kairo.unity.ui.Image[stages];
+				for (int i = 0; i < courses; i++)
+				{
+					imgCircuits_[i] = new kairo.unity.ui.Image[stages];
+				}
 			}
 			int row = AppData.Clamp(selectCircuit_, 0, entry.circuits_.Length - 1);
 			data.CircuitData cd = apdat_.circuitData_[entry.circuits_[row][0]];
@@ -695,13 +839,22 @@ namespace form
 
 		public void DisposeChart()
 		{
-			if (imgCircuits_ == null) return;
+			if (imgCircuits_ == null)
+			{
+				return;
+			}
 			for (int i = 0; i < imgCircuits_.Length; i++)
 			{
-				if (imgCircuits_[i] == null) continue;
+				if (imgCircuits_[i] == null)
+				{
+					continue;
+				}
 				for (int j = 0; j < imgCircuits_[i].Length; j++)
 				{
-					if (imgCircuits_[i][j] != null) imgCircuits_[i][j].Dispose();
+					if (imgCircuits_[i][j] != null)
+					{
+						imgCircuits_[i][j].Dispose();
+					}
 					imgCircuits_[i][j] = null;
 				}
 			}
@@ -719,8 +872,14 @@ namespace form
 			int old = apdat_.save_.ints[3];
 			int time = (int)DateTimeOffset.FromUnixTimeMilliseconds(now).ToLocalTime().TimeOfDay.TotalSeconds;
 			apdat_.save_.ints[3] = time;
-			if (apdat_.CheckNightTime(old) != apdat_.CheckNightTime(time)) ResetOffscreen();
-			if (frameCount > 0) return;
+			if (apdat_.CheckNightTime(old) != apdat_.CheckNightTime(time))
+			{
+				ResetOffscreen();
+			}
+			if (frameCount > 0)
+			{
+				return;
+			}
 			if (frame_ % 20 == 5 * step)
 			{
 				UpdateArrivalItem();
@@ -731,7 +890,10 @@ namespace form
 		/// <summary>Extra development points for a finished car, from the group's mechanics.</summary>
 		public void DevelopBonus(Group group, int value)
 		{
-			if (group == null || value <= 0) return;
+			if (group == null || value <= 0)
+			{
+				return;
+			}
 			apdat_.AddResearch(value);
 		}
 
@@ -765,7 +927,10 @@ namespace form
 		public void SetScale(int scale)
 		{
 			scale = AppData.Clamp(scale, GetScaleMin(), GetScaleMax() + 40);
-			if (scale == scale_) return;
+			if (scale == scale_)
+			{
+				return;
+			}
 			int w = GetGameWidth();
 			int h = GetGameHeight();
 			scale_ = scale;
@@ -794,17 +959,32 @@ namespace form
 		public void SetCursor(int x, int y)
 		{
 			Map map = apdat_.mapFactory_;
-			if (map == null) return;
+			if (map == null)
+			{
+				return;
+			}
 			int maxX = map.viewX_ + map.viewW_;
 			int maxY = map.viewY_ + map.viewH_;
 			apdat_.save_.ints[4] = AppData.Clamp(x, map.viewX_, maxX - 6);
 			apdat_.save_.ints[5] = AppData.Clamp(y, map.viewY_, maxY - 6);
 			int cx = camX_, cy = camY_;
 			int margin = 24;
-			if (apdat_.save_.ints[4] < cx + margin) cx = apdat_.save_.ints[4] - margin;
-			if (apdat_.save_.ints[4] > cx + GetGameWidth() - margin) cx = apdat_.save_.ints[4] - GetGameWidth() + margin;
-			if (apdat_.save_.ints[5] < cy + margin) cy = apdat_.save_.ints[5] - margin;
-			if (apdat_.save_.ints[5] > cy + GetGameHeight() - margin) cy = apdat_.save_.ints[5] - GetGameHeight() + margin;
+			if (apdat_.save_.ints[4] < cx + margin)
+			{
+				cx = apdat_.save_.ints[4] - margin;
+			}
+			if (apdat_.save_.ints[4] > cx + GetGameWidth() - margin)
+			{
+				cx = apdat_.save_.ints[4] - GetGameWidth() + margin;
+			}
+			if (apdat_.save_.ints[5] < cy + margin)
+			{
+				cy = apdat_.save_.ints[5] - margin;
+			}
+			if (apdat_.save_.ints[5] > cy + GetGameHeight() - margin)
+			{
+				cy = apdat_.save_.ints[5] - GetGameHeight() + margin;
+			}
 			camX_ = AppData.Clamp(cx, map.viewX_, AppData.ClampMin(maxX - GetGameWidth(), map.viewX_));
 			camY_ = AppData.Clamp(cy, map.viewY_, AppData.ClampMin(maxY - GetGameHeight(), map.viewY_));
 		}

@@ -52,13 +52,19 @@ namespace form
 		{
 		}
 
-		public virtual bool CheckMainWindow() { return false; }
+		public virtual bool CheckMainWindow()
+		{
+			return false;
+		}
 
 		/// <summary>A settings value (SubForm.GetConfigValue) before the framework's own.</summary>
 		public override int GetTouchValue(int type, int index)
 		{
 			int value;
-			if (SubForm.GetConfigValue(type, out value)) return value;
+			if (SubForm.GetConfigValue(type, out value))
+			{
+				return value;
+			}
 			return base.GetTouchValue(type, index);
 		}
 
@@ -70,7 +76,10 @@ namespace form
 				SetTouchValue(0x0002 << 16, value);
 				return;
 			}
-			if (!SubForm.SetConfigValue(type, value)) base.SetTouchValue(type, value);
+			if (!SubForm.SetConfigValue(type, value))
+			{
+				base.SetTouchValue(type, value);
+			}
 		}
 
 		/// <summary>True when this form is the top of the form stack (it gets the input).</summary>
@@ -82,7 +91,10 @@ namespace form
 		#region form stack
 		public bool Push(FormBase form)
 		{
-			if (form == null) return true;
+			if (form == null)
+			{
+				return true;
+			}
 			formMan_.Push(form);
 			return true;
 		}
@@ -115,7 +127,10 @@ namespace form
 		public bool Pop(int result)
 		{
 			SubForm sf = this as SubForm;
-			if (sf != null) sf.result_ = result;
+			if (sf != null)
+			{
+				sf.result_ = result;
+			}
 			return Pop();
 		}
 
@@ -123,8 +138,14 @@ namespace form
 		public void ThreadStart(int thMode, object arg)
 		{
 			SubForm sf = this as SubForm;
-			if (sf != null) sf.ThreadStart(thMode, arg);
-			else if (this is GameForm) ((GameForm)this).ThreadStart(thMode);
+			if (sf != null)
+			{
+				sf.ThreadStart(thMode, arg);
+			}
+			else if (this is GameForm)
+			{
+				((GameForm)this).ThreadStart(thMode);
+			}
 		}
 		#endregion
 
@@ -148,7 +169,10 @@ namespace form
 		#region text helpers
 		public static string LT(string text)
 		{
-			if (text == null) return string.Empty;
+			if (text == null)
+			{
+				return string.Empty;
+			}
 			return Language.TranslateText(text, true);
 		}
 
@@ -159,15 +183,30 @@ namespace form
 		public static string LT(string text, params object[] args)
 		{
 			string s = LT(text);
-			if (args == null || args.Length == 0) return s;
+			if (args == null || args.Length == 0)
+			{
+				return s;
+			}
 			// 空の文字列は引数をそのまま表示(LT("", count)で数値を描く)
-			if (s.Length == 0 && args.Length == 1) return args[0] == null ? string.Empty : args[0].ToString();
+			if (s.Length == 0 && args.Length == 1)
+			{
+				return args[0] == null ? string.Empty : args[0].ToString();
+			}
 			List<string> parts = new List<string>();
 			foreach (object a in args)
 			{
-				if (a == null) parts.Add(string.Empty);
-				else if (a is string) parts.AddRange(((string)a).Split('\t'));
-				else parts.Add(a.ToString());
+				if (a == null)
+				{
+					parts.Add(string.Empty);
+				}
+				else if (a is string)
+				{
+					parts.AddRange(((string)a).Split('\t'));
+				}
+				else
+				{
+					parts.Add(a.ToString());
+				}
 			}
 			for (int i = 0; i < parts.Count; i++)
 			{
@@ -176,15 +215,27 @@ namespace form
 			return s;
 		}
 
-		public static bool Jp() { return Language.Japanese(); }
+		public static bool Jp()
+		{
+			return Language.Japanese();
+		}
 
-		public static bool En() { return !Language.Japanese(); }
+		public static bool En()
+		{
+			return !Language.Japanese();
+		}
 
-		public static string Comma(long value) { return AppData.CommaSeparate(value); }
+		public static string Comma(long value)
+		{
+			return AppData.CommaSeparate(value);
+		}
 
 		public static string YEN(long value, string unit = null)
 		{
-			if (unit != null) return Comma(value) + unit;
+			if (unit != null)
+			{
+				return Comma(value) + unit;
+			}
 			return LT("<0>円", Comma(value));
 		}
 
@@ -193,7 +244,10 @@ namespace form
 		{
 			bool minus = value < 0;
 			string s = (minus ? -value : value).ToString();
-			if (s.Length < width) s = new string(pad, width - s.Length) + s;
+			if (s.Length < width)
+			{
+				s = new string(pad, width - s.Length) + s;
+			}
 			return minus ? "-" + s : s;
 		}
 		#endregion
@@ -244,10 +298,16 @@ namespace form
 		}
 
 		/// <summary>y of the header line drawn in the band above a content box whose top is y.</summary>
-		public int GetBoxHeaderY(int y) { return y - 16; }
+		public int GetBoxHeaderY(int y)
+		{
+			return y - 16;
+		}
 
 		/// <summary>y of the command line drawn in the footer band below a content box whose bottom is y.</summary>
-		public int GetBoxFooterY(int y) { return y + 4; }
+		public int GetBoxFooterY(int y)
+		{
+			return y + 4;
+		}
 
 		/// <summary>
 		/// Draws a command button labelled text at (x, y) with the anchor (2 = centred on x, 4 =
@@ -271,15 +331,30 @@ namespace form
 			text = text ?? string.Empty;
 			int h = COMMAND_H;
 			int left = x;
-			if (anchor == 2) left = x - w / 2;
-			else if (anchor == 4) left = x - w;
+			if (anchor == 2)
+			{
+				left = x - w / 2;
+			}
+			else if (anchor == 4)
+			{
+				left = x - w;
+			}
 			g.SetColor(enable ? (focus ? Graphics.GetColorOfRGB(255, 200, 80) : Graphics.GetColorOfRGB(230, 230, 230)) : Graphics.GetColorOfRGB(150, 150, 150));
 			g.FillRect(left, y, w, h);
 			g.SetColor(Graphics.GetColorOfRGB(60, 60, 60));
 			g.DrawRect(left, y, w - 1, h - 1);
-			if (color != -1) g.SetColor(color);
-			else g.SetColor(enable ? Graphics.GetColorOfRGB(30, 30, 30) : Graphics.GetColorOfRGB(90, 90, 90));
-			if (text.Length > 0) g.DrawString(text, left + w / 2, y + 2, 2);
+			if (color != -1)
+			{
+				g.SetColor(color);
+			}
+			else
+			{
+				g.SetColor(enable ? Graphics.GetColorOfRGB(30, 30, 30) : Graphics.GetColorOfRGB(90, 90, 90));
+			}
+			if (text.Length > 0)
+			{
+				g.DrawString(text, left + w / 2, y + 2, 2);
+			}
 			return new int[] { left, y, w, h };
 		}
 
@@ -290,7 +365,10 @@ namespace form
 		/// </summary>
 		public void DrawScroll(Graphics g, int[] wnd, int num, int showMax, int expand, int selectValueType)
 		{
-			if (wnd == null) return;
+			if (wnd == null)
+			{
+				return;
+			}
 			surface.GameView.AddTouch(g, 4, wnd[7] + 2, wnd[6] + 1, 6, wnd[8] - wnd[6] - 2 + expand, game.MyCanvas.KEY_RT,
 				TouchOption.Create(new int[] { num, showMax, selectValueType }));
 		}

@@ -123,7 +123,10 @@ namespace form
 		{
 		}
 
-		public override int GetId() { return 2; }
+		public override int GetId()
+		{
+			return 2;
+		}
 
 		public override bool Init()
 		{
@@ -139,7 +142,10 @@ namespace form
 			catch (System.Exception e)
 			{
 				error_ = true;
-				if (kairo.common.cfg.Config.PRINT) Log.Info("RaceForm.init " + initErr + ": " + e);
+				if (kairo.common.cfg.Config.PRINT)
+				{
+					Log.Info("RaceForm.init " + initErr + ": " + e);
+				}
 			}
 			isRetry_ = false;
 			return true;
@@ -177,7 +183,10 @@ namespace form
 				followWait_--;
 				return;
 			}
-			if (players_ == null || players_.Length == 0) return;
+			if (players_ == null || players_.Length == 0)
+			{
+				return;
+			}
 			focusIndex_ = AppData.Clamp(focusIndex_, 0, players_.Length - 1);
 			int[] pos = GetCameraPos();
 			int cx = apdat_.save_.ints[4];
@@ -196,23 +205,44 @@ namespace form
 		{
 			Vector cars = apdat_.humans_[1];
 			int n = cars.Size();
-			for (int i = 0; i < n; i++) ((Human)cars.ElementAt(i)).Control(i, 1f);
+			for (int i = 0; i < n; i++)
+			{
+				((Human)cars.ElementAt(i)).Control(i, 1f);
+			}
 			for (int i = 0; i < n; i++)
 			{
 				Human h = (Human)cars.ElementAt(i);
-				if (h.destroy_) continue;
+				if (h.destroy_)
+				{
+					continue;
+				}
 				h.CollisionWall(1f);
 				h.CollisionCar(1f);
 			}
 			for (int i = 0; i < n; i++)
 			{
 				Human h = (Human)cars.ElementAt(i);
-				if (!h.destroy_) h.Move(1f);
+				if (!h.destroy_)
+				{
+					h.Move(1f);
+				}
 			}
-			for (int i = 0; i < n; i++) ((Human)cars.ElementAt(i)).Update(i);
-			for (int i = 0; i < n; i++) ((Human)cars.ElementAt(i)).UpdateAcquireExp();
-			for (int i = 0; i < n; i++) ((Human)cars.ElementAt(i)).RecordPosition();
-			if (calcRankBuf_ == null || calcRankBuf_.Length != n) calcRankBuf_ = new long[n][];
+			for (int i = 0; i < n; i++)
+			{
+				((Human)cars.ElementAt(i)).Update(i);
+			}
+			for (int i = 0; i < n; i++)
+			{
+				((Human)cars.ElementAt(i)).UpdateAcquireExp();
+			}
+			for (int i = 0; i < n; i++)
+			{
+				((Human)cars.ElementAt(i)).RecordPosition();
+			}
+			if (calcRankBuf_ == null || calcRankBuf_.Length != n)
+			{
+				calcRankBuf_ = new long[n][];
+			}
 			for (int i = 0; i < n; i++)
 			{
 				Human h = (Human)cars.ElementAt(i);
@@ -225,12 +255,21 @@ namespace form
 			{
 				Human h = (Human)cars.ElementAt((int)calcRankBuf_[r][2]);
 				h.rank_ = r;
-				if (h.goalReserve_ && !h.goal_) h.goal_ = true;
+				if (h.goalReserve_ && !h.goal_)
+				{
+					h.goal_ = true;
+				}
 			}
-			if (state_ != 2 || players_ == null) return;
+			if (state_ != 2 || players_ == null)
+			{
+				return;
+			}
 			foreach (Human p in players_)
 			{
-				if (p != null && !p.goal_ && !p.destroy_) return;
+				if (p != null && !p.goal_ && !p.destroy_)
+				{
+					return;
+				}
 			}
 			Goal();
 		}

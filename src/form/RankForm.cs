@@ -20,7 +20,10 @@ namespace form
 				string name = ranking[i].GetString("t_user.name") ?? string.Empty;
 				lines_.Add((i + 1) + ". " + name + " " + Comma(ranking[i].GetValue("playpoint")) + "P" + (ranking[i].GetFriendId() == me ? " ★" : ""));
 			}
-			if (ranking.Length == 0) lines_.Add(LT("登録されたスコアはありません"));
+			if (ranking.Length == 0)
+			{
+				lines_.Add(LT("登録されたスコアはありません"));
+			}
 			return true;
 		}
 	}

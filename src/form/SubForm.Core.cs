@@ -594,7 +594,10 @@ namespace form
 					team.friendId_ = p.GetFriendId();
 					team.name_ = p.GetString("t_user.name");
 					team.leaguePoint_ = p.GetInteger("v0");
-					if (car < apdat_.carData_.Length && apdat_.carData_[car] != null) team.car_ = new game.Car(-1, p.GetInteger("owner_car") / 100 % 10, car);
+					if (car < apdat_.carData_.Length && apdat_.carData_[car] != null)
+					{
+						team.car_ = new game.Car(-1, p.GetInteger("owner_car") / 100 % 10, car);
+					}
 				}
 				team.carSpeck_ = (int[])team.car_.speck_.Clone();
 				team.simulator_ = new int[4];

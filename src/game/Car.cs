@@ -64,7 +64,9 @@ namespace game
 		public bool mob_;
 		int equipMax_ = -1;
 
-		public Car() { }
+		public Car()
+		{
+		}
 
 		public Car(int id, int color, int baseId, int drive = -1)
 		{
@@ -74,10 +76,16 @@ namespace game
 			drive_ = drive;
 			CarData[] table = Ap.carData_;
 			CarData data = table != null && baseId >= 0 && baseId < table.Length ? table[baseId] : null;
-			if (data == null) return;
+			if (data == null)
+			{
+				return;
+			}
 			name_ = data.name_;
 			int n = data.specks_ == null ? 0 : Math.Min(SPECK_NUM, data.specks_.Length);
-			for (int i = 0; i < n; i++) speck_[i] = data.GetSpeck(i, null, true, false);
+			for (int i = 0; i < n; i++)
+			{
+				speck_[i] = data.GetSpeck(i, null, true, false);
+			}
 			durability_ = GetSpeck(SP_MAX_DURABILITY, true, true);
 			kers_ = GetKersCapacity();
 		}
@@ -102,7 +110,10 @@ namespace game
 			driveBonus_ = (int[])src.driveBonus_.Clone();
 			parts_ = new Parts[src.parts_.Length];
 			for (int i = 0; i < parts_.Length; i++) {
-				if (src.parts_[i] != null) parts_[i] = new Parts(src.parts_[i]);
+				if (src.parts_[i] != null)
+				{
+					parts_[i] = new Parts(src.parts_[i]);
+				}
 			}
 			devKit_ = src.devKit_;
 			lock_ = src.lock_;
@@ -161,7 +172,10 @@ namespace game
 
 		public static string GetEvolutionName(CarData data, string name, int grade)
 		{
-			if (name != null && name.Length > 0 && !name.StartsWith(data.name_)) return name;
+			if (name != null && name.Length > 0 && !name.StartsWith(data.name_))
+			{
+				return name;
+			}
 			return data.GetName(grade);
 		}
 
@@ -170,16 +184,34 @@ namespace game
 		// スペック値: 車自身の値をレベルとグレードで上げ(bonus)、装着パーツの分を足す(parts)
 		public int GetSpeck(int index, bool withParts = true, bool withBonus = true)
 		{
-			if (index < 0 || index >= speck_.Length) return 0;
+			if (index < 0 || index >= speck_.Length)
+			{
+				return 0;
+			}
 			int v = speck_[index];
-			if (withBonus && index >= 1 && index <= 3) v += v * ((level_ - 1) * 2 + grade_ * 10) / 100;
-			if (withBonus && index == SP_MAX_DURABILITY) v += v * (level_ - 1) / 100;
+			if (withBonus && index >= 1 && index <= 3)
+			{
+				v += v * ((level_ - 1) * 2 + grade_ * 10) / 100;
+			}
+			if (withBonus && index == SP_MAX_DURABILITY)
+			{
+				v += v * (level_ - 1) / 100;
+			}
 			if (withParts) {
 				int[] perfs = GetPartsPerformance(null);
 				for (int i = 0; i < perfs.Length; i++) {
-					if (perfs[i] == 0 || PartsData.PERPARAMS[i][2] != index) continue;
-					if (BitUtil.Check(CarData.SPECKPARAMS[index][4], 1024) && perfs[i] > 0) v = perfs[i];
-					else v += perfs[i];
+					if (perfs[i] == 0 || PartsData.PERPARAMS[i][2] != index)
+					{
+						continue;
+					}
+					if (BitUtil.Check(CarData.SPECKPARAMS[index][4], 1024) && perfs[i] > 0)
+					{
+						v = perfs[i];
+					}
+					else
+					{
+						v += perfs[i];
+					}
 				}
 			}
 			return v;
@@ -192,9 +224,18 @@ namespace game
 			if (withParts && (index == 8 || index == 9)) {
 				var features = Ap.partsFeatureData_;
 				foreach (Parts p in parts_) {
-					if (p == null) continue;
-					if (p.feature_ == 0 && index == 9) v += v * features[0].value_ / 100;
-					if (p.feature_ == 1 && index == 8) v += v * features[1].value_ / 100;
+					if (p == null)
+					{
+						continue;
+					}
+					if (p.feature_ == 0 && index == 9)
+					{
+						v += v * features[0].value_ / 100;
+					}
+					if (p.feature_ == 1 && index == 8)
+					{
+						v += v * features[1].value_ / 100;
+					}
 				}
 			}
 			return v;
@@ -205,9 +246,15 @@ namespace game
 		{
 			int[] r = new int[PartsData.PERPARAMS.Length];
 			foreach (Parts p in parts_) {
-				if (p == null) continue;
+				if (p == null)
+				{
+					continue;
+				}
 				int[] a = p.GetPerformances(driver);
-				for (int i = 0; i < r.Length && i < a.Length; i++) r[i] += a[i];
+				for (int i = 0; i < r.Length && i < a.Length; i++)
+				{
+					r[i] += a[i];
+				}
 			}
 			return r;
 		}
@@ -221,7 +268,13 @@ namespace game
 		{
 			int v = 10 + GetRank() * 5;
 			if (withParts) {
-				foreach (Parts p in parts_) if (p != null) v += p.GetFuelCost(-1);
+				foreach (Parts p in parts_)
+				{
+					if (p != null)
+					{
+						v += p.GetFuelCost(-1);
+					}
+				}
 			}
 			return v;
 		}
@@ -251,7 +304,10 @@ namespace game
 		public void ChangeState(int state)
 		{
 			state_ = state;
-			if (state == ST_BROKEN) durability_ = 0;
+			if (state == ST_BROKEN)
+			{
+				durability_ = 0;
+			}
 		}
 
 		public bool IsDevelop()
@@ -274,7 +330,10 @@ namespace game
 		{
 			Group[] groups = Ap.groups_;
 			for (int i = 0; i < groups.Length; i++) {
-				if (groups[i] != null && groups[i].car_ == this) return i;
+				if (groups[i] != null && groups[i].car_ == this)
+				{
+					return i;
+				}
 			}
 			return -1;
 		}
@@ -287,8 +346,14 @@ namespace game
 			int whole = (int)repair_;
 			durability_ = Math.Max(0, Math.Min(durability_ + whole, max));
 			repair_ -= whole;
-			if (!carry || durability_ >= max) repair_ = 0;
-			if (durability_ >= max && state_ == ST_BROKEN) state_ = OWN;
+			if (!carry || durability_ >= max)
+			{
+				repair_ = 0;
+			}
+			if (durability_ >= max && state_ == ST_BROKEN)
+			{
+				state_ = OWN;
+			}
 		}
 
 		public int GetRepairPoint()
@@ -310,7 +375,10 @@ namespace game
 
 		public int GetNextExp()
 		{
-			if (level_ >= GetLevelMax()) return -1;
+			if (level_ >= GetLevelMax())
+			{
+				return -1;
+			}
 			return GetData().GetNextExp(level_);
 		}
 
@@ -320,11 +388,17 @@ namespace game
 			int e = exp_ + exp;
 			while (level < GetLevelMax()) {
 				int next = GetData().GetNextExp(level);
-				if (next <= 0 || e < next) break;
+				if (next <= 0 || e < next)
+				{
+					break;
+				}
 				e -= next;
 				level++;
 			}
-			if (level >= GetLevelMax()) e = 0;
+			if (level >= GetLevelMax())
+			{
+				e = 0;
+			}
 			return new int[] { level - level_, e };
 		}
 
@@ -355,11 +429,17 @@ namespace game
 		{
 			List<DataPack> r = new List<DataPack>();
 			foreach (Car c in Ap.garage_) {
-				if (c != this && c.base_ == base_ && c.state_ == OWN && !c.lock_) r.Add(new DataPack(c));
+				if (c != this && c.base_ == base_ && c.state_ == OWN && !c.lock_)
+				{
+					r.Add(new DataPack(c));
+				}
 			}
 			foreach (DataPack d in Store.GetInstance().kits_) {
 				CarKit k = d.Get<CarKit>();
-				if (k != null && !k.lock_ && k.car_ == GetData()) r.Add(d);
+				if (k != null && !k.lock_ && k.car_ == GetData())
+				{
+					r.Add(d);
+				}
 			}
 			return r;
 		}
@@ -420,7 +500,10 @@ namespace game
 		static bool Fits(int category, Parts p)
 		{
 			int type = p.GetPartsType().id_;
-			if (category != -1) return type == category;
+			if (category != -1)
+			{
+				return type == category;
+			}
 			PartsTypeData t = AppData.GetInstance().partsTypeData_[type];
 			return t.Check(8) && !t.Check(16);
 		}
@@ -428,10 +511,16 @@ namespace game
 		// 空きスロットには倉庫にあるパーツを付けられる
 		public bool IsPartsChangePossible(int slot)
 		{
-			if (slot >= GetPartsMax() || state_ != OWN) return false;
+			if (slot >= GetPartsMax() || state_ != OWN)
+			{
+				return false;
+			}
 			foreach (DataPack d in Store.GetInstance().stock_) {
 				Parts p = d.Get<Parts>();
-				if (p != null && Fits(EQUIP_CATEGORY[slot], p)) return true;
+				if (p != null && Fits(EQUIP_CATEGORY[slot], p))
+				{
+					return true;
+				}
 			}
 			return false;
 		}
@@ -461,22 +550,34 @@ namespace game
 			int max = GetSpeck(SP_MAX_DURABILITY, true, true);
 			parts_[slot] = keep;
 			int d = Math.Max(1, Math.Min(max, durability_ + max - oldMax));
-			if (durability_ <= 0) d = 0;
+			if (durability_ <= 0)
+			{
+				d = 0;
+			}
 			return new int[] { d, max };
 		}
 
 		// パーツを付ける(倉庫か他の車から)。nullならスロットのパーツを倉庫へ戻す
 		public void SetEquip(int slot, Parts parts)
 		{
-			if (equipMax_ < 0) BeginEquip();
+			if (equipMax_ < 0)
+			{
+				BeginEquip();
+			}
 			int[] dura = GetEquipDurability(slot, parts);
 			Store store = Store.GetInstance();
 			if (parts != null) {
 				Car other = parts.GetEquipCar();
-				if (other != null && other != this) other.SetEquip(Array.IndexOf(other.parts_, parts), null);
+				if (other != null && other != this)
+				{
+					other.SetEquip(Array.IndexOf(other.parts_, parts), null);
+				}
 				store.Sub(parts);
 			}
-			if (parts_[slot] != null) store.Add(parts_[slot], false);
+			if (parts_[slot] != null)
+			{
+				store.Add(parts_[slot], false);
+			}
 			parts_[slot] = parts;
 			durability_ = dura[0];
 			equipMax_ = dura[1];
@@ -485,7 +586,10 @@ namespace game
 		public void RemoveAllParts()
 		{
 			for (int i = 0; i < parts_.Length; i++) {
-				if (parts_[i] != null) SetEquip(i, null);
+				if (parts_[i] != null)
+				{
+					SetEquip(i, null);
+				}
 			}
 		}
 
@@ -508,12 +612,21 @@ namespace game
 			StreamUtil.WriteInt(os, drive_);
 			StreamUtil.WriteInt(os, analyzeData_);
 			StreamUtil.WriteByte(os, (sbyte)speck_.Length);
-			foreach (int v in speck_) StreamUtil.WriteInt(os, v);
+			foreach (int v in speck_)
+			{
+				StreamUtil.WriteInt(os, v);
+			}
 			StreamUtil.WriteByte(os, (sbyte)driveBonus_.Length);
-			foreach (int v in driveBonus_) StreamUtil.WriteInt(os, v);
+			foreach (int v in driveBonus_)
+			{
+				StreamUtil.WriteInt(os, v);
+			}
 			WriteParts(os);
 			StreamUtil.WriteBoolean(os, devKit_ != null);
-			if (devKit_ != null) devKit_.Serialize(os);
+			if (devKit_ != null)
+			{
+				devKit_.Serialize(os);
+			}
 			StreamUtil.WriteBoolean(os, lock_);
 			StreamUtil.WriteBoolean(os, isLots_);
 		}
@@ -535,9 +648,15 @@ namespace game
 			drive_ = StreamUtil.ReadInt(stream);
 			analyzeData_ = StreamUtil.ReadInt(stream);
 			speck_ = new int[StreamUtil.ReadByte(stream)];
-			for (int i = 0; i < speck_.Length; i++) speck_[i] = StreamUtil.ReadInt(stream);
+			for (int i = 0; i < speck_.Length; i++)
+			{
+				speck_[i] = StreamUtil.ReadInt(stream);
+			}
 			driveBonus_ = new int[StreamUtil.ReadByte(stream)];
-			for (int i = 0; i < driveBonus_.Length; i++) driveBonus_[i] = StreamUtil.ReadInt(stream);
+			for (int i = 0; i < driveBonus_.Length; i++)
+			{
+				driveBonus_[i] = StreamUtil.ReadInt(stream);
+			}
 			ReadParts(stream);
 			devKit_ = null;
 			if (StreamUtil.ReadBoolean(stream)) {
@@ -553,7 +672,10 @@ namespace game
 			StreamUtil.WriteByte(os, (sbyte)parts_.Length);
 			foreach (Parts p in parts_) {
 				StreamUtil.WriteBoolean(os, p != null);
-				if (p != null) p.Serialize(os);
+				if (p != null)
+				{
+					p.Serialize(os);
+				}
 			}
 		}
 
@@ -561,7 +683,10 @@ namespace game
 		{
 			parts_ = new Parts[StreamUtil.ReadByte(stream)];
 			for (int i = 0; i < parts_.Length; i++) {
-				if (!StreamUtil.ReadBoolean(stream)) continue;
+				if (!StreamUtil.ReadBoolean(stream))
+				{
+					continue;
+				}
 				parts_[i] = new Parts();
 				parts_[i].Deserialize(stream);
 			}
@@ -576,7 +701,10 @@ namespace game
 			StreamUtil.WriteByte(os, (sbyte)grade_);
 			StreamUtil.WriteShort(os, (short)level_);
 			StreamUtil.WriteByte(os, (sbyte)speck_.Length);
-			foreach (int v in speck_) StreamUtil.WriteInt(os, v);
+			foreach (int v in speck_)
+			{
+				StreamUtil.WriteInt(os, v);
+			}
 			WriteParts(os);
 		}
 
@@ -588,7 +716,10 @@ namespace game
 			grade_ = StreamUtil.ReadByte(stream);
 			level_ = StreamUtil.ReadShort(stream);
 			speck_ = new int[StreamUtil.ReadByte(stream)];
-			for (int i = 0; i < speck_.Length; i++) speck_[i] = StreamUtil.ReadInt(stream);
+			for (int i = 0; i < speck_.Length; i++)
+			{
+				speck_[i] = StreamUtil.ReadInt(stream);
+			}
 			ReadParts(stream);
 			state_ = OWN;
 			durability_ = GetSpeck(SP_MAX_DURABILITY, true, true);

@@ -22,7 +22,9 @@ namespace game
 		public bool isLots_;
 		Car body_;
 
-		public CarKit() { }
+		public CarKit()
+		{
+		}
 
 		public CarKit(Car car)
 		{
@@ -118,11 +120,17 @@ namespace game
 		{
 			List<DataPack> r = new List<DataPack>();
 			foreach (Car c in AppData.GetInstance().garage_) {
-				if (c.GetData() == car_ && c.state_ == Car.OWN && !c.lock_) r.Add(new DataPack(c));
+				if (c.GetData() == car_ && c.state_ == Car.OWN && !c.lock_)
+				{
+					r.Add(new DataPack(c));
+				}
 			}
 			foreach (DataPack d in Store.GetInstance().kits_) {
 				CarKit k = d.Get<CarKit>();
-				if (k != null && k != this && !k.lock_ && k.car_ == car_) r.Add(d);
+				if (k != null && k != this && !k.lock_ && k.car_ == car_)
+				{
+					r.Add(d);
+				}
 			}
 			return r;
 		}
@@ -165,7 +173,10 @@ namespace game
 			StreamUtil.WriteBoolean(os, lock_);
 			StreamUtil.WriteBoolean(os, isLots_);
 			StreamUtil.WriteBoolean(os, body_ != null);
-			if (body_ != null) body_.Serialize(os);
+			if (body_ != null)
+			{
+				body_.Serialize(os);
+			}
 		}
 
 		public void Deserialize(InputStream stream)

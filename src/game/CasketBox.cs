@@ -17,9 +17,20 @@ namespace game
 		public int frame_;
 		float rise_;
 
-		public float GetX() { return pos_.GetX(); }
-		public float GetY() { return pos_.GetY(); }
-		public float GetH() { return pos_.GetZ() + rise_; }
+		public float GetX()
+		{
+			return pos_.GetX();
+		}
+
+		public float GetY()
+		{
+			return pos_.GetY();
+		}
+
+		public float GetH()
+		{
+			return pos_.GetZ() + rise_;
+		}
 
 		public void ChangeState(int state)
 		{
@@ -30,9 +41,15 @@ namespace game
 		public void Update()
 		{
 			frame_++;
-			if (state_ != 1) return;
+			if (state_ != 1)
+			{
+				return;
+			}
 			rise_ += 4f;
-			if (frame_ < RISE_FRAMES) return;
+			if (frame_ < RISE_FRAMES)
+			{
+				return;
+			}
 			if (car_ != null && car_.car_ != null) {
 				Car c = car_.car_;
 				c.nitro_ = Math.Min(c.nitro_ + c.GetNitroTankCapacity(), c.GetNitroMax());
@@ -42,7 +59,10 @@ namespace game
 
 		public void Draw()
 		{
-			if (state_ != 0 && state_ != 1) return;
+			if (state_ != 0 && state_ != 1)
+			{
+				return;
+			}
 			int bob = state_ == 0 ? frame_ / 8 % 2 : 0;
 			AppData.GetInstance().InsertGameObject(0, 4, -1, (int)GetY() * 500 + 400, SEB, 0, (int)GetX(), (int)(GetY() - GetH()) - bob, 0, -1, -1, null);
 		}

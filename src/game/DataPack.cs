@@ -39,7 +39,9 @@ namespace game
 		public int num_ = -1;
 		public int[] opt_;
 
-		public DataPack() { }
+		public DataPack()
+		{
+		}
 
 		public DataPack(object data)
 		{
@@ -57,33 +59,96 @@ namespace game
 
 		public static int TypeOf(object o)
 		{
-			if (o == null) return -1;
-			if (o is PartsData) return TYPE_PARTSDATA;
-			if (o is Parts) return TYPE_PARTS;
-			if (o is CarData) return TYPE_CARDATA;
-			if (o is Car) return TYPE_CAR;
-			if (o is ItemData) return TYPE_ITEM;
-			if (o is Character) return TYPE_CHARACTER;
-			if (o is int) return TYPE_INT;
-			if (o is TechnologyData) return TYPE_TECHNOLOGY;
-			if (o is SponsorData) return TYPE_SPONSOR;
-			if (o is CarKit) return TYPE_CARKIT;
-			if (o is DriveData) return TYPE_DRIVE;
-			if (o is Human) return TYPE_HUMAN;
-			if (o is SkillData) return TYPE_SKILL;
-			if (o is TrainingData) return TYPE_TRAINING;
-			if (o is BodyStyleData) return TYPE_BODYSTYLE;
-			if (o is LimitedLotteryData) return TYPE_LIMITED_LOTTERY;
-			if (o is Owner) return TYPE_OWNER;
-			if (o is PartsTypeData) return TYPE_PARTSTYPE;
+			if (o == null)
+			{
+				return -1;
+			}
+			if (o is PartsData)
+			{
+				return TYPE_PARTSDATA;
+			}
+			if (o is Parts)
+			{
+				return TYPE_PARTS;
+			}
+			if (o is CarData)
+			{
+				return TYPE_CARDATA;
+			}
+			if (o is Car)
+			{
+				return TYPE_CAR;
+			}
+			if (o is ItemData)
+			{
+				return TYPE_ITEM;
+			}
+			if (o is Character)
+			{
+				return TYPE_CHARACTER;
+			}
+			if (o is int)
+			{
+				return TYPE_INT;
+			}
+			if (o is TechnologyData)
+			{
+				return TYPE_TECHNOLOGY;
+			}
+			if (o is SponsorData)
+			{
+				return TYPE_SPONSOR;
+			}
+			if (o is CarKit)
+			{
+				return TYPE_CARKIT;
+			}
+			if (o is DriveData)
+			{
+				return TYPE_DRIVE;
+			}
+			if (o is Human)
+			{
+				return TYPE_HUMAN;
+			}
+			if (o is SkillData)
+			{
+				return TYPE_SKILL;
+			}
+			if (o is TrainingData)
+			{
+				return TYPE_TRAINING;
+			}
+			if (o is BodyStyleData)
+			{
+				return TYPE_BODYSTYLE;
+			}
+			if (o is LimitedLotteryData)
+			{
+				return TYPE_LIMITED_LOTTERY;
+			}
+			if (o is Owner)
+			{
+				return TYPE_OWNER;
+			}
+			if (o is PartsTypeData)
+			{
+				return TYPE_PARTSTYPE;
+			}
 			return TYPE_OTHER;
 		}
 
 		public T Get<T>()
 		{
-			if (data_ is T) return (T)data_;
+			if (data_ is T)
+			{
+				return (T)data_;
+			}
 			// 開封した車(type 3)は車データとしても読む(SubForm2 TECH_UPGRADEの販売)
-			if (data_ is Car && typeof(T) == typeof(CarData)) return (T)(object)((Car)data_).GetData();
+			if (data_ is Car && typeof(T) == typeof(CarData))
+			{
+				return (T)(object)((Car)data_).GetData();
+			}
 			return default(T);
 		}
 
@@ -117,7 +182,10 @@ namespace game
 			case TYPE_BODYSTYLE: return Get<BodyStyleData>().name_;
 			case TYPE_PARTSTYPE: return Get<PartsTypeData>().name_;
 			}
-			if (data_ is LimitedLotteryData) return ((LimitedLotteryData)data_).name_;
+			if (data_ is LimitedLotteryData)
+			{
+				return ((LimitedLotteryData)data_).name_;
+			}
 			return data_ == null ? "" : data_.ToString();
 		}
 
@@ -149,7 +217,10 @@ namespace game
 			StreamUtil.WriteInt(os, num_);
 			StreamUtil.WriteInt(os, opt_ == null ? -1 : opt_.Length);
 			if (opt_ != null) {
-				for (int i = 0; i < opt_.Length; i++) StreamUtil.WriteInt(os, opt_[i]);
+				for (int i = 0; i < opt_.Length; i++)
+				{
+					StreamUtil.WriteInt(os, opt_[i]);
+				}
 			}
 			StreamUtil.WriteBoolean(os, full);
 			switch (type_) {
@@ -176,7 +247,10 @@ namespace game
 			opt_ = null;
 			if (n >= 0) {
 				opt_ = new int[n];
-				for (int i = 0; i < n; i++) opt_[i] = StreamUtil.ReadInt(stream);
+				for (int i = 0; i < n; i++)
+				{
+					opt_[i] = StreamUtil.ReadInt(stream);
+				}
 			}
 			StreamUtil.ReadBoolean(stream);
 			data_ = null;
@@ -189,7 +263,10 @@ namespace game
 			}
 			int id = StreamUtil.ReadInt(stream);
 			BaseData[] table = Table(type_);
-			if (table != null && id >= 0 && id < table.Length) data_ = table[id];
+			if (table != null && id >= 0 && id < table.Length)
+			{
+				data_ = table[id];
+			}
 		}
 	}
 }

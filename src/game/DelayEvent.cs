@@ -17,7 +17,9 @@ namespace game
 		public int[] argi_;
 		public int interval_;
 
-		public DelayEvent() { }
+		public DelayEvent()
+		{
+		}
 
 		public DelayEvent(int delayId, int line, int wait, int hour, int rideChara, string args, int[] argi, int interval)
 		{
@@ -39,9 +41,18 @@ namespace game
 			StreamUtil.WriteInt(os, hour_);
 			StreamUtil.WriteInt(os, rideChara_);
 			StreamUtil.WriteBoolean(os, args_ != null);
-			if (args_ != null) StreamUtil.WriteString(os, args_);
+			if (args_ != null)
+			{
+				StreamUtil.WriteString(os, args_);
+			}
 			StreamUtil.WriteInt(os, argi_ == null ? -1 : argi_.Length);
-			if (argi_ != null) foreach (int v in argi_) StreamUtil.WriteInt(os, v);
+			if (argi_ != null)
+			{
+				foreach (int v in argi_)
+				{
+					StreamUtil.WriteInt(os, v);
+				}
+			}
 			StreamUtil.WriteInt(os, interval_);
 		}
 
@@ -57,7 +68,10 @@ namespace game
 			argi_ = null;
 			if (n >= 0) {
 				argi_ = new int[n];
-				for (int i = 0; i < n; i++) argi_[i] = StreamUtil.ReadInt(s);
+				for (int i = 0; i < n; i++)
+				{
+					argi_[i] = StreamUtil.ReadInt(s);
+				}
 			}
 			interval_ = StreamUtil.ReadInt(s);
 		}

@@ -26,7 +26,9 @@ namespace game
 		public int option_;
 		public object tag_;
 
-		public GameObject() { }
+		public GameObject()
+		{
+		}
 
 		public GameObject(int type, DataPack data, int x, int y, int h, int seb, int frame, int option, object tag)
 		{
@@ -56,7 +58,10 @@ namespace game
 		{
 			if (type_ == TYPE_HUMAN) {
 				Human h = GetHuman();
-				if (h == null || !AppData.GetInstance().allHumans_.Contains(h)) state_ = 1;
+				if (h == null || !AppData.GetInstance().allHumans_.Contains(h))
+				{
+					state_ = 1;
+				}
 				return;
 			}
 			frame_++;
@@ -64,9 +69,15 @@ namespace game
 
 		public bool IsTouchEnable()
 		{
-			if (state_ != 0) return false;
+			if (state_ != 0)
+			{
+				return false;
+			}
 			// チンドン屋は一団でタップ(GameForm.CheckTouchChindon)、人はチームの者だけページがある
-			if (type_ == TYPE_HUMAN) return GetHuman() != null && GetHuman().type_ != Human.TYPE_CHINDON && GetHuman().GetCharacter() != null && GetHuman().GetCharacter().GetGroup() != -1;
+			if (type_ == TYPE_HUMAN)
+			{
+				return GetHuman() != null && GetHuman().type_ != Human.TYPE_CHINDON && GetHuman().GetCharacter() != null && GetHuman().GetCharacter().GetGroup() != -1;
+			}
 			return true;
 		}
 
@@ -84,7 +95,10 @@ namespace game
 		public void Render(int[] frontClips)
 		{
 			GameForm gf = AppData.GetInstance().frmGame_;
-			if (gf == null || state_ != 0) return;
+			if (gf == null || state_ != 0)
+			{
+				return;
+			}
 			int depth = Y * 500 + 250;
 			switch (type_) {
 			case TYPE_DESK: gf.InsertGameObject(1, 5, 0, depth, seb_ < 0 ? 26 : seb_, 0, X, Y); break;
@@ -101,7 +115,10 @@ namespace game
 			switch (type_) {
 			case TYPE_HUMAN: {
 				Character c = GetHuman() == null ? null : GetHuman().GetCharacter();
-				if (c == null || c.GetGroup() == -1) return;
+				if (c == null || c.GetGroup() == -1)
+				{
+					return;
+				}
 				// 他の呼び出しと同じく部屋の人を並べ、触った人のページから
 				Character[] members = AppData.GetInstance().groups_[c.GetGroup()].GetMembers();
 				f = new SubForm(SubForm.TYPE_MEMBER);
@@ -109,7 +126,10 @@ namespace game
 				f.list1_ = new int[members.Length];
 				for (int i = 0; i < members.Length; i++) {
 					f.list1_[i] = members[i].id_;
-					if (members[i] == c) f.page_ = i;
+					if (members[i] == c)
+					{
+						f.page_ = i;
+					}
 				}
 				break;
 			}
@@ -118,7 +138,10 @@ namespace game
 			case TYPE_TRANSPORTER: f = new SubForm(SubForm.TYPE_PRESENT); break;
 			case TYPE_RQ: f = new SubForm(SubForm.TYPE_ENTRY_LIST); break;
 			}
-			if (f != null) FormManager.GetInstance().Push(f);
+			if (f != null)
+			{
+				FormManager.GetInstance().Push(f);
+			}
 		}
 	}
 }

@@ -91,8 +91,14 @@ namespace game
 		public Character[] GetMembers()
 		{
 			List<Character> r = new List<Character>();
-			if (driver_ != -1) r.Add(Ap.characters_[driver_]);
-			for (int i = 0; i < mechanic_.Size(); i++) r.Add(Ap.characters_[Mechanic(i)]);
+			if (driver_ != -1)
+			{
+				r.Add(Ap.characters_[driver_]);
+			}
+			for (int i = 0; i < mechanic_.Size(); i++)
+			{
+				r.Add(Ap.characters_[Mechanic(i)]);
+			}
 			return r.ToArray();
 		}
 
@@ -116,14 +122,20 @@ namespace game
 			Character best = null;
 			for (int i = 0; i < mechanic_.Size(); i++) {
 				Character c = Ap.characters_[Mechanic(i)];
-				if (best == null || c.GetStatus(ST_DEVELOP) > best.GetStatus(ST_DEVELOP)) best = c;
+				if (best == null || c.GetStatus(ST_DEVELOP) > best.GetStatus(ST_DEVELOP))
+				{
+					best = c;
+				}
 			}
 			return best;
 		}
 
 		public int GetMainTalkChara()
 		{
-			if (driver_ != -1) return driver_;
+			if (driver_ != -1)
+			{
+				return driver_;
+			}
 			return mechanic_.Size() > 0 ? Mechanic(0) : 0;
 		}
 
@@ -135,27 +147,45 @@ namespace game
 			chara.team_ = Ap.teamData_ != null && Ap.teamData_.Length > 0 ? Ap.teamData_[0] : null;
 			chara.isOffer_ = false;
 			chara.contract_ = Character.CONTRACT_DAYS;
-			if (chara.GetGroup() == id_) return;
+			if (chara.GetGroup() == id_)
+			{
+				return;
+			}
 			if (chara.Check(Character.DRIVER)) {
-				if (driver_ != -1) Layoff(Ap.characters_[driver_]);
+				if (driver_ != -1)
+				{
+					Layoff(Ap.characters_[driver_]);
+				}
 				driver_ = chara.id_;
 			} else {
 				mechanic_.AddElement(new JInteger(chara.id_));
 			}
-			if (isNew && Ap.history_ != null) Ap.history_.Add(History.RecordType.Employ, new int[] { chara.id_ });
+			if (isNew && Ap.history_ != null)
+			{
+				Ap.history_.Add(History.RecordType.Employ, new int[] { chara.id_ });
+			}
 		}
 
 		// キャラが部屋とチームを離れる
 		public void Layoff(Character chara)
 		{
-			if (driver_ == chara.id_) driver_ = -1;
+			if (driver_ == chara.id_)
+			{
+				driver_ = -1;
+			}
 			for (int i = mechanic_.Size() - 1; i >= 0; i--) {
-				if (Mechanic(i) == chara.id_) mechanic_.RemoveElementAt(i);
+				if (Mechanic(i) == chara.id_)
+				{
+					mechanic_.RemoveElementAt(i);
+				}
 			}
 			if (chara.state_ == Character.State.InTeam) {
 				chara.ChangeState(Character.State.Offer);
 				chara.team_ = null;
-				if (Ap.history_ != null) Ap.history_.Add(History.RecordType.LayOff, new int[] { chara.id_ });
+				if (Ap.history_ != null)
+				{
+					Ap.history_.Add(History.RecordType.LayOff, new int[] { chara.id_ });
+				}
 			}
 		}
 
@@ -166,10 +196,16 @@ namespace game
 		{
 			int v = 0;
 			foreach (Character c in GetMembers()) {
-				if (c.id_ == except || (driverOnly && c.id_ != driver_)) continue;
+				if (c.id_ == except || (driverOnly && c.id_ != driver_))
+				{
+					continue;
+				}
 				v += c.GetStatus(status);
 			}
-			if (add != null && add.id_ != except) v += add.GetStatus(status);
+			if (add != null && add.id_ != except)
+			{
+				v += add.GetStatus(status);
+			}
 			return v;
 		}
 
@@ -197,9 +233,18 @@ namespace game
 		{
 			int need = 60 * (rank + 1) - (kit != null ? kit.grade_ * 20 : 0);
 			int power = GetDevelopmentPower(null, -1);
-			if (power >= need * 2) return Language.LT("余裕で開発できます", string.Empty);
-			if (power >= need) return Language.LT("問題なく開発できます", string.Empty);
-			if (power * 2 >= need) return Language.LT("少し時間がかかりそうです", string.Empty);
+			if (power >= need * 2)
+			{
+				return Language.LT("余裕で開発できます", string.Empty);
+			}
+			if (power >= need)
+			{
+				return Language.LT("問題なく開発できます", string.Empty);
+			}
+			if (power * 2 >= need)
+			{
+				return Language.LT("少し時間がかかりそうです", string.Empty);
+			}
 			return Language.LT("かなり時間がかかりそうです", string.Empty);
 		}
 
@@ -322,7 +367,10 @@ namespace game
 
 		public void SetCar(Car car)
 		{
-			if (car_ != car) carFrame_ = 0;
+			if (car_ != car)
+			{
+				carFrame_ = 0;
+			}
 			car_ = car;
 		}
 
@@ -336,9 +384,15 @@ namespace game
 				mecLoopCount_ = 0;
 				developTask_.RemoveAllElements();
 			}
-			if (work == MW_DEVELOP && reset) SetupDevelop();
+			if (work == MW_DEVELOP && reset)
+			{
+				SetupDevelop();
+			}
 			mecLastTime_ = AppData.GetTimeMillis();
-			if (work != MW_NONE) playMecWorkSe_ = true;
+			if (work != MW_NONE)
+			{
+				playMecWorkSe_ = true;
+			}
 		}
 
 		public const int DEVELOP_FRAMES = 600;
@@ -348,7 +402,10 @@ namespace game
 		// メンバーの開発力でモデルより少し上まで
 		void SetupDevelop()
 		{
-			if (car_ == null) return;
+			if (car_ == null)
+			{
+				return;
+			}
 			car_.ChangeState(Car.ST_DEVELOP);
 			mecMaxTime_ = DEVELOP_FRAMES;
 			int power = GetDevelopmentPower(null, -1);
@@ -395,7 +452,10 @@ namespace game
 		// 作業に部屋の車が要るか
 		public bool CheckWorkCar()
 		{
-			if (car_ == null) return false;
+			if (car_ == null)
+			{
+				return false;
+			}
 			return mecWork_ == MW_DEVELOP || mecWork_ == MW_REPAIR || mecWork_ == MW_ANALYSIS
 				|| (mecWork_ == MW_EVOLUTION && mecData_ != null && mecData_.type_ == DataPack.TYPE_CAR);
 		}
@@ -405,12 +465,18 @@ namespace game
 		{
 			if (mecWork_ == MW_RESEARCH) {
 				ItemData item = Ap.itemData_[mecResearchItem_];
-				if (item.state_ == 2) item.ChangeState(1);
+				if (item.state_ == 2)
+				{
+					item.ChangeState(1);
+				}
 			}
 			if ((mecWork_ == MW_ANALYSIS || mecWork_ == MW_EVOLUTION) && car_ != null && (car_.state_ == 4 || car_.state_ == 6)) {
 				car_.ChangeState(Car.OWN);
 			}
-			if (repair_ == car_ && mecWork_ == MW_REPAIR) repair_ = null;
+			if (repair_ == car_ && mecWork_ == MW_REPAIR)
+			{
+				repair_ = null;
+			}
 			ResetWork(true);
 		}
 
@@ -430,8 +496,14 @@ namespace game
 					car_.GetData().UpdateAcquireDate(car_.grade_);
 					car_.durability_ = car_.GetSpeck(Car.SP_MAX_DURABILITY, true, true);
 					// 開発したモデルはチューンできる(チューン一覧はtunePossible_のモデル、新しいものに印)
-					if (!car_.GetData().tunePossible_) car_.GetData().tunePossible_ = car_.GetData().tuneNew_ = true;
-					if (Ap.history_ != null) Ap.history_.Add(History.RecordType.MakeCar, new int[] { car_.base_ });
+					if (!car_.GetData().tunePossible_)
+					{
+						car_.GetData().tunePossible_ = car_.GetData().tuneNew_ = true;
+					}
+					if (Ap.history_ != null)
+					{
+						Ap.history_.Add(History.RecordType.MakeCar, new int[] { car_.base_ });
+					}
 					result = new form.SubForm(form.SubForm.TYPE_DEVELOPED_MACHINE);
 					result.arg1_ = id_;
 					result.list4_ = new int[Car.SPECK_NUM];
@@ -444,8 +516,14 @@ namespace game
 				ItemData item = Ap.itemData_[mecResearchItem_];
 				item.ChangeState(3);
 				item.researchData_ = 0;
-				if (Ap.history_ != null) Ap.history_.Add(History.RecordType.Research, new int[] { item.id_ });
-				if (item.execsScript_ != null && item.execsScript_.Length > 0) Ap.ExecuteScript(item.execsScript_, true, item.name_, null, 0);
+				if (Ap.history_ != null)
+				{
+					Ap.history_.Add(History.RecordType.Research, new int[] { item.id_ });
+				}
+				if (item.execsScript_ != null && item.execsScript_.Length > 0)
+				{
+					Ap.ExecuteScript(item.execsScript_, true, item.name_, null, 0);
+				}
 				break;
 			}
 			case MW_REPAIR:
@@ -453,7 +531,10 @@ namespace game
 					car_.durability_ = car_.GetSpeck(0, true, true);
 					car_.repair_ = 0;
 				}
-				if (repair_ == car_) repair_ = null;
+				if (repair_ == car_)
+				{
+					repair_ = null;
+				}
 				break;
 			case MW_TUNE:
 				result = new form.SubForm(form.SubForm.TYPE_TUNEUPD_MACHINE);
@@ -469,7 +550,10 @@ namespace game
 				break;
 			case MW_EVOLUTION:
 				if (mecData_ != null) {
-					if (mecData_.type_ == DataPack.TYPE_CAR) mecData_.Get<Car>().ChangeState(Car.OWN);
+					if (mecData_.type_ == DataPack.TYPE_CAR)
+					{
+						mecData_.Get<Car>().ChangeState(Car.OWN);
+					}
 					result = new form.SubForm(form.SubForm.TYPE_EVOLUTION);
 					result.data_ = mecData_;
 					result.group_ = this;
@@ -478,17 +562,32 @@ namespace game
 			}
 			playMecWorkSe_ = true;
 			ResetWork(true);
-			if (result != null) form.FormManager.GetInstance().Push(result);
+			if (result != null)
+			{
+				form.FormManager.GetInstance().Push(result);
+			}
 		}
 
 		// 空いた部屋が修理する車: ダメージがあって壊れておらず、どの部屋にもないガレージの車
 		public Car GetAutoRepaitCar()
 		{
-			if (GetMemberNum() == 0 || mecWork_ != MW_NONE) return null;
-			if (car_ != null && car_.state_ == Car.OWN && car_.durability_ < car_.GetSpeck(0, true, true)) return car_;
+			if (GetMemberNum() == 0 || mecWork_ != MW_NONE)
+			{
+				return null;
+			}
+			if (car_ != null && car_.state_ == Car.OWN && car_.durability_ < car_.GetSpeck(0, true, true))
+			{
+				return car_;
+			}
 			foreach (Car c in Ap.garage_) {
-				if (c.state_ != Car.OWN || c.durability_ >= c.GetSpeck(0, true, true)) continue;
-				if (c.GetGroup() != -1) continue;
+				if (c.state_ != Car.OWN || c.durability_ >= c.GetSpeck(0, true, true))
+				{
+					continue;
+				}
+				if (c.GetGroup() != -1)
+				{
+					continue;
+				}
 				return c;
 			}
 			return null;
@@ -497,7 +596,10 @@ namespace game
 		public Car AutoRepair(bool start)
 		{
 			Car c = GetAutoRepaitCar();
-			if (c == null || !start) return c;
+			if (c == null || !start)
+			{
+				return c;
+			}
 			SetCar(c);
 			SetMechanicWork(MW_REPAIR, 0, true);
 			return c;
@@ -507,7 +609,10 @@ namespace game
 		public void UpdateAura()
 		{
 			Character d = GetDriver();
-			if (d == null || d.delayAuraLevel_ == -1 || CheckWorkOccupy()) return;
+			if (d == null || d.delayAuraLevel_ == -1 || CheckWorkOccupy())
+			{
+				return;
+			}
 			d.auraLevel_ = d.delayAuraLevel_;
 			d.delayAuraLevel_ = -1;
 		}
@@ -516,11 +621,20 @@ namespace game
 		public void UpdateReserveSkill()
 		{
 			foreach (Character c in GetMembers()) {
-				if (c.reservePutSKillId_ == -1) continue;
-				if (--c.reservePutSkillDelay_ > 0) continue;
+				if (c.reservePutSKillId_ == -1)
+				{
+					continue;
+				}
+				if (--c.reservePutSkillDelay_ > 0)
+				{
+					continue;
+				}
 				int skill = c.reservePutSKillId_;
 				c.reservePutSKillId_ = -1;
-				if (c.lastPutSkillTime_ != null && skill < c.lastPutSkillTime_.Length) c.lastPutSkillTime_[skill] = AppData.GetTimeMillis();
+				if (c.lastPutSkillTime_ != null && skill < c.lastPutSkillTime_.Length)
+				{
+					c.lastPutSkillTime_[skill] = AppData.GetTimeMillis();
+				}
 				Character d = GetDriver();
 				if (skill == 116 && d != null) {
 					d.energy_ = d.GetEnergyMax();
@@ -548,16 +662,25 @@ namespace game
 		// パーツの場所: -1なし, 倉庫の添字, 10000+車の添字*16+スロット
 		static int PartsRef(Parts p)
 		{
-			if (p == null) return -1;
+			if (p == null)
+			{
+				return -1;
+			}
 			int s = Store.GetInstance().Search(p);
-			if (s != -1) return s;
+			if (s != -1)
+			{
+				return s;
+			}
 			Car c = p.GetEquipCar();
 			return c == null ? -1 : 10000 + CarIndex(c) * 16 + Array.IndexOf(c.parts_, p);
 		}
 
 		static Parts PartsAt(int r)
 		{
-			if (r < 0) return null;
+			if (r < 0)
+			{
+				return null;
+			}
 			if (r < 10000) {
 				var st = Store.GetInstance().stock_;
 				return r < st.Count ? st[r].Get<Parts>() : null;
@@ -570,7 +693,10 @@ namespace game
 		static void WriteRef(OutputStream os, DataPack d)
 		{
 			StreamUtil.WriteInt(os, d == null ? -2 : d.type_);
-			if (d == null) return;
+			if (d == null)
+			{
+				return;
+			}
 			switch (d.type_) {
 			case DataPack.TYPE_CAR: StreamUtil.WriteInt(os, CarIndex(d.Get<Car>())); break;
 			case DataPack.TYPE_PARTS: StreamUtil.WriteInt(os, PartsRef(d.Get<Parts>())); break;
@@ -597,18 +723,33 @@ namespace game
 
 		public void Relink()
 		{
-			if (pending_ == null) return;
+			if (pending_ == null)
+			{
+				return;
+			}
 			car_ = CarAt(pending_[0]);
 			repair_ = CarAt(pending_[1]);
-			if (pending_[2] != -2) mecData_ = Resolve(pending_[2], pending_[3]);
+			if (pending_[2] != -2)
+			{
+				mecData_ = Resolve(pending_[2], pending_[3]);
+			}
 			pending_ = null;
 		}
 
 		public static void RelinkAll()
 		{
 			Group[] groups = Ap.groups_;
-			if (groups == null) return;
-			foreach (Group g in groups) if (g != null) g.Relink();
+			if (groups == null)
+			{
+				return;
+			}
+			foreach (Group g in groups)
+			{
+				if (g != null)
+				{
+					g.Relink();
+				}
+			}
 		}
 
 		// 車・パーツ・キットはガレージと倉庫での場所で書く(Relink参照)
@@ -617,7 +758,10 @@ namespace game
 			StreamUtil.WriteInt(os, id_);
 			StreamUtil.WriteInt(os, driver_);
 			StreamUtil.WriteInt(os, mechanic_.Size());
-			for (int i = 0; i < mechanic_.Size(); i++) StreamUtil.WriteInt(os, Mechanic(i));
+			for (int i = 0; i < mechanic_.Size(); i++)
+			{
+				StreamUtil.WriteInt(os, Mechanic(i));
+			}
 			StreamUtil.WriteInt(os, CarIndex(car_));
 			StreamUtil.WriteInt(os, CarIndex(repair_));
 			StreamUtil.WriteInt(os, carFrame_);
@@ -635,19 +779,31 @@ namespace game
 			StreamUtil.WriteInt(os, mecParts_);
 			WriteRef(os, mecData_);
 			StreamUtil.WriteBoolean(os, evolMaterial_ != null);
-			if (evolMaterial_ != null) evolMaterial_.Serialize(os, true);
+			if (evolMaterial_ != null)
+			{
+				evolMaterial_.Serialize(os, true);
+			}
 			StreamUtil.WriteInt(os, developTask_.Size());
 			for (int i = 0; i < developTask_.Size(); i++) {
 				int[] t = (int[])developTask_.ElementAt(i);
 				StreamUtil.WriteInt(os, t.Length);
-				foreach (int v in t) StreamUtil.WriteInt(os, v);
+				foreach (int v in t)
+				{
+					StreamUtil.WriteInt(os, v);
+				}
 			}
 			StreamUtil.WriteInt(os, devCarParts_.Length);
-			foreach (int v in devCarParts_) StreamUtil.WriteInt(os, v);
+			foreach (int v in devCarParts_)
+			{
+				StreamUtil.WriteInt(os, v);
+			}
 			StreamUtil.WriteInt(os, phaseLog_.Length);
 			foreach (int[] p in phaseLog_) {
 				StreamUtil.WriteInt(os, p.Length);
-				foreach (int v in p) StreamUtil.WriteInt(os, v);
+				foreach (int v in p)
+				{
+					StreamUtil.WriteInt(os, v);
+				}
 			}
 		}
 
@@ -657,7 +813,10 @@ namespace game
 			driver_ = StreamUtil.ReadInt(s);
 			mechanic_ = new Vector();
 			int n = StreamUtil.ReadInt(s);
-			for (int i = 0; i < n; i++) mechanic_.AddElement(new JInteger(StreamUtil.ReadInt(s)));
+			for (int i = 0; i < n; i++)
+			{
+				mechanic_.AddElement(new JInteger(StreamUtil.ReadInt(s)));
+			}
 			pending_ = new int[] { StreamUtil.ReadInt(s), StreamUtil.ReadInt(s), -2, -1 };
 			car_ = null;
 			repair_ = null;
@@ -692,15 +851,24 @@ namespace game
 			n = StreamUtil.ReadInt(s);
 			for (int i = 0; i < n; i++) {
 				int[] t = new int[StreamUtil.ReadInt(s)];
-				for (int j = 0; j < t.Length; j++) t[j] = StreamUtil.ReadInt(s);
+				for (int j = 0; j < t.Length; j++)
+				{
+					t[j] = StreamUtil.ReadInt(s);
+				}
 				developTask_.AddElement(t);
 			}
 			devCarParts_ = new int[StreamUtil.ReadInt(s)];
-			for (int i = 0; i < devCarParts_.Length; i++) devCarParts_[i] = StreamUtil.ReadInt(s);
+			for (int i = 0; i < devCarParts_.Length; i++)
+			{
+				devCarParts_[i] = StreamUtil.ReadInt(s);
+			}
 			phaseLog_ = new int[StreamUtil.ReadInt(s)][];
 			for (int i = 0; i < phaseLog_.Length; i++) {
 				phaseLog_[i] = new int[StreamUtil.ReadInt(s)];
-				for (int j = 0; j < phaseLog_[i].Length; j++) phaseLog_[i][j] = StreamUtil.ReadInt(s);
+				for (int j = 0; j < phaseLog_[i].Length; j++)
+				{
+					phaseLog_[i][j] = StreamUtil.ReadInt(s);
+				}
 			}
 		}
 	}

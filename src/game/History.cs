@@ -33,13 +33,19 @@ namespace game
 		public History()
 		{
 			records_ = new List<Record>[Enum.GetValues(typeof(RecordType)).Length];
-			for (int i = 0; i < records_.Length; i++) records_[i] = new List<Record>();
+			for (int i = 0; i < records_.Length; i++)
+			{
+				records_[i] = new List<Record>();
+			}
 			Add(RecordType.Start, null);
 		}
 
 		public Record Add(RecordType type, int[] args, string str = null, CarRecord car = null)
 		{
-			if (stop_) return null;
+			if (stop_)
+			{
+				return null;
+			}
 			Record r = new Record();
 			r.id_ = nextId_++;
 			r.type_ = type;
@@ -56,8 +62,14 @@ namespace game
 		{
 			foreach (Record r in records_[(int)type]) {
 				bool match = r.args_.Length >= args.Length;
-				for (int i = 0; match && i < args.Length; i++) match = r.args_[i] == args[i];
-				if (match) return r;
+				for (int i = 0; match && i < args.Length; i++)
+				{
+					match = r.args_[i] == args[i];
+				}
+				if (match)
+				{
+					return r;
+				}
 			}
 			return null;
 		}
@@ -79,7 +91,10 @@ namespace game
 
 		public void Friend(int friendId, string name, Owner owner)
 		{
-			if (GetRecord(RecordType.Friend, new int[] { friendId }) != null) return;
+			if (GetRecord(RecordType.Friend, new int[] { friendId }) != null)
+			{
+				return;
+			}
 			Add(RecordType.Friend, new int[] { friendId }, name);
 		}
 
@@ -107,9 +122,15 @@ namespace game
 					StreamUtil.WriteInt(os, r.id_);
 					StreamUtil.WriteLong(os, r.date_);
 					StreamUtil.WriteInt(os, r.args_.Length);
-					foreach (int a in r.args_) StreamUtil.WriteInt(os, a);
+					foreach (int a in r.args_)
+					{
+						StreamUtil.WriteInt(os, a);
+					}
 					StreamUtil.WriteBoolean(os, r.str_ != null);
-					if (r.str_ != null) StreamUtil.WriteString(os, r.str_);
+					if (r.str_ != null)
+					{
+						StreamUtil.WriteString(os, r.str_);
+					}
 					StreamUtil.WriteBoolean(os, r.car_ != null);
 					if (r.car_ != null) {
 						StreamUtil.WriteInt(os, (int)r.car_.type_);
@@ -126,7 +147,10 @@ namespace game
 
 		public void Deserialize(InputStream s)
 		{
-			foreach (List<Record> list in records_) list.Clear();
+			foreach (List<Record> list in records_)
+			{
+				list.Clear();
+			}
 			nextId_ = StreamUtil.ReadInt(s);
 			int kinds = StreamUtil.ReadInt(s);
 			for (int k = 0; k < kinds; k++) {
@@ -137,8 +161,14 @@ namespace game
 					r.id_ = StreamUtil.ReadInt(s);
 					r.date_ = StreamUtil.ReadLong(s);
 					r.args_ = new int[StreamUtil.ReadInt(s)];
-					for (int j = 0; j < r.args_.Length; j++) r.args_[j] = StreamUtil.ReadInt(s);
-					if (StreamUtil.ReadBoolean(s)) r.str_ = StreamUtil.ReadString(s);
+					for (int j = 0; j < r.args_.Length; j++)
+					{
+						r.args_[j] = StreamUtil.ReadInt(s);
+					}
+					if (StreamUtil.ReadBoolean(s))
+					{
+						r.str_ = StreamUtil.ReadString(s);
+					}
 					if (StreamUtil.ReadBoolean(s)) {
 						CarRecord c = new CarRecord(CarRecord.Type.Entry, null, null);
 						c.type_ = (CarRecord.Type)StreamUtil.ReadInt(s);
@@ -150,7 +180,10 @@ namespace game
 						c.date_ = StreamUtil.ReadLong(s);
 						r.car_ = c;
 					}
-					if (k < records_.Length) records_[k].Add(r);
+					if (k < records_.Length)
+					{
+						records_[k].Add(r);
+					}
 				}
 			}
 		}

@@ -53,10 +53,16 @@ namespace game
 		public void Start()
 		{
 			TechnologyData t = type_ == 0 && target_ != null ? target_.Get<TechnologyData>() : null;
-			if (t != null && t.GetLevelUpCost() > 0) Store.GetInstance().Sub(AppData.GetInstance().itemData_[200], t.GetLevelUpCost());
+			if (t != null && t.GetLevelUpCost() > 0)
+			{
+				Store.GetInstance().Sub(AppData.GetInstance().itemData_[200], t.GetLevelUpCost());
+			}
 			startTime_ = AppData.GetTimeMillis();
 			totalTime_ = 0;
-			foreach (object o in workTask_) totalTime_ = Math.Max(totalTime_, ((int[])o)[1]);
+			foreach (object o in workTask_)
+			{
+				totalTime_ = Math.Max(totalTime_, ((int[])o)[1]);
+			}
 		}
 
 		public long GetRemainingTime()
@@ -68,13 +74,19 @@ namespace game
 		// 訓練結果画面で経験値として得る(最後の一人が終わったら表示)
 		public void EndWorkTask()
 		{
-			if (workTask_.Size() == 0) return;
+			if (workTask_.Size() == 0)
+			{
+				return;
+			}
 			int[] w = (int[])workTask_.ElementAt(0);
 			workTask_.RemoveElementAt(0);
 			AppData ap = AppData.GetInstance();
 			if (w[0] == 0 && w[2] >= 0) {
 				TechnologyData t = ap.technologyData_[w[2]];
-				if (t.levelMax_ <= 0 || t.level_ < t.levelMax_) t.level_++;
+				if (t.levelMax_ <= 0 || t.level_ < t.levelMax_)
+				{
+					t.level_++;
+				}
 			} else if (w[0] == 1 && w[8] >= 0) {
 				trained_.Add(new int[] { w[8], building_ == null ? 0 : building_.GetValue(false) + building_.GetEnvironmentBonus() });
 				if (workTask_.Size() == 0) {

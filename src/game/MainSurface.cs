@@ -27,9 +27,15 @@ namespace game
 			screen_ = new Graphics(GetGameWidth(), GetGameHeight() + Canvas.SOFT_BAR_H, true);
 		}
 
-		public static MainSurface GetInstance() { return instance_ ?? (instance_ = new MainSurface()); }
+		public static MainSurface GetInstance()
+		{
+			return instance_ ?? (instance_ = new MainSurface());
+		}
 
-		public Graphics GetGraphics() { return screen_; }
+		public Graphics GetGraphics()
+		{
+			return screen_;
+		}
 
 		/** Sends an application event (pause, stop...) to the forms. */
 		public void PostEvent(kairo.unity.AppEventType type)
@@ -40,7 +46,10 @@ namespace game
 		/** One frame of the game (JUST_SECOND goes to the forms every FPS frames). */
 		public void Frame()
 		{
-			if (++frames_ % FPS == 0) PostEvent(kairo.unity.AppEventType.JUST_SECOND);
+			if (++frames_ % FPS == 0)
+			{
+				PostEvent(kairo.unity.AppEventType.JUST_SECOND);
+			}
 			view_.ProcessInput();
 			screen_.Reset();
 			form.FormManager.GetInstance().RunFrame(screen_);
@@ -58,7 +67,10 @@ namespace game
 			for (int i = 0; i < 4; i++)
 			{
 				string label = canvas_.GetSoftLabel(i);
-				if (string.IsNullOrEmpty(label)) continue;
+				if (string.IsNullOrEmpty(label))
+				{
+					continue;
+				}
 				int[] r = canvas_.GetSoftLabelRect(i, GetGameWidth(), GetGameHeight() + Canvas.SOFT_BAR_H);
 				g.DrawString(label, r[0] + r[2] / 2, r[1] + 4, Graphics.HCENTER);
 				surface.GameView.AddTouch(g, Canvas.SOFT_KEY_ID + i, r[0], r[1], r[2], r[3], 0,

@@ -26,8 +26,14 @@ namespace game
 		public void Update()
 		{
 			count++;
-			if (seb == null || wait < 0 || count <= 0 || count % (wait + 1) != 0) return;
-			if (++frame >= seb.GetMaxFrame()) kill = true;
+			if (seb == null || wait < 0 || count <= 0 || count % (wait + 1) != 0)
+			{
+				return;
+			}
+			if (++frame >= seb.GetMaxFrame())
+			{
+				kill = true;
+			}
 		}
 	}
 }

@@ -19,7 +19,9 @@ namespace game
 		public long skillGauge_;
 		public long skillTime_;
 
-		public Owner() { }
+		public Owner()
+		{
+		}
 
 		public Owner(int gender, int head, int career)
 		{
@@ -58,7 +60,10 @@ namespace game
 			}
 			long per = GetSkillGaugeTime() / GetSkillGaugeMax();
 			long add = (now - skillTime_) / per;
-			if (add <= 0) return;
+			if (add <= 0)
+			{
+				return;
+			}
 			skillGauge_ = Math.Min(skillGauge_ + add, GetSkillGaugeMax());
 			skillTime_ += add * per;
 		}

@@ -24,7 +24,9 @@ namespace game
 		public bool new_;
 		public bool read_;
 
-		public Parts() { }
+		public Parts()
+		{
+		}
 
 		public Parts(Parts src)
 		{
@@ -132,8 +134,14 @@ namespace game
 
 		public int GetNextExp(int level = -1)
 		{
-			if (level == -1) level = level_;
-			if (level >= GetLevelMax()) return -1;
+			if (level == -1)
+			{
+				level = level_;
+			}
+			if (level >= GetLevelMax())
+			{
+				return -1;
+			}
 			return 50 * level * (GetData().rare_ + 2);
 		}
 
@@ -146,7 +154,10 @@ namespace game
 				e -= GetNextExp(level);
 				level++;
 			}
-			if (GetNextExp(level) == -1) e = 0;
+			if (GetNextExp(level) == -1)
+			{
+				e = 0;
+			}
 			return new int[] { level - level_, e };
 		}
 
@@ -163,7 +174,10 @@ namespace game
 		public int GetPerformance(int perf)
 		{
 			int v = GetData().GetPerformance(perf);
-			if (perf >= 0 && perf < PartsData.PERPARAMS.Length && PartsData.PERPARAMS[perf][5] == 0) return v;
+			if (perf >= 0 && perf < PartsData.PERPARAMS.Length && PartsData.PERPARAMS[perf][5] == 0)
+			{
+				return v;
+			}
 			return v * (100 + (level_ - 1) * LEVEL_RATE + grade_ * GRADE_RATE) / 100;
 		}
 
@@ -178,7 +192,10 @@ namespace game
 		{
 			int[] r = new int[PartsData.PERPARAMS.Length];
 			foreach (int[] p in GetData().performance_) {
-				if (p[0] >= 0 && p[0] < r.Length) r[p[0]] += GetPerformance(p[0]);
+				if (p[0] >= 0 && p[0] < r.Length)
+				{
+					r[p[0]] += GetPerformance(p[0]);
+				}
 			}
 			return r;
 		}
@@ -196,7 +213,10 @@ namespace game
 		public Car GetEquipCar()
 		{
 			foreach (Car c in AppData.GetInstance().garage_) {
-				if (c.parts_ != null && Array.IndexOf(c.parts_, this) != -1) return c;
+				if (c.parts_ != null && Array.IndexOf(c.parts_, this) != -1)
+				{
+					return c;
+				}
 			}
 			return null;
 		}
@@ -207,7 +227,10 @@ namespace game
 			List<DataPack> r = new List<DataPack>();
 			foreach (DataPack d in Store.GetInstance().stock_) {
 				Parts p = d.Get<Parts>();
-				if (p != null && p != this && !p.lock_ && p.modelId_ == modelId_) r.Add(d);
+				if (p != null && p != this && !p.lock_ && p.modelId_ == modelId_)
+				{
+					r.Add(d);
+				}
 			}
 			return r;
 		}

@@ -20,7 +20,10 @@ namespace game
 		public ReserveTask(Type type, DataPack[] data)
 		{
 			type_ = type;
-			if (data != null) AddData(data);
+			if (data != null)
+			{
+				AddData(data);
+			}
 		}
 
 		public void AddData(params DataPack[] data)
@@ -36,7 +39,10 @@ namespace game
 		public void Execute()
 		{
 			Character chara = data_.Count > 0 ? data_[0].Get<Character>() : null;
-			if (chara == null) return;
+			if (chara == null)
+			{
+				return;
+			}
 			if (type_ == Type.Training) {
 				int n = chara.trainingStatus_ == null ? 0 : Math.Min(chara.trainingStatus_.Length, args_.Count - 1);
 				for (int i = 0; i < n; i++) {
@@ -44,12 +50,21 @@ namespace game
 					chara.status_[i] += args_[i];
 				}
 				TrainingData td = data_.Count > 1 ? data_[1].Get<TrainingData>() : null;
-				if (td != null) chara.energy_ = AppData.Clamp(chara.energy_ - td.stamina_, 0, chara.GetEnergyMax());
+				if (td != null)
+				{
+					chara.energy_ = AppData.Clamp(chara.energy_ - td.stamina_, 0, chara.GetEnergyMax());
+				}
 				int reward = args_.Count > 0 ? args_[args_.Count - 1] : 0;
-				if (reward > 0) AppData.GetInstance().AddMoney(reward, true);
+				if (reward > 0)
+				{
+					AppData.GetInstance().AddMoney(reward, true);
+				}
 			} else if (type_ == Type.SkillLvup && data_.Count > 1) {
 				SkillData skill = data_[1].Get<SkillData>();
-				if (skill != null && skill.id_ < chara.skillLevels_.Length) chara.skillLevels_[skill.id_]++;
+				if (skill != null && skill.id_ < chara.skillLevels_.Length)
+				{
+					chara.skillLevels_[skill.id_]++;
+				}
 			}
 		}
 
@@ -57,9 +72,15 @@ namespace game
 		{
 			StreamUtil.WriteInt(os, (int)type_);
 			StreamUtil.WriteInt(os, data_.Count);
-			foreach (DataPack d in data_) d.Serialize(os, true);
+			foreach (DataPack d in data_)
+			{
+				d.Serialize(os, true);
+			}
 			StreamUtil.WriteInt(os, args_.Count);
-			foreach (int a in args_) StreamUtil.WriteInt(os, a);
+			foreach (int a in args_)
+			{
+				StreamUtil.WriteInt(os, a);
+			}
 		}
 
 		public void Deserialize(InputStream s)
@@ -74,7 +95,10 @@ namespace game
 			}
 			args_.Clear();
 			n = StreamUtil.ReadInt(s);
-			for (int i = 0; i < n; i++) args_.Add(StreamUtil.ReadInt(s));
+			for (int i = 0; i < n; i++)
+			{
+				args_.Add(StreamUtil.ReadInt(s));
+			}
 		}
 	}
 }

@@ -13,7 +13,10 @@ namespace game
 
 		public static ServerData GetInstance()
 		{
-			if (instance_ == null) instance_ = new ServerData();
+			if (instance_ == null)
+			{
+				instance_ = new ServerData();
+			}
 			return instance_;
 		}
 
@@ -43,7 +46,10 @@ namespace game
 			r.Add("owner_car", ownerCar.ToString());
 			service.ConnectGameData(r);
 			sentPlayPoint_ = playPoint_;
-			if (app.IsSendMatch()) app.SendMatch();
+			if (app.IsSendMatch())
+			{
+				app.SendMatch();
+			}
 		}
 	}
 }

@@ -21,7 +21,10 @@ namespace game
 
 		public static Store GetInstance()
 		{
-			if (instance_ == null) instance_ = new Store();
+			if (instance_ == null)
+			{
+				instance_ = new Store();
+			}
 			return instance_;
 		}
 
@@ -36,32 +39,53 @@ namespace game
 		// アイテムは1個1枠(1パック)、個数はアイテム自身の在庫でもある
 		public void Add(ItemData item, int num)
 		{
-			if (item == null || num <= 0) return;
+			if (item == null || num <= 0)
+			{
+				return;
+			}
 			item.AddStock(num);
-			if (item.id_ <= 5) return;	// 残高であって倉庫の物ではない
+			if (item.id_ <= 5)
+			{
+				return; // 残高であって倉庫の物ではない
+			}
 			item.storeNew_ = true;
 			// 1パック1個(num_ 1): 倉庫画面は行のパックを先頭から数える
-			for (int i = 0; i < num; i++) stock_.Add(new DataPack(item).SetNum(1));
+			for (int i = 0; i < num; i++)
+			{
+				stock_.Add(new DataPack(item).SetNum(1));
+			}
 		}
 
 		public void Add(Parts parts, bool isNew = true)
 		{
-			if (parts == null || Search(parts) != -1) return;
+			if (parts == null || Search(parts) != -1)
+			{
+				return;
+			}
 			parts.new_ = isNew;
 			stock_.Add(new DataPack(parts));
 		}
 
 		public void Add(CarKit kit)
 		{
-			if (kit == null || Search(kit) != -1) return;
+			if (kit == null || Search(kit) != -1)
+			{
+				return;
+			}
 			kits_.Add(new DataPack(kit));
 		}
 
 		public void Sub(ItemData item, int num)
 		{
-			if (item == null) return;
+			if (item == null)
+			{
+				return;
+			}
 			item.SubStock(num);
-			for (int i = 0; i < num; i++) Remove(stock_, item);
+			for (int i = 0; i < num; i++)
+			{
+				Remove(stock_, item);
+			}
 		}
 
 		public void Sub(Parts parts)
@@ -87,16 +111,25 @@ namespace game
 		public int Search(CarKit kit)
 		{
 			for (int i = 0; i < kits_.Count; i++) {
-				if (kits_[i].data_ == kit) return i;
+				if (kits_[i].data_ == kit)
+				{
+					return i;
+				}
 			}
 			return -1;
 		}
 
 		public int Search(object o)
 		{
-			if (o is CarKit) return Search((CarKit)o);
+			if (o is CarKit)
+			{
+				return Search((CarKit)o);
+			}
 			for (int i = 0; i < stock_.Count; i++) {
-				if (stock_[i].data_ == o) return i;
+				if (stock_[i].data_ == o)
+				{
+					return i;
+				}
 			}
 			return -1;
 		}
@@ -127,7 +160,10 @@ namespace game
 
 		public long GetCollectTime()
 		{
-			if (collectTime_ <= 0) return COLLECT_WAIT;
+			if (collectTime_ <= 0)
+			{
+				return COLLECT_WAIT;
+			}
 			return Math.Max(0L, collectTime_ + COLLECT_WAIT - AppData.GetTimeMillis());
 		}
 
@@ -137,18 +173,30 @@ namespace game
 			Dictionary<ItemData, int> have = new Dictionary<ItemData, int>();
 			for (int i = stock_.Count - 1; i >= 0; i--) {
 				ItemData item = stock_[i].Get<ItemData>();
-				if (item == null) continue;
+				if (item == null)
+				{
+					continue;
+				}
 				int n;
 				have.TryGetValue(item, out n);
 				have[item] = ++n;
-				if (n > item.GetStock()) stock_.RemoveAt(i);
+				if (n > item.GetStock())
+				{
+					stock_.RemoveAt(i);
+				}
 			}
 			// 他で得たアイテム(贈り物, AddStock)は倉庫にも入れる
 			foreach (ItemData item in AppData.GetInstance().itemData_ ?? new ItemData[0]) {
-				if (item == null) continue;
+				if (item == null)
+				{
+					continue;
+				}
 				int n;
 				have.TryGetValue(item, out n);
-				for (; n < item.GetStock(); n++) stock_.Add(new DataPack(item).SetNum(1));
+				for (; n < item.GetStock(); n++)
+				{
+					stock_.Add(new DataPack(item).SetNum(1));
+				}
 			}
 			if (GetTotal() <= GetMax()) {
 				collectTime_ = 0;
@@ -158,7 +206,10 @@ namespace game
 				collectTime_ = AppData.GetTimeMillis();
 			} else if (GetCollectTime() <= 0) {
 				foreach (DataPack d in GetGarbageStocks()) {
-					if (d.type_ == DataPack.TYPE_ITEM) d.Get<ItemData>().SubStock(1);
+					if (d.type_ == DataPack.TYPE_ITEM)
+					{
+						d.Get<ItemData>().SubStock(1);
+					}
 					stock_.Remove(d);
 				}
 				collectTime_ = 0;
@@ -186,7 +237,10 @@ namespace game
 		{
 			for (int k = 0; k < 4; k++) {
 				int c = SortKey(a, k).CompareTo(SortKey(b, k));
-				if (c != 0) return c;
+				if (c != 0)
+				{
+					return c;
+				}
 			}
 			return 0;
 		}
@@ -215,9 +269,15 @@ namespace game
 			StreamUtil.WriteInt(os, max_);
 			StreamUtil.WriteLong(os, collectTime_);
 			StreamUtil.WriteInt(os, stock_.Count);
-			foreach (DataPack d in stock_) d.Serialize(os, true);
+			foreach (DataPack d in stock_)
+			{
+				d.Serialize(os, true);
+			}
 			StreamUtil.WriteInt(os, kits_.Count);
-			foreach (DataPack d in kits_) d.Serialize(os, true);
+			foreach (DataPack d in kits_)
+			{
+				d.Serialize(os, true);
+			}
 		}
 
 		public void Deserialize(InputStream stream)
@@ -229,13 +289,19 @@ namespace game
 			for (int i = 0; i < n; i++) {
 				DataPack d = new DataPack();
 				d.Deserialize(stream);
-				if (d.data_ != null) stock_.Add(d);
+				if (d.data_ != null)
+				{
+					stock_.Add(d);
+				}
 			}
 			n = StreamUtil.ReadInt(stream);
 			for (int i = 0; i < n; i++) {
 				DataPack d = new DataPack();
 				d.Deserialize(stream);
-				if (d.data_ != null) kits_.Add(d);
+				if (d.data_ != null)
+				{
+					kits_.Add(d);
+				}
 			}
 			// 倉庫は部屋とガレージの後に読むので、ここで部屋が車を見つけられる
 			Group.RelinkAll();

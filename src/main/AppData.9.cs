@@ -397,9 +397,18 @@ namespace main
 			{
 				aubBonusData_ = (AubBonusData[])data;
 			}
-			else if (dataListId == 19) partsFeatureData_ = (PartsFeatureData[])data;
-			else if (dataListId == 22) lotData_ = (LotData[])data;
-			else if (dataListId == 23) hintData_ = (HintData[])data;
+			else if (dataListId == 19)
+			{
+				partsFeatureData_ = (PartsFeatureData[])data;
+			}
+			else if (dataListId == 22)
+			{
+				lotData_ = (LotData[])data;
+			}
+			else if (dataListId == 23)
+			{
+				hintData_ = (HintData[])data;
+			}
 			else if (dataListId == 24)
 			{
 				limitedLotData_ = (LimitedLotteryData[])data;

@@ -211,10 +211,22 @@ namespace main
 			List<ItemData> aubs = new List<ItemData>();
 			foreach (ItemData item in itemData_)
 			{
-				if (item == null) continue;
-				if (item.Check(16L)) eggs.Add(item);
-				if (item.category_ == (sbyte)14) aubs.Add(item);
-				if (item.useScript_ != null && item.useScript_.Length > 0) uses.Add(item);
+				if (item == null)
+				{
+					continue;
+				}
+				if (item.Check(16L))
+				{
+					eggs.Add(item);
+				}
+				if (item.category_ == (sbyte)14)
+				{
+					aubs.Add(item);
+				}
+				if (item.useScript_ != null && item.useScript_.Length > 0)
+				{
+					uses.Add(item);
+				}
 			}
 			eggItemData_ = eggs.ToArray();
 			useItemData_ = uses.ToArray();
@@ -223,8 +235,18 @@ namespace main
 			List<SkillData> mechanics = new List<SkillData>();
 			foreach (SkillData s in skillData_ ?? new SkillData[0])
 			{
-				if (s == null) continue;
-				if (s.Check(4L)) drivers.Add(s); else mechanics.Add(s);
+				if (s == null)
+				{
+					continue;
+				}
+				if (s.Check(4L))
+				{
+					drivers.Add(s);
+				}
+				else
+				{
+					mechanics.Add(s);
+				}
 			}
 			driverAbilities_ = drivers.ToArray();
 			mechanicAbilities_ = mechanics.ToArray();
@@ -241,7 +263,10 @@ namespace main
 			List<int> pass = new List<int>();
 			for (int i = 0; characters_ != null && i < characters_.Length; i++)
 			{
-				if (characters_[i] != null && i > 0) pass.Add(i);
+				if (characters_[i] != null && i > 0)
+				{
+					pass.Add(i);
+				}
 			}
 			passers_ = pass.Count > 0 ? pass.ToArray() : new int[] { 0 };
 			partsDataTable_ = new PartsData[System.Math.Max(1, (partsTypeData_ ?? new PartsTypeData[0]).Length)][];
@@ -685,8 +710,14 @@ namespace main
 			s.lngs = new long[SAVE_LNGS];
 			s.strs = new string[SAVE_STRS];
 			s.bins = new byte[SAVE_BINS][];
-			for (int i = 0; i < s.strs.Length; i++) s.strs[i] = string.Empty;
-			for (int i = 0; i < s.bins.Length; i++) s.bins[i] = new byte[0];
+			for (int i = 0; i < s.strs.Length; i++)
+			{
+				s.strs[i] = string.Empty;
+			}
+			for (int i = 0; i < s.bins.Length; i++)
+			{
+				s.bins[i] = new byte[0];
+			}
 			return s;
 		}
 
@@ -696,10 +727,16 @@ namespace main
 			foreach (object[] row in GetDataList())
 			{
 				BaseData[] table = (BaseData[])row[0];
-				if (table == null) continue;
+				if (table == null)
+				{
+					continue;
+				}
 				foreach (BaseData b in table)
 				{
-					if (b != null) b.NewGame();
+					if (b != null)
+					{
+						b.NewGame();
+					}
 				}
 			}
 		}
@@ -729,7 +766,10 @@ namespace main
 			season_ = -1;
 			garage_ = new List<Car>();
 			allHumans_.RemoveAllElements();
-			foreach (Vector v in humans_) v.RemoveAllElements();
+			foreach (Vector v in humans_)
+			{
+				v.RemoveAllElements();
+			}
 			effect_.RemoveAllElements();
 			objects_.Clear();
 		}
@@ -905,7 +945,10 @@ namespace main
 			}
 			case 2:
 				allHumans_ = DeserializeHumans(ins);
-				foreach (Vector v in humans_) v.RemoveAllElements();
+				foreach (Vector v in humans_)
+				{
+					v.RemoveAllElements();
+				}
 				// 部屋の人物と車は所属が保存されないので GameForm が作り直す、通行車は所属なし
 				for (int i = allHumans_.Size() - 1; i >= 0; i--)
 				{
@@ -948,7 +991,10 @@ namespace main
 				for (int i = 0; i < n; i++)
 				{
 					int[] fileId = new int[StreamUtil.ReadByte(ins)];
-					for (int j = 0; j < fileId.Length; j++) fileId[j] = StreamUtil.ReadInt(ins);
+					for (int j = 0; j < fileId.Length; j++)
+					{
+						fileId[j] = StreamUtil.ReadInt(ins);
+					}
 					int script = StreamUtil.ReadInt(ins);
 					string code = StreamUtil.ReadString(ins);
 					object[] obj = new object[] { fileId, new JInteger(script), code,
@@ -1015,7 +1061,10 @@ namespace main
 			}
 			case 31:
 				checkScriptWait_ = StreamUtil.ReadInt(ins);
-				for (int i = 0; i < checkScriptIndex_.Length; i++) checkScriptIndex_[i] = StreamUtil.ReadInt(ins);
+				for (int i = 0; i < checkScriptIndex_.Length; i++)
+				{
+					checkScriptIndex_[i] = StreamUtil.ReadInt(ins);
+				}
 				return;
 			case 32:
 			{
@@ -1220,25 +1269,40 @@ namespace main
 					FindRecord(a, b, popup);
 					break;
 				case EventData.SCR_SAVE:
-					if (save_ != null && a >= 0 && a < save_.ints.Length) save_.ints[a] = b;
+					if (save_ != null && a >= 0 && a < save_.ints.Length)
+					{
+						save_.ints[a] = b;
+					}
 					break;
 				case EventData.SCR_PACK:
 				{
 					for (int k = 0; a == -1 && argi != null && k + 1 < argi.Length; k += 2)
 					{
 						DataPack prize = UnpackElements(argi[k]);
-						if (prize != null) AddDataPack(prize.SetNum(argi[k + 1]).SetOption(argi[k + 1]));
+						if (prize != null)
+						{
+							AddDataPack(prize.SetNum(argi[k + 1]).SetOption(argi[k + 1]));
+						}
 					}
 					DataPack p = UnpackElements(a);
-					if (p != null) AddDataPack(p);
+					if (p != null)
+					{
+						AddDataPack(p);
+					}
 					break;
 				}
 				case EventData.SCR_BUILD:
 					// 建物は贈り物と同じくそのチップモデルの在庫へ(建設メニュー)
 					if (chipModels_ != null && a >= 0 && a < chipModels_.Length && chipModels_[a] != null)
 					{
-						for (int k = 0; k < (b == 0 ? 1 : b); k++) chipModels_[a].PushStock(0, 0L, string.Empty);
-						if (chipModels_[a].state_ == 0) chipModels_[a].ChangeState(1);
+						for (int k = 0; k < (b == 0 ? 1 : b); k++)
+						{
+							chipModels_[a].PushStock(0, 0L, string.Empty);
+						}
+						if (chipModels_[a].state_ == 0)
+						{
+							chipModels_[a].ChangeState(1);
+						}
 					}
 					break;
 				case EventData.SCR_EXTEND:
@@ -1248,11 +1312,20 @@ namespace main
 						itemData_[Item.FACTORY_BASE].shopSale_ = false;
 					}
 					// 工場では行が一つずつ伸びる(GameForm state 11)
-					if (popup && frmGame_ != null && mapFactory_ != null) frmGame_.StartExtention(a);
-					else if (mapFactory_ != null) mapFactory_.Extention(a, -1);
+					if (popup && frmGame_ != null && mapFactory_ != null)
+					{
+						frmGame_.StartExtention(a);
+					}
+					else if (mapFactory_ != null)
+					{
+						mapFactory_.Extention(a, -1);
+					}
 					break;
 				case EventData.SCR_FLAG:
-					if (save_ != null) On(a);
+					if (save_ != null)
+					{
+						On(a);
+					}
 					break;
 				case EventData.SCR_TECHNOLOGY:
 					if (popup && technologyData_ != null && b >= 0 && b < technologyData_.Length)
@@ -1263,10 +1336,16 @@ namespace main
 					}
 					break;
 				case EventData.SCR_WAIT:
-					if (popup) forms.Add(SubForm.MakeWait(System.Math.Max(1, a)));
+					if (popup)
+					{
+						forms.Add(SubForm.MakeWait(System.Math.Max(1, a)));
+					}
 					break;
 				case EventData.SCR_MOVE:
-					if (save_ != null && mapFactory_ != null && save_.ints[Val.ROOM_LEVEL] < a) RoomLevelUp();
+					if (save_ != null && mapFactory_ != null && save_.ints[Val.ROOM_LEVEL] < a)
+					{
+						RoomLevelUp();
+					}
 					break;
 				case EventData.SCR_SCENE:
 					if (popup && a >= 0 && a < talks_.Length)
@@ -1295,11 +1374,20 @@ namespace main
 		private void FindRecord(int table, int id, bool popup)
 		{
 			object[][] list = GetDataList();
-			if (table < 0 || table >= list.Length) return;
+			if (table < 0 || table >= list.Length)
+			{
+				return;
+			}
 			BaseData[] data = (BaseData[])list[table][0];
-			if (data == null || id < 0 || id >= data.Length || data[id] == null) return;
+			if (data == null || id < 0 || id >= data.Length || data[id] == null)
+			{
+				return;
+			}
 			System.Reflection.MethodInfo m = data[id].GetType().GetMethod("Find", new System.Type[] { typeof(bool) });
-			if (m != null) m.Invoke(data[id], new object[] { popup });
+			if (m != null)
+			{
+				m.Invoke(data[id], new object[] { popup });
+			}
 		}
 
 		/// <summary>True when every term of the script holds (an empty script holds).</summary>
@@ -1311,7 +1399,10 @@ namespace main
 			}
 			foreach (int[] c in script)
 			{
-				if (c == null || c.Length == 0) continue;
+				if (c == null || c.Length == 0)
+				{
+					continue;
+				}
 				int a = c.Length > 1 ? c[1] : 0;
 				int b = c.Length > 2 ? c[2] : 0;
 				bool ok = true;
@@ -1331,7 +1422,10 @@ namespace main
 				}
 				case EventData.TRM_NEVER: ok = false; break;
 				}
-				if (!ok) return false;
+				if (!ok)
+				{
+					return false;
+				}
 			}
 			return true;
 		}
@@ -1341,26 +1435,50 @@ namespace main
 		{
 			for (int i = 0; eventData_ != null && i < eventData_.Length; i++)
 			{
-				if (eventData_[i] != null && eventData_[i].execsScript_ == script) return i;
+				if (eventData_[i] != null && eventData_[i].execsScript_ == script)
+				{
+					return i;
+				}
 			}
 			for (int i = 0; itemData_ != null && i < itemData_.Length; i++)
 			{
-				if (itemData_[i] == null) continue;
-				if (itemData_[i].execsScript_ == script) return 1000 + i;
-				if (itemData_[i].useScript_ == script) return 2000 + i;
+				if (itemData_[i] == null)
+				{
+					continue;
+				}
+				if (itemData_[i].execsScript_ == script)
+				{
+					return 1000 + i;
+				}
+				if (itemData_[i].useScript_ == script)
+				{
+					return 2000 + i;
+				}
 			}
 			for (int i = 0; entryData_ != null && i < entryData_.Length; i++)
 			{
-				if (entryData_[i] == null) continue;
-				if (entryData_[i].champScriptTrue_ == script) return 3000 + i;
-				if (entryData_[i].champScriptFalse_ == script) return 4000 + i;
+				if (entryData_[i] == null)
+				{
+					continue;
+				}
+				if (entryData_[i].champScriptTrue_ == script)
+				{
+					return 3000 + i;
+				}
+				if (entryData_[i].champScriptFalse_ == script)
+				{
+					return 4000 + i;
+				}
 			}
 			return -1;
 		}
 
 		public int[][] GetDelayScript(int delayId)
 		{
-			if (delayId < 0) return null;
+			if (delayId < 0)
+			{
+				return null;
+			}
 			int kind = delayId / 1000, i = delayId % 1000;
 			switch (kind)
 			{
@@ -1386,26 +1504,80 @@ namespace main
 
 		#region numbers and geometry
 
-		public static int Clamp(int v, int min, int max) { return v < min ? min : (v > max ? max : v); }
-		public static long Clamp(long v, long min, long max) { return v < min ? min : (v > max ? max : v); }
-		public static float Clamp(float v, float min, float max) { return v < min ? min : (v > max ? max : v); }
-		public static int ClampMin(int v, int min) { return v < min ? min : v; }
-		public static long ClampMin(long v, long min) { return v < min ? min : v; }
-		public static float ClampMin(float v, float min) { return v < min ? min : v; }
-		public static int ClampMax(int v, int max) { return v > max ? max : v; }
-		public static long ClampMax(long v, long max) { return v > max ? max : v; }
-		public static float ClampMax(float v, float max) { return v > max ? max : v; }
-		public static int Min(int a, int b) { return a < b ? a : b; }
-		public static int Max(int a, int b) { return a > b ? a : b; }
-		public static int RoundFloat(float v) { return (int)System.Math.Round(v); }
-		public static string Format(long v, int width, char fill) { return v.Format(width, fill); }
+		public static int Clamp(int v, int min, int max)
+		{
+			return v < min ? min : (v > max ? max : v);
+		}
+
+		public static long Clamp(long v, long min, long max)
+		{
+			return v < min ? min : (v > max ? max : v);
+		}
+
+		public static float Clamp(float v, float min, float max)
+		{
+			return v < min ? min : (v > max ? max : v);
+		}
+
+		public static int ClampMin(int v, int min)
+		{
+			return v < min ? min : v;
+		}
+
+		public static long ClampMin(long v, long min)
+		{
+			return v < min ? min : v;
+		}
+
+		public static float ClampMin(float v, float min)
+		{
+			return v < min ? min : v;
+		}
+
+		public static int ClampMax(int v, int max)
+		{
+			return v > max ? max : v;
+		}
+
+		public static long ClampMax(long v, long max)
+		{
+			return v > max ? max : v;
+		}
+
+		public static float ClampMax(float v, float max)
+		{
+			return v > max ? max : v;
+		}
+
+		public static int Min(int a, int b)
+		{
+			return a < b ? a : b;
+		}
+
+		public static int Max(int a, int b)
+		{
+			return a > b ? a : b;
+		}
+
+		public static int RoundFloat(float v)
+		{
+			return (int)System.Math.Round(v);
+		}
+
+		public static string Format(long v, int width, char fill)
+		{
+			return v.Format(width, fill);
+		}
 
 		/// <summary>Centre and radius of the circle inside the triangle: { x, y, r }.</summary>
 		public static float[] GetInscribedCircle(float x1, float y1, float x2, float y2, float x3, float y3)
 		{
 			float a = Dist(x2, y2, x3, y3), b = Dist(x1, y1, x3, y3), c = Dist(x1, y1, x2, y2);
 			float p = a + b + c;
-			if (p <= 0) return new float[] { x1, y1, 0 };
+			if (p <= 0)
+			{
+				return new float[] { x1, y1, 0 };
+			}
 			float s = System.Math.Abs((x2 - x1) * (y3 - y1) - (x3 - x1) * (y2 - y1)) / 2;
 			return new float[] { (a * x1 + b * x2 + c * x3) / p, (a * y1 + b * y2 + c * y3) / p, 2 * s / p };
 		}
@@ -1419,7 +1591,10 @@ namespace main
 			float s = System.Math.Abs((x2 - x1) * (y3 - y1) - (x3 - x1) * (y2 - y1)) / 2;
 			float half = (a + b + c) / 2;
 			float side = index == 0 ? a : (index == 1 ? b : c);
-			if (p == 0 || half - side == 0) return new float[] { x1, y1, 0 };
+			if (p == 0 || half - side == 0)
+			{
+				return new float[] { x1, y1, 0 };
+			}
 			return new float[] { (wa * x1 + wb * x2 + wc * x3) / p, (wa * y1 + wb * y2 + wc * y3) / p, s / (half - side) };
 		}
 
@@ -1534,8 +1709,15 @@ namespace main
 
 		#region points, ranks and cars
 
-		public int GetPoint() { return save_ == null ? 0 : save_.ints[SLOT_POINT]; }
-		public int GetPointMax() { return 999999; }
+		public int GetPoint()
+		{
+			return save_ == null ? 0 : save_.ints[SLOT_POINT];
+		}
+
+		public int GetPointMax()
+		{
+			return 999999;
+		}
 
 		public int AddPoint(int add)
 		{
@@ -1551,7 +1733,10 @@ namespace main
 		/// <summary>The rank points the next team rank needs (rank -1: the current rank).</summary>
 		public int GetNextRankPoint(int rank = -1)
 		{
-			if (rank < 0) rank = save_ == null ? RANK_START : save_.ints[SLOT_RANK];
+			if (rank < 0)
+			{
+				rank = save_ == null ? RANK_START : save_.ints[SLOT_RANK];
+			}
 			return 100 * rank;
 		}
 
@@ -1574,7 +1759,10 @@ namespace main
 		{
 			foreach (RankBonusData bonus in rankBonusTable_)
 			{
-				if (bonus == null || bonus.state_ != 0 || !bonus.CheckPass()) continue;
+				if (bonus == null || bonus.state_ != 0 || !bonus.CheckPass())
+				{
+					continue;
+				}
 				bonus.state_ = 1;
 				foreach (int t in bonus.technology_ ?? new int[0])
 				{
@@ -1585,13 +1773,30 @@ namespace main
 				}
 			}
 			// ランク4と7で移転(イベント384, 385: RoomLevelUpと会話)
-			if (save_.ints[SLOT_RANK] >= 4 && !CheckAlreadyEvent(384)) ExecEvent(384);
-			if (save_.ints[SLOT_RANK] >= 7 && !CheckAlreadyEvent(385)) ExecEvent(385);
+			if (save_.ints[SLOT_RANK] >= 4 && !CheckAlreadyEvent(384))
+			{
+				ExecEvent(384);
+			}
+			if (save_.ints[SLOT_RANK] >= 7 && !CheckAlreadyEvent(385))
+			{
+				ExecEvent(385);
+			}
 		}
 
-		public List<Car> GetCars() { return garage_; }
-		public int GetCarTotal() { return garage_.Count; }
-		public int GetCarMax() { return 5 + 5 * (save_ == null ? 0 : save_.ints[Val.ROOM_LEVEL]); }
+		public List<Car> GetCars()
+		{
+			return garage_;
+		}
+
+		public int GetCarTotal()
+		{
+			return garage_.Count;
+		}
+
+		public int GetCarMax()
+		{
+			return 5 + 5 * (save_ == null ? 0 : save_.ints[Val.ROOM_LEVEL]);
+		}
 
 		/// <summary>True when the car of that id stands in the factory (in the garage, not out on a race or work).</summary>
 		public bool ExistFactoryCar(int carId)
@@ -1615,8 +1820,14 @@ namespace main
 		public Car MakeSampleCar(DataPack data, CarKit kit, DriveData drive)
 		{
 			CarData cd = data.data_ as CarData;
-			if (cd == null && data.data_ is Car) cd = ((Car)data.data_).GetData();
-			if (cd == null && data.data_ is CarKit) cd = ((CarKit)data.data_).car_;
+			if (cd == null && data.data_ is Car)
+			{
+				cd = ((Car)data.data_).GetData();
+			}
+			if (cd == null && data.data_ is CarKit)
+			{
+				cd = ((CarKit)data.data_).car_;
+			}
 			return MakeSampleCar(cd, kit, drive);
 		}
 
@@ -1639,8 +1850,14 @@ namespace main
 		public int GetEvolutionCost(object data)
 		{
 			object o = data is DataPack ? ((DataPack)data).data_ : data;
-			if (o is Car) return ((Car)o).GetEvolutionCost();
-			if (o is CarKit) return ((CarKit)o).GetEvolutionCost();
+			if (o is Car)
+			{
+				return ((Car)o).GetEvolutionCost();
+			}
+			if (o is CarKit)
+			{
+				return ((CarKit)o).GetEvolutionCost();
+			}
 			return o is Parts ? ((Parts)o).GetEvolutionCost() : 0;
 		}
 
@@ -1672,7 +1889,10 @@ namespace main
 		/// <summary>The chance in percent to win the entry with the group's car.</summary>
 		public int GetWinningPercentage(EntryData entry, game.Group group, Car car)
 		{
-			if (car == null || group == null) return 50;
+			if (car == null || group == null)
+			{
+				return 50;
+			}
 			int my = GetPerformancePoint(car, entry.GetRoad(-1), entry.GetWeather(-1), entry.GetTemperature(-1), entry.GetTimeZone(-1));
 			return WinRate(my, entry.level_ * 100);
 		}
@@ -1693,7 +1913,10 @@ namespace main
 
 		private static int WinRate(int my, int vs)
 		{
-			if (my + vs <= 0) return 50;
+			if (my + vs <= 0)
+			{
+				return 50;
+			}
 			return Clamp(100 * my / (my + vs), 1, 99);
 		}
 
@@ -1720,7 +1943,10 @@ namespace main
 				}
 				count++;
 				isNew |= item.shopNew_;
-				if (list != null) list.Add(new DataPack(item));
+				if (list != null)
+				{
+					list.Add(new DataPack(item));
+				}
 			}
 			return count;
 		}
@@ -1744,15 +1970,37 @@ namespace main
 		// 詰めた要素: 種類*10000000 + id*100 + オプション(100未満のグレードか個数)
 		public int PackElements(DataPack pack)
 		{
-			if (pack == null) return -1;
+			if (pack == null)
+			{
+				return -1;
+			}
 			object o = pack.data_;
 			int kind = pack.type_, id = 0, opt = 0;
-			if (o is Parts) { id = ((Parts)o).GetData().id_; opt = ((Parts)o).grade_; }
-			else if (o is Car) { id = ((Car)o).GetData().id_; }
-			else if (o is CarKit) { id = ((CarKit)o).car_.id_; }
-			else if (o is BaseData) { id = ((BaseData)o).id_; }
-			else if (o is int) { id = (int)o; }
-			if (pack.num_ > 0 && opt == 0) opt = System.Math.Min(pack.num_, 99);
+			if (o is Parts)
+			{
+				id = ((Parts)o).GetData().id_;
+				opt = ((Parts)o).grade_;
+			}
+			else if (o is Car)
+			{
+				id = ((Car)o).GetData().id_;
+			}
+			else if (o is CarKit)
+			{
+				id = ((CarKit)o).car_.id_;
+			}
+			else if (o is BaseData)
+			{
+				id = ((BaseData)o).id_;
+			}
+			else if (o is int)
+			{
+				id = (int)o;
+			}
+			if (pack.num_ > 0 && opt == 0)
+			{
+				opt = System.Math.Min(pack.num_, 99);
+			}
 			return kind * 10000000 + id * 100 + opt;
 		}
 
@@ -1763,7 +2011,10 @@ namespace main
 
 		public DataPack UnpackElements(int packed)
 		{
-			if (packed < 0) return null;
+			if (packed < 0)
+			{
+				return null;
+			}
 			int[] info = UnpackElementsInfo(packed);
 			int id = info[1];
 			switch (info[0])
@@ -1787,12 +2038,18 @@ namespace main
 			foreach (object[] row in list)
 			{
 				BaseData[] table = (BaseData[])row[0];
-				if (table == null || table.Length == 0) continue;
+				if (table == null || table.Length == 0)
+				{
+					continue;
+				}
 				DataPack probe = new DataPack(table.First(t => t != null));
 				if (probe.type_ == info[0] && id < table.Length && table[id] != null)
 				{
 					DataPack p = new DataPack(table[id]);
-					if (info[2] > 0) p.SetNum(info[2]);
+					if (info[2] > 0)
+					{
+						p.SetNum(info[2]);
+					}
 					return p;
 				}
 			}
@@ -1811,15 +2068,33 @@ namespace main
 				garage_.Add(car);
 				car.GetData().UpdateAcquireDate(car.grade_);
 			}
-			else if (o is Parts) store_.Add((Parts)o, true);
-			else if (o is CarKit) store_.Add((CarKit)o);
+			else if (o is Parts)
+			{
+				store_.Add((Parts)o, true);
+			}
+			else if (o is CarKit)
+			{
+				store_.Add((CarKit)o);
+			}
 			else if (o is ItemData)
 			{
 				ItemData item = (ItemData)o;
-				if (item.id_ == 0) AddMoney(p.opt_ != null && p.opt_.Length > 0 ? p.opt_[0] : num);
-				else if (item.id_ == 1) AddPoint(p.opt_ != null && p.opt_.Length > 0 ? p.opt_[0] : num);
-				else if (item.id_ == 2) AddMedal(p.opt_ != null && p.opt_.Length > 0 ? p.opt_[0] : num);
-				else store_.Add(item, num);
+				if (item.id_ == 0)
+				{
+					AddMoney(p.opt_ != null && p.opt_.Length > 0 ? p.opt_[0] : num);
+				}
+				else if (item.id_ == 1)
+				{
+					AddPoint(p.opt_ != null && p.opt_.Length > 0 ? p.opt_[0] : num);
+				}
+				else if (item.id_ == 2)
+				{
+					AddMedal(p.opt_ != null && p.opt_.Length > 0 ? p.opt_[0] : num);
+				}
+				else
+				{
+					store_.Add(item, num);
+				}
 			}
 		}
 
@@ -1836,7 +2111,10 @@ namespace main
 		private static Vector[] MakeVectors(int n)
 		{
 			Vector[] res = new Vector[n];
-			for (int i = 0; i < n; i++) res[i] = new Vector();
+			for (int i = 0; i < n; i++)
+			{
+				res[i] = new Vector();
+			}
 			return res;
 		}
 
@@ -1851,21 +2129,36 @@ namespace main
 
 		public void RemoveHuman(Human h)
 		{
-			if (h == null) return;
+			if (h == null)
+			{
+				return;
+			}
 			allHumans_.RemoveElement(h);
-			foreach (Vector v in humans_) v.RemoveElement(h);
+			foreach (Vector v in humans_)
+			{
+				v.RemoveElement(h);
+			}
 			updateResourceHumans_.RemoveElement(h);
 			// 工場の更新後に(上の画面で)消えた人は描かない
-			if (frmGame_ != null && frmGame_.bspHuman_ != null) frmGame_.bspHuman_.Remove(h);
+			if (frmGame_ != null && frmGame_.bspHuman_ != null)
+			{
+				frmGame_.bspHuman_.Remove(h);
+			}
 		}
 
 		/// <summary>Removes every figure; with all false the kept parade figures stay in keepChindons_.</summary>
 		public void RemoveAllHumans(bool all)
 		{
 			allHumans_.RemoveAllElements();
-			foreach (Vector v in humans_) v.RemoveAllElements();
+			foreach (Vector v in humans_)
+			{
+				v.RemoveAllElements();
+			}
 			updateResourceHumans_.RemoveAllElements();
-			if (all) keepChindons_.Clear();
+			if (all)
+			{
+				keepChindons_.Clear();
+			}
 		}
 
 		/// <summary>The figures whose images must be ready; the stand-in images need no loading.</summary>
@@ -1892,7 +2185,10 @@ namespace main
 		/// <summary>Puts a record from outside (a match-race rival) into its table at its id, or at a new id.</summary>
 		private static T[] AddRecord<T>(T[] table, T rec) where T : BaseData
 		{
-			if (rec == null) return table;
+			if (rec == null)
+			{
+				return table;
+			}
 			table = table ?? new T[0];
 			if (rec.id_ < 0 || (rec.id_ < table.Length && table[rec.id_] != null && table[rec.id_] != rec))
 			{
@@ -1934,7 +2230,10 @@ namespace main
 			long now = GetTimeMillis();
 			foreach (long[] u in usingItems_)
 			{
-				if (u[0] == itemId && now - u[1] < u[2]) return u;
+				if (u[0] == itemId && now - u[1] < u[2])
+				{
+					return u;
+				}
 			}
 			return null;
 		}
@@ -1943,7 +2242,10 @@ namespace main
 
 		public void PushReserveTask(ReserveTask task)
 		{
-			if (task != null) reserveTask_.Add(task);
+			if (task != null)
+			{
+				reserveTask_.Add(task);
+			}
 		}
 
 		/// <summary>Applies the reserved results, in the order they were reserved.</summary>
@@ -1977,7 +2279,10 @@ namespace main
 		/// <summary>Adds the played time since the last call to save_.lngs[7].</summary>
 		public void UpdatePlayTime()
 		{
-			if (save_ == null) return;
+			if (save_ == null)
+			{
+				return;
+			}
 			long now = ClockTime.GetTime();
 			long last = save_.lngs[LNG_WAKE_TIME];
 			if (last > 0 && now > last && now - last < 60 * 1000)
@@ -1991,7 +2296,10 @@ namespace main
 		/// asks for its renewal, RECONTRACT), and the day's notices (LOGIN_NEWS) show over the login bonus.</summary>
 		public void WakeUp()
 		{
-			if (save_ != null) save_.lngs[LNG_WAKE_TIME] = ClockTime.GetTime();
+			if (save_ != null)
+			{
+				save_.lngs[LNG_WAKE_TIME] = ClockTime.GetTime();
+			}
 			foreach (Character c in characters_)
 			{
 				if (c == null || c.GetGroup() == -1)
@@ -2018,19 +2326,31 @@ namespace main
 		/// </summary>
 		public void UpdateFriendAub()
 		{
-			if (save_ == null) return;
+			if (save_ == null)
+			{
+				return;
+			}
 			int friends = system.KairoService.GetInstance().ConnectFriendList().Length;
 			int added = friends - save_.ints[SLOT_FRIEND_AUB];
 			save_.ints[SLOT_FRIEND_AUB] = friends;
-			if (added <= 0) return;
+			if (added <= 0)
+			{
+				return;
+			}
 			system.friend.MyFriend.GetInstance().CgiGetFriendList();
 			game.friend.GameFriendManager.GetInstance().RefreshFriend();
 			int[] orbs = new int[3];
-			for (int i = 0; i < added; i++) orbs[Util.Random(orbs.Length)]++;
+			for (int i = 0; i < added; i++)
+			{
+				orbs[Util.Random(orbs.Length)]++;
+			}
 			List<int[]> got = new List<int[]>();
 			for (int k = 0; k < orbs.Length; k++)
 			{
-				if (orbs[k] == 0) continue;
+				if (orbs[k] == 0)
+				{
+					continue;
+				}
 				save_.ints[101 + k] += orbs[k] * 10;
 				got.Add(new int[] { k, orbs[k] });
 			}
@@ -2051,16 +2371,46 @@ namespace main
 			Log.Info("medal use " + sub + " type " + useType);
 		}
 
-		public int GetFriendInviteBonus() { return 50; }
-		public int GetFriendInviteMax() { return 5; }
-		public int GetFriendInviteRemainDays() { return 30; }
+		public int GetFriendInviteBonus()
+		{
+			return 50;
+		}
+
+		public int GetFriendInviteMax()
+		{
+			return 5;
+		}
+
+		public int GetFriendInviteRemainDays()
+		{
+			return 30;
+		}
 
 		// メダル価格: 種類ごとの単位につき1枚
-		public int GetMedalOfMoney(long money) { return (int)ClampMin((money + 999) / 1000, 1); }
-		public int GetMedalOfPoint(long point) { return (int)ClampMin((point + 99) / 100, 1); }
-		public int GetMedalOfFuel(int fuel) { return ClampMin((fuel + 9) / 10, 1); }
-		public int GetMedalOfNitro(int nitro) { return ClampMin((nitro + 9) / 10, 1); }
-		public int GetMedalOfGrain(int grain) { return ClampMin((grain + 9) / 10, 1); }
+		public int GetMedalOfMoney(long money)
+		{
+			return (int)ClampMin((money + 999) / 1000, 1);
+		}
+
+		public int GetMedalOfPoint(long point)
+		{
+			return (int)ClampMin((point + 99) / 100, 1);
+		}
+
+		public int GetMedalOfFuel(int fuel)
+		{
+			return ClampMin((fuel + 9) / 10, 1);
+		}
+
+		public int GetMedalOfNitro(int nitro)
+		{
+			return ClampMin((nitro + 9) / 10, 1);
+		}
+
+		public int GetMedalOfGrain(int grain)
+		{
+			return ClampMin((grain + 9) / 10, 1);
+		}
 
 		public int GetMedalOfItem(int kind, int amount)
 		{
@@ -2170,7 +2520,10 @@ namespace main
 
 		public void DrawDownForce(Graphics g, float x, float y, int dir, int frame, int force)
 		{
-			if (force > 0) resCom_.DrawSeb(g, x, y, 119, frame % 4);
+			if (force > 0)
+			{
+				resCom_.DrawSeb(g, x, y, 119, frame % 4);
+			}
 		}
 
 		public void DrawTankGauge(Graphics g, int x, int y, int value, int max, int chip)
@@ -2180,38 +2533,59 @@ namespace main
 
 		public void DrawTankGauge(Graphics g, int x, int y, Building b)
 		{
-			if (b == null) return;
+			if (b == null)
+			{
+				return;
+			}
 			DrawTankGauge(g, x, y, b.stock_, GetFactoryTankMax(b.model_.id_), b.model_.id_);
 		}
 
 		public void DrawChipModel(Graphics g, Building b, float x, float y, bool center)
 		{
-			if (b == null) return;
+			if (b == null)
+			{
+				return;
+			}
 			DrawChipModel(g, b.model_, x, y, center, b.model_.frame_, false);
 		}
 
 		public void DrawChipModel(Graphics g, ChipModel model, float x, float y, bool center = false, bool icon = false)
 		{
-			if (model == null) return;
+			if (model == null)
+			{
+				return;
+			}
 			DrawChipModel(g, model, x, y, center, model.frame_, icon);
 		}
 
 		/// <summary>A facility's sprite (resChip_[0]) at x, y, centred on its footprint when center.</summary>
 		public void DrawChipModel(Graphics g, ChipModel model, float x, float y, bool center, int frame, bool icon)
 		{
-			if (model == null || resChip_[0] == null || resChip_[0][0] == null) return;
+			if (model == null || resChip_[0] == null || resChip_[0][0] == null)
+			{
+				return;
+			}
 			resChip_[0][0].DrawSeb(g, x, y, model.sebId_, frame);
 		}
 
 		public void DrawMapChip(Graphics g, int x, int y, MapChip chip, Seb seb, Image[] imgs, int frame, int[] layers)
 		{
-			if (seb == null || layers == null) return;
-			foreach (int layer in layers) seb.DrawFrame(g, x, y, imgs, frame, layer);
+			if (seb == null || layers == null)
+			{
+				return;
+			}
+			foreach (int layer in layers)
+			{
+				seb.DrawFrame(g, x, y, imgs, frame, layer);
+			}
 		}
 
 		public void DrawMapChip(Graphics g, int x, int y, MapChip chip, Seb seb, Image[] imgs, int frame, int layer)
 		{
-			if (seb == null) return;
+			if (seb == null)
+			{
+				return;
+			}
 			seb.DrawFrame(g, x, y, imgs, frame, layer);
 		}
 

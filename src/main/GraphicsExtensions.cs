@@ -7,7 +7,10 @@ namespace main
 	{
 		public static void DrawString(this Graphics g, object item, float x, float y, int anchor = 0)
 		{
-			if (item == null) return;
+			if (item == null)
+			{
+				return;
+			}
 			string text = item is game.DataPack pack ? pack.GetName() : item is IName named ? named.GetName() : item.ToString();
 			g.DrawString(text, x, y, anchor);
 		}

@@ -14,7 +14,10 @@ namespace record
 		{
 			records_ = new RaceRecord[circuits];
 			temas_ = new int[teams.Length][];
-			for (int i = 0; i < teams.Length; i++) temas_[i] = new int[] { teams[i], 0 };
+			for (int i = 0; i < teams.Length; i++)
+			{
+				temas_[i] = new int[] { teams[i], 0 };
+			}
 		}
 
 		public RaceRecord GetRaceRecord(int circuit)
@@ -30,7 +33,13 @@ namespace record
 			foreach (int[] t in rec.teams_)
 			{
 				int[] row = null;
-				foreach (int[] s in temas_) if (s[0] == t[0]) row = s;
+				foreach (int[] s in temas_)
+				{
+					if (s[0] == t[0])
+					{
+						row = s;
+					}
+				}
 				if (row == null)
 				{
 					row = new int[] { t[0], 0 };
@@ -50,7 +59,10 @@ namespace record
 			foreach (RaceRecord r in records_)
 			{
 				StreamUtil.WriteBoolean(os, r != null);
-				if (r != null) r.Serialize(os);
+				if (r != null)
+				{
+					r.Serialize(os);
+				}
 			}
 		}
 

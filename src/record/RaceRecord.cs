@@ -12,7 +12,10 @@ namespace record
 		{
 			foreach (int[] t in teams_)
 			{
-				if (t[0] == team) return t;
+				if (t[0] == team)
+				{
+					return t;
+				}
 			}
 			return null;
 		}

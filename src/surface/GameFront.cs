@@ -9,7 +9,10 @@ namespace surface
 		private Fade fade_ = Fade.None;
 		private int frames_, frame_;
 
-		public static GameFront GetInstance() { return instance_ ?? (instance_ = new GameFront()); }
+		public static GameFront GetInstance()
+		{
+			return instance_ ?? (instance_ = new GameFront());
+		}
 
 		/** Fades in or out over frames frames. */
 		public void SetFade(Fade fade, int frames)
@@ -21,9 +24,14 @@ namespace surface
 
 		public void Update()
 		{
-			if (fade_ != Fade.None && frame_ < frames_) frame_++;
+			if (fade_ != Fade.None && frame_ < frames_)
+			{
+				frame_++;
+			}
 		}
 
-		public void Draw(kairo.unity.ui.Graphics g) { }
+		public void Draw(kairo.unity.ui.Graphics g)
+		{
+		}
 	}
 }

@@ -43,12 +43,30 @@ namespace surface
 			SurfaceManagerBase.CurrentSurface = this;
 		}
 
-		public static GameView GetInstance() { return instance_ ?? (instance_ = new GameView()); }
+		public static GameView GetInstance()
+		{
+			return instance_ ?? (instance_ = new GameView());
+		}
 
-		public float GetScaleRatio() { return 1f; }
-		public int GetSideSoftWidth() { return 0; }
-		public int GetWidth() { return GetGameWidth(); }
-		public int GetHeight() { return GetGameHeight(); }
+		public float GetScaleRatio()
+		{
+			return 1f;
+		}
+
+		public int GetSideSoftWidth()
+		{
+			return 0;
+		}
+
+		public int GetWidth()
+		{
+			return GetGameWidth();
+		}
+
+		public int GetHeight()
+		{
+			return GetGameHeight();
+		}
 
 		#region registering areas
 		/** Registers a touch area at (x, y, w, h) of g's local coordinates for this frame. */
@@ -85,8 +103,15 @@ namespace surface
 			v.Register(new TouchComponent(id, 0, 0, v.GetGameWidth(), v.GetGameHeight(), value, option), true);
 		}
 
-		public static void AddTouch(int id, TouchOption option) { AddTouch(id, 0, option); }
-		public static void AddTouch(Touchs id, int value = 0, TouchOption option = null) { AddTouch((int)id, value, option); }
+		public static void AddTouch(int id, TouchOption option)
+		{
+			AddTouch(id, 0, option);
+		}
+
+		public static void AddTouch(Touchs id, int value = 0, TouchOption option = null)
+		{
+			AddTouch((int)id, value, option);
+		}
 
 		/** An area in screen coordinates; returns it. */
 		public TouchComponent AddTouchComponent(int id, int x, int y, int w, int h, int value, TouchOption option = null)
@@ -98,7 +123,10 @@ namespace surface
 
 		private void Register(TouchComponent c, bool background)
 		{
-			if (!registTouch) return;
+			if (!registTouch)
+			{
+				return;
+			}
 			// フラグ2は一緒に描く他の領域の後ろにある領域(ポップアップの背景の帯)
 			c.background = background || c.option.Check(2);
 			c.owner = form.FormManager.GetInstance().GetCurrentForm();
@@ -106,10 +134,16 @@ namespace surface
 			HostBridge.touches_.Add("[touch " + c.id + " " + c.value + "] " + c.x + "," + c.y + " " + c.width + "*" + c.height);
 		}
 
-		public void SetTouchRegistEnable(bool enable) { registTouch = enable; }
+		public void SetTouchRegistEnable(bool enable)
+		{
+			registTouch = enable;
+		}
 
 		/** Clears the mark of the last tapped area (the next tap on it only marks again). */
-		public static void ClearMarker() { GetInstance().marker_ = null; }
+		public static void ClearMarker()
+		{
+			GetInstance().marker_ = null;
+		}
 
 		/** Marks the area (as a tap would). */
 		public void Set(int value, TouchComponent component)
@@ -118,23 +152,51 @@ namespace surface
 			markerForm_ = TopForm();
 		}
 
-		public void BeginWindow(Graphics g) { windowMode_ = true; }
-		public void EndWindow() { windowMode_ = false; }
-		public bool IsWindowMode() { return windowMode_; }
+		public void BeginWindow(Graphics g)
+		{
+			windowMode_ = true;
+		}
+
+		public void EndWindow()
+		{
+			windowMode_ = false;
+		}
+
+		public bool IsWindowMode()
+		{
+			return windowMode_;
+		}
 
 		/** Things to paint after the forms (highlights); kept for one frame. */
-		public void AddDelayPaintBuffer(Graphics g, int[] param) { delayPaint_.Add(param); }
+		public void AddDelayPaintBuffer(Graphics g, int[] param)
+		{
+			delayPaint_.Add(param);
+		}
+
 		#endregion
 
 		#region touch state
 		/** Whether the area id (with that value) is being pressed. */
-		public bool CheckTouch(int id) { return touching_ && pressed_ != null && pressed_.id == id; }
-		public bool CheckTouch(int id, int value) { return CheckTouch(id) && pressed_.value == value; }
+		public bool CheckTouch(int id)
+		{
+			return touching_ && pressed_ != null && pressed_.id == id;
+		}
+
+		public bool CheckTouch(int id, int value)
+		{
+			return CheckTouch(id) && pressed_.value == value;
+		}
 
 		/** Whether a touch began on the area id in this frame. */
-		public bool CheckFirstTouch(int id) { return firstTouchId_ == id; }
+		public bool CheckFirstTouch(int id)
+		{
+			return firstTouchId_ == id;
+		}
 
-		public bool IsTouch() { return touching_; }
+		public bool IsTouch()
+		{
+			return touching_;
+		}
 
 		public TouchEffect AddEffect(int type, int x, int y, int life, object arg)
 		{
@@ -145,7 +207,11 @@ namespace surface
 		#endregion
 
 		#region frame
-		private static FormBase TopForm() { return form.FormManager.GetInstance().GetTopForm(); }
+
+		private static FormBase TopForm()
+		{
+			return form.FormManager.GetInstance().GetTopForm();
+		}
 
 		private TouchComponent Hit(int x, int y)
 		{
@@ -158,8 +224,14 @@ namespace surface
 				for (int i = prevAreas_.Count - 1; i >= 0; i--)
 				{
 					TouchComponent c = prevAreas_[i];
-					if (bar != (c.id >= Canvas.SOFT_KEY_ID && c.id < Canvas.SOFT_KEY_ID + 4)) continue;
-					if ((c.owner == top) == (pass < 2) && c.background == (pass % 2 == 1) && c.Contains(x, y)) return c;
+					if (bar != (c.id >= Canvas.SOFT_KEY_ID && c.id < Canvas.SOFT_KEY_ID + 4))
+					{
+						continue;
+					}
+					if ((c.owner == top) == (pass < 2) && c.background == (pass % 2 == 1) && c.Contains(x, y))
+					{
+						return c;
+					}
 				}
 			}
 			return null;
@@ -167,13 +239,19 @@ namespace surface
 
 		private static void Send(TouchEvent.Type type, TouchComponent c, int x, int y, int dx = 0, int dy = 0)
 		{
-			if (c != null) form.FormManager.GetInstance().OnTouchEvent(new TouchEvent(type, c, x, y, dx, dy));
+			if (c != null)
+			{
+				form.FormManager.GetInstance().OnTouchEvent(new TouchEvent(type, c, x, y, dx, dy));
+			}
 		}
 
 		private static void SetValue(FormBase form, int value, int index)
 		{
 			int type = (int)(value & 0xffff0000L);
-			if (form != null && type != 0) form.SetTouchValue(type, index);
+			if (form != null && type != 0)
+			{
+				form.SetTouchValue(type, index);
+			}
 		}
 
 		/** Start of a frame: reads the keys, then the host's touch against the areas of the last frame. */
@@ -183,9 +261,16 @@ namespace surface
 			firstTouchId_ = int.MinValue;
 			for (int i = effects_.Count - 1; i >= 0; i--)
 			{
-				if (!effects_[i].Update()) effects_.RemoveAt(i);
+				if (!effects_[i].Update())
+				{
+					effects_.RemoveAt(i);
+				}
 			}
-			if (markerForm_ != null && markerForm_ != TopForm()) { marker_ = null; markerForm_ = null; }
+			if (markerForm_ != null && markerForm_ != TopForm())
+			{
+				marker_ = null;
+				markerForm_ = null;
+			}
 			int x = HostBridge.touchX_, y = HostBridge.touchY_;
 			if (HostBridge.touchDown_ && !touching_)
 			{
@@ -201,7 +286,10 @@ namespace surface
 					SetValue(form, pressed_.value, step >= 0 ? step : pressed_.Index());
 					foreach (int ev in pressed_.option.extendValues)
 					{
-						if ((ev & 0xffff0000) != TouchOption.EXTEND_KEY) SetValue(form, ev, ev & 0xffff);
+						if ((ev & 0xffff0000) != TouchOption.EXTEND_KEY)
+						{
+							SetValue(form, ev, ev & 0xffff);
+						}
 					}
 					Send(TouchEvent.Type.Down, pressed_, x, y);
 				}
@@ -213,8 +301,14 @@ namespace surface
 				pressed_ = null;
 				if (c != null)
 				{
-					if (Same(Hit(x, y), c)) Release(c, x, y);
-					else Send(TouchEvent.Type.Leave, c, x, y, x - lastTouchX, y - lastTouchY);
+					if (Same(Hit(x, y), c))
+					{
+						Release(c, x, y);
+					}
+					else
+					{
+						Send(TouchEvent.Type.Leave, c, x, y, x - lastTouchX, y - lastTouchY);
+					}
 					Send(TouchEvent.Type.Cancel, c, x, y, x - lastTouchX, y - lastTouchY);
 				}
 			}
@@ -238,7 +332,10 @@ namespace surface
 				canvas.KeyClick(keys);
 				return;
 			}
-			if (c.option.drag || c.option.dragRange != null) return;
+			if (c.option.drag || c.option.dragRange != null)
+			{
+				return;
+			}
 			// 矢印 (24 左, 25 右) はキーの左右
 			if (c.id == 24 || c.id == 25)
 			{
@@ -251,7 +348,10 @@ namespace surface
 				marker_ = null;
 				return;
 			}
-			if (c.Type() == 0) return;
+			if (c.Type() == 0)
+			{
+				return;
+			}
 			if (marked)
 			{
 				canvas.KeyClick(Canvas.KEY_ENTER);

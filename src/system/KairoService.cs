@@ -46,22 +46,49 @@ namespace system
 
 		private sealed class Connection : IDisposable
 		{
-			public void Dispose() { }
+			public void Dispose()
+			{
+			}
 		}
 
 		/** Opens a connection for a series of requests; the local server needs none. */
-		public IDisposable ReadyConnection() { return new Connection(); }
+		public IDisposable ReadyConnection()
+		{
+			return new Connection();
+		}
 
-		public int GetFriendIdInt() { return KairoBase.GetInstance().GetFriendIdInt(); }
+		public int GetFriendIdInt()
+		{
+			return KairoBase.GetInstance().GetFriendIdInt();
+		}
 
 		// ---- サービスフラグ(サーバーがこのプレイヤーの分を持つ)
 
-		public bool Check(int flag) { return (flags_ & flag) == flag; }
-		public void On(int flag) { flags_ |= flag; }
-		public void Off(int flag) { flags_ &= ~flag; }
+		public bool Check(int flag)
+		{
+			return (flags_ & flag) == flag;
+		}
 
-		public bool IsCheater() { return cheater_; }
-		public void SetCheater(bool cheater) { cheater_ = cheater; Save(); }
+		public void On(int flag)
+		{
+			flags_ |= flag;
+		}
+
+		public void Off(int flag)
+		{
+			flags_ &= ~flag;
+		}
+
+		public bool IsCheater()
+		{
+			return cheater_;
+		}
+
+		public void SetCheater(bool cheater)
+		{
+			cheater_ = cheater;
+			Save();
+		}
 
 		// ---- ゲーム自身のセーブに入れるブロック
 
@@ -75,7 +102,10 @@ namespace system
 
 		public void ReadGame(byte[] data)
 		{
-			if (data == null || data.Length < 5) return;
+			if (data == null || data.Length < 5)
+			{
+				return;
+			}
 			ByteArrayInputStream s = new ByteArrayInputStream(data);
 			flags_ |= StreamUtil.ReadInt(s);
 			cheater_ |= StreamUtil.ReadBoolean(s);
@@ -83,8 +113,15 @@ namespace system
 
 		// ---- バージョン
 
-		public void ConnectVersion() { latestVersion_ = APP_VERSION; }
-		public int GetLatestVersion() { return latestVersion_; }
+		public void ConnectVersion()
+		{
+			latestVersion_ = APP_VERSION;
+		}
+
+		public int GetLatestVersion()
+		{
+			return latestVersion_;
+		}
 
 		// ---- プレイヤーの記録
 
@@ -99,8 +136,14 @@ namespace system
 			{
 				LoadRecords();
 				bool changed = false;
-				foreach (GameDataRecord r in records) changed |= Answer(r);
-				if (changed) Save();
+				foreach (GameDataRecord r in records)
+				{
+					changed |= Answer(r);
+				}
+				if (changed)
+				{
+					Save();
+				}
 				return records;
 			}
 		}
@@ -117,10 +160,16 @@ namespace system
 			records_.TryGetValue(r.GetFriendId(), out rec);
 			foreach (KeyValuePair<string, string> f in r.GetFields())
 			{
-				if (f.Value == null) continue;
+				if (f.Value == null)
+				{
+					continue;
+				}
 				if (rec == null)
 				{
-					if (r.GetFriendId() != GetFriendIdInt()) break;
+					if (r.GetFriendId() != GetFriendIdInt())
+					{
+						break;
+					}
 					records_[r.GetFriendId()] = rec = new Dictionary<string, string>();
 				}
 				string old;
@@ -128,7 +177,11 @@ namespace system
 				rec[f.Key] = Evaluate(f.Key, old, f.Value);
 				changed = true;
 			}
-			if (rec == null) { r.SetValues(null); return changed; }
+			if (rec == null)
+			{
+				r.SetValues(null);
+				return changed;
+			}
 			var values = new Dictionary<string, string>();
 			foreach (KeyValuePair<string, string> f in r.GetFields())
 			{
@@ -156,7 +209,10 @@ namespace system
 		private static string Evaluate(string field, string old, string expression)
 		{
 			Match m = Regex.Match(expression, @"^\s*" + Regex.Escape(field) + @"\s*([-+*/])\s*(-?\d+)\s*$");
-			if (!m.Success) return expression;
+			if (!m.Success)
+			{
+				return expression;
+			}
 			long a;
 			long.TryParse(old, out a);
 			long b = long.Parse(m.Groups[2].Value);
@@ -178,9 +234,15 @@ namespace system
 				LoadRecords();
 				var ids = new List<int>();
 				foreach (KeyValuePair<int, Dictionary<string, string>> kv in records_)
-					if (kv.Value.ContainsKey(field)) ids.Add(kv.Key);
+					if (kv.Value.ContainsKey(field))
+					{
+						ids.Add(kv.Key);
+					}
 				ids.Sort((x, y) => Value(y, field).CompareTo(Value(x, field)));
-				if (ids.Count > count) ids.RemoveRange(count, ids.Count - count);
+				if (ids.Count > count)
+				{
+					ids.RemoveRange(count, ids.Count - count);
+				}
 				var result = new GameDataRecord[ids.Count];
 				for (int i = 0; i < ids.Count; i++)
 				{
@@ -199,8 +261,14 @@ namespace system
 				LoadRecords();
 				var ids = new List<int>();
 				foreach (KeyValuePair<int, Dictionary<string, string>> kv in records_)
-					if (kv.Key != GetFriendIdInt() && kv.Value.ContainsKey("t_user.name")) ids.Insert(main.Util.Random(ids.Count + 1), kv.Key);
-				if (ids.Count > count) ids.RemoveRange(count, ids.Count - count);
+					if (kv.Key != GetFriendIdInt() && kv.Value.ContainsKey("t_user.name"))
+					{
+						ids.Insert(main.Util.Random(ids.Count + 1), kv.Key);
+					}
+				if (ids.Count > count)
+				{
+					ids.RemoveRange(count, ids.Count - count);
+				}
 				var result = new GameDataRecord[ids.Count];
 				for (int i = 0; i < ids.Count; i++)
 				{
@@ -241,7 +309,10 @@ namespace system
 				var list = new List<BattleLog>();
 				int me = GetFriendIdInt();
 				foreach (KeyValuePair<int, BattleLog> kv in arenaLogs_)
-					if (kv.Value.vsFriendid_ == me && kv.Value.timestamp_ > since) list.Add(kv.Value.ToDefence(kv.Key));
+					if (kv.Value.vsFriendid_ == me && kv.Value.timestamp_ > since)
+					{
+						list.Add(kv.Value.ToDefence(kv.Key));
+					}
 				list.Sort((x, y) => x.timestamp_.CompareTo(y.timestamp_));
 				return list.ToArray();
 			}
@@ -265,7 +336,10 @@ namespace system
 			{
 				LoadRecords();
 				int me = GetFriendIdInt();
-				if (friendId == me || !records_.ContainsKey(friendId)) return false;
+				if (friendId == me || !records_.ContainsKey(friendId))
+				{
+					return false;
+				}
 				AddFriend(me, friendId);
 				AddFriend(friendId, me);
 				Save();
@@ -287,8 +361,14 @@ namespace system
 		private void AddFriend(int id, int friendId)
 		{
 			List<int> list;
-			if (!friends_.TryGetValue(id, out list)) friends_[id] = list = new List<int>();
-			if (!list.Contains(friendId)) list.Add(friendId);
+			if (!friends_.TryGetValue(id, out list))
+			{
+				friends_[id] = list = new List<int>();
+			}
+			if (!list.Contains(friendId))
+			{
+				list.Add(friendId);
+			}
 		}
 
 		// ---- ファイル
@@ -347,7 +427,10 @@ namespace system
 		private void LoadRecords()
 		{
 			string path = Path.Combine(HostBridge.ServerDir, RECORDS);
-			if (!File.Exists(path)) return;
+			if (!File.Exists(path))
+			{
+				return;
+			}
 			ByteArrayInputStream s = new ByteArrayInputStream(File.ReadAllBytes(path));
 			records_.Clear();
 			arenaLogs_.Clear();
@@ -356,7 +439,10 @@ namespace system
 			{
 				int id = StreamUtil.ReadInt(s);
 				var rec = new Dictionary<string, string>();
-				for (int m = StreamUtil.ReadInt(s); m > 0; m--) rec[StreamUtil.ReadString(s)] = StreamUtil.ReadString(s);
+				for (int m = StreamUtil.ReadInt(s); m > 0; m--)
+				{
+					rec[StreamUtil.ReadString(s)] = StreamUtil.ReadString(s);
+				}
 				records_[id] = rec;
 			}
 			for (int n = StreamUtil.ReadInt(s); n > 0; n--)

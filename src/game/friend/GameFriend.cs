@@ -20,14 +20,20 @@ namespace game.friend
 		/** The aura bonus chosen from this friend, -1 for none. */
 		public int aub_ = -1;
 
-		public void ResetAub() { aub_ = -1; }
+		public void ResetAub()
+		{
+			aub_ = -1;
+		}
 
 		public void Serialize(OutputStream os)
 		{
 			StreamUtil.WriteInt(os, friendId_);
 			StreamUtil.WriteString(os, name_);
 			StreamUtil.WriteBoolean(os, owner_ != null);
-			if (owner_ != null) owner_.Serialize(os);
+			if (owner_ != null)
+			{
+				owner_.Serialize(os);
+			}
 			StreamUtil.WriteInt(os, rank_);
 			StreamUtil.WriteInt(os, leaguePoint_);
 			StreamUtil.WriteLong(os, playPoint_);

@@ -45,7 +45,14 @@ namespace game.map
 			Spots[1] = new AudienceSpot(this, x + 10, y + 4, model.height_ / 2);
 		}
 
-		public MapChip GetChip() { return chip_; }
-		public ChipModel GetModel() { return chip_.GetModel(); }
+		public MapChip GetChip()
+		{
+			return chip_;
+		}
+
+		public ChipModel GetModel()
+		{
+			return chip_.GetModel();
+		}
 	}
 }

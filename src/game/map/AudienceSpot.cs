@@ -23,17 +23,40 @@ namespace game.map
 			h_ = h;
 		}
 
-		public int GetWait(int index) { return succeedWait_[index] > failedWait_[index] ? succeedWait_[index] : failedWait_[index]; }
+		public int GetWait(int index)
+		{
+			return succeedWait_[index] > failedWait_[index] ? succeedWait_[index] : failedWait_[index];
+		}
+
 		public void SetFukidashi(int id)
 		{
 			fukiId_ = id;
 			fukiFrame_ = 0;
 		}
 
-		public void SetBspKey(BspKey key) { bspKey_ = key; }
-		public BspKey GetBspKey() { return bspKey_; }
-		public float GetBoundingCircleX() { return x_; }
-		public float GetBoundingCircleY() { return y_; }
-		public float GetHitRadius() { return 1f; }
+		public void SetBspKey(BspKey key)
+		{
+			bspKey_ = key;
+		}
+
+		public BspKey GetBspKey()
+		{
+			return bspKey_;
+		}
+
+		public float GetBoundingCircleX()
+		{
+			return x_;
+		}
+
+		public float GetBoundingCircleY()
+		{
+			return y_;
+		}
+
+		public float GetHitRadius()
+		{
+			return 1f;
+		}
 	}
 }

@@ -77,27 +77,71 @@ namespace game.map
 
 		public Building(Map map, ChipModel model, int frame)
 		{
-			if (apdat_ == null) apdat_ = AppData.GetInstance();
+			if (apdat_ == null) {
+				apdat_ = AppData.GetInstance();
+			}
 			map_ = map;
 			model_ = model;
 			frame_ = frame < 0 ? 0 : frame;
 			date_ = lastUpdateTime_ = cropTime_ = AppData.GetTimeMillis();
-			if (model.id_ == HENHOUSE) hen_ = new HenParam();
-			if (model.id_ == LABORATORY || model.id_ == TRAINING_ROOM) laboTask_ = new LaboTask { building_ = this };
+			if (model.id_ == HENHOUSE) {
+				hen_ = new HenParam();
+			}
+			if (model.id_ == LABORATORY || model.id_ == TRAINING_ROOM) {
+				laboTask_ = new LaboTask { building_ = this };
+			}
 		}
 
-		public bool Check(long bit) { return model_.Check(bit); }
-		public string GetName() { return model_.name_; }
-		public bool IsConstructing() { return isConstruct_; }
-		public bool IsProduct() { return model_.IsProduct(); }
-		public bool IsPowerUpLabo() { return model_.Check(33554432L); }
-		public int GetBaseFrame() { return frame_ - frame_ % 2; }
-		public int GetRotateDirect() { return model_.GetRotateDirect(frame_); }
-		public int GetHeight() { return model_.height_; }
+		public bool Check(long bit)
+		{
+			return model_.Check(bit);
+		}
+
+		public string GetName()
+		{
+			return model_.name_;
+		}
+
+		public bool IsConstructing()
+		{
+			return isConstruct_;
+		}
+
+		public bool IsProduct()
+		{
+			return model_.IsProduct();
+		}
+
+		public bool IsPowerUpLabo()
+		{
+			return model_.Check(33554432L);
+		}
+
+		public int GetBaseFrame()
+		{
+			return frame_ - frame_ % 2;
+		}
+
+		public int GetRotateDirect()
+		{
+			return model_.GetRotateDirect(frame_);
+		}
+
+		public int GetHeight()
+		{
+			return model_.height_;
+		}
+
 		public void SetFrame(int frame)
 		{
 			frame_ = frame;
-			if (mapchips_ != null) foreach (MapChipF[] row in mapchips_) foreach (MapChipF c in row) c.SetFrame(frame);
+			if (mapchips_ != null) {
+				foreach (MapChipF[] row in mapchips_) {
+					foreach (MapChipF c in row) {
+						c.SetFrame(frame);
+					}
+				}
+			}
 		}
 		public void SetToggle(bool on)
 		{
@@ -111,10 +155,28 @@ namespace game.map
 			int v = model_.GetValue(level < 0 ? level_ : level);
 			return max ? v : Math.Max(1, v / 10);
 		}
-		public int GetUpgradeCost(int level) { return model_.GetUpgradeCost(level < 0 ? level_ : level); }
-		public long GetUpgradeTime(int level) { return Math.Max(model_.GetBuildTime(), 60000L) * (level < 0 ? level_ : level); }
-		public bool IsUpgradePossible() { return model_.HasLevel() && level_ < model_.GetMaxLevel() && !isConstruct_; }  // 強化中も: メダルで飛ばすボタン用(SF.30)
-		public bool CheckUpgradeCondition() { EntryData e; return CheckUpgradeCondition(out e); }
+
+		public int GetUpgradeCost(int level)
+		{
+			return model_.GetUpgradeCost(level < 0 ? level_ : level);
+		}
+
+		public long GetUpgradeTime(int level)
+		{
+			return Math.Max(model_.GetBuildTime(), 60000L) * (level < 0 ? level_ : level);
+		}
+
+		public bool IsUpgradePossible()
+		{
+			return model_.HasLevel() && level_ < model_.GetMaxLevel() && !isConstruct_; // 強化中も: メダルで飛ばすボタン用(SF.30)
+		}
+
+		public bool CheckUpgradeCondition()
+		{
+			EntryData e;
+			return CheckUpgradeCondition(out e);
+		}
+
 		/// <summary>
 		/// A level beyond the room level + 2 wants the next race to conquer (entry): the first not yet won
 		/// whose championship runs a script (the races that move the team on).
@@ -133,17 +195,61 @@ namespace game.map
 			}
 			return true;
 		}
-		public int GetSpeedUpCost() { return 1 + level_; }
-		public int GetSpeedUpHour() { return 24; }
-		public int GetPowerUpLaboCost() { return 10 * level_; }
-		public long GetPowerUpLaboTime() { return 30L * 60L * 1000L; }
-		public int GetTrainingCost() { return model_.GetValue(level_) * 10; }
-		public long GetTrainingTime() { return 10L * 60L * 1000L / level_; }
-		public int GetMecTrainings() { return AppData.Clamp(level_, 1, 5); }
-		public int GetHenEatGrain() { return Math.Max(1, model_.GetValue(level_)); }
-		public long GetHenEggTime() { return model_.GetProductTime(level_); }
-		public SponsorData GetSponsor() { return sponsor_ < 0 ? null : apdat_.sponsorData_[sponsor_]; }
-		public int GetEnvironmentBonus() { return environment_; }
+
+		public int GetSpeedUpCost()
+		{
+			return 1 + level_;
+		}
+
+		public int GetSpeedUpHour()
+		{
+			return 24;
+		}
+
+		public int GetPowerUpLaboCost()
+		{
+			return 10 * level_;
+		}
+
+		public long GetPowerUpLaboTime()
+		{
+			return 30L * 60L * 1000L;
+		}
+
+		public int GetTrainingCost()
+		{
+			return model_.GetValue(level_) * 10;
+		}
+
+		public long GetTrainingTime()
+		{
+			return 10L * 60L * 1000L / level_;
+		}
+
+		public int GetMecTrainings()
+		{
+			return AppData.Clamp(level_, 1, 5);
+		}
+
+		public int GetHenEatGrain()
+		{
+			return Math.Max(1, model_.GetValue(level_));
+		}
+
+		public long GetHenEggTime()
+		{
+			return model_.GetProductTime(level_);
+		}
+
+		public SponsorData GetSponsor()
+		{
+			return sponsor_ < 0 ? null : apdat_.sponsorData_[sponsor_];
+		}
+
+		public int GetEnvironmentBonus()
+		{
+			return environment_;
+		}
 
 		public void StartUpgrade()
 		{
@@ -165,7 +271,9 @@ namespace game.map
 			progressConstructTime_ = 0;
 			for (int i = 0; i < map_.modelBuildings_.Length; i++) {
 				foreach (Building b in map_.modelBuildings_[i]) {
-					if (b.constructionSite_ == this) b.constructionSite_ = null;
+					if (b.constructionSite_ == this) {
+						b.constructionSite_ = null;
+					}
 				}
 			}
 			invalidAroundInfluence_ = true;
@@ -179,12 +287,22 @@ namespace game.map
 			}
 		}
 
-		public bool CheckCrop() { return IsProduct() && !isConstruct_ && stock_ >= Math.Max(1, GetValue(true, -1) / 10); }
-		public void Crop() { CropMoney(stock_); }
+		public bool CheckCrop()
+		{
+			return IsProduct() && !isConstruct_ && stock_ >= Math.Max(1, GetValue(true, -1) / 10);
+		}
+
+		public void Crop()
+		{
+			CropMoney(stock_);
+		}
+
 		public void CropMoney(int value)
 		{
 			value = Math.Min(value, stock_);
-			if (value <= 0) return;
+			if (value <= 0) {
+				return;
+			}
 			stock_ -= value;
 			apdat_.AddMoney(value, true);
 		}
@@ -208,7 +326,9 @@ namespace game.map
 		{
 			bool happened = false;
 			count_++;
-			if (coolTime_ > 0) coolTime_--;
+			if (coolTime_ > 0) {
+				coolTime_--;
+			}
 			long now = AppData.GetTimeMillis();
 			long delta = Math.Max(0L, now - lastUpdateTime_);
 			if (speedUp_ || speedUpTime_ > 0) {
@@ -249,10 +369,16 @@ namespace game.map
 					happened = true;
 				}
 				if (car_ == null && carId_ != -1) {
-					foreach (Car c in apdat_.garage_) if (c.id_ == carId_) car_ = c;
+					foreach (Car c in apdat_.garage_) {
+						if (c.id_ == carId_) {
+							car_ = c;
+						}
+					}
 					carId_ = -1;
 				}
-				if (hen_ != null) happened |= UpdateHen(delta);
+				if (hen_ != null) {
+					happened |= UpdateHen(delta);
+				}
 			}
 			if (fukidashiNo_ != -1 && ++fukidashiTime_ > 120) {
 				fukidashiNo_ = -1;
@@ -264,7 +390,9 @@ namespace game.map
 
 		private void FinishLaboTask()
 		{
-			while (laboTask_.workTask_.Size() > 0) laboTask_.EndWorkTask();
+			while (laboTask_.workTask_.Size() > 0) {
+				laboTask_.EndWorkTask();
+			}
 			if (laboTask_.type_ == 0) {
 				TechnologyData t = laboTask_.target_.Get<TechnologyData>();
 				apdat_.ExecEvent(311, t.name_ + "\t" + (t.level_ + 1), new int[] { t.id_ });
@@ -276,7 +404,9 @@ namespace game.map
 		public bool HasCarpenter()
 		{
 			foreach (Building b in map_.buildings_) {
-				if (b.constructionSite_ == this) return true;
+				if (b.constructionSite_ == this) {
+					return true;
+				}
 			}
 			return !model_.Check(8192L) || model_.GetBuildTime() == 0;
 		}
@@ -313,7 +443,10 @@ namespace game.map
 					HenParam.LayEgg leg = hen_.layEggs_[i];
 					if (leg.state_ == 0) {
 						leg.h_ -= 2;
-						if (leg.h_ <= 0) { leg.h_ = 0; leg.state_ = 1; }
+						if (leg.h_ <= 0) {
+							leg.h_ = 0;
+							leg.state_ = 1;
+						}
 					} else if (++leg.frame_ > 20) {
 						apdat_.store_.Add(apdat_.itemData_[leg.egg_], 1);
 						hen_.layEggs_.RemoveAt(i);
@@ -333,7 +466,9 @@ namespace game.map
 			invalidAroundInfluence_ = false;
 			int env = 0;
 			foreach (Building b in map_.buildings_) {
-				if (b == this || b.isConstruct_) continue;
+				if (b == this || b.isConstruct_) {
+					continue;
+				}
 				int[] r = GetAroundRect(b.model_, b.mapchip_.GetXi(), b.mapchip_.GetYi(), b.frame_, 2);
 				int x = mapchip_.GetXi(), y = mapchip_.GetYi();
 				if (r[0] <= x && x < r[0] + r[2] && r[1] <= y && y < r[1] + r[3]) {
@@ -357,7 +492,10 @@ namespace game.map
 			return AppData.Clamp(d + 1, 1, 3);
 		}
 
-		public static int[] GetHenOffset() { return new int[] { 30, -10 }; }
+		public static int[] GetHenOffset()
+		{
+			return new int[] { 30, -10 };
+		}
 
 		public void Serialize(OutputStream os)
 		{
@@ -378,16 +516,24 @@ namespace game.map
 			StreamUtil.WriteInt(os, sponsor_);
 			StreamUtil.WriteInt(os, car_ == null ? -1 : car_.id_);
 			StreamUtil.WriteInt(os, hen_ == null ? 0 : hen_.eggs_.Count);
-			if (hen_ != null) foreach (int e in hen_.eggs_) StreamUtil.WriteInt(os, e);
+			if (hen_ != null) {
+				foreach (int e in hen_.eggs_) {
+					StreamUtil.WriteInt(os, e);
+				}
+			}
 			StreamUtil.WriteInt(os, laboTask_ == null ? -1 : laboTask_.type_);
-			if (laboTask_ == null || laboTask_.type_ == -1) return;
+			if (laboTask_ == null || laboTask_.type_ == -1) {
+				return;
+			}
 			TechnologyData t = laboTask_.target_ == null ? null : laboTask_.target_.Get<TechnologyData>();
 			StreamUtil.WriteInt(os, t == null ? -1 : t.id_);
 			StreamUtil.WriteLong(os, laboTask_.startTime_);
 			StreamUtil.WriteLong(os, laboTask_.totalTime_);
 			StreamUtil.WriteInt(os, laboTask_.workTask_.Size());
 			foreach (object o in laboTask_.workTask_) {
-				foreach (int v in (int[])o) StreamUtil.WriteInt(os, v);
+				foreach (int v in (int[])o) {
+					StreamUtil.WriteInt(os, v);
+				}
 			}
 		}
 
@@ -409,11 +555,15 @@ namespace game.map
 			int n = StreamUtil.ReadInt(s);
 			for (int i = 0; i < n; i++) {
 				int e = StreamUtil.ReadInt(s);
-				if (hen_ != null) hen_.eggs_.Add(e);
+				if (hen_ != null) {
+					hen_.eggs_.Add(e);
+				}
 			}
 			// 研究・教育の作業
 			int type = StreamUtil.ReadInt(s);
-			if (type == -1) return;
+			if (type == -1) {
+				return;
+			}
 			int tech = StreamUtil.ReadInt(s);
 			LaboTask task = laboTask_;
 			task.Init(type, tech == -1 ? new DataPack() : new DataPack(apdat_.technologyData_[tech]));
@@ -422,7 +572,9 @@ namespace game.map
 			n = StreamUtil.ReadInt(s);
 			for (int i = 0; i < n; i++) {
 				int[] w = new int[9];
-				for (int j = 0; j < w.Length; j++) w[j] = StreamUtil.ReadInt(s);
+				for (int j = 0; j < w.Length; j++) {
+					w[j] = StreamUtil.ReadInt(s);
+				}
 				task.workTask_.AddElement(w);
 			}
 		}

@@ -23,6 +23,9 @@ namespace game.map
 		public Vector3D arcNormal2_ = new Vector3D();
 		public float arcAngle_;
 
-		public bool IsCorner() { return corner_; }
+		public bool IsCorner()
+		{
+			return corner_;
+		}
 	}
 }

@@ -15,8 +15,15 @@ namespace game.map
 		public int roadType_;
 		public bool reverse_;
 
-		public override int GetNodeType() { return 1; }
+		public override int GetNodeType()
+		{
+			return 1;
+		}
+
 		/// <summary>True when the inner side of this corner is on the normal side of the straights.</summary>
-		public bool CheckReverse() { return reverse_; }
+		public bool CheckReverse()
+		{
+			return reverse_;
+		}
 	}
 }

@@ -28,11 +28,32 @@ namespace game.map
 				p2_ = new Vector3D(x2, 0, z2);
 				normal_ = new Vector3D(nx, 0, nz);
 			}
-			public void SetBspKey(BspKey key) { bspKey_ = key; }
-			public BspKey GetBspKey() { return bspKey_; }
-			public float GetBoundingCircleX() { return (p1_.GetX() + p2_.GetX()) / 2; }
-			public float GetBoundingCircleY() { return (p1_.GetZ() + p2_.GetZ()) / 2; }
-			public float GetHitRadius() { float dx = p2_.GetX() - p1_.GetX(), dz = p2_.GetZ() - p1_.GetZ(); return (float)Math.Sqrt(dx * dx + dz * dz) / 2; }
+
+			public void SetBspKey(BspKey key)
+			{
+				bspKey_ = key;
+			}
+
+			public BspKey GetBspKey()
+			{
+				return bspKey_;
+			}
+
+			public float GetBoundingCircleX()
+			{
+				return (p1_.GetX() + p2_.GetX()) / 2;
+			}
+
+			public float GetBoundingCircleY()
+			{
+				return (p1_.GetZ() + p2_.GetZ()) / 2;
+			}
+
+			public float GetHitRadius()
+			{
+				float dx = p2_.GetX() - p1_.GetX(), dz = p2_.GetZ() - p1_.GetZ();
+				return (float)Math.Sqrt(dx * dx + dz * dz) / 2;
+			}
 		}
 
 		public const int CHIP_GRASS = 1, CHIP_FLOOR = 2, CHIP_CITY_ROAD = 51, CHIP_FACTORY = 210;
@@ -93,35 +114,85 @@ namespace game.map
 			factory_ = factory;
 		}
 
-		public int GetWidthNum() { return w_; }
-		public int GetHeightNum() { return h_; }
-		public bool CheckDataRange(int x, int y) { return 0 <= x && x < w_ && 0 <= y && y < h_; }
-		public bool CheckLot(int x, int y) { return CheckDataRange(x, y) && lotMap_[y][x]; }
+		public int GetWidthNum()
+		{
+			return w_;
+		}
+
+		public int GetHeightNum()
+		{
+			return h_;
+		}
+
+		public bool CheckDataRange(int x, int y)
+		{
+			return 0 <= x && x < w_ && 0 <= y && y < h_;
+		}
+
+		public bool CheckLot(int x, int y)
+		{
+			return CheckDataRange(x, y) && lotMap_[y][x];
+		}
+
 		/// <summary>The top row the lot may grow to (the view's top row).</summary>
-		public int GetLotTop() { return view_ == null ? 0 : view_[1]; }
-		public int GetRoad(int i) { return 0 <= i && i < roads_.Length ? roads_[i] : 0; }
-		public int GetNPCEntries() { return Math.Max(0, grids_.Length - 1); }
-		public bool CheckReverseCourse() { return reverse_; }
-		public float GetTotalLapsDistance() { return totalDistance_ * laps_; }
+		public int GetLotTop()
+		{
+			return view_ == null ? 0 : view_[1];
+		}
+
+		public int GetRoad(int i)
+		{
+			return 0 <= i && i < roads_.Length ? roads_[i] : 0;
+		}
+
+		public int GetNPCEntries()
+		{
+			return Math.Max(0, grids_.Length - 1);
+		}
+
+		public bool CheckReverseCourse()
+		{
+			return reverse_;
+		}
+
+		public float GetTotalLapsDistance()
+		{
+			return totalDistance_ * laps_;
+		}
+
 		public void SetTimeZone(int tz)
 		{
 			timezone_ = tz;
 			float l = tz == 2 ? 0.75f : tz == 3 ? 0.5f : 1f;
-			for (int y = 0; y < h_; y++) for (int x = 0; x < w_; x++) lightMap_[y][x] = new UnityEngine.Color(l, l, l, 1f);
+			for (int y = 0; y < h_; y++) {
+				for (int x = 0; x < w_; x++) {
+					lightMap_[y][x] = new UnityEngine.Color(l, l, l, 1f);
+				}
+			}
 		}
-		public void ResetRipple(int x, int y) { rippleMap_[y][x] = null; }
+
+		public void ResetRipple(int x, int y)
+		{
+			rippleMap_[y][x] = null;
+		}
 
 		public int[] GetCellLocation(int px, int py)
 		{
 			float u = (px - 30) / 60f + (py - 15) / 30f, v = (py - 15) / 30f - (px - 30) / 60f;
 			return new int[] { (int)Math.Floor(u + 0.5f), (int)Math.Floor(v + 0.5f) };
 		}
-		public int[] GetCellLocation(float px, float py) { return GetCellLocation((int)px, (int)py); }
+
+		public int[] GetCellLocation(float px, float py)
+		{
+			return GetCellLocation((int)px, (int)py);
+		}
 
 		public MapChip[] GetMapChips(float px, float py)
 		{
 			int[] c = GetCellLocation((int)px, (int)py);
-			if (!CheckDataRange(c[0], c[1])) return new MapChip[0];
+			if (!CheckDataRange(c[0], c[1])) {
+				return new MapChip[0];
+			}
 			MapChip[] s = mapchips_[c[1]][c[0]];
 			return s[0] == null ? new MapChip[0] : (MapChip[])s.Clone();
 		}
@@ -129,7 +200,9 @@ namespace game.map
 		{
 			MapChip[] s = GetMapChips(px, py);
 			MapChip c = s.Length > 0 ? s[0] : null;
-			if (parent && c is MapChipF) c = ((MapChipF)c).GetParent();
+			if (parent && c is MapChipF) {
+				c = ((MapChipF)c).GetParent();
+			}
 			return c;
 		}
 		public Building GetBuilding(float px, float py)
@@ -149,8 +222,15 @@ namespace game.map
 
 		// ---------------------------------------------------------------- 読み込み
 
-		public void Init(byte[] data, EntryData entry) { Load(data, entry, true); }
-		public void LoadMap(byte[] data, EntryData entry) { Load(data, entry, false); }
+		public void Init(byte[] data, EntryData entry)
+		{
+			Load(data, entry, true);
+		}
+
+		public void LoadMap(byte[] data, EntryData entry)
+		{
+			Load(data, entry, false);
+		}
 
 		private void Load(byte[] data, EntryData entry, bool facilities)
 		{
@@ -168,7 +248,9 @@ namespace game.map
 			string text = System.Text.Encoding.UTF8.GetString(data);
 			foreach (string raw in text.Split('\n')) {
 				string line = raw.Trim();
-				if (line.Length == 0 || line[0] == '#') continue;
+				if (line.Length == 0 || line[0] == '#') {
+					continue;
+				}
 				string[] t = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
 				switch (t[0]) {
 				case "size":
@@ -177,7 +259,9 @@ namespace game.map
 					Allocate();
 					break;
 				case "lot":
-					for (int i = 0; i < 4; i++) lot_[i] = int.Parse(t[i + 1]);
+					for (int i = 0; i < 4; i++) {
+						lot_[i] = int.Parse(t[i + 1]);
+					}
 					break;
 				case "view": view_ = Ints(t); break;
 				case "roads": roads_ = Ints(t); break;
@@ -196,8 +280,12 @@ namespace game.map
 							string[] p = layers[l].Split(':');
 							int id = int.Parse(p[0]);
 							int frame = p.Length > 1 ? int.Parse(p[1]) : 0;
-							if (id == 0) continue;
-							if (!facilities && apdat_.chipModels_[id].Check(ChipModel.FLAG_FACILITY)) continue;
+							if (id == 0) {
+								continue;
+							}
+							if (!facilities && apdat_.chipModels_[id].Check(ChipModel.FLAG_FACILITY)) {
+								continue;
+							}
 							Build(id, x, row, null, true, frame);
 						}
 					}
@@ -229,7 +317,9 @@ namespace game.map
 			rippleMap_ = new int[h_][][];
 			for (int y = 0; y < h_; y++) {
 				mapchips_[y] = new MapChip[w_][];
-				for (int x = 0; x < w_; x++) mapchips_[y][x] = new MapChip[1];
+				for (int x = 0; x < w_; x++) {
+					mapchips_[y][x] = new MapChip[1];
+				}
 				lotMap_[y] = new bool[w_];
 				linkGateMap_[y] = new bool[w_];
 				lightMap_[y] = new UnityEngine.Color[w_];
@@ -242,7 +332,9 @@ namespace game.map
 		private static int[] Ints(string[] t)
 		{
 			int[] r = new int[t.Length - 1];
-			for (int i = 1; i < t.Length; i++) r[i - 1] = int.Parse(t[i]);
+			for (int i = 1; i < t.Length; i++) {
+				r[i - 1] = int.Parse(t[i]);
+			}
 			return r;
 		}
 		private static int[][] Points(string[] t)
@@ -263,9 +355,19 @@ namespace game.map
 			viewW_ = (v[2] + v[3]) * 30;
 			viewH_ = (v[2] + v[3]) * 15 + 30;
 		}
-		public void CreateImageAtras(int size, bool night) { }
-		public void DrawViewFactorBegin(Graphics g, int x, int y, int w, int h, int scroll, int px, int py) { }
-		public void DrawViewFactorEnd(Graphics g) { }
+
+		public void CreateImageAtras(int size, bool night)
+		{
+		}
+
+		public void DrawViewFactorBegin(Graphics g, int x, int y, int w, int h, int scroll, int px, int py)
+		{
+		}
+
+		public void DrawViewFactorEnd(Graphics g)
+		{
+		}
+
 		public void Dispose()
 		{
 			racers_.Clear();
@@ -289,10 +391,14 @@ namespace game.map
 
 		private void Pop(MapChip chip)
 		{
-			if (!CheckDataRange(chip.GetXi(), chip.GetYi())) return;
+			if (!CheckDataRange(chip.GetXi(), chip.GetYi())) {
+				return;
+			}
 			MapChip[] s = mapchips_[chip.GetYi()][chip.GetXi()];
 			int i = Array.IndexOf(s, chip);
-			if (i < 0) return;
+			if (i < 0) {
+				return;
+			}
 			MapChip[] r = new MapChip[Math.Max(1, s.Length - 1)];
 			Array.Copy(s, 0, r, 0, i);
 			Array.Copy(s, i + 1, r, i, s.Length - 1 - i);
@@ -307,27 +413,39 @@ namespace game.map
 			MapChipF anchor = PlaceChips(modelId, x, y, frame);
 			if (model.Check(ChipModel.FLAG_FACILITY) || modelId == CHIP_FACTORY) {
 				Building b = new Building(this, model, frame);
-				if (stock != null) b.level_ = Math.Max(1, stock.Level);
+				if (stock != null) {
+					b.level_ = Math.Max(1, stock.Level);
+				}
 				b.isConstruct_ = !auto && !loading_ && model.GetBuildTime() > 0;
 				Attach(b, anchor);
 			} else if (!loading_) {
 				anchor.flag_ |= MapChip.CONSTRUCTED;
-				if (auto && modelId == Building.TEMPORARY_WORK_SITE) anchor.flag_ |= MapChip.AUTO_BUILDING;
+				if (auto && modelId == Building.TEMPORARY_WORK_SITE) {
+					anchor.flag_ |= MapChip.AUTO_BUILDING;
+				}
 			}
-			if (!loading_ && factory_) UpdateLinkGate();
+			if (!loading_ && factory_) {
+				UpdateLinkGate();
+			}
 			return anchor;
 		}
 
 		/// <summary>Places an existing building (moved, or carried to a new room) with its anchor at (x, y).</summary>
 		public MapChipF Build(Building b, int x, int y)
 		{
-			if (b == null) return null;
+			if (b == null) {
+				return null;
+			}
 			// 部屋ごとに工場がある: 古い工場は持ち越さない
-			if (b.model_.id_ == CHIP_FACTORY && GetFactoryChip() != null) return GetFactoryChip().mapchip_;
+			if (b.model_.id_ == CHIP_FACTORY && GetFactoryChip() != null) {
+				return GetFactoryChip().mapchip_;
+			}
 			MapChipF anchor = PlaceChips(b.model_.id_, x, y, b.frame_);
 			b.map_ = this;
 			Attach(b, anchor);
-			if (factory_) UpdateLinkGate();
+			if (factory_) {
+				UpdateLinkGate();
+			}
 			return anchor;
 		}
 
@@ -339,7 +457,9 @@ namespace game.map
 			for (int i = 0; i < h; i++) {
 				for (int j = 0; j < w; j++) {
 					int cx = x - j, cy = y - i;
-					if (!CheckDataRange(cx, cy)) continue;
+					if (!CheckDataRange(cx, cy)) {
+						continue;
+					}
 					MapChipF c = (i == 0 && j == 0) ? anchor : new MapChipF(this, modelId, cx, cy, frame);
 					c.parent_ = anchor;
 					Push(c);
@@ -372,7 +492,9 @@ namespace game.map
 		/// <summary>Removes a chip (with the rest of its footprint) from the map; a facility leaves the building lists.</summary>
 		public void Destruct(MapChip chip, bool move, bool effect, bool update = true)
 		{
-			if (chip == null) return;
+			if (chip == null) {
+				return;
+			}
 			MapChipF f = chip as MapChipF;
 			MapChipF anchor = f != null ? f.GetParent() : null;
 			if (anchor != null) {
@@ -380,9 +502,14 @@ namespace game.map
 				for (int i = 0; i < model.GetHeightNum(); i++) {
 					for (int j = 0; j < model.GetWidthNum(); j++) {
 						int cx = anchor.GetXi() - j, cy = anchor.GetYi() - i;
-						if (!CheckDataRange(cx, cy)) continue;
+						if (!CheckDataRange(cx, cy)) {
+							continue;
+						}
 						foreach (MapChip c in mapchips_[cy][cx]) {
-							if (c is MapChipF && ((MapChipF)c).GetParent() == anchor) { Pop(c); break; }
+							if (c is MapChipF && ((MapChipF)c).GetParent() == anchor) {
+								Pop(c);
+								break;
+							}
 						}
 					}
 				}
@@ -393,15 +520,23 @@ namespace game.map
 					RemoveFrom(invalidBuildings_, b);
 					modelBuildings_[b.model_.id_].Remove(b);
 					for (int i = 0; i < modelBuildings_.Length; i++) {
-						foreach (Building o in modelBuildings_[i]) if (o.constructionSite_ == b) o.constructionSite_ = null;
+						foreach (Building o in modelBuildings_[i]) {
+							if (o.constructionSite_ == b) {
+								o.constructionSite_ = null;
+							}
+						}
 					}
-					if (!move) anchor.building_ = null;
+					if (!move) {
+						anchor.building_ = null;
+					}
 				}
 			} else {
 				Pop(chip);
 				modelTable_[chip.GetModelId()].Remove(chip);
 			}
-			if (update && factory_) UpdateLinkGate();
+			if (update && factory_) {
+				UpdateLinkGate();
+			}
 		}
 
 		/// <summary>Facilities connected to the gate and finished (visitable by people).</summary>
@@ -409,7 +544,9 @@ namespace game.map
 		{
 			List<Building> list = new List<Building>();
 			foreach (Building b in buildings_) {
-				if (b.linkedGate_ && !b.IsConstructing() && b.model_.Check(ChipModel.FLAG_FACILITY)) list.Add(b);
+				if (b.linkedGate_ && !b.IsConstructing() && b.model_.Check(ChipModel.FLAG_FACILITY)) {
+					list.Add(b);
+				}
 			}
 			return list;
 		}
@@ -421,7 +558,9 @@ namespace game.map
 		/// </summary>
 		public void Extention(int n, int step)
 		{
-			if (step == 1 || step == 2) return;
+			if (step == 1 || step == 2) {
+				return;
+			}
 			if (step == 3) {
 				UpdateLinkGate();
 				return;
@@ -442,7 +581,9 @@ namespace game.map
 			loading_ = true;
 			for (int y = Math.Max(0, lot_[1]); y < Math.Min(h_, lot_[1] + lot_[3]); y++) {
 				for (int x = Math.Max(0, lot_[0]); x < Math.Min(w_, lot_[0] + lot_[2]); x++) {
-					if (lotMap_[y][x]) continue;
+					if (lotMap_[y][x]) {
+						continue;
+					}
 					lotMap_[y][x] = true;
 					MapChip top = mapchips_[y][x][0];
 					if (top != null && top.GetModelId() == CHIP_GRASS) {
@@ -459,7 +600,9 @@ namespace game.map
 
 		private bool Walkable(int x, int y)
 		{
-			if (!CheckDataRange(x, y)) return false;
+			if (!CheckDataRange(x, y)) {
+				return false;
+			}
 			MapChip top = mapchips_[y][x][0];
 			return top != null && top.Check(ChipModel.FLAG_FLOOR) && !top.Check(ChipModel.FLAG_FACILITY);
 		}
@@ -467,20 +610,29 @@ namespace game.map
 		/// <summary>The four neighbour steps of the route search (neighborRouteCost_[type][k] follows AppData.DIRECT1 instead).</summary>
 		public static readonly int[][] DIRECT = { new int[] { 0, -1 }, new int[] { 1, 0 }, new int[] { 0, 1 }, new int[] { -1, 0 } };
 
-		private static int[][] Dirs() { return DIRECT; }
+		private static int[][] Dirs()
+		{
+			return DIRECT;
+		}
 
 		/// <summary>Marks the walkable cells reached from the city road, the facilities next to them, and every chip's step costs.</summary>
 		public void UpdateLinkGate()
 		{
-			if (modelTable_ == null) return;
+			if (modelTable_ == null) {
+				return;
+			}
 			int[][] dirs = Dirs();
 			int[][] steps = AppData.DIRECT1;
 			for (int y = 0; y < h_; y++) {
 				for (int x = 0; x < w_; x++) {
 					linkGateMap_[y][x] = false;
 					MapChipF c = mapchips_[y][x][0] as MapChipF;
-					if (c == null) continue;
-					if (c.neighborRouteCost_[0].Length != steps.Length) c.neighborRouteCost_ = new int[][] { new int[steps.Length], new int[steps.Length] };
+					if (c == null) {
+						continue;
+					}
+					if (c.neighborRouteCost_[0].Length != steps.Length) {
+						c.neighborRouteCost_ = new int[][] { new int[steps.Length], new int[steps.Length] };
+					}
 					for (int k = 0; k < steps.Length; k++) {
 						int nx = x + steps[k][0], ny = y + steps[k][1];
 						bool open = (steps[k][0] == 0 || steps[k][1] == 0) && Walkable(nx, ny);
@@ -512,7 +664,10 @@ namespace game.map
 				int ox = b.mapchip_.GetXi() - (b.model_.GetWidthNum() - 1) - 1, oy = b.mapchip_.GetYi() - (b.model_.GetHeightNum() - 1) - 1;
 				for (int i = 0; i < way.Length && !linked; i++) {
 					for (int j = 0; j < way[i].Length; j++) {
-						if (way[i][j] && CheckDataRange(ox + j, oy + i) && linkGateMap_[oy + i][ox + j]) { linked = true; break; }
+						if (way[i][j] && CheckDataRange(ox + j, oy + i) && linkGateMap_[oy + i][ox + j]) {
+							linked = true;
+							break;
+						}
 					}
 				}
 				b.linkedGate_ = linked;
@@ -534,7 +689,9 @@ namespace game.map
 		private RouteMap Search(bool car, int fx, int fy, int tx, int ty, bool weighted)
 		{
 			RouteMap rm = new RouteMap(w_, h_);
-			if (!CheckDataRange(fx, fy)) return rm;
+			if (!CheckDataRange(fx, fy)) {
+				return rm;
+			}
 			int[][] dirs = Dirs();
 			RouteNode start = rm.Route[fy][fx];
 			start.cost_ = 0;
@@ -542,20 +699,31 @@ namespace game.map
 			List<RouteNode> open = new List<RouteNode> { start };
 			while (open.Count > 0) {
 				int bi = 0;
-				for (int i = 1; i < open.Count; i++) if (open[i].cost_ < open[bi].cost_) bi = i;
+				for (int i = 1; i < open.Count; i++) {
+					if (open[i].cost_ < open[bi].cost_) {
+						bi = i;
+					}
+				}
 				RouteNode n = open[bi];
 				open.RemoveAt(bi);
-				if (n.x_ == tx && n.y_ == ty) break;
+				if (n.x_ == tx && n.y_ == ty) {
+					break;
+				}
 				foreach (int[] d in dirs) {
 					int nx = n.x_ + d[0], ny = n.y_ + d[1];
-					if (!Walkable(nx, ny)) continue;
+					if (!Walkable(nx, ny)) {
+						continue;
+					}
 					int step = weighted && mapchips_[ny][nx][0].GetModelId() == CHIP_FLOOR ? 2 : 1;
 					RouteNode m = rm.Route[ny][nx];
 					if (n.cost_ + step < m.cost_) {
 						m.cost_ = n.cost_ + step;
 						m.fromX_ = n.x_;
 						m.fromY_ = n.y_;
-						if ((m.flag_ & 1) == 0) { m.flag_ |= 1; open.Add(m); }
+						if ((m.flag_ & 1) == 0) {
+							m.flag_ |= 1;
+							open.Add(m);
+						}
 					}
 				}
 			}
@@ -564,20 +732,26 @@ namespace game.map
 
 		public void UpdateEnviroments(bool all)
 		{
-			foreach (Building b in buildings_) b.UpdateAroundInfluence(all);
+			foreach (Building b in buildings_) {
+				b.UpdateAroundInfluence(all);
+			}
 		}
 
 		// ---------------------------------------------------------------- セーブ
 
 		public void Serialize(OutputStream os)
 		{
-			for (int i = 0; i < 4; i++) StreamUtil.WriteInt(os, lot_[i]);
+			for (int i = 0; i < 4; i++) {
+				StreamUtil.WriteInt(os, lot_[i]);
+			}
 			List<MapChip> chips = new List<MapChip>();
 			for (int y = 0; y < h_; y++) {
 				for (int x = 0; x < w_; x++) {
 					for (int l = mapchips_[y][x].Length - 1; l >= 0; l--) {
 						MapChip c = mapchips_[y][x][l];
-						if (c != null && c.Check(MapChip.CONSTRUCTED) && !(c is MapChipF && ((MapChipF)c).CheckChild())) chips.Add(c);
+						if (c != null && c.Check(MapChip.CONSTRUCTED) && !(c is MapChipF && ((MapChipF)c).CheckChild())) {
+							chips.Add(c);
+						}
 					}
 				}
 			}
@@ -589,15 +763,21 @@ namespace game.map
 				StreamUtil.WriteInt(os, c.GetFrame());
 			}
 			StreamUtil.WriteInt(os, buildings_.Size());
-			foreach (Building b in buildings_) b.Serialize(os);
+			foreach (Building b in buildings_) {
+				b.Serialize(os);
+			}
 		}
 
 		/// <summary>Restores what Serialize wrote onto a freshly loaded map of the same room level.</summary>
 		public void Deserialize(InputStream s)
 		{
 			int[] lot = new int[4];
-			for (int i = 0; i < 4; i++) lot[i] = StreamUtil.ReadInt(s);
-			for (int i = buildings_.Size() - 1; i >= 0; i--) Destruct(((Building)buildings_.ElementAt(i)).mapchip_, false, false, false);
+			for (int i = 0; i < 4; i++) {
+				lot[i] = StreamUtil.ReadInt(s);
+			}
+			for (int i = buildings_.Size() - 1; i >= 0; i--) {
+				Destruct(((Building)buildings_.ElementAt(i)).mapchip_, false, false, false);
+			}
 			SetLot(lot);
 			int n = StreamUtil.ReadInt(s);
 			for (int i = 0; i < n; i++) {
@@ -610,14 +790,20 @@ namespace game.map
 				int id = StreamUtil.ReadInt(s), x = StreamUtil.ReadInt(s), y = StreamUtil.ReadInt(s), f = StreamUtil.ReadInt(s);
 				MapChipF anchor = Build(id, x, y, null, true, f);
 				Building b = anchor.GetBuilding();
-				if (b != null) b.Deserialize(s);
-				else new Building(this, apdat_.chipModels_[id], f).Deserialize(s);
+				if (b != null) {
+					b.Deserialize(s);
+				}
+				else {
+					new Building(this, apdat_.chipModels_[id], f).Deserialize(s);
+				}
 			}
 			loading_ = false;
 			UpdateLinkGate();
 			UpdateEnviroments(true);
 			foreach (Building b in buildings_) {
-				if (b.IsConstructing() && !b.HasCarpenter()) apdat_.StartConstruction(b);
+				if (b.IsConstructing() && !b.HasCarpenter()) {
+					apdat_.StartConstruction(b);
+				}
 			}
 		}
 
@@ -627,7 +813,9 @@ namespace game.map
 		public void Setup(int stage, bool reverse)
 		{
 			reverse_ = reverse;
-			if (route_.Length < 3) return;
+			if (route_.Length < 3) {
+				return;
+			}
 			int n = route_.Length;
 			float[][] p = new float[n][];
 			for (int i = 0; i < n; i++) {
@@ -655,7 +843,9 @@ namespace game.map
 			for (int k = 0; k < n; k++) {
 				tan[k] = r * (float)Math.Tan(Math.Abs(theta[k]) / 2);
 				float lim = Math.Min(len[k], len[(k + 1) % n]) * 0.45f;
-				if (tan[k] > lim) tan[k] = lim;
+				if (tan[k] > lim) {
+					tan[k] = lim;
+				}
 			}
 			course_ = new CourseNode[n * 2];
 			checkPoints_ = new CheckPoint[n * 2];
@@ -697,8 +887,12 @@ namespace game.map
 				cn.inAngle_ = Nearest8(d[0], d[1]);
 				cn.outAngle_ = Nearest8(d2[0], d2[1]);
 				cn.rotate_ = ((cn.outAngle_ - cn.inAngle_) % 8 + 12) % 8 - 4;
-				if (cn.rotate_ == -4 && theta[k] > 0) cn.rotate_ = 4;
-				if (cn.rotate_ == 0 && Math.Abs(theta[k]) > 0.01f) cn.rotate_ = (int)turn;
+				if (cn.rotate_ == -4 && theta[k] > 0) {
+					cn.rotate_ = 4;
+				}
+				if (cn.rotate_ == 0 && Math.Abs(theta[k]) > 0.01f) {
+					cn.rotate_ = (int)turn;
+				}
 				cn.reverse_ = (int)turn != side;
 				float[] apex = Unit(p[k][0] - c[0], p[k][1] - c[1]);
 				cn.innerPoint_ = V(c[0] + apex[0] * (rr - W / 2), c[1] + apex[1] * (rr - W / 2));
@@ -722,7 +916,9 @@ namespace game.map
 				cc.arcVec1_ = V(v1[0], v1[1]);
 				cc.arcVec2_ = V(v2[0], v2[1]);
 				float a = KairoMath.VecToAngle(v1[0], v1[1], v2[0], v2[1]);
-				if (a > 180) a -= 360;
+				if (a > 180) {
+					a -= 360;
+				}
 				cc.arcAngle_ = a;
 				cc.arcNormal1_ = V(nx, nz);
 				cc.arcNormal2_ = V(d2[1] * side, -d2[0] * side);
@@ -763,21 +959,32 @@ namespace game.map
 					float ax = a[0] + a[2] * off * sg, az = a[1] + a[3] * off * sg, bx = b[0] + b[2] * off * sg, bz = b[1] + b[3] * off * sg;
 					courseLines_[w][i] = new int[] { (int)ax, (int)az };
 					float[] u = Unit(bx - ax, bz - az);
-					if (Math.Abs(bx - ax) + Math.Abs(bz - az) < 0.5f) continue;
+					if (Math.Abs(bx - ax) + Math.Abs(bz - az) < 0.5f) {
+						continue;
+					}
 					float tnx = -u[1], tnz = u[0];
-					if (tnx * a[2] * sg + tnz * a[3] * sg > 0) { tnx = -tnx; tnz = -tnz; }
+					if (tnx * a[2] * sg + tnz * a[3] * sg > 0) {
+						tnx = -tnx;
+						tnz = -tnz;
+					}
 					walls[w].Add(new WallObject(ax, az, bx, bz, tnx, tnz));
 				}
 			}
 			wallObjects_ = new WallObject[][] { walls[0].ToArray(), walls[1].ToArray() };
 			wallBspMap_ = new BspMap<WallObject>(120, 120);
-			foreach (WallObject[] ws in wallObjects_) foreach (WallObject wo in ws) wallBspMap_.Add(wo);
+			foreach (WallObject[] ws in wallObjects_) {
+				foreach (WallObject wo in ws) {
+					wallBspMap_.Add(wo);
+				}
+			}
 		}
 
 		private static void RemoveFrom(Vector v, object o)
 		{
 			int i = v.IndexOf(o);
-			if (i >= 0) v.RemoveElementAt(i);
+			if (i >= 0) {
+				v.RemoveElementAt(i);
+			}
 		}
 
 		/// <summary>The cell nearest to the point that no earlier grid slot uses.</summary>
@@ -789,18 +996,38 @@ namespace game.map
 				for (int dx = -2; dx <= 2; dx++) {
 					int x = c[0] + dx, y = c[1] + dy;
 					bool taken = false;
-					for (int i = 0; i < used; i++) taken |= grids_[i][0] == x && grids_[i][1] == y;
-					if (taken || !CheckDataRange(x, y)) continue;
+					for (int i = 0; i < used; i++) {
+						taken |= grids_[i][0] == x && grids_[i][1] == y;
+					}
+					if (taken || !CheckDataRange(x, y)) {
+						continue;
+					}
 					float ex = (x - y) * 30 + 30 - px, ez = (x + y) * 15 + 15 - pz, d = ex * ex + ez * ez;
-					if (d < bestD) { bestD = d; best = new int[] { x, y }; }
+					if (d < bestD) {
+						bestD = d;
+						best = new int[] { x, y };
+					}
 				}
 			}
 			return best;
 		}
 
-		private static Vector3D V(float x, float z) { return new Vector3D(x, 0, z); }
-		private static float Dist(float[] a, float[] b) { float dx = b[0] - a[0], dz = b[1] - a[1]; return (float)Math.Sqrt(dx * dx + dz * dz); }
-		private static float[] Unit(float x, float z) { float l = (float)Math.Sqrt(x * x + z * z); return l < 1e-4f ? new float[] { 1, 0 } : new float[] { x / l, z / l }; }
+		private static Vector3D V(float x, float z)
+		{
+			return new Vector3D(x, 0, z);
+		}
+
+		private static float Dist(float[] a, float[] b)
+		{
+			float dx = b[0] - a[0], dz = b[1] - a[1];
+			return (float)Math.Sqrt(dx * dx + dz * dz);
+		}
+
+		private static float[] Unit(float x, float z)
+		{
+			float l = (float)Math.Sqrt(x * x + z * z);
+			return l < 1e-4f ? new float[] { 1, 0 } : new float[] { x / l, z / l };
+		}
 
 		private static int Nearest8(float dx, float dz)
 		{
@@ -810,7 +1037,10 @@ namespace game.map
 			for (int i = 0; v != null && i < v.Length; i++) {
 				float[] u = Unit(v[i][0], v[i][1]);
 				float dot = u[0] * dx + u[1] * dz;
-				if (dot > bestDot) { bestDot = dot; best = i; }
+				if (dot > bestDot) {
+					bestDot = dot;
+					best = i;
+				}
 			}
 			return best;
 		}

@@ -18,15 +18,35 @@ namespace game.map
 			parent_ = this;
 		}
 
-		public Building GetBuilding() { return parent_.building_; }
-		public MapChipF GetParent() { return parent_; }
-		public bool CheckChild() { return parent_ != this; }
+		public Building GetBuilding()
+		{
+			return parent_.building_;
+		}
+
+		public MapChipF GetParent()
+		{
+			return parent_;
+		}
+
+		public bool CheckChild()
+		{
+			return parent_ != this;
+		}
+
 		public override bool IsConstructing()
 		{
 			Building b = GetBuilding();
 			return b != null && b.IsConstructing();
 		}
-		public bool[][] GetEvadeMap() { return evadeMap_; }
-		public int GetBuildFrame() { return buildFrame_; }
+
+		public bool[][] GetEvadeMap()
+		{
+			return evadeMap_;
+		}
+
+		public int GetBuildFrame()
+		{
+			return buildFrame_;
+		}
 	}
 }

@@ -12,7 +12,10 @@ namespace game.map
 			Route = new RouteNode[h][];
 			for (int y = 0; y < h; y++) {
 				Route[y] = new RouteNode[w];
-				for (int x = 0; x < w; x++) Route[y][x] = new RouteNode(x, y);
+				for (int x = 0; x < w; x++)
+				{
+					Route[y][x] = new RouteNode(x, y);
+				}
 			}
 		}
 	}

@@ -8,6 +8,10 @@ namespace game.map
 		public int flag_;
 		public int fromX_ = -1, fromY_ = -1;
 
-		public RouteNode(int x, int y) { x_ = x; y_ = y; }
+		public RouteNode(int x, int y)
+		{
+			x_ = x;
+			y_ = y;
+		}
 	}
 }

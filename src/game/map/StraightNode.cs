@@ -14,6 +14,9 @@ namespace game.map
 		/// <summary>Direction, index of AppData.ROTATE8VECTOR.</summary>
 		public int rotate_;
 
-		public override int GetNodeType() { return 0; }
+		public override int GetNodeType()
+		{
+			return 0;
+		}
 	}
 }

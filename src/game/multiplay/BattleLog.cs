@@ -33,8 +33,14 @@ namespace game.multiplay
 		/** The other team, made from vsInfo_ by UnpackInfo. */
 		public OnlineTeam team_;
 
-		public BattleLog() { }
-		public BattleLog(LogType type) { type_ = type; }
+		public BattleLog()
+		{
+		}
+
+		public BattleLog(LogType type)
+		{
+			type_ = type;
+		}
 
 		/** A team's name, league point, owner and simulator powers, for the other side to show. */
 		public static byte[] MakeInfo(data.TeamData team, int leaguePoint, Owner owner, Car car, data.Character driver, int[] simulator)
@@ -43,7 +49,10 @@ namespace game.multiplay
 			StreamUtil.WriteString(os, team != null ? team.GetName() : string.Empty);
 			StreamUtil.WriteInt(os, leaguePoint);
 			StreamUtil.WriteBoolean(os, owner != null);
-			if (owner != null) owner.Serialize(os);
+			if (owner != null)
+			{
+				owner.Serialize(os);
+			}
 			StreamUtil.WriteArray(os, simulator, 4);
 			return os.ToByteArray();
 		}
@@ -52,7 +61,10 @@ namespace game.multiplay
 		{
 			team_ = new OnlineTeam();
 			team_.friendId_ = vsFriendid_;
-			if (vsInfo_ == null || vsInfo_.Length == 0) return;
+			if (vsInfo_ == null || vsInfo_.Length == 0)
+			{
+				return;
+			}
 			ByteArrayInputStream s = new ByteArrayInputStream(vsInfo_);
 			team_.name_ = StreamUtil.ReadString(s);
 			team_.leaguePoint_ = StreamUtil.ReadInt(s);

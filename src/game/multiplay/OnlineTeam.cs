@@ -25,7 +25,10 @@ namespace game.multiplay
 			StreamUtil.WriteString(os, name_);
 			StreamUtil.WriteInt(os, leaguePoint_);
 			StreamUtil.WriteBoolean(os, owner_ != null);
-			if (owner_ != null) owner_.Serialize(os);
+			if (owner_ != null)
+			{
+				owner_.Serialize(os);
+			}
 			StreamUtil.WriteArray(os, simulator_, 4);
 			StreamUtil.WriteArray(os, carSpeck_, 4);
 		}

@@ -18,7 +18,10 @@ namespace system.billing
 
 		public static MyBilling GetInstance()
 		{
-			if (instance_ == null) instance_ = new MyBilling();
+			if (instance_ == null)
+			{
+				instance_ = new MyBilling();
+			}
 			return instance_;
 		}
 
@@ -32,19 +35,31 @@ namespace system.billing
 		private void LoadItems()
 		{
 			string path = System.IO.Path.Combine(kairo.unity.HostBridge.resDir_, "billing.txt");
-			if (!System.IO.File.Exists(path)) return;
+			if (!System.IO.File.Exists(path))
+			{
+				return;
+			}
 			foreach (string line in System.IO.File.ReadAllLines(path))
 			{
 				string[] c = line.Split('\t');
 				int id, value, series;
-				if (c.Length < 8 || !int.TryParse(c[0], out id)) continue;
+				if (c.Length < 8 || !int.TryParse(c[0], out id))
+				{
+					continue;
+				}
 				int.TryParse(c[5], out value);
-				if (!int.TryParse(c[7], out series)) series = -1;
+				if (!int.TryParse(c[7], out series))
+				{
+					series = -1;
+				}
 				items_[id] = new BillingItem(id, c[1], c[2], c[3], c[4], value, c[6], series);
 			}
 		}
 
-		public bool IsInitialized() { return true; }
+		public bool IsInitialized()
+		{
+			return true;
+		}
 
 		/** The product of an item's product number; one not in the list is made as a plain medal item. */
 		public BillingItem GetItem(int id)
@@ -69,7 +84,10 @@ namespace system.billing
 			var keys = new List<int>(items_.Keys);
 			keys.Sort();
 			var list = new List<BillingItem>();
-			foreach (int k in keys) list.Add(items_[k]);
+			foreach (int k in keys)
+			{
+				list.Add(items_[k]);
+			}
 			return list.ToArray();
 		}
 
@@ -80,7 +98,10 @@ namespace system.billing
 			return IsPaid(item.productId_);
 		}
 
-		public bool IsPaid(string productId) { return paid_.Contains(productId); }
+		public bool IsPaid(string productId)
+		{
+			return paid_.Contains(productId);
+		}
 
 		public void AddApplyTask(ApplyTask task, bool save)
 		{
@@ -109,7 +130,10 @@ namespace system.billing
 				foreach (string id in task.gift_.Split(','))
 				{
 					int ev;
-					if (int.TryParse(id, out ev)) app.ExecEvent(ev, null, null);
+					if (int.TryParse(id, out ev))
+					{
+						app.ExecEvent(ev, null, null);
+					}
 				}
 			}
 			else if (task.Enable())

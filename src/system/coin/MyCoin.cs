@@ -16,30 +16,53 @@ namespace system.coin
 
 		public static MyCoin GetInstance()
 		{
-			if (instance_ == null) instance_ = new MyCoin();
+			if (instance_ == null)
+			{
+				instance_ = new MyCoin();
+			}
 			return instance_;
 		}
 
-		public List<CoinSet> GetCoinList() { return manager_.GetCoinList(); }
-		public List<CoinLogRecord> GetLog() { return manager_.GetLog(); }
-		public int GetFreeCoin() { return manager_.free_; }
+		public List<CoinSet> GetCoinList()
+		{
+			return manager_.GetCoinList();
+		}
+
+		public List<CoinLogRecord> GetLog()
+		{
+			return manager_.GetLog();
+		}
+
+		public int GetFreeCoin()
+		{
+			return manager_.free_;
+		}
 
 		public int GetPayCoin()
 		{
 			UpdateExpiration();
 			int n = 0;
 			foreach (CoinSet c in manager_.GetCoinList())
-				if (!c.Expiration) n += c.Num;
+				if (!c.Expiration)
+				{
+					n += c.Num;
+				}
 			return n;
 		}
 
-		public int GetCoin() { return GetFreeCoin() + GetPayCoin(); }
+		public int GetCoin()
+		{
+			return GetFreeCoin() + GetPayCoin();
+		}
 
 		private void UpdateExpiration()
 		{
 			long now = main.AppData.GetTimeMillis();
 			foreach (CoinSet c in manager_.GetCoinList())
-				if (c.RemainDays >= 0 && !c.Expiration && now >= c.PurchaseTime + c.RemainDays * DAY) c.Expiration = true;
+				if (c.RemainDays >= 0 && !c.Expiration && now >= c.PurchaseTime + c.RemainDays * DAY)
+				{
+					c.Expiration = true;
+				}
 		}
 
 		/** Adds medals: a lot of their own when they come with a bought item, else free medals. */
@@ -77,8 +100,14 @@ namespace system.coin
 				rest -= f;
 				foreach (CoinSet c in manager_.GetCoinList())
 				{
-					if (rest <= 0) break;
-					if (c.Expiration) continue;
+					if (rest <= 0)
+					{
+						break;
+					}
+					if (c.Expiration)
+					{
+						continue;
+					}
 					int u = System.Math.Min(rest, c.Num);
 					c.Num -= u;
 					rest -= u;

@@ -15,7 +15,10 @@ namespace system.form
 		private readonly int type_;
 		private int bonus_;
 
-		public FriendForm(int type) { type_ = type; }
+		public FriendForm(int type)
+		{
+			type_ = type;
+		}
 
 		public override bool Init()
 		{
@@ -48,16 +51,28 @@ namespace system.form
 				game.friend.GameFriend gf = game.friend.GameFriendManager.GetInstance().Get(int.Parse(f.friendId_.Get()));
 				lines_.Add((string)f.name_ + " (" + f.friendId_.Get() + ")" + (gf == null ? "" : LT(" ランク<0> <1>pt", gf.rank_ + "\t" + gf.leaguePoint_)));
 			}
-			if (list.Size() == 0) lines_.Add(LT("フレンドはいません"));
+			if (list.Size() == 0)
+			{
+				lines_.Add(LT("フレンドはいません"));
+			}
 			system.friend.ui.FriendData.GetInstance().SetShown();
 		}
 
 		/** The list's button asks for another player's friend id; back closes. */
 		public override bool Update()
 		{
-			if (type_ != TYPE_LIST || !Active()) return base.Update();
-			if (apdat_.IsPushSoftLabel(3)) return Pop();
-			if (!canvas_.CheckKeyPulse(kairo.unity.ui.Canvas.KEY_ENTER)) return true;
+			if (type_ != TYPE_LIST || !Active())
+			{
+				return base.Update();
+			}
+			if (apdat_.IsPushSoftLabel(3))
+			{
+				return Pop();
+			}
+			if (!canvas_.CheckKeyPulse(kairo.unity.ui.Canvas.KEY_ENTER))
+			{
+				return true;
+			}
 			string text = new kfw.panel.MainPanel(LT("フレンドID"), string.Empty, 9, 1).Show(canvas_).Replace(",", "").Trim();
 			int id;
 			if (!int.TryParse(text, out id) || !system.friend.MyFriend.GetInstance().CgiAddFriend(id))
@@ -70,7 +85,10 @@ namespace system.form
 
 		protected override void OnClose()
 		{
-			if (type_ != TYPE_PLAY_BONUS1 || bonus_ <= 0) return;
+			if (type_ != TYPE_PLAY_BONUS1 || bonus_ <= 0)
+			{
+				return;
+			}
 			apdat_.AddMedal(bonus_, 1);
 			apdat_.save_.ints[104] = 0;
 			apdat_.save_.strs[1] = string.Empty;

@@ -13,7 +13,10 @@ namespace system.form
 		{
 			system.tapjoy.MyTapjoy tj = system.tapjoy.MyTapjoy.GetInstance();
 			int balance = tj.GetBalance();
-			if (balance <= 0) return false;
+			if (balance <= 0)
+			{
+				return false;
+			}
 			tj.SubBalance(balance);
 			main.AppData app = main.AppData.GetInstance();
 			app.AddMedal(balance, 1);

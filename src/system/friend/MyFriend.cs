@@ -9,7 +9,10 @@ namespace system.friend
 
 		public static MyFriend GetInstance()
 		{
-			if (instance_ == null) instance_ = new MyFriend();
+			if (instance_ == null)
+			{
+				instance_ = new MyFriend();
+			}
 			return instance_;
 		}
 
@@ -30,7 +33,10 @@ namespace system.friend
 		/** Asks the server to make the player with friendId a friend; false when no such other player is on it. */
 		public bool CgiAddFriend(int friendId)
 		{
-			if (!KairoService.GetInstance().ConnectFriendAdd(friendId)) return false;
+			if (!KairoService.GetInstance().ConnectFriendAdd(friendId))
+			{
+				return false;
+			}
 			CgiGetFriendList();
 			return true;
 		}

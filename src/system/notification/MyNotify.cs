@@ -10,12 +10,22 @@ namespace system.notification
 
 		public static MyNotify GetInstance()
 		{
-			if (instance_ == null) instance_ = new MyNotify();
+			if (instance_ == null)
+			{
+				instance_ = new MyNotify();
+			}
 			return instance_;
 		}
 
-		public int GetValuesNum() { lock (values_) return values_.Count; }
-		public string GetValue(int index) { lock (values_) return values_[index]; }
+		public int GetValuesNum()
+		{
+			lock (values_) return values_.Count;
+		}
+
+		public string GetValue(int index)
+		{
+			lock (values_) return values_[index];
+		}
 
 		/** Removes the values at the given indices. */
 		public void RemoveValues(int[] indices)
@@ -25,7 +35,10 @@ namespace system.notification
 				var sorted = new List<int>(indices);
 				sorted.Sort();
 				for (int i = sorted.Count - 1; i >= 0; i--)
-					if (sorted[i] >= 0 && sorted[i] < values_.Count) values_.RemoveAt(sorted[i]);
+					if (sorted[i] >= 0 && sorted[i] < values_.Count)
+					{
+						values_.RemoveAt(sorted[i]);
+					}
 			}
 		}
 	}

@@ -37,12 +37,18 @@ namespace system.billing.ui
 			}
 		}
 
-		public bool IsGift() { return gift_ != null; }
+		public bool IsGift()
+		{
+			return gift_ != null;
+		}
 
 		/** A gift is granted as it comes; a paid item only when the store has it as paid. */
 		public bool Enable()
 		{
-			if (IsGift()) return gift_.Length > 0;
+			if (IsGift())
+			{
+				return gift_.Length > 0;
+			}
 			return item_ != null && MyBilling.GetInstance().IsPaid(item_.productId_);
 		}
 	}

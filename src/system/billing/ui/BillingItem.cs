@@ -29,14 +29,41 @@ namespace system.billing.ui
 		}
 
 		/** "before|value|after" for medals ("メダル|100|枚"), else the plain name. */
-		public string GetName() { return name_; }
-		public string GetPrice() { return price_; }
+		public string GetName()
+		{
+			return name_;
+		}
+
+		public string GetPrice()
+		{
+			return price_;
+		}
+
 		/** "medal", "bonus" or "pack". */
-		public string GetProvisionType() { return provisionType_; }
-		public int GetProvisionValue() { return provisionValue_; }
-		public string GetSeriesName() { return seriesName_; }
+		public string GetProvisionType()
+		{
+			return provisionType_;
+		}
+
+		public int GetProvisionValue()
+		{
+			return provisionValue_;
+		}
+
+		public string GetSeriesName()
+		{
+			return seriesName_;
+		}
+
 		/** -1 when the item belongs to no series. */
-		public int GetSeriesNumber() { return seriesNumber_; }
-		public int GetState() { return state_; }
+		public int GetSeriesNumber()
+		{
+			return seriesNumber_;
+		}
+
+		public int GetState()
+		{
+			return state_;
+		}
 	}
 }

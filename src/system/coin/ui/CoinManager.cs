@@ -27,13 +27,23 @@ namespace system.coin.ui
 			return instance_;
 		}
 
-		public List<CoinSet> GetCoinList() { return coins_; }
-		public List<CoinLogRecord> GetLog() { return log_; }
+		public List<CoinSet> GetCoinList()
+		{
+			return coins_;
+		}
+
+		public List<CoinLogRecord> GetLog()
+		{
+			return log_;
+		}
 
 		public void AddLog(int type, int before, int after, long time)
 		{
 			log_.Add(new CoinLogRecord { Type = type, Before = before, After = after, Time = time });
-			while (log_.Count > LOG_MAX) log_.RemoveAt(0);
+			while (log_.Count > LOG_MAX)
+			{
+				log_.RemoveAt(0);
+			}
 		}
 
 		public void Save()
@@ -64,7 +74,10 @@ namespace system.coin.ui
 		private void Load()
 		{
 			string path = Path.Combine(HostBridge.saveDir_, FILE);
-			if (!System.IO.File.Exists(path)) return;
+			if (!System.IO.File.Exists(path))
+			{
+				return;
+			}
 			ByteArrayInputStream s = new ByteArrayInputStream(System.IO.File.ReadAllBytes(path));
 			free_ = StreamUtil.ReadInt(s);
 			for (int n = StreamUtil.ReadInt(s); n > 0; n--)

@@ -8,7 +8,10 @@ namespace system.friend.ui
 
 		public static FriendData GetInstance()
 		{
-			if (instance_ == null) instance_ = new FriendData();
+			if (instance_ == null)
+			{
+				instance_ = new FriendData();
+			}
 			return instance_;
 		}
 
@@ -17,7 +20,10 @@ namespace system.friend.ui
 			return system.friend.MyFriend.GetInstance().friendList_.Size() != shownCount_;
 		}
 
-		public void SetShown() { shownCount_ = system.friend.MyFriend.GetInstance().friendList_.Size(); }
+		public void SetShown()
+		{
+			shownCount_ = system.friend.MyFriend.GetInstance().friendList_.Size();
+		}
 
 		/** The friend screen to open from the menu. */
 		public kairo.unity.form.FormBase GetCurrentForm()
