@@ -77,6 +77,8 @@ namespace tests
 				play.Run(BeginnerCup);
 				play.Run(Depart);
 				for (int i = 0; i < 5; i++) play.Run("key ENTER", "wait 60");
+				play.Run("wait 100");
+				play.CloseTalks(10);                        // the start's hint (event 404)
 				string menu = play.Run("wait 100", "tap 30 410", "wait 10");
 				Assert.Contains("リタイア", menu);
 				Assert.Contains("レースを棄権します", play.Run("tap 40 95", "wait 10"));
