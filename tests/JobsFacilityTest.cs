@@ -98,7 +98,7 @@ namespace tests
 		}
 
 		[Fact]
-		public void HenHouseLaysEggsWithTime()
+		public void HenHouseLaysEggsOfItsGrain()
 		{
 			using (Play play = Play.Factory())
 			{
@@ -111,7 +111,12 @@ namespace tests
 				play.Run("key BACK", "wait 10");
 				play.AppData.save_.lngs[3] += 60000L;
 				play.Run("wait 10");
+				Assert.Equal(0, (int)hen.hen_.eggs_.Count);        // no grain: no egg
+				play.AppData.AddGrain(8);
+				play.AppData.save_.lngs[3] += 60000L;
+				play.Run("wait 10");
 				Assert.Equal(1, (int)hen.hen_.eggs_.Count);
+				Assert.Equal(3, (int)play.AppData.GetGrain());
 				// A tap drops the eggs, and they go to the store.
 				play.Run("tap 180 151", "wait 100");
 				Assert.Equal(0, (int)hen.hen_.eggs_.Count);

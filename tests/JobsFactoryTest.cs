@@ -63,15 +63,15 @@ namespace tests
 			play.CloseTalks(10);
 		}
 
-		/// <summary>Group 1, popup Employ, the first offered driver, "雇用する"; returns the id of who joined the team.</summary>
-		private static int Hire(Play play)
+		/// <summary>Group 1, popup Employ, the offer at row y (the first driver), "雇用する"; returns the id of who joined the team.</summary>
+		private static int Hire(Play play, int y = 165)
 		{
 			dynamic chars = play.AppData.characters_;
 			bool[] was = new bool[chars.Length];
 			for (int i = 0; i < chars.Length; i++) was[i] = chars[i] != null && chars[i].team_ != null;
 			Popup(play, 105);
 			play.CloseTalks(10);
-			play.Run("tap 100 165", "wait 3", "tap 100 165", "wait 10", "tap 110 290", "wait 10");
+			play.Run("tap 100 " + y, "wait 3", "tap 100 " + y, "wait 10", "tap 110 290", "wait 10");
 			play.CloseTalks(10);
 			Back(play);
 			for (int i = 0; i < chars.Length; i++)
@@ -201,6 +201,25 @@ namespace tests
 		}
 
 		[Fact]
+		public void RoomRebuildKeepsOneFigurePerMemberAndItsBalloon()
+		{
+			using (Play play = Play.Team())
+			{
+				dynamic app = play.AppData;
+				int id = Driver(play);
+				dynamic figure = app.SearchHuman(id);
+				figure.fukidashiNo_ = 5;
+				figure.fukidashiTimeMax_ = 100;
+				app.ResetRoomObjects(0);
+				int figures = 0;
+				foreach (dynamic h in app.humans_[0])
+					if ((int)h.characterIndex_ == id) figures++;
+				Assert.Equal(1, figures);
+				Assert.Equal(5, (int)app.SearchHuman(id).fukidashiNo_);
+			}
+		}
+
+		[Fact]
 		public void FireDriverFromGroupPopup()
 		{
 			using (Play play = Play.Factory())
@@ -315,7 +334,7 @@ namespace tests
 		}
 
 		[Fact]
-		public void MechanicTrainingWantsAMechanic()
+		public void MechanicTrainingWantsAMechanicAndTakesTheShownTime()
 		{
 			using (Play play = Play.Factory())
 			{
@@ -323,6 +342,12 @@ namespace tests
 				Assert.Contains("トレーニング室", screen);
 				screen = play.Run("key ENTER", "wait 10");
 				Assert.Contains("メカニックがいません", screen);
+				Back(play);
+				Hire(play, 233);                            // the first offered mechanic
+				play.Run("tap 205 300", "wait 10", "key ENTER", "wait 10");
+				Assert.Contains("10分", play.Run("tap 100 150", "wait 3", "tap 100 150", "wait 30"));
+				play.Run("tap 120 298", "wait 10");         // スタート
+				Assert.Equal(10 * 60000L, (long)play.AppData.mapFactory_.modelBuildings_[208][0].laboTask_.totalTime_);
 			}
 		}
 	}

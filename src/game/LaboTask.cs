@@ -7,7 +7,7 @@ using Vector = java.util.Vector;
 namespace game
 {
 	// 研究所(type 0: 技術を上げる, target_=その技術)か訓練室(type 1: メカニックの訓練)の作業、-1=空き
-	// 作業タスクは{種類, 時間(ms), 技術id, 0, 0, 0, 0, 0, キャラid}、Startから全部同時に進む
+	// 作業タスクは{種類, 時間(ms), 技術id, 0, 0, 0, 0, 0, キャラid}、Startから順に進む(全体は時間の合計)
 	public class LaboTask
 	{
 		public int type_ = -1;
@@ -45,7 +45,7 @@ namespace game
 
 		public void AddWorkTaskTraining(Character chara)
 		{
-			int time = (int)TimeManager.GetTime(TimeManager.Type.DevelopTraining, chara.level_);
+			int time = (int)building_.GetTrainingTime();
 			workTask_.AddElement(new int[] { 1, time, -1, 0, 0, 0, 0, 0, chara.id_ });
 		}
 
@@ -61,7 +61,7 @@ namespace game
 			totalTime_ = 0;
 			foreach (object o in workTask_)
 			{
-				totalTime_ = Math.Max(totalTime_, ((int[])o)[1]);
+				totalTime_ += ((int[])o)[1];
 			}
 		}
 

@@ -949,7 +949,7 @@ namespace main
 				{
 					v.RemoveAllElements();
 				}
-				// 部屋の人物と車は所属が保存されないので GameForm が作り直す、通行車は所属なし
+				// 型0の人(部屋の人物・通行人)と部屋の車は所属が保存されないので落とす: 部屋は GameForm が作り直す、通行車は所属なし
 				for (int i = allHumans_.Size() - 1; i >= 0; i--)
 				{
 					Human h = (Human)allHumans_.ElementAt(i);

@@ -415,11 +415,15 @@ namespace game.map
 		{
 			hen_.frame_++;
 			if (hen_.state_ == HenParam.State.Eat && hen_.eggs_.Count < 5) {
-				// 餌を食べた分が卵一個分 (GetHenEatGrain) たまるごとに一個産む
+				// 餌を食べた分が卵一個分 (GetHenEatGrain) たまるごとに一個産む、餌がなければ食べない
 				long unit = Math.Max(1L, GetHenEggTime() / GetHenEatGrain());
 				hen_.eatTime_ += delta;
-				hen_.eatGrain_ += (int)(hen_.eatTime_ / unit);
+				int eat = (int)Math.Min(hen_.eatTime_ / unit, apdat_.GetGrain());
 				hen_.eatTime_ %= unit;
+				if (eat > 0) {
+					hen_.eatGrain_ += eat;
+					apdat_.SubGrain(eat);
+				}
 				if (hen_.eatGrain_ >= GetHenEatGrain() * (hen_.eggs_.Count + 1)) {
 					ItemData[] eggs = apdat_.eggItemData_;
 					hen_.eggs_.Add(eggs.Length > 0 ? eggs[Util.Random(eggs.Length)].id_ : Math.Max(0, model_.cropItem_));
