@@ -112,6 +112,7 @@ namespace tests
 				play.AppData.save_.lngs[3] += 60000L;
 				play.Run("wait 10");
 				Assert.Equal(0, (int)hen.hen_.eggs_.Count);        // no grain: no egg
+				Assert.Equal(500, (int)play.AppData.GetGrainMax());   // the factory's tank alone, not the training room
 				play.AppData.AddGrain(8);
 				play.AppData.save_.lngs[3] += 60000L;
 				play.Run("wait 10");

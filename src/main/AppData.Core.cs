@@ -567,7 +567,7 @@ namespace main
 		public const int EVENT_FIRST_CAR_DRIVE = 360;
 
 		// チップモデルとタンク
-		public const int CHIP_GRAIN_TANK = 208;
+		public const int CHIP_GRAIN_TANK = 209;
 		public const int CHIP_CARPENTER_OFFICE = 246;
 		/** A colour component (blue of a highlight). */
 		public const int CHIP_DANCE_KAIRO = 200;
