@@ -46,6 +46,12 @@ namespace host
 			return HostBridge.drawn_;
 		}
 
+		/** The app has ended: its form stack is empty (the framework's quit removes every form). */
+		public bool Ended()
+		{
+			return kairo.unity.form.FormManagerBase.GetCurrent().GetFormsNum() == 0;
+		}
+
 		/** The app is closed: the engine's quit goes to the components. */
 		public void Quit()
 		{

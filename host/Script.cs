@@ -57,7 +57,7 @@ namespace host
 				{
 					HostBridge.texts_.Enqueue(arg);
 				}
-				if (frames_ >= 0 && player_.frame_ >= frames_) break;
+				if (frames_ >= 0 && player_.frame_ >= frames_ || player_.Ended()) break;
 			}
 			if (last_ != null) Print(last_, lastTouches_);
 			player_.StopClock();
@@ -65,8 +65,14 @@ namespace host
 
 		private bool Frame()
 		{
-			if (frames_ >= 0 && player_.frame_ >= frames_) return false;
+			if (frames_ >= 0 && player_.frame_ >= frames_ || player_.Ended()) return false;
 			List<string> drawn = player_.Frame();
+			if (player_.Ended())
+			{
+				// The app has ended: its screen is empty.
+				drawn.Clear();
+				HostBridge.touches_.Clear();
+			}
 			if (last_ == null || !Same(last_, drawn) || !Same(lastTouches_, HostBridge.touches_))
 			{
 				last_ = new List<string>(drawn);

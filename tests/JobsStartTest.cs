@@ -126,10 +126,12 @@ namespace tests
 				Assert.DoesNotContain("会話ウィンドウ", screen);
 				Assert.Equal("Test Racing", (string)play.AppData.save_.strs[0]);
 				Assert.Equal(123456L, (long)play.AppData.save_.lngs[0]);
-				// ｹﾞｰﾑ終了, はい: every form goes.
+				// ｹﾞｰﾑ終了, はい: the factory saves what came since the last save, every form goes and the app ends.
+				play.AppData.save_.lngs[0] = 654321L;
 				play.Run(SystemMenu);
-				play.Run("tap 100 265", "wait 10", "tap 80 240", "wait 3", "tap 80 240", "wait 10");
+				string quit = play.Run("tap 100 265", "wait 10", "tap 80 240", "wait 3", "tap 80 240", "wait 10");
 				Assert.Equal(0, Forms(play));
+				Assert.DoesNotContain("公式サイト", quit.Substring(quit.LastIndexOf("== frame")));
 			}
 			using (Play play = new Play(save))
 			{
@@ -140,7 +142,7 @@ namespace tests
 				play.Run("tap 40 95", "wait 40");
 				dynamic fm = play.Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null);
 				Assert.Equal(3, (int)fm.GetCurrentForm().GetId());
-				Assert.Equal(123456L, (long)play.AppData.save_.lngs[0]);
+				Assert.Equal(654321L, (long)play.AppData.save_.lngs[0]);
 			}
 			using (Play play = new Play(save))
 			{

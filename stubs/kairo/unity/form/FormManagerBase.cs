@@ -64,8 +64,10 @@ namespace kairo.unity.form
 			return true;
 		}
 
+		/** The framework's quit: the forms get SOFT_STOP (the factory saves), then every form goes and the app ends. */
 		public virtual bool RemoveAllForms()
 		{
+			ProcessEvent(new AppEvent(AppEventType.SOFT_STOP));
 			for (int i = stack_.Count - 1; i >= 0; i--)
 			{
 				FormBase f = stack_[i];
