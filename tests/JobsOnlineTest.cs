@@ -194,8 +194,11 @@ namespace tests
 		{
 			string server, otherSave;
 			int other = RegisterRival(out server, out otherSave);
+			int gender, career;
 			using (Play play = Play.Factory(null, server))
 			{
+				gender = (int)play.AppData.owner_.gender_;
+				career = (int)play.AppData.owner_.career_;
 				string screen = Menu(play, 4, 3);
 				Assert.Contains("フレンドID 100,000,002", screen);
 				Assert.Contains("フレンドはいません", screen);
@@ -207,10 +210,17 @@ namespace tests
 				Assert.DoesNotContain("フレンドはいません", screen);
 				Assert.Equal("Rival Team", (string)((dynamic)play.Type("game.friend.GameFriendManager").GetMethod("GetInstance").Invoke(null, null)).Get(other).name_);
 			}
-			// The friendship is both ways: the other player's list shows this team.
+			// The friendship is both ways: on its next start the other player gets the new friend's orb, and the server
+			// answers for this team (which never raced nor registered) with its name, rank and owner.
 			using (Play play = new Play(otherSave, server))
 			{
+				Assert.Contains("オーブの獲得", play.Run("wait 5", "tap 100 125", "wait 60"));
 				Assert.Equal(1, (int)((dynamic)play.Type("system.friend.MyFriend").GetMethod("GetInstance").Invoke(null, null)).CgiGetFriendList().Size());
+				dynamic friend = ((dynamic)play.Type("game.friend.GameFriendManager").GetMethod("GetInstance").Invoke(null, null)).Get(100000002);
+				Assert.Equal("Test Racing", (string)friend.name_);
+				Assert.Equal(1, (int)friend.rank_);
+				Assert.Equal(gender, (int)friend.owner_.gender_);
+				Assert.Equal(career, (int)friend.owner_.career_);
 			}
 		}
 		[Fact]

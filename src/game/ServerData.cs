@@ -33,16 +33,8 @@ namespace game
 		{
 			main.AppData app = main.AppData.GetInstance();
 			system.KairoService service = system.KairoService.GetInstance();
-			GameDataRecord r = new GameDataRecord(service.GetFriendIdInt(), 0, true);
-			r.Add("t_user.name", app.teamData_[0].GetName());
-			r.Add("rank", rank.ToString());
+			GameDataRecord r = Team(rank);
 			r.Add("playpoint", playPoint_.ToString());
-			if (app.owner_ != null)
-			{
-				r.Add("owner_gender", app.owner_.gender_.ToString());
-				r.Add("owner_head", app.owner_.head_.ToString());
-				r.Add("owner_career", app.owner_.career_.ToString());
-			}
 			r.Add("owner_car", ownerCar.ToString());
 			service.ConnectGameData(r);
 			sentPlayPoint_ = playPoint_;
@@ -50,6 +42,22 @@ namespace game
 			{
 				app.SendMatch();
 			}
+		}
+
+		/** This player's record with its team name, rank and owner. */
+		public static GameDataRecord Team(int rank)
+		{
+			main.AppData app = main.AppData.GetInstance();
+			GameDataRecord r = new GameDataRecord(system.KairoService.GetInstance().GetFriendIdInt(), 0, true);
+			r.Add("t_user.name", app.teamData_[0].GetName());
+			r.Add("rank", rank.ToString());
+			if (app.owner_ != null)
+			{
+				r.Add("owner_gender", app.owner_.gender_.ToString());
+				r.Add("owner_head", app.owner_.head_.ToString());
+				r.Add("owner_career", app.owner_.career_.ToString());
+			}
+			return r;
 		}
 	}
 }

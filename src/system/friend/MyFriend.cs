@@ -37,6 +37,8 @@ namespace system.friend
 			{
 				return false;
 			}
+			// 相手に見えるよう自分のチーム名・ランク・オーナーを送る
+			KairoService.GetInstance().ConnectGameData(game.ServerData.Team(main.AppData.GetInstance().save_.ints[main.AppData.SLOT_RANK]));
 			CgiGetFriendList();
 			return true;
 		}
