@@ -131,9 +131,14 @@ namespace tests
 				dynamic app = play.AppData;
 				int points = (int)app.GetPoint();
 				app.save_.lngs[3] += 86400000L;
+				// The prize race appears for three days: the news gives its time left; the rally, not appearing, is not listed.
+				app.entryData_[6].appearBeginTime_ = (long)play.Type("main.AppData").GetMethod("GetTimeMillis").Invoke(null, null);
+				app.entryData_[6].appearTimeLength_ = 3 * 86400000L;
 				string screen = play.Run("wait 60");
 				Assert.Contains("お知らせ", screen);
 				Assert.DoesNotContain("LimitedLotteryData", screen);
+				Assert.Contains("賞品レース / 3日", screen);
+				Assert.DoesNotContain("チェックポイントラリー", screen);
 				screen = play.Run("key ENTER", "wait 40");
 				Assert.Contains("ログインボーナス", screen);
 				play.Run("key ENTER", "wait 40", "key ENTER", "wait 40");

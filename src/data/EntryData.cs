@@ -287,7 +287,8 @@ namespace data
 		{
 			if (entryLastDate_ == -1)
 			{
-				return long.MaxValue;
+				// 期間のない大会(賞品レース等)は出現の残り時間
+				return AppData.ClampMin(appearTimeLength_ - (AppData.GetTimeMillis() - appearBeginTime_), 0L);
 			}
 			return AppData.ClampMin(entryLastDate_ - AppData.GetTimeMillis(), 0L);
 		}
