@@ -74,6 +74,7 @@ namespace tests
 			using (Play play = Play.Team())
 			{
 				play.EntryList();
+				long money = play.Money();
 				play.Run(BeginnerCup);
 				play.Run(Depart);
 				for (int i = 0; i < 5; i++) play.Run("key ENTER", "wait 60");
@@ -93,8 +94,10 @@ namespace tests
 				// back from the medal shop, on through the results
 				screen += play.RunToFactory("key BACK", "wait 10");
 				Assert.Contains("ﾘﾀｲｱ", screen);
-				// a retired team takes part all the same: its participation prize (fuel 10)
+				// a retired team takes part all the same: its participation prize (fuel 10), but no place's prize
 				Assert.Equal(495, (int)play.AppData.GetFuel());
+				Assert.Equal(0L, (long)play.AppData.save_.lngs[2]);
+				Assert.Equal(money, play.Money());
 			}
 		}
 

@@ -486,7 +486,8 @@ namespace data
 
 		public int GetPrize(int circuit, int rank, Human human)
 		{
-			if (rank < 0 || rank >= PRIZE_RATIO.Length)
+			// リタイア(ゴールタイムなし)は 0
+			if (rank < 0 || rank >= PRIZE_RATIO.Length || (human != null && human.goalTime_ == int.MaxValue))
 			{
 				return 0;
 			}
