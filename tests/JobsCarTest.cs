@@ -74,6 +74,9 @@ namespace tests
 				// Garage -> develop a new car: the guide is done.
 				Assert.Contains("車種の選択", play.Run("tap 24 385", "wait 10", "tap 100 130", "wait 3", "tap 100 130", "wait 10") + play.CloseTalks(10));
 				Assert.False((bool)play.AppData.IsTouchGuideVisible(6));
+				// Back to the garage and in again: the secretary's later hint (event 119).
+				play.Run("key BACK", "wait 10");
+				Assert.Contains("開発する車種を選びましょう", play.Run("tap 100 130", "wait 3", "tap 100 130", "wait 10"));
 			}
 		}
 

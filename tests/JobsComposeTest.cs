@@ -81,7 +81,8 @@ namespace tests
 				Assert.Contains(string.Format("{0:N0}円", cost), screen);
 				Assert.Equal(1, Cars(play));
 				Assert.Equal(money - cost, play.Money());
-				Assert.True((int)play.AppData.garage_[0].level_ > level || (int)play.AppData.garage_[0].exp_ > 0);
+				Assert.Equal(level, (int)play.AppData.garage_[0].level_);
+				Assert.Equal(100, (int)play.AppData.garage_[0].exp_);
 			}
 		}
 

@@ -186,8 +186,8 @@ namespace tests
 				dynamic sponsors = play.AppData.sponsorData_;
 				Build(play, 120, 80, 212, 180, 151);                // 広告塔 A
 				play.Tap(Contract(play, 180, 151), 2, 0, 1, 20);           // みどり食品 (5,000)
-				play.Run(Yes);
-				play.CloseTalks(10);                        // the sponsor's greeting (event 132)
+				// the sponsor's greeting (event 132), spoken by its man
+				Assert.Contains("みどり食品 部長", play.Run(Yes) + play.CloseTalks(10));
 				Assert.Equal(2, (int)sponsors[0].state_);
 				// Signed until the next pay day: the tower refuses a change.
 				Assert.Contains("まで変更不可能", Contract(play, 180, 151));

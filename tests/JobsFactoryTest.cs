@@ -143,7 +143,7 @@ namespace tests
 				Assert.False((bool)bed.IsConstructing());
 				Assert.Contains("花を育てて出荷します。", play.Run("tap 180 151", "wait 10"));   // its info, ten frames
 				play.Run("key BACK", "wait 5");
-				Assert.True((int)bed.stock_ <= 1);
+				Assert.Equal(0, (int)bed.stock_);
 				play.AppData.save_.lngs[3] += 30000L;
 				play.Run("wait 5");
 				Assert.Equal(25, (int)bed.stock_);

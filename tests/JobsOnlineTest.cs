@@ -52,7 +52,7 @@ namespace tests
 				screen += play.Run("key ENTER", "wait 10");
 				Assert.Contains("広告を見てメダルをGET!!", screen);
 				screen = play.Run("key ENTER", "wait 30", "key ENTER", "wait 10", "key ENTER", "wait 10");
-				Assert.True((bool)app.CheckAlreadyEvent(466) || (bool)app.CheckAlreadyEvent(467));
+				Assert.True((bool)app.CheckAlreadyEvent(466));
 				Assert.True((long)app.GetMedal() > medals);
 			}
 		}

@@ -34,8 +34,9 @@ namespace tests
 				Assert.Equal(money + prize, (long)play.AppData.save_.lngs[0]);
 				Assert.Equal(prize, (long)driver.prizeTotal_);
 				Assert.Equal(495, (int)play.AppData.GetFuel());
-				// the driver gets the experience the race added up, more than the least (+1)
-				Assert.True((int)driver.level_ > level || (int)driver.exp_ > exp + 1);
+				// the driver gets the experience the race added up (95, no level up)
+				Assert.Equal(level, (int)driver.level_);
+				Assert.Equal(exp + 95, (int)driver.exp_);
 				Assert.Equal(1, (int)play.AppData.characters_[1].entryCount_);
 				Assert.Equal(1, (int)play.AppData.save_.ints[50]);
 				Assert.Equal(-1, (int)play.AppData.save_.ints[24]);
