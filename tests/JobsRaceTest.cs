@@ -113,7 +113,9 @@ namespace tests
 				play.Run(BeginnerCup);
 				string screen = play.Run("tap 120 269", "wait 5", "tap 120 269", "wait 10");
 				Assert.Contains("出場するレーサーが", screen);
-				play.Run("key ENTER", "wait 5", "key BACK", "wait 5", "key BACK", "wait 5", "key BACK", "wait 5");
+				// a tap on its one button (了解) closes the message
+				Assert.DoesNotContain("出場するレーサーが", play.Run("tap 120 240", "wait 5"));
+				play.Run("key BACK", "wait 5", "key BACK", "wait 5", "key BACK", "wait 5");
 				play.AppData.groups_[0].Emproy(driver);
 				play.AppData.SetFactoryTankTotal(206, 0);
 				play.EntryList();
@@ -122,6 +124,28 @@ namespace tests
 				Assert.DoesNotContain("公式予選", screen);
 				Assert.Equal(0, (int)play.AppData.GetFuel());
 				Assert.Equal(0, (int)play.AppData.save_.ints[50]);
+			}
+		}
+
+		[Fact]
+		public void FansTheAudienceGainsCountInThePlayPoints()
+		{
+			using (Play play = Play.Team())
+			{
+				for (int i = 0; i < 2; i++)
+				{
+					play.EntryList();
+					play.Run(BeginnerCup);
+					play.RunToFactory(Depart);
+				}
+				// the audience's fan gauges fill race after race into fans; the play points' ﾌｧﾝ row counts them
+				int fans = 0;
+				foreach (int id in play.AppData.entryData_[0].audiences_)
+				{
+					fans += (int)play.AppData.characters_[id].fans_;
+				}
+				Assert.True(fans > 0);
+				Assert.Equal(fans, (long)play.AppData.GetPlayPointDetails()[5][0]);
 			}
 		}
 

@@ -433,6 +433,8 @@ namespace form
 			//ソート表示データを作成
 			dataTable_ = MakeDataTable(dataList_);
 			MakeDataTableSwipe();
+			//補充できない商品は開いた時に外す
+			switch1_ = true;
 			//スワイプボックス用の最大件数
 			scrollMax_ = 6;
 			if (type_ == TYPE_TREASURE_SHOP) {

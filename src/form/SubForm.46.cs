@@ -210,11 +210,11 @@ namespace form
                     int page = page_;
                     if (canvas_.CheckKeyRepeat(65536))
                     {
-                        page_ = (page_ - 1 + list1_.Length) % list1_.Length;
+                        page_ = (page_ - 1 + dataTable_.Count) % dataTable_.Count;
                     }
                     else if (canvas_.CheckKeyRepeat(262144))
                     {
-                        page_ = (page_ + 1 + list1_.Length) % list1_.Length;
+                        page_ = (page_ + 1 + dataTable_.Count) % dataTable_.Count;
                     }
                     if (page != page_)
                     {

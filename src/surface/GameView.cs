@@ -342,7 +342,8 @@ namespace surface
 				canvas.KeyClick(c.id == 24 ? Canvas.KEY_AROW_LEFT : Canvas.KEY_AROW_RIGHT);
 				return;
 			}
-			if (System.Array.IndexOf(DECIDE_IDS, c.id) >= 0 || c.option.IsDecide())
+			// 値のない全画面の領域 (ボタン一つのダイアログ) も決定
+			if (System.Array.IndexOf(DECIDE_IDS, c.id) >= 0 || c.option.IsDecide() || c.background && c.Type() == 0)
 			{
 				canvas.KeyClick(Canvas.KEY_ENTER);
 				marker_ = null;
