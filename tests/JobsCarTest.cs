@@ -62,6 +62,27 @@ namespace tests
 		}
 
 		[Fact]
+		public void KitFromTheGarageBuildsItsCar()
+		{
+			using (Play play = Play.Team())
+			{
+				// The kit an analysis leaves (the first car boxed), in the garage's kits tab.
+				dynamic store = play.Type("game.Store").GetMethod("GetInstance").Invoke(null, null);
+				store.Add((dynamic)Activator.CreateInstance(play.Type("game.CarKit"), play.AppData.garage_[0]));
+				play.Run("tap 24 385", "wait 10", "tap 120 84", "wait 3", "tap 120 84", "wait 10");
+				string screen = play.Run("tap 100 130", "wait 3", "tap 100 130", "wait 10") + play.CloseTalks(10);
+				Assert.Contains("駆動方式の選択", screen);
+				play.Run("tap 95 250", "wait 5", "tap 95 250", "wait 10");
+				play.CloseTalks(10);
+				play.Run("tap 120 235", "wait 10");
+				play.CloseTalks(10);
+				Assert.Contains("車体設計中", play.Run("tap 120 280", "wait 200", "tap 120 200", "wait 20"));
+				Assert.Equal(2, Cars(play));
+				Assert.Equal("ルーキー号", (string)play.AppData.garage_[1].GetData().name_);
+			}
+		}
+
+		[Fact]
 		public void NoCarForARaceGuidesToCarMaking()
 		{
 			using (Play play = Play.Factory())
@@ -157,8 +178,10 @@ namespace tests
 		{
 			using (Play play = Play.Team())
 			{
-				// The new game has analysis open; the car has raced (its analyse data).
-				play.AppData.garage_[0].analyzeData_ = 300;
+				// The new game has analysis open; the car has raced (its analyse data: its whole durability, counted in 1/10000).
+				play.AppData.garage_[0].analyzeData_ = 10000;
+				int worth = 50 * ((int)play.AppData.garage_[0].GetData().rank_ + 1);
+				worth += worth * (int)play.AppData.groups_[0].GetAnalysys(-1) / 100;
 				play.Run(FirstCar);
 				play.Run("tap 149 285", "wait 10");
 				play.CloseTalks(10);
@@ -173,8 +196,9 @@ namespace tests
 				play.Run("tap 120 200", "wait 20");
 				Assert.Equal(0, Cars(play));
 				// The points the result counted up to are the points added.
-				Assert.True((int)play.AppData.GetPoint() > points);
-				Assert.Contains(") " + ((int)play.AppData.GetPoint() - points) + "\n", screen);
+				// A durability's worth is the model's 50 points a rank and the group's analysis bonus.
+				Assert.Equal(points + worth, (int)play.AppData.GetPoint());
+				Assert.Contains(") " + worth + "\n", screen);
 			}
 		}
 	}

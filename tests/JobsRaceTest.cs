@@ -70,6 +70,23 @@ namespace tests
 		}
 
 		[Fact]
+		public void NitroButtonInTheRaceGivesTheFirstNitro()
+		{
+			using (Play play = Play.Team())
+			{
+				play.EntryList();
+				play.Run(BeginnerCup);
+				play.Run(Depart);
+				// on through the setup and the start until the control panel's buttons take taps
+				string screen = "";
+				for (int i = 0; i < 15 && !screen.Contains("[touch 30 0]"); i++) screen = play.Run("key ENTER", "wait 30");
+				// the nitro button with an empty tank: the secretary's hint (event 455) and a first fill
+				Assert.Contains("ニトロがありません", play.Tap(screen, 30, 0, 1, 5));
+				Assert.True((int)play.AppData.garage_[0].nitro_ > 0);
+			}
+		}
+
+		[Fact]
 		public void RetireFromRaceMenuEndsTheRaceAsRetired()
 		{
 			using (Play play = Play.Team())

@@ -237,7 +237,7 @@ namespace data
 
 		public int GetResearchFromAnalyze(int analyze)
 		{
-			return (rank_ + 1) * 50 * analyze / 100;
+			return (rank_ + 1) * 50 * analyze / 10000;
 		}
 
 		public int GetComposeExp(int grade)

@@ -144,10 +144,14 @@ namespace game
 			{
 				return (T)data_;
 			}
-			// 開封した車(type 3)は車データとしても読む(SubForm2 TECH_UPGRADEの販売)
+			// 開封した車(type 3)とキット(type 9)は車データとしても読む(SubForm2 TECH_UPGRADEの販売, CREATE_CARのキット)
 			if (data_ is Car && typeof(T) == typeof(CarData))
 			{
 				return (T)(object)((Car)data_).GetData();
+			}
+			if (data_ is CarKit && typeof(T) == typeof(CarData))
+			{
+				return (T)(object)((CarKit)data_).GetData();
 			}
 			return default(T);
 		}
