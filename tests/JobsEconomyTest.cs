@@ -32,7 +32,7 @@ namespace tests
 		}
 
 		[Fact]
-		public void CarShopSellsItemsAndABuildingIntoStoreAndBuildStock()
+		public void ShopsSellItemsAndABuildingIntoStoreAndBuildStockAndRefills()
 		{
 			using (Play play = Play.Factory())
 			{
@@ -41,21 +41,13 @@ namespace tests
 				string screen = play.Run("tap 225 100", "wait 20") + play.CloseTalks(10);
 				Assert.Contains("カーショップ", screen);
 				Assert.Contains("店員 マリ", screen);                 // the shop's own clerk greets (event 277)
-				// The full fuel tank's refill is not offered; RIGHT turns to the next page (the drinks and tools) and LEFT back.
-				Assert.DoesNotContain("燃料", screen);
+				// RIGHT turns to the next page (the drinks and tools) and LEFT back.
 				screen = play.Run("key RIGHT", "wait 10");
 				Assert.Contains("ドリンク", screen);
 				Assert.DoesNotContain("持ち物の売却", screen);
 				play.Run("key LEFT", "wait 10");
-				// The nitro refill: 30% of the empty 500 L tank, 150 L for 15 medals, none held; then with 20.
-				Assert.Contains("15枚不足", play.Run(Keys("DOWN", 1, "ENTER", 1)));
-				play.Run("key BACK", "wait 10");
-				play.AppData.AddMedal(20, 0);
-				Buy(play, 0);
-				Assert.Equal(5, (int)play.AppData.GetMedal());
-				Assert.Equal(150, (int)play.AppData.GetNitro());
-				// Drink (1,000) two rows down past the grain, then the textbook (1,500).
-				Buy(play, 2);
+				// The drink (1,000) a row down, then the textbook (1,500).
+				Buy(play, 1);
 				Buy(play, 1);
 				Assert.Equal(money - 2500L, (long)play.AppData.save_.lngs[0]);
 				Assert.Equal(1, (int)play.AppData.itemData_[10].stock_);
@@ -73,6 +65,19 @@ namespace tests
 				Assert.Contains("教本", screen);
 				Assert.Contains("x1", screen);
 				Assert.DoesNotContain("x-1", screen);
+				// The item shop refills: the full fuel tank's row is not offered; the nitro, 30% of the empty 500 L
+				// tank, 150 L for 15 medals, none held; then with 20.
+				play.Run("key BACK", "wait 10");
+				play.Run(ShopPanel);
+				screen = play.Run("tap 225 150", "wait 20") + play.CloseTalks(10);
+				Assert.Contains("アイテムショップ", screen);
+				Assert.DoesNotContain("燃料", screen);
+				Assert.Contains("15枚不足", play.Run(Keys("DOWN", 1, "ENTER", 1)));
+				play.Run("key BACK", "wait 10");
+				play.AppData.AddMedal(20, 0);
+				Buy(play, 0);
+				Assert.Equal(5, (int)play.AppData.GetMedal());
+				Assert.Equal(150, (int)play.AppData.GetNitro());
 			}
 		}
 

@@ -147,7 +147,7 @@ namespace tests
 				long money = play.Money();
 				play.Run("tap 244 180", "wait 30", "tap 225 100", "wait 20");
 				play.CloseTalks(10);
-				for (int i = 0; i < 14; i++) play.Run("key DOWN", "wait 6");
+				for (int i = 0; i < 12; i++) play.Run("key DOWN", "wait 6");
 				Assert.Contains("敷地拡張", play.Run("wait 1"));
 				string screen = play.Run("key ENTER", "wait 80");
 				Assert.Contains("ファクトリーの敷地が広がりま", screen);
