@@ -217,8 +217,8 @@ namespace surface
 		{
 			// 最前面のフォームの領域が先: その下のフォームの領域は隠れる
 			FormBase top = TopForm();
-			// ソフトキーの帯 (ゲーム画面の下) はソフトキーだけ: はみ出した領域は取らない (帯より下のレースの操作盤は取る)
-			bool bar = y >= GetGameHeight() && y < GetGameHeight() + Canvas.SOFT_BAR_H;
+			// ソフトキーの帯 (ゲーム画面の下) はソフトキーだけ: はみ出した領域は取らない
+			bool bar = y >= GetGameHeight();
 			for (int pass = 0; pass < 4; pass++)
 			{
 				for (int i = prevAreas_.Count - 1; i >= 0; i--)

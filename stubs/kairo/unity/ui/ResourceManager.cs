@@ -29,8 +29,20 @@ namespace kairo.unity.ui
 
 		public string GetName(int index) { return index < names_.Length ? names_[index] : null; }
 
-		/** Loads the images and sprite sheets from an archive's bytes (placeholders). */
-		public void Load(byte[] data, int mode = 0) { Fill(); }
+		/** Loads the images and sprite sheets from an archive's bytes (placeholders): a line "sprite width height" sizes a sprite. */
+		public void Load(byte[] data, int mode = 0)
+		{
+			Fill();
+			if (data == null) return;
+			foreach (string line in System.Text.Encoding.UTF8.GetString(data).Split('\n'))
+			{
+				string[] f = line.Split(new[] { ' ', '\t', '\r' }, System.StringSplitOptions.RemoveEmptyEntries);
+				if (f.Length < 3) continue;
+				Seb s = seb[int.Parse(f[0])];
+				s.width_ = int.Parse(f[1]);
+				s.height_ = int.Parse(f[2]);
+			}
+		}
 		public void LoadReady(object archive) { loaded_ = false; }
 		public void SetLoadFileList(int index, string[] files) { if (index >= 0 && index < fileLists_.Length) fileLists_[index] = files; }
 		public void LoadStart(object archive, int mode = 0) { Fill(); }

@@ -1,4 +1,5 @@
-// Stand-in for the maker's framework: a sprite sheet placeholder; every frame is one blank 16x16 sprite.
+// Stand-in for the maker's framework: a sprite sheet placeholder; every frame is one blank sprite, 16x16 unless its
+// set's record gives its size (ResourceManager.Load).
 namespace kairo.unity.ui
 {
 	public class Seb
@@ -8,6 +9,7 @@ namespace kairo.unity.ui
 		private readonly ResourceManager manager_;
 		private readonly int id_;
 		private int frame_;
+		public int width_ = SIZE, height_ = SIZE;
 
 		public Seb(ResourceManager manager, int id) { manager_ = manager; id_ = id; }
 
@@ -25,12 +27,12 @@ namespace kairo.unity.ui
 		public void DrawFrame(Graphics g, float x, float y, Image[] img, int frame = 0, int flip = -1) { }
 
 		/** {x, y, width, height} of a frame. */
-		public SebRect GetBoundingRect(int frame = 0) { return new SebRect(0, 0, SIZE, SIZE); }
+		public SebRect GetBoundingRect(int frame = 0) { return new SebRect(0, 0, width_, height_); }
 
 		/** One sprite: {layer, image, srcX, srcY, width, height, offsetX, offsetY, flip, depth, alpha, option}. */
 		public int[] GetSprite(int frame, int index = 0)
 		{
-			return new int[] { index, 0, 0, 0, SIZE, SIZE, 0, 0, 0, 0, 0, 0 };
+			return new int[] { index, 0, 0, 0, width_, height_, 0, 0, 0, 0, 0, 0 };
 		}
 
 		public int[][] GetSprites(int frame) { return new int[][] { GetSprite(frame, 0) }; }
