@@ -199,6 +199,14 @@ namespace tests
 				// A durability's worth is the model's 50 points a rank and the group's analysis bonus.
 				Assert.Equal(points + worth, (int)play.AppData.GetPoint());
 				Assert.Contains(") " + worth + "\n", screen);
+				// The garage list left open under the analysis drops the car: its first row makes a new car.
+				screen = play.Run("wait 2");
+				Assert.Contains("新車を開発する", screen);
+				Assert.DoesNotContain("ルーキー号", screen);
+				play.Tap(screen, 11, 131072, 2);
+				play.CloseTalks(10);
+				dynamic forms = play.Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null);
+				Assert.Equal(30, (int)forms.GetTopForm().type_);
 			}
 		}
 	}

@@ -352,6 +352,15 @@ namespace form
 
 		public override bool Resume()
 		{
+			// 上の画面の間に車庫の台数が変わった(解析の結果など)ガレージ一覧は作り直す
+			if (type_ == TYPE_GARAGE_LIST && list1_.Length != apdat_.garage_.Count + 1)
+			{
+				TYPE_GARAGE_LIST_Init();
+				if (page_ == 0)
+				{
+					select_ = AppData.ClampMax(select_, list1_.Length - 1);
+				}
+			}
 			if (Active())
 			{
 				SetSoftLabel();
