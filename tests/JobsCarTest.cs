@@ -53,7 +53,7 @@ namespace tests
 				Assert.Contains("マシンの開発結果", screen);
 				Assert.Contains(") " + play.AppData.garage_[1].GetSpeck(1, false, true) + "\n", screen);
 				play.Run("tap 120 200", "wait 20");
-				dynamic forms = play.Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null);
+				dynamic forms = play.Forms;
 				Assert.Equal(3, (int)forms.GetCurrentForm().GetId());
 				Assert.Equal(0, (int)play.AppData.garage_[1].state_);
 				Assert.Contains("スプリンター", play.Run("tap 24 385", "wait 10"));
@@ -205,7 +205,7 @@ namespace tests
 				Assert.DoesNotContain("ルーキー号", screen);
 				play.Tap(screen, 11, 131072, 2);
 				play.CloseTalks(10);
-				dynamic forms = play.Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null);
+				dynamic forms = play.Forms;
 				Assert.Equal(30, (int)forms.GetTopForm().type_);
 			}
 		}

@@ -27,7 +27,7 @@ namespace tests
 
 		private static dynamic Top(Play play)
 		{
-			dynamic man = play.Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null);
+			dynamic man = play.Forms;
 			return man.GetTopForm();
 		}
 

@@ -203,7 +203,7 @@ namespace tests
 				// A day on (the login bonus), then to the next pay day.
 				play.AppData.save_.lngs[3] += 90000000L;
 				play.Run("wait 80");
-				dynamic forms = play.Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null);
+				dynamic forms = play.Forms;
 				for (int i = 0; i < 5 && (int)forms.GetTopForm().GetId() != 3; i++) play.Run("key ENTER", "wait 20");
 				play.AppData.save_.lngs[3] += 432000000L;
 				string screen2 = "";

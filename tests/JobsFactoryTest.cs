@@ -54,7 +54,7 @@ namespace tests
 		/// <summary>BACK until the factory is the top form again, its talks closed.</summary>
 		private static void Back(Play play)
 		{
-			dynamic forms = play.Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null);
+			dynamic forms = play.Forms;
 			for (int i = 0; i < 6 && (int)forms.GetTopForm().GetId() != 3; i++)
 			{
 				play.CloseTalks(10);
@@ -255,7 +255,7 @@ namespace tests
 				play.AppData.save_.lngs[3] += 86400000L;
 				play.Run("wait 60");
 				Assert.Equal(29, (int)driver.contract_);
-				dynamic forms = play.Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null);
+				dynamic forms = play.Forms;
 				for (int i = 0; i < 10 && (int)forms.GetTopForm().GetId() != 3; i++) play.Run("key ENTER", "wait 40");
 				// The last day runs out: after the notices, the renewal.
 				driver.contract_ = 1;
@@ -307,7 +307,7 @@ namespace tests
 				dynamic rows = Activator.CreateInstance(play.Type("java.util.Vector"));
 				rows.AddElement(new int[] { (int)driver.id_, 1 });
 				levelUp.ary1_ = rows;
-				dynamic forms = play.Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null);
+				dynamic forms = play.Forms;
 				forms.Push(levelUp);
 				play.Run("wait 10");
 				int[] gains = (int[])levelUp.list2_;

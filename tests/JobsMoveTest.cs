@@ -52,7 +52,7 @@ namespace tests
 				Assert.Equal(5, (int)play.AppData.save_.ints[53]);
 				Assert.Equal(1, (int)play.AppData.save_.ints[40]);
 				// the rank-up talks (events 412, 413) close too
-				dynamic forms = play.Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null);
+				dynamic forms = play.Forms;
 				for (int i = 0; i < 10 && (int)forms.GetTopForm().GetId() != 3; i++) play.Run("key ENTER", "wait 20");
 				// System menu, save.
 				money = play.Money();

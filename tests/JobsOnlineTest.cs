@@ -81,7 +81,7 @@ namespace tests
 				// Two rank-ups later the rank row counts rank 3 (300 points) and the points go to the server's ranking.
 				play.AppData.AddRankPoint(100);
 				play.AppData.AddRankPoint(200);
-				dynamic forms = play.Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null);
+				dynamic forms = play.Forms;
 				for (int i = 0; i < 10 && (int)forms.GetTopForm().GetId() != 3; i++) play.Run("key ENTER", "wait 20");
 				screen = Menu(play, 3, 5);
 				Assert.Contains("(8,116) ﾗﾝｸ", screen);
@@ -134,7 +134,7 @@ namespace tests
 			play.Run("tap 120 269", "wait 5");
 			play.CloseTalks(5);
 			string screen = play.Run("tap 120 269", "wait 200");
-			dynamic forms = play.Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null);
+			dynamic forms = play.Forms;
 			for (int i = 0; i < 60 && (int)forms.GetCurrentForm().GetId() != 3; i++) screen += play.Run("key ENTER", "wait 60");
 			return screen;
 		}
@@ -148,7 +148,7 @@ namespace tests
 				MatchTab(play);
 				play.Run("tap 120 163", "wait 3", "tap 120 163", "wait 30", "key ENTER", "wait 20");
 				string screen = WinRace(play);
-				dynamic forms = play.Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null);
+				dynamic forms = play.Forms;
 				Assert.Contains("勝利しました!!", screen);
 				Assert.Equal(4, (int)play.AppData.entryData_[15].state_);
 				for (int i = 0; i < forms.GetFormsNum(); i++) Assert.NotEqual(150, (int)(forms.GetForm(i).GetId() == 5 ? forms.GetForm(i).type_ : -1));

@@ -24,7 +24,7 @@ namespace tests
 		/// <summary>ENTER (or the key) until the factory is the top form again.</summary>
 		private static void Settle(Play play, string key = "ENTER")
 		{
-			dynamic forms = play.Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null);
+			dynamic forms = play.Forms;
 			for (int i = 0; i < 10 && (int)forms.GetTopForm().GetId() != 3; i++) play.Run("key " + key, "wait 20");
 		}
 

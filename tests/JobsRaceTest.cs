@@ -223,7 +223,7 @@ namespace tests
 				Assert.Contains("Test Racing", screen);
 				Assert.Contains("0戦0勝", screen);
 				play.Run("key BACK", "wait 10");
-				dynamic forms = play.Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null);
+				dynamic forms = play.Forms;
 				Assert.Equal(1, (int)forms.GetFormsNum());
 			}
 		}

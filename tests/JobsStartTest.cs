@@ -12,7 +12,7 @@ namespace tests
 
 		private static int Forms(Play play)
 		{
-			dynamic fm = play.Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null);
+			dynamic fm = play.Forms;
 			return (int)fm.GetFormsNum();
 		}
 
@@ -140,7 +140,7 @@ namespace tests
 				Assert.Equal(1, Forms(play));
 				Assert.Contains("続きから", play.Run("tap 100 150", "wait 10"));
 				play.Run("tap 40 95", "wait 40");
-				dynamic fm = play.Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null);
+				dynamic fm = play.Forms;
 				Assert.Equal(3, (int)fm.GetCurrentForm().GetId());
 				Assert.Equal(654321L, (long)play.AppData.save_.lngs[0]);
 			}

@@ -62,6 +62,12 @@ namespace tests
 			get { return Type("main.AppData").GetMethod("GetInstance").Invoke(null, null); }
 		}
 
+		/// <summary>The form manager: its stack of forms.</summary>
+		public dynamic Forms
+		{
+			get { return Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null); }
+		}
+
 		/// <summary>Accepts the terms and makes a team named name: the common start of the jobs.</summary>
 		public string NewGame(string name = "Test Racing")
 		{
@@ -78,7 +84,7 @@ namespace tests
 		/// <summary>Presses enter while the top form is a talk (ten at most), wait frames each; returns what was printed.</summary>
 		public string CloseTalks(int wait)
 		{
-			dynamic forms = Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null);
+			dynamic forms = Forms;
 			string screen = string.Empty;
 			for (int i = 0; i < 10 && (int)forms.GetTopForm().GetId() == 5 && (int)forms.GetTopForm().type_ == 0; i++)
 			{
@@ -133,7 +139,7 @@ namespace tests
 		public string RunToFactory(params string[] first)
 		{
 			string screen = Run(first);
-			dynamic forms = Type("form.FormManager").GetMethod("GetInstance").Invoke(null, null);
+			dynamic forms = Forms;
 			bool raced = false;
 			for (int i = 0; i < 80 && !(raced && (int)forms.GetCurrentForm().GetId() == 3); i++)
 			{
