@@ -95,9 +95,10 @@ namespace tests
 				// Garage -> develop a new car: the guide is done.
 				Assert.Contains("車種の選択", play.Run("tap 24 385", "wait 10", "tap 100 130", "wait 3", "tap 100 130", "wait 10") + play.CloseTalks(10));
 				Assert.False((bool)play.AppData.IsTouchGuideVisible(6));
-				// Back to the garage and in again: the secretary's later hint (event 119).
+				// Back to the garage and in again: the secretary's later hint (event 119), over the screen that fired it.
 				play.Run("key BACK", "wait 10");
 				Assert.Contains("開発する車種を選びましょう", play.Run("tap 100 130", "wait 3", "tap 100 130", "wait 10"));
+				Assert.Equal(0, (int)play.Forms.GetTopForm().type_);
 			}
 		}
 

@@ -124,9 +124,11 @@ namespace tests
 				Assert.Equal(new[] { 1, 100 }, (int[])top.dialogExtension_);
 				// The basic research is free: group 0 starts it (a new team has no staff: the free driver joins).
 				play.AppData.groups_[0].Emproy(play.AppData.characters_[1]);
-				play.Run("tap 168 234", "wait 10", "tap 100 156", "wait 3", "tap 100 156", "wait 10");
-				// the research's hint (event 141) is read once the group is chosen
-				Assert.Contains("基礎研究の研究を担当する", play.Run("tap 120 240", "wait 10") + play.CloseTalks(10));
+				// the research's hint (event 141) is read first, then the group is chosen
+				Assert.Contains("基礎研究の研究を担当する", play.Run("tap 168 234", "wait 10", "tap 100 156", "wait 3", "tap 100 156", "wait 10"));
+				Assert.Contains("研究するグループ", play.CloseTalks(10));
+				play.Run("tap 120 240", "wait 10");
+				play.CloseTalks(10);
 				Assert.Equal(2, (int)play.AppData.itemData_[70].state_);
 				Assert.Equal(2, (int)play.AppData.groups_[0].mecWork_);
 				// A day later it is done: its script puts two textbooks in the store.

@@ -170,10 +170,10 @@ namespace tests
 			}
 		}
 
-		/// <summary>Taps a tower, "スポンサーを探す" and the shown sponsor's command; returns the contract screen.</summary>
+		/// <summary>Taps a tower, "スポンサーを探す" and the shown sponsor's command (its hint, event 116, read first); returns the contract screen.</summary>
 		private static string Contract(Play play, int x, int y)
 		{
-			string screen = play.Tap(play.Run("tap " + x + " " + y, "wait 20"), 2, 0, 1, 20);
+			string screen = play.Tap(play.Run("tap " + x + " " + y, "wait 20"), 2, 0, 1, 20) + play.CloseTalks(10);
 			Assert.Contains("ｽﾎﾟﾝｻｰ契約", screen);
 			return screen;
 		}
@@ -207,8 +207,8 @@ namespace tests
 				for (int i = 0; i < 5 && (int)forms.GetTopForm().GetId() != 3; i++) play.Run("key ENTER", "wait 20");
 				play.AppData.save_.lngs[3] += 432000000L;
 				string screen2 = "";
-				for (int i = 0; i < 6 && !screen2.Contains("ｽﾎﾟﾝｻｰ料の支払い"); i++)     // the day's news first
-					screen2 = play.Run(i == 0 ? "wait 1" : "key BACK", "wait 60");
+				for (int i = 0; i < 6 && !screen2.Contains("ｽﾎﾟﾝｻｰ料の支払い"); i++)     // the day's news and the sponsors' talk (event 160) first
+					screen2 = play.Run(i == 0 ? "wait 1" : "key BACK", "wait 60") + play.CloseTalks(10);
 				Assert.Contains("ｽﾎﾟﾝｻｰ料の支払い", screen2);
 				long money = play.Money();
 				play.Run("key ENTER", "wait 20");

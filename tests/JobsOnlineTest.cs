@@ -14,7 +14,15 @@ namespace tests
 				// Shop panel tab, treasure shop, the 100-medal pack, the real-money talks, "買いに行く".
 				string screen = play.Run("tap 247 183", "wait 40");
 				screen = play.Tap(screen, 35, 2, 1, 20) + play.CloseTalks(10);
-				screen = play.Tap(screen, 11, 131072, 2);
+				play.Tap(screen, 11, 131072, 2);
+				// The three real-money talks are read first, in the order pushed, then the buy screen.
+				foreach (string talk in new[] { "お目が高い", "現実のお金", "保護者の方" })
+				{
+					dynamic top = play.Forms.GetTopForm();
+					Assert.Equal(0, (int)top.type_);
+					Assert.Contains(talk, (string)top.textAry_[0]);
+					screen = play.Run("key ENTER", "wait 10");
+				}
 				Assert.Contains("アイテムの購入", screen);
 				screen = play.Tap(screen, 3, 131073, 2);
 				Assert.Contains("通信を許可し電波を確認して", screen);

@@ -97,7 +97,9 @@ namespace tests
 			{
 				play.AppData.AddPoint(500 - Points(play));
 				// Lab: the tune-up kit research (200 points); an hour later the group has it.
-				play.Run("tap 30 410", "wait 10", "tap 30 70", "wait 15", "tap 100 192", "wait 3", "tap 100 192", "wait 15", "tap 120 240", "wait 20");
+				play.Run("tap 30 410", "wait 10", "tap 30 70", "wait 15", "tap 100 192", "wait 3", "tap 100 192", "wait 15");
+				play.CloseTalks(10);
+				play.Run("tap 120 240", "wait 20");
 				play.CloseTalks(10);
 				Assert.Equal(300, Points(play));
 				play.AppData.groups_[0].mecLastTime_ -= 36000000L;
@@ -111,7 +113,9 @@ namespace tests
 				GarageList(play);
 				string screen = play.Run("tap 120 370", "wait 20");
 				Assert.Contains("車種の改良", screen);
-				play.Run("tap 100 155", "wait 3", "tap 100 155", "wait 20", "tap 100 155", "wait 3", "tap 100 155", "wait 20", "tap 120 240", "wait 20");
+				play.Run("tap 100 155", "wait 3", "tap 100 155", "wait 20", "tap 100 155", "wait 3", "tap 100 155", "wait 20");
+				play.CloseTalks(10);
+				play.Run("tap 120 240", "wait 20");
 				play.CloseTalks(10);
 				Assert.Equal(100, Points(play));
 				Assert.Equal(4, (int)play.AppData.groups_[0].mecWork_);

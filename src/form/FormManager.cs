@@ -30,13 +30,33 @@ namespace form
 		private readonly System.Collections.Generic.List<FormBase> fresh_ = new System.Collections.Generic.List<FormBase>();
 		private bool updating_;
 
+		/** Talks (the forms an event script makes) pushed since this frame's update began. */
+		private readonly System.Collections.Generic.List<FormBase> talks_ = new System.Collections.Generic.List<FormBase>();
+		private static readonly int[] TALK_TYPES = { SubForm.TYPE_TALK, SubForm.TYPE_EVENT, SubForm.TYPE_NEWS, SubForm.TYPE_WAIT, SubForm.TYPE_TECHNOLOGY_LVUP };
+
 		public override bool Push(FormBase form)
 		{
 			if (updating_ && form != null)
 			{
 				fresh_.Add(form);
 			}
+			SubForm sf = form as SubForm;
+			if (sf != null && System.Array.IndexOf(TALK_TYPES, sf.type_) >= 0)
+			{
+				talks_.Add(form);
+			}
 			return base.Push(form);
+		}
+
+		/** A form goes under the talks pushed since this update began: they are read first, in the order fired, then the screen. */
+		protected override int PushIndex(FormBase form)
+		{
+			int at = stack_.Count;
+			while (at > 0 && talks_.Contains(stack_[at - 1]))
+			{
+				at--;
+			}
+			return at;
 		}
 
 		/** Moves form to the top of the stack (the counterpart of MoveToDown), without a new Init. */
@@ -60,6 +80,7 @@ namespace form
 				}
 			}
 			fresh_.Clear();
+			talks_.Clear();
 			updating_ = true;
 			FormBase top = GetTopForm();
 			try

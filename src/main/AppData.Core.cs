@@ -1204,8 +1204,8 @@ namespace main
 
 		/// <summary>
 		/// Runs a script (see data.EventData for the commands) from the given line. Talks, news and
-		/// waits become forms, pushed so that they show in script order. Returns the first form made,
-		/// or null.
+		/// waits become forms, pushed as they are made; the form stack shows them in that order. Returns
+		/// the first form made, or null.
 		/// </summary>
 		public SubForm ExecuteScript(int[][] script, bool popup = true, string args = null, int[] argi = null, int? line = 0)
 		{
@@ -1232,6 +1232,7 @@ namespace main
 				{
 					b = argi[0];
 				}
+				int made = forms.Count;
 				switch (c[0])
 				{
 				case EventData.SCR_TALK:
@@ -1357,17 +1358,13 @@ namespace main
 					SetTouchGuide(a);
 					break;
 				}
+				// 作ったフォームはすぐ積む: 入れ子のイベントの分も台本の順に見せる
+				if (forms.Count > made)
+				{
+					FormManager.GetInstance().Push(forms[made]);
+				}
 			}
-			if (forms.Count == 0)
-			{
-				return null;
-			}
-			FormManager man = FormManager.GetInstance();
-			for (int i = forms.Count - 1; i >= 0; i--)
-			{
-				man.Push(forms[i]);
-			}
-			return forms[0];
+			return forms.Count == 0 ? null : forms[0];
 		}
 
 		/// <summary>Finds record id of the GetDataList table at list index table (its Find(popup)).</summary>

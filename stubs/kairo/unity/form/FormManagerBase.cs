@@ -28,11 +28,14 @@ namespace kairo.unity.form
 		{
 			if (form == null) return true;
 			stack_.Remove(form);
-			stack_.Add(form);
+			stack_.Insert(PushIndex(form), form);
 			form.alive_ = true;
 			form.Init();
 			return true;
 		}
+
+		/** Where a pushed form goes on the stack: the top. */
+		protected virtual int PushIndex(FormBase form) { return stack_.Count; }
 
 		public virtual bool Pop() { return Pop(GetTopForm()); }
 
