@@ -70,7 +70,7 @@ namespace tests
 		}
 
 		[Fact]
-		public void NitroButtonInTheRaceGivesTheFirstNitro()
+		public void NitroButtonInTheRaceGivesTheFirstNitroAndBoosts()
 		{
 			using (Play play = Play.Team())
 			{
@@ -83,6 +83,11 @@ namespace tests
 				// the nitro button with an empty tank: the secretary's hint (event 455) and a first fill
 				Assert.Contains("ニトロがありません", play.Tap(screen, 30, 0, 1, 5));
 				Assert.True((int)play.AppData.garage_[0].nitro_ > 0);
+				// with that nitro the button boosts the car, and the race is drawn through the boost
+				play.CloseTalks(5);
+				play.Tap(screen, 30, 0, 1, 30);
+				Assert.Equal(0, (int)play.AppData.garage_[0].nitro_);
+				Assert.DoesNotContain("sedd=", (string)play.AppData.sysSave_.strs[4]);
 			}
 		}
 

@@ -2,7 +2,7 @@
  * A car model. Row: id, name, body style, rank, rare, value class (0..10), sprite set, tire, lamp, waist,
  * altitude, boost type, feature, sort, balloon height, nose, kit scale (%),
  * lottery ratio, evolution items, specks (28 values, see SPECKNAMES), tune max, explain, find script,
- * appear-term script, flag.
+ * appear-term script, flag, boost offsets (x,y per direction; those past the list take a mirrored one).
  */
 using java.io;
 using game;
@@ -111,6 +111,7 @@ namespace data
 			findScript_ = t.Ints2();
 			termScript_ = t.Ints2();
 			flag_ = t.Long();
+			boostOffset_ = t.Ints2();
 			isLottery_ = Check(32L);
 			tuneCount_ = new int[TUNESTATUS.Length];
 			highRecord_ = new int[0];

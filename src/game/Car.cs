@@ -31,10 +31,10 @@ namespace game
 		public const int NITRO_TANK_CAPACITY = 90;
 		public const int KERS_CAPACITY = 100;
 
-		// 向きごとの排気位置(0=東から時計回り)、車の後ろの少し上
+		// 向きごとの排気位置 x, y(車の後ろの少し上)と奥行き(手前が+)、向きは GetDirect の順(0=右上から時計回り)
 		public static readonly int[][] NITROBOOST = new int[][] {
-			new int[] { -10, -4 }, new int[] { -7, -8 }, new int[] { 0, -10 }, new int[] { 7, -8 },
-			new int[] { 10, -4 }, new int[] { 7, 0 }, new int[] { 0, 2 }, new int[] { -7, 0 },
+			new int[] { -7, 0, 7 }, new int[] { -10, -4, 0 }, new int[] { -7, -8, -7 }, new int[] { 0, -10, -10 },
+			new int[] { 7, -8, -7 }, new int[] { 10, -4, 0 }, new int[] { 7, 0, 7 }, new int[] { 0, 2, 10 },
 		};
 
 		// スロットごとの装着種別(パーツ種別id)、-1は追加できる種別なら何でも

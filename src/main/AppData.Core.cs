@@ -483,7 +483,7 @@ namespace main
 		// 各処理が埋めて返す作業用配列
 		public int[] DrawParts_Result = new int[4];
 		public int[] GetArenaScores_Result = new int[4];
-		public int[] GetBoostPosition_Result = new int[2];
+		public int[] GetBoostPosition_Result = new int[3];
 		public int[] GetGroupPosition_Result = new int[2];
 		public float[][][] DrawNitroBoost_points = new float[NITRO_FRAMES][][];
 		public float[][][] DrawNitroBoost_coords = new float[NITRO_FRAMES][][];
