@@ -90,8 +90,8 @@ namespace tests
 				play.Run(ShopPanel);
 				play.Run("tap 225 235", "wait 40");
 				int before = (int)play.AppData.store_.GetStocks().Count;
-				// Item lottery (free): choose the category, the lot, then cut.
-				play.Run("tap 40 140", "wait 30", "tap 120 237", "wait 30", "key ENTER", "wait 400");
+				// Item lottery (free): choose the category, the lot, then a tap on the cut button.
+				play.Run("tap 40 140", "wait 30", "tap 120 237", "wait 30", "tap 120 350", "wait 400");
 				Assert.Equal(before + 1, (int)play.AppData.store_.GetStocks().Count);
 				Assert.False((bool)play.AppData.lotData_[2].free_);
 				// Car lottery costs 30 medals: none held.

@@ -5,7 +5,7 @@
  * the top form (and sets the area's value through SetTouchValue), its release sends Up, Click and Cancel (or
  * Leave when released elsewhere) and then clicks the area's keys: its option keys; LEFT/RIGHT for the arrows
  * (ids 24/25); ENTER for button areas
- * (ids 2, 4, 5, 8, 9, or a button/command flag); for other areas with a value, ENTER when the area was
+ * (ids 2, 4, 5, 8, 9, 38 the lottery's cut, or a button/command flag); for other areas with a value, ENTER when the area was
  * already marked by the previous tap (a first tap marks, a second one decides).
  */
 using System.Collections.Generic;
@@ -20,7 +20,7 @@ namespace surface
 	{
 		public enum Touchs { TYPE_2 = 2, TYPE_3 = 3, TYPE_4 = 4, TYPE_5 = 5, TYPE_8 = 8, TYPE_9 = 9, TYPE_11 = 11 }
 
-		private static readonly int[] DECIDE_IDS = { 2, 4, 5, 8, 9 };
+		private static readonly int[] DECIDE_IDS = { 2, 4, 5, 8, 9, 38 };
 		private static GameView instance_;
 
 		public bool registTouch = true;
