@@ -255,6 +255,8 @@ namespace tests
 				Assert.Equal(points, (int)play.AppData.matchLog_[1][0].myScore_);
 				// Back in the factory the sync thread sends the result.
 				play.CloseTalk(10);
+				// the league's first prize, grain (event 447), brings the top bar's grain gauge
+				Assert.Contains("(90,30) 100/500", play.Run("wait 5"));
 				Assert.False((bool)play.AppData.IsSendMatch());
 				// The league bar opens the match log, then its ranking page.
 				screen = play.Run("wait 30", "tap 25 37", "wait 40");
