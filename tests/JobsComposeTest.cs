@@ -221,7 +221,9 @@ namespace tests
 				Assert.Equal(1, (int)app.entryData_[23].championCount_);
 				play.CloseTalk(10);
 				Assert.Equal((int)app.groups_[0].driver_, (int)app.carData_[0].fameRecord_.driver_);
-				// The list is longer now (the licence row): its grand prix tab sits higher.
+				// The podium brought the prize race: its news is closed. The list is longer now (the licence row): its grand prix tab sits higher.
+				play.Run("wait 100");
+				play.CloseForms(10);
 				play.EntryList();
 				screen = play.Run(FameWindow.Select(l => l == "tap 118 149" ? "tap 118 130" : l).ToArray());
 				Assert.Contains("殿堂(1/1台)", screen);

@@ -60,7 +60,8 @@ namespace tests
 				screen += play.Run("key ENTER", "wait 10");
 				Assert.Contains("広告を見てメダルをGET!!", screen);
 				screen = play.Run("key ENTER", "wait 30", "key ENTER", "wait 10", "key ENTER", "wait 10");
-				Assert.True((bool)app.CheckAlreadyEvent(466));
+				// the ad's thanks: 466, or 467 when a draw ends the truck's ads
+				Assert.True((bool)app.CheckAlreadyEvent(466) || (bool)app.CheckAlreadyEvent(467));
 				Assert.True((long)app.GetMedal() > medals);
 			}
 		}

@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 namespace tests
@@ -198,7 +199,9 @@ namespace tests
 				play.EntryList();
 				play.Run(BeginnerCup);
 				play.RunToFactory(Depart);
-				// System menu, save
+				// the podium's news (the prize race) closed; system menu, save
+				play.Run("wait 100");
+				play.CloseForms(10);
 				Assert.Contains("セーブしました", play.Run("tap 30 410", "wait 10", "tap 30 125", "wait 10", "tap 100 125", "wait 30"));
 				stopped = (long)play.Type("kairo.unity.HostBridge").GetField("time_").GetValue(null);
 			}
@@ -230,6 +233,58 @@ namespace tests
 				play.Run("key BACK", "wait 10");
 				dynamic forms = play.Forms;
 				Assert.Equal(1, (int)forms.GetFormsNum());
+			}
+		}
+
+		[Fact]
+		public void SpecialRacesAppearForTheirTimeAndAreRaced()
+		{
+			string save = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-test-" + System.Guid.NewGuid());
+			using (Play play = Play.Team(save))
+			{
+				// A car far above the field wins the beginner cup: its podium (event 227) and win (265) meet the special races' terms.
+				dynamic car = play.AppData.garage_[0];
+				for (int i = 0; i < car.speck_.Length; i++) car.speck_[i] *= 20;
+				play.EntryList();
+				play.Run(BeginnerCup);
+				string screen = play.RunToFactory(Depart) + play.Run("wait 300");
+				Assert.Contains("新しいレース 賞品レース が登場しました", screen);
+				Assert.Contains("新しいレース チェックポイントラリー が登場しました", screen);
+				play.CloseForms(10);
+				Assert.Contains("セーブしました", play.Run("tap 30 410", "wait 10", "tap 30 125", "wait 10", "tap 100 125", "wait 30"));
+			}
+			using (Play play = new Play(save))
+			{
+				// つづきから: the race list puts them first, with the time left of their three days.
+				play.Run("wait 5", "tap 100 125", "wait 40");
+				play.CloseForms(10);
+				string screen = play.EntryList();
+				Assert.Contains("(47,170) チェックポイン", screen);
+				Assert.Contains("(139,172) 71:5", screen);
+				Assert.Contains("(47,189) 賞品レース", screen);
+				// The rally is entered and won: its prize (tool set), a level up and a special prize for the next race.
+				Assert.Contains("残り時間", play.Run("tap 100 174", "wait 3", "tap 100 174", "wait 10"));
+				dynamic app = play.AppData;
+				dynamic rally = app.entryData_[13];
+				int prize = (int)rally.prizes_[0][0];
+				play.RunToFactory(new[] { "tap 120 303", "wait 10" }.Concat(Depart).ToArray());
+				Assert.Equal(1, (int)rally.championCount_);
+				Assert.Equal(1, (int)rally.level_);
+				Assert.Equal(1, (int)app.itemData_[14].GetStock());
+				Assert.NotEqual(prize, (int)rally.prizes_[0][0]);
+				// A day on, the news lists both; three days on, the news and the race list no longer have them.
+				app.save_.lngs[3] += 86400000L;
+				screen = play.Run("wait 60");
+				Assert.Contains("チェックポイントラリー / 2日", screen);
+				Assert.Contains("賞品レース / 2日", screen);
+				play.CloseForms(10);
+				app.save_.lngs[3] += 2 * 86400000L;
+				screen = play.Run("wait 60") + play.CloseForms(10);
+				Assert.Contains("お知らせ", screen);
+				screen += play.EntryList();
+				Assert.Contains("レースの一覧", screen);
+				Assert.DoesNotContain("賞品レース", screen);
+				Assert.DoesNotContain("チェックポイン", screen);
 			}
 		}
 	}

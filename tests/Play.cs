@@ -93,6 +93,17 @@ namespace tests
 			return screen;
 		}
 
+		/// <summary>Presses enter while a form is up over the factory (twenty at most), wait frames each; returns what was printed.</summary>
+		public string CloseForms(int wait)
+		{
+			string screen = string.Empty;
+			for (int i = 0; i < 20 && (int)Forms.GetFormsNum() > 1; i++)
+			{
+				screen += Run("key ENTER", "wait " + wait);
+			}
+			return screen;
+		}
+
 		/// <summary>Main menu soft key 1, then "ﾚｰｽ": the entry list, its first hint (event 207) closed.</summary>
 		public string EntryList()
 		{

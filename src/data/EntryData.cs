@@ -21,8 +21,8 @@ namespace data
 		public static readonly string[] TIMEZONENAMES = { "昼", "夕方", "夜" };
 		public static readonly string[] WEATHER_NAMES = { "晴れ", "曇り", "雨", "雪" };
 		public static readonly int[] WEATHERICONS = { 0, 1, 2, 3 };
-		/** {entry id, character id}: the weekly races and the character who announces them. */
-		public static readonly int[][] WEEKRACES = { new int[] { 1, 3 }, new int[] { 2, 4 } };
+		/** {entry id, character id}: the checkpoint rallies (type 5) and the character drawn as their icon. */
+		public static readonly int[][] WEEKRACES = { new int[] { 13, 9 } };
 		private static readonly int[] POINTS = { 10, 6, 4, 3, 2, 1 };
 		private static readonly int[] PRIZE_RATIO = { 100, 50, 30, 20, 10, 5 };
 		private static readonly int[] RANK_EXP = { 150, 130, 120, 110, 100, 100 };
@@ -204,6 +204,7 @@ namespace data
 			bestTime_ = caskets_ = speckUp_ = winningPercent_ = highWinningPercent_ = 0;
 			lastRaceTime_ = 0;
 			entryStartDate_ = entryLastDate_ = -1;
+			appearBeginTime_ = appearTimeLength_ = 0;
 			winningRecord_ = null;
 			winningRecords_ = new CarRecord[circuits_.Length];
 			fameCar_ = null;
@@ -640,6 +641,8 @@ namespace data
 			StreamUtil.WriteLong(os, lastRaceTime_);
 			StreamUtil.WriteLong(os, entryStartDate_);
 			StreamUtil.WriteLong(os, entryLastDate_);
+			StreamUtil.WriteLong(os, appearBeginTime_);
+			StreamUtil.WriteLong(os, appearTimeLength_);
 			Ser.Ints(os, weathers_);
 			Ser.Ints(os, temperatures_);
 			Ser.Ints2(os, prizes_);
@@ -657,6 +660,8 @@ namespace data
 			lastRaceTime_ = StreamUtil.ReadLong(s);
 			entryStartDate_ = StreamUtil.ReadLong(s);
 			entryLastDate_ = StreamUtil.ReadLong(s);
+			appearBeginTime_ = StreamUtil.ReadLong(s);
+			appearTimeLength_ = StreamUtil.ReadLong(s);
 			Ser.Over(weathers_, Ser.Ints(s));
 			Ser.Over(temperatures_, Ser.Ints(s));
 			prizes_ = Ser.Ints2(s);

@@ -29,6 +29,7 @@ namespace data
 		public const int SCR_MOVE = 15;		// 15,level        : 部屋レベルlevel未満ならその工場へ移転(RoomLevelUp)
 		public const int SCR_SCENE = 16;	// 16,talkId       : talks_[talkId]のイベント画面(SubForm 8)、1ページ"画像&文"、ページ間はタブ
 		public const int SCR_GUIDE = 17;	// 17,guideId      : タッチガイドを出す(AppData.SetTouchGuide)
+		public const int SCR_APPEAR = 18;	// 18,entryId,分   : エントリーを今から分だけ出現させる(スペシャルレース)
 		public const int SCR_ITEM_GET = 30;	// 30,itemId,n     : 5と同じ(レースの参加賞・対戦の賞品)
 		// 条件(CheckTermScript: 全部満たせばtrue)
 		public const int TRM_RANK = 100;	// 100,n           : チームランク >= n

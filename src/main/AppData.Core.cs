@@ -1357,6 +1357,13 @@ namespace main
 				case EventData.SCR_GUIDE:
 					SetTouchGuide(a);
 					break;
+				case EventData.SCR_APPEAR:
+					if (entryData_ != null && a >= 0 && a < entryData_.Length && entryData_[a] != null)
+					{
+						entryData_[a].appearBeginTime_ = GetTimeMillis();
+						entryData_[a].appearTimeLength_ = b * 60000L;
+					}
+					break;
 				}
 				// 作ったフォームはすぐ積む: 入れ子のイベントの分も台本の順に見せる
 				if (forms.Count > made)
