@@ -47,6 +47,9 @@ namespace tests
 				// The talk, the gift and the other rank-up screens close; rank 5 does not move again.
 				for (int i = 0; i < 6; i++) screen += play.Run("key ENTER", "wait 25");
 				play.AppData.AddRankPoint(400);
+				// the rank-up screen (121) shows the old rank and the new one
+				Assert.Equal(4, (int)play.AppData.GetSubForm(121).value1_);
+				Assert.Equal(5, (int)play.AppData.GetSubForm(121).value2_);
 				screen += play.Run("wait 30", "key ENTER", "wait 20", "key ENTER", "wait 20");
 				Assert.Contains("ﾁｰﾑのﾗﾝｸが上がりました!!", screen);
 				Assert.Equal(5, (int)play.AppData.save_.ints[53]);

@@ -20,6 +20,8 @@ namespace tests
 				{
 					dynamic top = play.Forms.GetTopForm();
 					Assert.Equal(0, (int)top.type_);
+					// the shop's own clerk speaks (talk 291's speaker)
+					Assert.Equal(8, (int)top.humanCharaIndex_);
 					Assert.Contains(talk, (string)top.textAry_[0]);
 					screen = play.Run("key ENTER", "wait 10");
 				}
@@ -136,10 +138,10 @@ namespace tests
 			return play.Run("tap 180 149", "wait 20");
 		}
 
-		/// <summary>From the race-ready screen: the car made fast enough to win, departed, raced and pressed on to the factory.</summary>
-		private static string WinRace(Play play)
+		/// <summary>From the race-ready screen: the car made that many times faster (4: fast enough to win), departed, raced and pressed on to the factory.</summary>
+		private static string WinRace(Play play, int speed = 4)
 		{
-			for (int i = 1; i < 4; i++) play.AppData.garage_[0].speck_[i] *= 4;
+			for (int i = 1; i < 4; i++) play.AppData.garage_[0].speck_[i] *= speed;
 			play.Run("tap 120 269", "wait 5");
 			play.CloseTalks(5);
 			string screen = play.Run("tap 120 269", "wait 200");
@@ -275,6 +277,23 @@ namespace tests
 			}
 		}
 	
+		[Fact]
+		public void MatchLostListsTheLoserBehindTheWinnersTime()
+		{
+			string server, otherSave;
+			RegisterRival(out server, out otherSave);
+			using (Play play = Play.Factory(null, server))
+			{
+				MatchTab(play);
+				play.Run("tap 120 203", "wait 3", "tap 120 203", "wait 30", "key ENTER", "wait 20");
+				// The car as it is: the other player wins; under 対戦結果 the list keeps the final's times (not the qualifying's), the loser behind.
+				string screen = WinRace(play, 1);
+				Assert.Contains("敗北しました", screen);
+				System.Func<string, System.TimeSpan> time = row => System.TimeSpan.ParseExact(screen.Substring(screen.LastIndexOf(row) + row.Length, 7), @"m\:ss\.ff", null);
+				Assert.True(time("(170,220) ") > time("(170,204) "));
+			}
+		}
+
 		[Fact]
 		public void NewFriendGivesAnOrbForTheOrbBonus()
 		{

@@ -167,6 +167,8 @@ namespace tests
 				dynamic gift = app.characters_[19].RandomGift();
 				app.audienceGifts_.Add(new object[] { 18, money });
 				app.audienceGifts_.Add(new object[] { 19, gift });
+				// the same gift again from the same fan: one row x2, two into the store
+				app.audienceGifts_.Add(new object[] { 19, ((dynamic)System.Activator.CreateInstance(play.Type("game.DataPack"), new object[] { gift.data_ })).SetOption(1) });
 				dynamic form = app.frmGame_;
 				Assert.Null(form.GetRoomObject(8));
 				RaceResult(play);
@@ -182,8 +184,10 @@ namespace tests
 				Assert.Contains("資金 x500", screen);
 				Settle(play);
 				Assert.Equal(before + 500, play.Money());
-				Assert.Equal(stock + 1, (int)gift.data_.GetStock());
+				Assert.Equal(stock + 2, (int)gift.data_.GetStock());
 				Assert.Equal(0, (int)app.audienceGifts_.Count);
+				// the transporter goes with the gifts
+				Assert.Null(form.GetRoomObject(8));
 			}
 		}
 

@@ -27,6 +27,8 @@ namespace tests
 				Assert.Contains("公式予選", screen);
 				Assert.Contains("決勝ﾚｰｽ結果", screen);
 				Assert.Contains("経験値の取得", screen);
+				// 2nd: the secretary's talk names the player's team
+				Assert.Contains("ビギナーカップではTest Racin", screen);
 				// an ordinary race grants no licence (only a licence course's race does)
 				Assert.DoesNotContain("ライセンスを取得しました", screen);
 				// the place's prize is paid (money, the team's prize total, the driver's), the participation prize (fuel 10) given

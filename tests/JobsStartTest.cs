@@ -126,6 +126,9 @@ namespace tests
 				Assert.DoesNotContain("会話ウィンドウ", screen);
 				Assert.Equal("Test Racing", (string)play.AppData.save_.strs[0]);
 				Assert.Equal(123456L, (long)play.AppData.save_.lngs[0]);
+				// the desk (owner info) and the garbage box stand as after a race
+				Assert.NotNull(play.AppData.frmGame_.GetRoomObject(0));
+				Assert.NotNull(play.AppData.frmGame_.GetRoomObject(4));
 				// ｹﾞｰﾑ終了, はい: the factory saves what came since the last save, every form goes and the app ends.
 				play.AppData.save_.lngs[0] = 654321L;
 				play.Run(SystemMenu);

@@ -175,7 +175,7 @@ namespace form
                                     TeamData team = null;
                                     for (int i = 0; i < rec.teams_.Length; i++)
                                     {
-                                        if (rec.teams_[i][2] == rank + 1)
+                                        if (rec.teams_[i][2] == rank)
                                         {
                                             team = apdat_.teamData_[rec.teams_[i][0]];
                                         }

@@ -210,6 +210,7 @@ namespace form
 				{
 					apdat_.ResetRoomObjects(gi, false);
 				}
+				UpdateFactoryObjects();
 			}
 			RebuildHumanBsp();
 			for (int i = 0; i < displayValue_.Length; i++)

@@ -600,7 +600,7 @@ namespace form
 									g.SetColor(Graphics.GetColorOfRGB(0, 0, 0));
 									if (entry_.type_ != 4)
 									{
-										g.DrawString(apdat_.GetTimeString(resultRacer[3]),
+										g.DrawString(apdat_.GetTimeString(resultRacer[state_ == 3 ? 5 : 3]),
 											sx2, yy, 4);
 									}
 								}

@@ -401,7 +401,7 @@ public void Goal(bool retire = false) {
 			}
 		}
 	}
-	for (int index = 1; index < this.racerInfo_.Length - 1; index++) {
+	for (int index = 1; index < this.racerInfo_.Length; index++) {
 		int[] ai = this.racerInfo_[index - 1];
 		int[] ai2 = this.racerInfo_[index];
 		if (ai[5] > ai2[5]) {

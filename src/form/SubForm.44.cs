@@ -990,9 +990,9 @@ namespace form
                 if (switch1_)
                 {
                     game.Store store = game.Store.GetInstance();
-                    for (int r = 0; r < apdat_.audienceGifts_.Count; r++)
+                    for (int r = 0; r < ary1_.Size(); r++)
                     {
-                        game.DataPack pack = (game.DataPack)apdat_.audienceGifts_[r][1];
+                        game.DataPack pack = (game.DataPack)((object[])ary1_.ElementAt(r))[1];
                         data.ItemData item = pack.Get<data.ItemData>();
                         store.Add(item, pack.opt_[0]);
                         if (item.Check(256) && !item.shopSale_)
@@ -1001,6 +1001,7 @@ namespace form
                         }
                     }
                     apdat_.audienceGifts_.Clear();
+                    apdat_.frmGame_.UpdateFactoryObjects();
                     apdat_.AutoSave(); // 格納データの修正後、セーブ保証するべきケースと思われるため
                     return Pop();
                     

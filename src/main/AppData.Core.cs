@@ -1754,7 +1754,10 @@ namespace main
 				save_.ints[SLOT_RANK_POINT] -= next;
 				save_.ints[SLOT_RANK]++;
 				history_.Add(History.RecordType.Rank, new int[] { save_.ints[SLOT_RANK] });
-				Push(new SubForm(SubForm.TYPE_RANKUP));
+				SubForm rankup = new SubForm(SubForm.TYPE_RANKUP);
+				rankup.value1_ = save_.ints[SLOT_RANK] - 1;
+				rankup.value2_ = save_.ints[SLOT_RANK];
+				Push(rankup);
 			}
 		}
 

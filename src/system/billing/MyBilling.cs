@@ -8,7 +8,7 @@ namespace system.billing
 	public class MyBilling
 	{
 		/** The character who speaks in the shop. */
-		public const int SHOP_OWNER = 0;
+		public const int SHOP_OWNER = 8;
 
 		private static MyBilling instance_;
 		private readonly Dictionary<int, BillingItem> items_ = new Dictionary<int, BillingItem>();
