@@ -209,8 +209,11 @@ namespace tests
 				Assert.Contains("出場するマシン", screen);
 				play.Run("tap 24 120", "wait 5", "tap 57 285", "wait 30");
 				dynamic car = app.garage_[1];
-				Assert.Same(car, app.entryData_[23].fameCar_);
 				Assert.Equal(23, (int)app.save_.ints[23]);
+				// The entry saved; continued, the event keeps the chosen car, and the final is raced with it.
+				app.ContinueGame();
+				car = app.garage_[1];
+				Assert.Same(car, app.entryData_[23].fameCar_);
 				play.Run("key ENTER", "wait 20");
 				// A car far above the field; the event's countdown runs out and it is raced and won.
 				for (int i = 0; i < car.speck_.Length; i++) car.speck_[i] *= 20;

@@ -98,10 +98,23 @@ namespace data
 		public @record.EntryRecord oldRecord_;
 		public CarRecord winningRecord_;
 		public CarRecord[] winningRecords_;
-		public Car fameCar_;
+		private int fameCarId_ = -1;
 		public Car rivalCar_;
 		public TeamData team_;
 		private DataPack[] matchPrizes_;
+
+		// 殿堂入りイベントの車はIDで持ち、ガレージから探す
+		public Car fameCar_
+		{
+			get
+			{
+				return apdat_.SearchGarage(fameCarId_);
+			}
+			set
+			{
+				fameCarId_ = value == null ? -1 : value.id_;
+			}
+		}
 
 		public EntryData(string row)
 		{
@@ -636,7 +649,7 @@ namespace data
 		{
 			int[] v = { state_, new_ ? 1 : 0, read_ ? 1 : 0, level_, nextCircuit_, entryCount_, championCount_, levelupCount_,
 				levelupPossible_ ? 1 : 0, highRank_, rankPointDown_ ? 1 : 0, acquireParticPrize_ ? 1 : 0, acquireWinningPrize_ ? 1 : 0,
-				bestTime_, caskets_, speckUp_, winningPercent_, highWinningPercent_ };
+				bestTime_, caskets_, speckUp_, winningPercent_, highWinningPercent_, fameCarId_ };
 			Ser.Ints(os, v);
 			StreamUtil.WriteLong(os, lastRaceTime_);
 			StreamUtil.WriteLong(os, entryStartDate_);
@@ -657,6 +670,7 @@ namespace data
 			entryCount_ = v[i++]; championCount_ = v[i++]; levelupCount_ = v[i++]; levelupPossible_ = v[i++] != 0;
 			highRank_ = v[i++]; rankPointDown_ = v[i++] != 0; acquireParticPrize_ = v[i++] != 0; acquireWinningPrize_ = v[i++] != 0;
 			bestTime_ = v[i++]; caskets_ = v[i++]; speckUp_ = v[i++]; winningPercent_ = v[i++]; highWinningPercent_ = v[i++];
+			fameCarId_ = v[i++];
 			lastRaceTime_ = StreamUtil.ReadLong(s);
 			entryStartDate_ = StreamUtil.ReadLong(s);
 			entryLastDate_ = StreamUtil.ReadLong(s);
