@@ -274,6 +274,15 @@ namespace tests
 				Assert.Equal(1, (int)rally.level_);
 				Assert.Equal(1, (int)app.itemData_[14].GetStock());
 				Assert.NotEqual(prize, (int)rally.prizes_[0][0]);
+				// The new level's prize is not got yet: the next win pays it into the store.
+				dynamic special = rally.GetPrizeItem(0).data_;
+				int stock = (int)special.GetStock() + (int)rally.prizes_[0][1];
+				play.CloseForms(10);
+				play.EntryList();
+				play.Run("tap 100 174", "wait 3", "tap 100 174", "wait 10");
+				play.RunToFactory(new[] { "tap 120 303", "wait 10" }.Concat(Depart).ToArray());
+				Assert.Equal(2, (int)rally.championCount_);
+				Assert.Equal(stock, (int)special.GetStock());
 				// A day on, the news lists both; three days on, the news and the race list no longer have them.
 				app.save_.lngs[3] += 86400000L;
 				screen = play.Run("wait 60");

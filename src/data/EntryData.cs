@@ -357,6 +357,8 @@ namespace data
 			{
 				level_++;
 				levelupCount_++;
+				// 新しいレベルの賞品はまだ獲得していない
+				acquireParticPrize_ = acquireWinningPrize_ = false;
 			}
 			levelupPossible_ = false;
 			highRank_ = -1;
