@@ -41,6 +41,8 @@ namespace tests
 				play.Tap(screen, 2, 1310720, 1, 20);
 				Assert.Equal(money - 300, play.Money());
 				Assert.True((bool)Site(play, 202).isUpgrade_);
+				Assert.Same(Site(play, 202), Site(play, 246).constructionSite_);   // it holds the one 大工小屋
+				Assert.Equal(0, (int)play.AppData.GetIdleCarpenters());
 				// Finish now: no medals, the game's own message; with medals it finishes at once.
 				screen = play.Tap(play.Run("tap 180 151", "wait 20"), 33, 0, 1, 20);
 				Assert.Contains("GPメダルが足りません", screen);
@@ -49,6 +51,7 @@ namespace tests
 				Assert.Contains("すぐ終わらせます", play.Tap(play.Run("wait 5"), 33, 0, 1, 20));
 				play.Run(Yes);
 				Assert.Equal(2, (int)Site(play, 202).level_);
+				Assert.Null(Site(play, 246).constructionSite_);
 				Assert.True((int)play.AppData.GetMedal() < 10);
 				// The second upgrade runs out its time.
 				play.Tap(play.Tap(play.Run("wait 5"), 33, 0, 1, 20), 2, 1310720, 1, 20);

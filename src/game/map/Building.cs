@@ -256,14 +256,14 @@ namespace game.map
 			isUpgrade_ = true;
 			progressUpgradeTime_ = 0;
 			lastUpdateTime_ = AppData.GetTimeMillis();
+			apdat_.StartConstruction(this);
 		}
 		public void UpgradeEnd()
 		{
 			isUpgrade_ = false;
 			progressUpgradeTime_ = 0;
 			level_++;
-			invalidAroundInfluence_ = true;
-			map_.invalidBuildings_.AddElement(this);
+			BuildEnd(false);
 		}
 		public void BuildEnd(bool effect)
 		{

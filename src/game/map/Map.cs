@@ -801,7 +801,7 @@ namespace game.map
 			UpdateLinkGate();
 			UpdateEnviroments(true);
 			foreach (Building b in buildings_) {
-				if (b.IsConstructing() && !b.HasCarpenter()) {
+				if ((b.IsConstructing() || b.isUpgrade_) && !b.HasCarpenter()) {
 					apdat_.StartConstruction(b);
 				}
 			}
