@@ -220,10 +220,16 @@ namespace tests
 				app.save_.lngs[3] += 600000L;
 				play.Run("wait 10");
 				screen = play.RunToFactory("tap 120 269", "wait 5", "tap 120 269", "wait 200");
+				// The driver speaks the race estimation before the final.
+				Assert.Matches(@"(相性|苦手|いい走り)[^\n]*\n\(\d+,246\) 赤井 ショウ", screen);
 				Assert.Contains("ルーキー号が登録されました!!", screen);
 				Assert.Equal(1, (int)app.entryData_[23].championCount_);
 				play.CloseTalk(10);
+				// The hall and the first win's record stay over a save and a continue.
+				app.SaveGame();
+				app.ContinueGame();
 				Assert.Equal((int)app.groups_[0].driver_, (int)app.carData_[0].fameRecord_.driver_);
+				Assert.Equal((int)app.groups_[0].driver_, (int)app.entryData_[23].winningRecord_.driver_);
 				// The podium brought the prize race: its news is closed. The list is longer now (the licence row): its grand prix tab sits higher.
 				play.Run("wait 100");
 				play.CloseForms(10);

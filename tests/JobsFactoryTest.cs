@@ -161,13 +161,16 @@ namespace tests
 				Build(play, 170, 60, 150);                  // 回収所
 				Place(play, 180, 151);
 				play.Run("key BACK", "wait 5");
-				play.AppData.save_.lngs[3] += 31000L;
-				play.Run("wait 10");
 				dynamic site = play.AppData.mapFactory_.modelBuildings_[202][0];
-				string screen = play.Run("tap 180 151", "wait 10");   // its info
+				string screen = play.Run("tap 180 151", "wait 10");   // its info, under construction
 				Assert.Contains("(18,404) 移動", screen);             // soft key 1
 				play.Run("tap 30 410", "wait 10");
 				Place(play, 150, 106);
+				// The moved site keeps its carpenter and is finished.
+				Assert.Same(site, play.AppData.mapFactory_.modelBuildings_[246][0].constructionSite_);
+				play.AppData.save_.lngs[3] += 31000L;
+				play.Run("wait 10");
+				Assert.False((bool)site.IsConstructing());
 				int[] first = { (int)site.mapchip_.GetXi(), (int)site.mapchip_.GetYi() };
 				Assert.Contains("どこに移動しますか？", play.Run("tap 150 106", "wait 10"));   // a tap on it picks it again
 				Place(play, 180, 151);

@@ -274,6 +274,7 @@ namespace data
 				tuneNew_ ? 1 : 0, tunePossible_ ? 1 : 0, isAppearTerm_ ? 1 : 0, tuneBonus_, devcnt_ });
 			Ser.Ints(os, tuneCount_);
 			Ser.Ints(os, highRecord_);
+			CarRecord.Write(os, fameRecord_);
 		}
 
 		public override void Deserialize(InputStream s)
@@ -284,6 +285,7 @@ namespace data
 			shopSale_ = v[i++] != 0; tuneNew_ = v[i++] != 0; tunePossible_ = v[i++] != 0; isAppearTerm_ = v[i++] != 0; tuneBonus_ = v[i++]; devcnt_ = v[i++];
 			Ser.Over(tuneCount_, Ser.Ints(s));
 			Ser.Over(highRecord_, Ser.Ints(s));
+			fameRecord_ = CarRecord.Read(s);
 		}
 	}
 }

@@ -28,6 +28,32 @@ namespace data
 			date_ = main.AppData.GetTimeMillis();
 		}
 
+		public static void Write(java.io.OutputStream os, CarRecord r)
+		{
+			Ser.Ints(os, r == null ? null : new int[] { (int)r.type_, r.carId_, r.color_, r.grade_, r.driver_, r.time_ });
+			if (r != null)
+			{
+				kairo.unity.util.StreamUtil.WriteLong(os, r.date_);
+			}
+		}
+
+		public static CarRecord Read(java.io.InputStream s)
+		{
+			int[] v = Ser.Ints(s);
+			if (v == null)
+			{
+				return null;
+			}
+			CarRecord r = new CarRecord((Type)v[0], null, null);
+			r.carId_ = v[1];
+			r.color_ = v[2];
+			r.grade_ = v[3];
+			r.driver_ = v[4];
+			r.time_ = v[5];
+			r.date_ = kairo.unity.util.StreamUtil.ReadLong(s);
+			return r;
+		}
+
 		public CarData GetData()
 		{
 			return main.AppData.GetInstance().carData_[carId_];

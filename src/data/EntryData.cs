@@ -662,6 +662,7 @@ namespace data
 			Ser.Ints(os, temperatures_);
 			Ser.Ints2(os, prizes_);
 			record_.Serialize(os);
+			CarRecord.Write(os, winningRecord_);
 		}
 
 		public override void Deserialize(InputStream s)
@@ -682,6 +683,7 @@ namespace data
 			Ser.Over(temperatures_, Ser.Ints(s));
 			prizes_ = Ser.Ints2(s);
 			record_.Deserialize(s);
+			winningRecord_ = CarRecord.Read(s);
 		}
 	}
 }

@@ -6,7 +6,7 @@ namespace data
 		// save_.ints
 		public const int ROOM_LEVEL = 40;
 		public const int GOLD_POINT = 41;
-		public const int EVENT_CARECE = 42;
+		public const int EVENT_CARECE = 8;
 		public const int SPONSOR_BENEFIT_00 = 43;
 		public const int SPONSOR_BENEFIT_10 = 44;
 		public const int SPONSOR_BENEFIT_11 = 45;
@@ -15,12 +15,12 @@ namespace data
 		// save_.lngs
 		public const int OFFER_TIME = 9;
 		// レース評価イベント
-		public const int CARECE_04 = 304;
-		public const int CARECE_05 = 305;
-		public const int CARECE_06 = 306;
-		public const int CARECE_07 = 307;
-		public const int CARECE_08 = 308;
-		public const int CARECE_09 = 309;
-		public const int CARECE_10 = 310;
+		public const int CARECE_04 = 335;
+		public const int CARECE_05 = 336;
+		public const int CARECE_06 = 337;
+		public const int CARECE_07 = 338;
+		public const int CARECE_08 = 339;
+		public const int CARECE_09 = 340;
+		public const int CARECE_10 = 341;
 	}
 }

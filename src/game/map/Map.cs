@@ -519,14 +519,15 @@ namespace game.map
 					RemoveFrom(buildings_, b);
 					RemoveFrom(invalidBuildings_, b);
 					modelBuildings_[b.model_.id_].Remove(b);
-					for (int i = 0; i < modelBuildings_.Length; i++) {
-						foreach (Building o in modelBuildings_[i]) {
-							if (o.constructionSite_ == b) {
-								o.constructionSite_ = null;
+					if (!move) {
+						// 移動では大工はそのまま
+						for (int i = 0; i < modelBuildings_.Length; i++) {
+							foreach (Building o in modelBuildings_[i]) {
+								if (o.constructionSite_ == b) {
+									o.constructionSite_ = null;
+								}
 							}
 						}
-					}
-					if (!move) {
 						anchor.building_ = null;
 					}
 				}
