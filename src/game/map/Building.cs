@@ -269,13 +269,7 @@ namespace game.map
 		{
 			isConstruct_ = false;
 			progressConstructTime_ = 0;
-			for (int i = 0; i < map_.modelBuildings_.Length; i++) {
-				foreach (Building b in map_.modelBuildings_[i]) {
-					if (b.constructionSite_ == this) {
-						b.constructionSite_ = null;
-					}
-				}
-			}
+			ReleaseCarpenter();
 			invalidAroundInfluence_ = true;
 			map_.invalidBuildings_.AddElement(this);
 			map_.UpdateLinkGate();
@@ -398,6 +392,18 @@ namespace game.map
 				apdat_.ExecEvent(311, t.name_ + "\t" + (t.level_ + 1), new int[] { t.id_ });
 			}
 			laboTask_.Stop();
+		}
+
+		// この現場の大工を空ける
+		public void ReleaseCarpenter()
+		{
+			for (int i = 0; i < map_.modelBuildings_.Length; i++) {
+				foreach (Building b in map_.modelBuildings_[i]) {
+					if (b.constructionSite_ == this) {
+						b.constructionSite_ = null;
+					}
+				}
+			}
 		}
 
 		/// <summary>True when a carpenter office works on this site, or the model needs none.</summary>

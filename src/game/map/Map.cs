@@ -521,13 +521,7 @@ namespace game.map
 					modelBuildings_[b.model_.id_].Remove(b);
 					if (!move) {
 						// 移動では大工はそのまま
-						for (int i = 0; i < modelBuildings_.Length; i++) {
-							foreach (Building o in modelBuildings_[i]) {
-								if (o.constructionSite_ == b) {
-									o.constructionSite_ = null;
-								}
-							}
-						}
+						b.ReleaseCarpenter();
 						anchor.building_ = null;
 					}
 				}
