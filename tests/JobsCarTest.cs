@@ -47,12 +47,22 @@ namespace tests
 				Assert.Contains(string.Format("{0:N0}円", money - play.Money()), design);
 				Assert.True(play.Money() < money);
 				Assert.Equal("スプリンター", (string)play.AppData.garage_[1].GetData().name_);
+				// With a wind tunnel (226) and a test course (227) standing, the work asks for their steps at half time and at its end.
+				dynamic group = play.AppData.groups_[0];
+				play.AppData.mapFactory_.Build(226, 17, 17, null, true);
+				play.AppData.mapFactory_.Build(227, 21, 17, null, true);
+				group.mecTime_ = group.mecMaxTime_ / 2 - 2;
+				Assert.Contains("風洞実験を頼む人", play.Run("wait 5") + play.CloseTalks(10));
+				play.CloseForms(10);
+				group.mecTime_ = group.mecMaxTime_ - 3;
+				Assert.Contains("テスト走行を頼む人", play.Run("wait 2") + play.CloseTalks(10));
 				// The work ends: the result screen counts up to the built car's figures, a tap leaves it to the factory.
-				play.AppData.groups_[0].mecTime_ = play.AppData.groups_[0].mecMaxTime_;
+				group.mecTime_ = group.mecMaxTime_;
 				screen = play.Run("wait 120");
 				Assert.Contains("マシンの開発結果", screen);
 				Assert.Contains(") " + play.AppData.garage_[1].GetSpeck(1, false, true) + "\n", screen);
 				play.Run("tap 120 200", "wait 20");
+				play.CloseForms(10);
 				dynamic forms = play.Forms;
 				Assert.Equal(3, (int)forms.GetCurrentForm().GetId());
 				Assert.Equal(0, (int)play.AppData.garage_[1].state_);

@@ -8,8 +8,14 @@ namespace tests
 		/// <summary>Main menu "建築", a tab (貯蔵 120, 施設 170), a cell, then the map cell (each twice); the site is finished.</summary>
 		private static void Build(Play play, int tabX, int cellX, int cellY, int x, int y)
 		{
-			play.Run("tap 30 410", "wait 5", "tap 30 15", "wait 5", "tap " + tabX + " 122", "wait 3", "tap " + tabX + " 122", "wait 5",
-				"tap " + cellX + " " + cellY, "wait 3", "tap " + cellX + " " + cellY, "wait 10");
+			Build(play, tabX, new[] { "tap " + cellX + " " + cellY, "wait 3", "tap " + cellX + " " + cellY, "wait 10" }, x, y);
+		}
+
+		/// <summary>The tab's facility picked by the steps (taps on a cell, or keys: UP from the first goes round to the last row), placed at (x, y), its build time passed.</summary>
+		private static void Build(Play play, int tabX, string[] pick, int x, int y)
+		{
+			play.Run("tap 30 410", "wait 5", "tap 30 15", "wait 5", "tap " + tabX + " 122", "wait 3", "tap " + tabX + " 122", "wait 5");
+			play.Run(pick);
 			play.CloseTalks(10);
 			play.Run("tap " + x + " " + y, "wait 10", "tap " + x + " " + y, "wait 10", "key BACK", "wait 5");
 			play.AppData.save_.lngs[3] += 31000L;
@@ -21,6 +27,8 @@ namespace tests
 
 		// "はい" of a two-button dialog (a list row: two taps).
 		private static readonly string[] Yes = { "tap 80 240", "wait 3", "tap 80 240", "wait 20" };
+		// The tab's last facility (the list's bottom right).
+		private static readonly string[] Last = { "key UP", "wait 3", "key RIGHT", "wait 3", "key ENTER", "wait 10" };
 
 		[Fact]
 		public void BeginnerCupUnlocksUpgradesThatFinishForMedalsAndByTime()
@@ -105,7 +113,7 @@ namespace tests
 		{
 			using (Play play = Play.Factory())
 			{
-				Build(play, 170, 80, 266, 180, 151);                // 鶏舎 (60 s; an egg: 5 grain, 12 s each)
+				Build(play, 170, Last, 180, 151);                    // 鶏舎 (60 s; an egg: 5 grain, 12 s each)
 				play.AppData.save_.lngs[3] += 31000L;
 				play.Run("wait 10");
 				dynamic hen = Site(play, 249);
@@ -133,7 +141,7 @@ namespace tests
 		{
 			using (Play play = Play.Factory())
 			{
-				Build(play, 120, 157, 212, 180, 151);               // 駐車場
+				Build(play, 120, Last, 180, 151);                    // 駐車場
 				string screen = play.Tap(play.Run("tap 180 151", "wait 20"), 2, 131072, 1, 20);
 				Assert.Contains("展示車の選択", screen);
 				play.Tap(screen, 2, 0, 1, 20);
@@ -187,7 +195,7 @@ namespace tests
 			using (Play play = Play.Factory())
 			{
 				dynamic sponsors = play.AppData.sponsorData_;
-				Build(play, 120, 80, 212, 180, 151);                // 広告塔 A
+				Build(play, 120, 157, 266, 180, 151);                // 広告塔 A
 				play.Tap(Contract(play, 180, 151), 2, 0, 1, 20);           // みどり食品 (5,000)
 				// the sponsor's greeting (event 132), spoken by its man
 				Assert.Contains("みどり食品 部長", play.Run(Yes) + play.CloseTalks(10));
@@ -195,7 +203,7 @@ namespace tests
 				// Signed until the next pay day: the tower refuses a change.
 				Assert.Contains("まで変更不可能", Contract(play, 180, 151));
 				play.Run("key BACK", "wait 10", "key BACK", "wait 10");
-				Build(play, 120, 80, 212, 150, 106);                // 広告塔 B: only ハヤテ自動車 (8,000) is left
+				Build(play, 120, 157, 266, 150, 106);                // 広告塔 B: only ハヤテ自動車 (8,000) is left
 				string screen = Contract(play, 150, 106);
 				Assert.Contains("ハヤテ自動車", screen);
 				Assert.DoesNotContain("みどり食品", screen);

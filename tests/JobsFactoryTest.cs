@@ -134,7 +134,7 @@ namespace tests
 		{
 			using (Play play = Play.Factory())
 			{
-				Build(play, 120, 157, 158);                 // 花壇, 300 (10 s; 50円 in its produce time, 60 s)
+				Build(play, 170, 157, 212);                 // 花壇, 300 (10 s; 50円 in its produce time, 60 s)
 				Assert.Contains("花壇ができました", Place(play, 180, 151) + play.CloseTalks(10));
 				play.Run("key BACK", "wait 5");
 				play.AppData.save_.lngs[3] += 11000L;

@@ -28,5 +28,26 @@ namespace tests
 				}
 			}
 		}
+
+		[Fact]
+		public void EstimationOfACourseThatSuitsTheCarBadlySaysItIsHard()
+		{
+			using (Play play = Play.Team())
+			{
+				dynamic app = play.AppData;
+				dynamic entry = app.entryData_[0];
+				dynamic car = app.garage_[0];
+				// a road value under 70 (the race-ready's red balloon): the driver finds the course hard, or speaks the plain line
+				car.speck_[22 + (int)entry.GetRoad(-1)] = 0;
+				string screen = "";
+				for (int i = 0; i < 20 && !screen.Contains("苦手"); i++)
+				{
+					app.ExecRaceEstimationEvent(entry, entry.GetCircuit(-1), car, app.groups_[0]);
+					screen += play.Run("wait 2") + play.CloseTalks(5);
+				}
+				Assert.Contains("このコースは苦手かも", screen);
+				Assert.DoesNotContain("相性はばっちり", screen);
+			}
+		}
 	}
 }

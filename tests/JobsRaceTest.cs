@@ -153,6 +153,25 @@ namespace tests
 		}
 
 		[Fact]
+		public void CollectButtonTakesTheCollectorsNitroIntoTanksThatRaiseTheMaximum()
+		{
+			using (Play play = Play.Team())
+			{
+				// a fuel tank (500 at level 1) beside the factory's own 500; a nitro collector, filled in its produce time (30)
+				play.AppData.mapFactory_.Build(206, 17, 17, null, true);
+				Assert.Equal(1000, (int)play.AppData.GetFuelMax());
+				play.AppData.mapFactory_.Build(217, 21, 17, null, true);
+				play.AppData.save_.lngs[3] += 60000L;
+				play.Run("wait 5");
+				int nitro = (int)play.AppData.GetNitro();
+				play.EntryList();
+				Assert.Contains("ﾅｲﾄﾛ+30", play.Tap(play.Run(BeginnerCup), 55));
+				Assert.Equal(nitro + 30, (int)play.AppData.GetNitro());
+				Assert.Equal(0, (int)play.AppData.mapFactory_.modelBuildings_[217][0].stock_);
+			}
+		}
+
+		[Fact]
 		public void FansTheAudienceGainsCountInThePlayPoints()
 		{
 			using (Play play = Play.Team())

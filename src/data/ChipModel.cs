@@ -343,6 +343,11 @@ namespace data
 
 		public CarRecord GetWinningRecord()
 		{
+			// カーレースエントリーはエントリー9の記録
+			if (id_ == 241)
+			{
+				return AppData.GetInstance().entryData_[9].winningRecord_;
+			}
 			return winningRecord_;
 		}
 

@@ -567,7 +567,7 @@ namespace main
 		public const int EVENT_FIRST_CAR_DRIVE = 360;
 
 		// チップモデルとタンク
-		public const int CHIP_GRAIN_TANK = 209;
+		public const int CHIP_GRAIN_TANK = 250;
 		public const int CHIP_CARPENTER_OFFICE = 246;
 		/** A colour component (blue of a highlight). */
 		public const int CHIP_DANCE_KAIRO = 200;
@@ -1802,7 +1802,19 @@ namespace main
 
 		public int GetCarMax()
 		{
-			return 5 + 5 * (save_ == null ? 0 : save_.ints[Val.ROOM_LEVEL]);
+			int max = 5 + 5 * (save_ == null ? 0 : save_.ints[Val.ROOM_LEVEL]);
+			// 車庫の台数
+			if (mapFactory_ != null && mapFactory_.modelBuildings_ != null)
+			{
+				foreach (Building b in mapFactory_.modelBuildings_[215])
+				{
+					if (!b.IsConstructing())
+					{
+						max += b.GetValue(true, -1);
+					}
+				}
+			}
+			return max;
 		}
 
 		/// <summary>True when the car of that id stands in the factory (in the garage, not out on a race or work).</summary>
@@ -2544,7 +2556,7 @@ namespace main
 			{
 				return;
 			}
-			DrawTankGauge(g, x, y, b.stock_, GetFactoryTankMax(b.model_.id_), b.model_.id_);
+			DrawTankGauge(g, x, y, b.stock_, b.GetValue(true, -1), b.model_.id_);
 		}
 
 		public void DrawChipModel(Graphics g, Building b, float x, float y, bool center)
