@@ -26,7 +26,8 @@ namespace tests
 		static string Develop(Play play)
 		{
 			// each step's first visit has the secretary's hint (events 209, 196, 197/271, 297)
-			string screen = play.Run("tap 24 385", "wait 10", "tap 100 190", "wait 3", "tap 100 190", "wait 10") + play.CloseTalks(10);
+			string row = "tap 100 " + (135 + 55 * Cars(play));   // the row under the garage's cars
+			string screen = play.Run("tap 24 385", "wait 10", row, "wait 3", row, "wait 10") + play.CloseTalks(10);
 			screen += play.Run("tap 75 250", "wait 5", "tap 75 250", "wait 10") + play.CloseTalks(10);
 			screen += play.Run("tap 95 250", "wait 5", "tap 95 250", "wait 10") + play.CloseTalks(10);
 			return screen + play.Run("tap 120 235", "wait 10") + play.CloseTalks(10);
@@ -68,6 +69,9 @@ namespace tests
 				Assert.Equal(0, (int)play.AppData.garage_[1].state_);
 				Assert.Contains("スプリンター", play.Run("tap 24 385", "wait 10"));
 				Assert.Equal(0, (int)play.AppData.groups_[0].mecWork_);
+				// A finished development counts: the type's second one is not its first.
+				play.Run("key BACK", "wait 10");
+				Assert.DoesNotContain("初めての開発", Develop(play));
 			}
 		}
 

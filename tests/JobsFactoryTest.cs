@@ -100,11 +100,18 @@ namespace tests
 				screen = Build(play, 170, 150, 150);        // a second site: no free carpenter
 				Assert.Contains("全ての大工小屋が作業中です", screen);
 				play.Run("key BACK", "wait 5", "key BACK", "wait 5");
-				Build(play, 70, 150, 150);                  // demolish (removal 10)
+				// A tap on 撤去 moves the selection there as a key does: 詳細 leaves the soft keys.
+				play.Run(BuildMenu);
+				Assert.Contains("詳細", play.Run("tap 70 122", "wait 3", "tap 70 122", "wait 5"));
+				Assert.DoesNotContain("詳細", play.Run("tap 150 150", "wait 3"));
+				play.Run("tap 150 150", "wait 10");         // demolish (removal 10)
 				Place(play, 150, 106);
+				Place(play, 180, 151);                      // the site too (removal 100): its carpenter is free
 				play.Run("key BACK", "wait 5");
 				Assert.Equal(1, play.Chips(8));
-				Assert.Equal(money - 50 - 50 - 500 - 10, play.Money());
+				Assert.Equal(0, Count(play, 202));
+				Assert.Equal(1, (int)play.AppData.GetIdleCarpenters());
+				Assert.Equal(money - 50 - 50 - 500 - 10 - 100, play.Money());
 			}
 		}
 

@@ -632,7 +632,7 @@ namespace form
 						Push(LT("お金が足りません"));
 						return;
 					}
-					apdat_.mapFactory_.Destruct(target, true, false, false);
+					apdat_.mapFactory_.Destruct(target, false, false, false);
 					if (model.removalCost_ > 0)
 					{
 						apdat_.SubMoney(model.removalCost_, true);

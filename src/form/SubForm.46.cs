@@ -552,14 +552,7 @@ namespace form
                 }
                 if (buildCategory != buildCategory_ || num2 != select_)
                 {
-                    if (select_ < buildList_[buildCategory_].Length && buildList_[buildCategory_][select_][0] >= 0 && apdat_.chipModels_[buildList_[buildCategory_][select_][1]].Check(16384L))
-                    {
-                        base.SetSoftLabel(main.AppData.softLabels_[14], main.AppData.softLabels_[configData_[type_][1]], null, null);
-                    }
-                    else
-                    {
-                        base.SetSoftLabel(main.AppData.softLabels_[configData_[type_][0]], main.AppData.softLabels_[configData_[type_][1]], null, null);
-                    }
+                    SetSoftLabel();
                 }
                 int num6 = select_ / 2;
                 if (num6 >= scrollValue_ + 3)

@@ -529,6 +529,9 @@ namespace form {
 				base.SetTouchValue(type, value);
 				break;
 			}
+			if (type_ == TYPE_BUILD) {
+				SetSoftLabel();
+			}
 		}
 
 		public override int GetTouchValue(int type, int index) {

@@ -494,6 +494,7 @@ namespace game
 					}
 					car_.ChangeState(Car.OWN);
 					car_.GetData().UpdateAcquireDate(car_.grade_);
+					car_.GetData().devcnt_++;
 					car_.durability_ = car_.GetSpeck(Car.SP_MAX_DURABILITY, true, true);
 					// 開発したモデルはチューンできる(チューン一覧はtunePossible_のモデル、新しいものに印)
 					if (!car_.GetData().tunePossible_)
