@@ -48,15 +48,16 @@ namespace tests
 				Assert.Contains(string.Format("{0:N0}円", money - play.Money()), design);
 				Assert.True(play.Money() < money);
 				Assert.Equal("スプリンター", (string)play.AppData.garage_[1].GetData().name_);
-				// With a wind tunnel (226) and a test course (227) standing, the work asks for their steps at half time and at its end.
+				// With a wind tunnel (226) and a test course (227) standing, the work asks for their steps at half time and at its end,
+				// each step in its own words when asking and when the chosen member starts it.
 				dynamic group = play.AppData.groups_[0];
 				play.AppData.mapFactory_.Build(226, 17, 17, null, true);
 				play.AppData.mapFactory_.Build(227, 21, 17, null, true);
 				group.mecTime_ = group.mecMaxTime_ / 2 - 2;
-				Assert.Contains("風洞実験を頼む人", play.Run("wait 5") + play.CloseTalks(10));
-				play.CloseForms(10);
+				Assert.Contains("風洞実験を担当する", play.Run("wait 5") + play.CloseTalks(10));
+				Assert.Matches(@"\(36,170\) 風洞実験で", play.CloseForms(10));
 				group.mecTime_ = group.mecMaxTime_ - 3;
-				Assert.Contains("テスト走行を頼む人", play.Run("wait 2") + play.CloseTalks(10));
+				Assert.Matches(@"\(36,170\) テスト走行で", play.Run("wait 2", "key ENTER", "wait 1", "key ENTER", "wait 10"));
 				// The work ends: the result screen counts up to the built car's figures, a tap leaves it to the factory.
 				group.mecTime_ = group.mecMaxTime_;
 				screen = play.Run("wait 120");

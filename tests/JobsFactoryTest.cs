@@ -137,26 +137,29 @@ namespace tests
 		}
 
 		[Fact]
-		public void FlowerBedGrowsWithTime()
+		public void FuelCollectorFillsWithTimeAndATapTakesItIntoTheTank()
 		{
 			using (Play play = Play.Factory())
 			{
-				Build(play, 170, 157, 212);                 // 花壇, 300 (10 s; 50円 in its produce time, 60 s)
-				Assert.Contains("花壇ができました", Place(play, 180, 151) + play.CloseTalks(10));
+				Build(play, 170, 157, 212);                 // 燃料回収箱, 300 (10 s; 50L in its produce time, 60 s)
+				Assert.Contains("燃料回収箱ができました", Place(play, 180, 151) + play.CloseTalks(10));
 				play.Run("key BACK", "wait 5");
 				play.AppData.save_.lngs[3] += 11000L;
 				play.Run("wait 10");
-				dynamic bed = play.AppData.mapFactory_.modelBuildings_[216][0];
-				Assert.False((bool)bed.IsConstructing());
-				Assert.Contains("花を育てて出荷します。", play.Run("tap 180 151", "wait 10"));   // its info, ten frames
+				dynamic box = play.AppData.mapFactory_.modelBuildings_[216][0];
+				Assert.False((bool)box.IsConstructing());
+				Assert.Contains("燃料を集めて貯めます。", play.Run("tap 180 151", "wait 10"));   // its info, ten frames
 				play.Run("key BACK", "wait 5");
-				Assert.Equal(0, (int)bed.stock_);
+				Assert.Equal(0, (int)box.stock_);
 				play.AppData.save_.lngs[3] += 30000L;
 				play.Run("wait 5");
-				Assert.Equal(25, (int)bed.stock_);
+				Assert.Equal(25, (int)box.stock_);
 				long money = play.Money();
-				play.Run("tap 180 151", "wait 10");         // ready: the tap ships it
-				Assert.Equal(money + 25, play.Money());
+				play.AppData.SubFuel(100);                  // room in the full tank
+				int fuel = (int)play.AppData.GetFuel();
+				play.Run("tap 180 151", "wait 10");         // ready: the tap takes it into the fuel tank
+				Assert.Equal(fuel + 25, (int)play.AppData.GetFuel());
+				Assert.Equal(money, play.Money());
 			}
 		}
 
@@ -292,6 +295,9 @@ namespace tests
 				Assert.Contains("訓練可能なメンバーがいません", screen);
 				play.Run("key BACK", "wait 5", "key BACK", "wait 10");
 				Hire(play);
+				play.AppData.ExecEvent(330, null, null);   // a race result before any paid training: guide 11 on the driver
+				play.CloseTalks(10);
+				Assert.True((bool)play.AppData.IsTouchGuideVisible(11));
 				long money = play.Money();
 				dynamic driver = play.AppData.characters_[Driver(play)];
 				int[] before = (int[])driver.status_.Clone();
@@ -300,6 +306,7 @@ namespace tests
 				screen = play.Run("tap 120 175", "wait 3", "tap 120 175", "wait 30");
 				Assert.Contains("ランニング中", screen);
 				Assert.True(play.Money() < money);          // the training's fee
+				Assert.False((bool)play.AppData.IsTouchGuideVisible(11));
 				play.Run("wait 60", "key ENTER", "wait 80", "key ENTER", "wait 10", "key BACK", "wait 10", "key BACK", "wait 10");
 				// The training's gains land in the status.
 				int gained = 0;

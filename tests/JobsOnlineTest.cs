@@ -261,6 +261,8 @@ namespace tests
 				// the league's first prize, grain (event 447), brings the top bar's grain gauge
 				Assert.Contains("(90,30) 100/500", play.Run("wait 5"));
 				Assert.False((bool)play.AppData.IsSendMatch());
+				play.Run("wait 80");                        // the news of a race found after the first one
+				play.CloseForms(10);
 				// The league bar opens the match log, then its ranking page.
 				screen = play.Run("wait 30", "tap 25 37", "wait 40");
 				Assert.Contains("+" + points + "pt", screen);
@@ -312,9 +314,13 @@ namespace tests
 				Assert.Contains("オーブを1個", play.Run("wait 40"));
 				int kind = 0;
 				while ((int)app.save_.ints[101 + kind] != 10) kind++;
-				play.Run("tap 120 350", "wait 10");
+				// Closing the gain screen the first time (event 417) marks the orb bonus menu (guide 23); opening it clears the mark.
+				Assert.Contains("オーブはオーブボーナスに", play.Run("tap 120 350", "wait 10"));
+				play.CloseTalks(10);
+				Assert.True((bool)app.IsTouchGuideVisible(23));
 				// The orb goes into a hole of its kind: the speed bonus goes up.
 				Menu(play, 3, 4);
+				Assert.False((bool)app.IsTouchGuideVisible(23));
 				int hole = System.Array.IndexOf((int[])app.aubBonusData_[0].aubs_, kind);
 				app.frmGame_.formMan_.GetTopForm().selects_[1] = hole;
 				screen = play.Run("key ENTER", "wait 10");

@@ -43,6 +43,8 @@ namespace tests
 				Assert.Equal(1, (int)play.AppData.characters_[1].entryCount_);
 				Assert.Equal(1, (int)play.AppData.save_.ints[50]);
 				Assert.Equal(-1, (int)play.AppData.save_.ints[24]);
+				// with no paid training yet, the talk after the result (event 330) points at the driver (guide 11)
+				Assert.True((bool)play.AppData.IsTouchGuideVisible(11));
 			}
 		}
 
@@ -157,15 +159,18 @@ namespace tests
 		{
 			using (Play play = Play.Team())
 			{
-				// a fuel tank (500 at level 1) beside the factory's own 500; a nitro collector, filled in its produce time (30)
+				// a fuel tank (500 at level 1) beside the factory's own 500; fuel and nitro collectors, filled in their produce time (50, 30)
 				play.AppData.mapFactory_.Build(206, 17, 17, null, true);
 				Assert.Equal(1000, (int)play.AppData.GetFuelMax());
+				play.AppData.mapFactory_.Build(216, 25, 17, null, true);
 				play.AppData.mapFactory_.Build(217, 21, 17, null, true);
 				play.AppData.save_.lngs[3] += 60000L;
 				play.Run("wait 5");
+				int fuel = (int)play.AppData.GetFuel();
 				int nitro = (int)play.AppData.GetNitro();
 				play.EntryList();
-				Assert.Contains("ﾅｲﾄﾛ+30", play.Tap(play.Run(BeginnerCup), 55));
+				Assert.Contains("燃料+50 ﾅｲﾄﾛ+30", play.Tap(play.Run(BeginnerCup), 55));
+				Assert.Equal(fuel + 50, (int)play.AppData.GetFuel());
 				Assert.Equal(nitro + 30, (int)play.AppData.GetNitro());
 				Assert.Equal(0, (int)play.AppData.mapFactory_.modelBuildings_[217][0].stock_);
 			}
@@ -181,6 +186,8 @@ namespace tests
 					play.EntryList();
 					play.Run(BeginnerCup);
 					play.RunToFactory(Depart);
+					play.Run("wait 80");                    // the news of a race found after the first one
+					play.CloseForms(10);
 				}
 				// the audience's fan gauges fill race after race into fans; the play points' ﾌｧﾝ row counts them
 				int fans = 0;

@@ -663,6 +663,8 @@ namespace main
 			int[][] res = MakeRows(25, -1, -1);
 			// 6: マシン開発 (CREATE_CAR が消す)
 			res[6] = new int[] { 2, (int)game.ui.PopupPanel.PopupType.MakeCar };
+			// 23: ｵｰﾌﾞﾎﾞｰﾅｽ (TYPE_FRIENDAUB_EDIT が消す)
+			res[23] = new int[] { 0, 31 };
 			return res;
 		}
 

@@ -288,7 +288,23 @@ namespace game.map
 
 		public void Crop()
 		{
-			CropMoney(stock_);
+			// 回収箱は燃料・ニトロのタンクへ
+			if (model_.id_ != 216 && model_.id_ != 217) {
+				CropMoney(stock_);
+				return;
+			}
+			bool fuel = model_.id_ == 216;
+			int value = AppData.ClampMax(stock_, fuel ? apdat_.GetFuelMax() - apdat_.GetFuel() : apdat_.GetNitroMax() - apdat_.GetNitro());
+			if (value <= 0) {
+				game.ui.Toast.Add(Language.LT("タンクが満杯です"), game.ui.Toast.COLOR_RED);
+				return;
+			}
+			stock_ -= value;
+			if (fuel) {
+				apdat_.AddFuel(value);
+			} else {
+				apdat_.AddNitro(value, true);
+			}
 		}
 
 		public void CropMoney(int value)
