@@ -150,6 +150,16 @@ namespace tests
 		}
 
 		[Fact]
+		public void TankInfoShowsItsCapacity()
+		{
+			using (Play play = Play.Factory())
+			{
+				Build(play, 120, 140, 150, 180, 151);                // 燃料タンク (500 at level 1)
+				Assert.Contains("500L", play.Run("tap 180 151", "wait 20"));
+			}
+		}
+
+		[Fact]
 		public void CarShopExtensionGrowsTheLot()
 		{
 			using (Play play = Play.Factory())
@@ -163,6 +173,7 @@ namespace tests
 				string screen = play.Run("key ENTER", "wait 80");
 				Assert.Contains("ファクトリーの敷地が広がりま", screen);
 				Assert.Equal(money - 20000L, play.Money());
+				Assert.Equal(0, (int)play.AppData.store_.stock_.Count);           // used by its purchase: nothing in the store
 				int[] now = (int[])play.AppData.mapFactory_.lot_;
 				Assert.Equal(lot[1] - 2, now[1]);
 				Assert.Equal(lot[3] + 2, now[3]);

@@ -39,9 +39,9 @@ namespace game
 		// アイテムは1個1枠(1パック)、個数はアイテム自身の在庫でもある
 		public void Add(ItemData item, int num)
 		{
-			if (item == null || num <= 0)
+			if (item == null || num <= 0 || item.id_ == Item.FACTORY_BASE)
 			{
-				return;
+				return; // 敷地拡張は買ったときに使い切る
 			}
 			item.AddStock(num);
 			if (item.id_ <= 5)

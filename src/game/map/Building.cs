@@ -149,11 +149,11 @@ namespace game.map
 			toggleProgTime_ = 0;
 		}
 
-		/// <summary>The produce capacity (stock max) when max is true, else the produce per cycle; level -1 = current.</summary>
+		/// <summary>The level's value, with the environment bonus when max is true; level -1 = current.</summary>
 		public int GetValue(bool max, int level = -1)
 		{
 			int v = model_.GetValue(level < 0 ? level_ : level);
-			return max ? v : Math.Max(1, v / 10);
+			return max ? v + environment_ : v;
 		}
 
 		public int GetUpgradeCost(int level)
