@@ -49,5 +49,22 @@ namespace tests
 				Assert.DoesNotContain("相性はばっちり", screen);
 			}
 		}
+
+		[Fact]
+		public void TheRallyCarFitsTheDesertBetterThanTheFormulaCarAndTheEntryNamesTheRoad()
+		{
+			using (Play play = Play.Team())
+			{
+				dynamic app = play.AppData;
+				// the desert run (circuit 4) on a sunny day is mostly sand: the rally car (4) fits it better than the formula car (3)
+				int speck = 22 + (int)app.circuitData_[4].GetRoad(0);
+				Assert.True(app.GetCompatiRank(app.carData_[4].GetSpeck(speck, null, true, false)) > app.GetCompatiRank(app.carData_[3].GetSpeck(speck, null, true, false)));
+				// the beginner cup's entry page names its road
+				play.EntryList();
+				string screen = play.Run("tap 100 231", "wait 3", "tap 100 231", "wait 10");
+				Assert.Contains("ターマック", screen);
+				Assert.DoesNotContain("吸気", screen);
+			}
+		}
 	}
 }

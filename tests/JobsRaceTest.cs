@@ -8,8 +8,8 @@ namespace tests
 	{
 		// the entry list's rows; the race-ready screen's depart button
 		private static readonly string[] BeginnerCup = { "tap 100 231", "wait 3", "tap 100 231", "wait 10", "tap 120 303", "wait 10" };
-		// The first 出発する shows the advice on the new car's road (event 444, two pages), the second departs.
-		private static readonly string[] Depart = { "tap 120 269", "wait 5", "key ENTER", "wait 5", "key ENTER", "wait 5", "tap 120 269", "wait 200" };
+		// 出発する departs (the first car fits the beginner cup's tarmac: no advice on its road, event 444, comes first).
+		private static readonly string[] Depart = { "tap 120 269", "wait 5", "tap 120 269", "wait 200" };
 
 		[Fact]
 		public void RaceFromEntryListRunsToResultsAndBackToFactory()
@@ -37,9 +37,9 @@ namespace tests
 				Assert.Equal(money + prize, (long)play.AppData.save_.lngs[0]);
 				Assert.Equal(prize, (long)driver.prizeTotal_);
 				Assert.Equal(495, (int)play.AppData.GetFuel());
-				// the driver gets the experience the race added up (95, no level up)
+				// the driver gets the experience the race added up (112, no level up)
 				Assert.Equal(level, (int)driver.level_);
-				Assert.Equal(exp + 95, (int)driver.exp_);
+				Assert.Equal(exp + 112, (int)driver.exp_);
 				Assert.Equal(1, (int)play.AppData.characters_[1].entryCount_);
 				Assert.Equal(1, (int)play.AppData.save_.ints[50]);
 				Assert.Equal(-1, (int)play.AppData.save_.ints[24]);

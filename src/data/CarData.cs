@@ -15,7 +15,7 @@ namespace data
 		public static readonly string[] SPECKNAMES = {
 			"耐久", "最高速", "加速", "旋回", "重量感", "燃費", "ブレーキ", "燃料", "ニトロ", "ブースト",
 			"ダート", "ウェット", "スノー", "サージ", "安定", "ガード", "スリップ", "スタート", "ダウンフォース", "タンク",
-			"冷却", "空力", "吸気", "排気", "駆動", "サス", "重量", "予備" };
+			"冷却", "空力", "ターマック", "ダート", "スノー", "サンド", "重量", "予備" };
 		public static readonly string[] SPECKNAMES2 = SPECKNAMES;
 		/** per speck: min, max, -, -, flags (4 = shown as %, 256 = lower is better, 1024 = parts replace) */
 		public static readonly int[][] SPECKPARAMS = MakeParams();

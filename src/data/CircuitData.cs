@@ -1,7 +1,7 @@
 /*
  * A circuit. Row: id, name, place, country, country icon, icon, map file, course, stage, roads per road type,
  * curves (slow,fast), distance (m), speck ratios, chart position, check mark, entry SE (-1 none), flag.
- * Road type by weather: 0 sunny/cloudy -> 0 dry, 2 rain -> 1 wet, 3 snow -> 2 snow.
+ * Road type by weather: 0 sunny/1 cloudy -> the road of the largest share, 2 rain -> 1 wet, 3 snow -> 2 snow.
  */
 using java.io;
 using game;
@@ -74,7 +74,16 @@ namespace data
 
 		public int GetRoad(int weather)
 		{
-			return weather == 2 ? 1 : weather == 3 ? 2 : 0;
+			// 晴れ・曇りはいちばん多い路面
+			int road = 0;
+			for (int i = 1; i < stageRoads_.Length; i++)
+			{
+				if (stageRoads_[i] > stageRoads_[road])
+				{
+					road = i;
+				}
+			}
+			return weather == 2 ? 1 : weather == 3 ? 2 : road;
 		}
 
 		public kairo.unity.ui.Image GetChart(bool small)
