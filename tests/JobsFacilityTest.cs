@@ -150,12 +150,19 @@ namespace tests
 		}
 
 		[Fact]
-		public void TankInfoShowsItsCapacity()
+		public void TankAndGarageInfosShowTheirFigures()
 		{
 			using (Play play = Play.Factory())
 			{
 				Build(play, 120, 140, 150, 180, 151);                // 燃料タンク (500 at level 1)
 				Assert.Contains("500L", play.Run("tap 180 151", "wait 20"));
+				play.Run("key BACK", "wait 10");
+				Build(play, 120, 80, 266, 150, 106);                 // 車庫: its own lines, no effect box under them
+				play.AppData.save_.lngs[3] += 31000L;                // 60 seconds in all
+				string garage = play.Run("wait 10", "tap 150 106", "wait 20");
+				garage = garage.Substring(garage.LastIndexOf("== frame"));
+				Assert.Single(System.Text.RegularExpressions.Regex.Matches(garage, "収容台数"));
+				Assert.DoesNotContain("ﾎﾞｰﾅｽ", garage);
 			}
 		}
 

@@ -148,17 +148,23 @@ namespace tests
 				play.Run("wait 10");
 				dynamic box = play.AppData.mapFactory_.modelBuildings_[216][0];
 				Assert.False((bool)box.IsConstructing());
-				Assert.Contains("燃料を集めて貯めます。", play.Run("tap 180 151", "wait 10"));   // its info, ten frames
-				play.Run("key BACK", "wait 5");
+				string info = play.Run("tap 180 151", "wait 10");   // its info, ten frames
+				Assert.Contains("燃料を集めて貯めます。", info);
 				Assert.Equal(0, (int)box.stock_);
+				string empty = play.Tap(info, 2);                   // 回収する with nothing in it
+				Assert.Contains("回収できる量が溜まってません", empty);
+				Assert.DoesNotContain("タンクが満杯です", empty);
+				play.Run("key BACK", "wait 5");
 				play.AppData.save_.lngs[3] += 30000L;
 				play.Run("wait 5");
-				Assert.Equal(25, (int)box.stock_);
+				int stock = (int)box.stock_;
+				Assert.InRange(stock, 25, 26);                      // half of 50 (ten frames of the tap on top)
+				Assert.Contains("タンクが満杯です", play.Run("tap 180 151", "wait 10"));   // the tank is full
 				long money = play.Money();
 				play.AppData.SubFuel(100);                  // room in the full tank
 				int fuel = (int)play.AppData.GetFuel();
 				play.Run("tap 180 151", "wait 10");         // ready: the tap takes it into the fuel tank
-				Assert.Equal(fuel + 25, (int)play.AppData.GetFuel());
+				Assert.Equal(fuel + stock, (int)play.AppData.GetFuel());
 				Assert.Equal(money, play.Money());
 			}
 		}

@@ -37,7 +37,7 @@ namespace tests
 				dynamic app = play.AppData;
 				dynamic entry = app.entryData_[0];
 				dynamic car = app.garage_[0];
-				// a road value under 70 (the race-ready's red balloon): the driver finds the course hard, or speaks the plain line
+				// a road value under 70 (the race-ready's red balloon, rank 0): the driver finds the course hard, or speaks the plain line
 				car.speck_[22 + (int)entry.GetRoad(-1)] = 0;
 				string screen = "";
 				for (int i = 0; i < 20 && !screen.Contains("苦手"); i++)
@@ -47,6 +47,16 @@ namespace tests
 				}
 				Assert.Contains("このコースは苦手かも", screen);
 				Assert.DoesNotContain("相性はばっちり", screen);
+				// 70 to 99 (rank 1, the red balloon too): a poor fit of its own words
+				car.speck_[22 + (int)entry.GetRoad(-1)] = 85;
+				screen = "";
+				for (int i = 0; i < 20 && !screen.Contains("あまり合わない"); i++)
+				{
+					app.ExecRaceEstimationEvent(entry, entry.GetCircuit(-1), car, app.groups_[0]);
+					screen += play.Run("wait 2") + play.CloseTalks(5);
+				}
+				Assert.Contains("このコースはあまり合わないな", screen);
+				Assert.DoesNotContain("苦手", screen);
 			}
 		}
 

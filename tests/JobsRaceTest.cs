@@ -130,6 +130,28 @@ namespace tests
 		}
 
 		[Fact]
+		public void WreckedCarStopsAndTheSecretarySaysItBroke()
+		{
+			using (Play play = Play.Team())
+			{
+				play.EntryList();
+				play.Run(BeginnerCup);
+				play.Run(Depart);
+				for (int i = 0; i < 5; i++) play.Run("key ENTER", "wait 60");
+				play.Run("wait 100");
+				play.CloseTalks(10);
+				play.Run("wait 100");
+				dynamic human = play.AppData.frmRace_.players_[0];
+				human.car_.durability_ = 1;
+				human.damage_ = 1000f;                      // the last of its durability goes
+				string screen = play.Run("wait 30") + play.CloseTalks(30);
+				Assert.True((bool)human.destroy_);
+				Assert.Contains("ビギナーカップでマシンが故障", screen);
+				Assert.DoesNotContain("に向けて出発", screen);
+			}
+		}
+
+		[Fact]
 		public void DepartureNeedsADriverAndFuel()
 		{
 			using (Play play = Play.Team())

@@ -153,7 +153,8 @@ namespace data
 			{
 				stockItem_ = JInteger.ParseInt(a[i++]);
 			}
-			environment_ = environments_.Length > 0 ? environments_[0] : 0;
+			// 研究所・倉庫・車庫は情報に独自の行を描くので効果枠なし
+			environment_ = id_ == 204 || id_ == 214 || id_ == 215 ? -1 : environments_.Length > 0 ? environments_[0] : 0;
 			productType_ = cropItem_ < 0 ? 0 : 1;
 			// モデルのコマの上に描くアニメ・作業・観客のコマの分も確保
 			depthLayers_ = new int[frames_ + 48][][];

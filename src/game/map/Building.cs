@@ -293,6 +293,10 @@ namespace game.map
 				CropMoney(stock_);
 				return;
 			}
+			if (stock_ <= 0) {
+				game.ui.Toast.Add(Language.LT("回収できる量が溜まってません"), game.ui.Toast.COLOR_RED);
+				return;
+			}
 			bool fuel = model_.id_ == 216;
 			int value = AppData.ClampMax(stock_, fuel ? apdat_.GetFuelMax() - apdat_.GetFuel() : apdat_.GetNitroMax() - apdat_.GetNitro());
 			if (value <= 0) {
