@@ -58,13 +58,16 @@ namespace tests
 				Assert.Matches(@"\(36,170\) 風洞実験で", play.CloseForms(10));
 				group.mecTime_ = group.mecMaxTime_ - 3;
 				Assert.Matches(@"\(36,170\) テスト走行で", play.Run("wait 2", "key ENTER", "wait 1", "key ENTER", "wait 10"));
-				// The work ends: the result screen counts up to the built car's figures, a tap leaves it to the factory.
+				// The work ends once its step screens are closed: the result screen counts up to the car as built, a tap leaves it to the factory.
 				group.mecTime_ = group.mecMaxTime_;
+				screen = "";
+				for (int i = 0; i < 30 && play.AppData.GetSubForm(67) == null; i++) screen += play.Run("key ENTER", "wait 20");
+				Assert.Null(play.AppData.GetSubForm(104));
 				screen = play.Run("wait 120");
 				Assert.Contains("マシンの開発結果", screen);
-				Assert.Contains(") " + play.AppData.garage_[1].GetSpeck(1, false, true) + "\n", screen);
 				play.Run("tap 120 200", "wait 20");
 				play.CloseForms(10);
+				for (int k = 1; k <= 3; k++) Assert.Contains(") " + play.AppData.garage_[1].GetSpeck(k, false, true) + "\n", screen);
 				dynamic forms = play.Forms;
 				Assert.Equal(3, (int)forms.GetCurrentForm().GetId());
 				Assert.Equal(0, (int)play.AppData.garage_[1].state_);

@@ -1131,7 +1131,7 @@ namespace form
 					if (group.mecTime_ >= group.mecMaxTime_)
 					{
 						group.mecFrame_++;
-						if (this.apdat_.resBody_.seb[15].GetMaxFrame() < group.mecFrame_)
+						if (this.apdat_.resBody_.seb[15].GetMaxFrame() < group.mecFrame_ && !group.CheckStepForm())
 						{
 							group.CompleteWork();
 						}

@@ -460,6 +460,21 @@ namespace game
 				|| (mecWork_ == MW_EVOLUTION && mecData_ != null && mecData_.type_ == DataPack.TYPE_CAR);
 		}
 
+		// 設計・風洞実験・テスト走行の画面(担当選びを含む)が開いているか
+		public bool CheckStepForm()
+		{
+			form.FormManager man = form.FormManager.GetInstance();
+			for (int i = 0; i < man.GetFormsNum(); i++)
+			{
+				form.SubForm f = man.GetForm(i) as form.SubForm;
+				if (f != null && f.group_ == this && f.type_ >= form.SubForm.TYPE_DESIGN_STYLE && f.type_ <= form.SubForm.TYPE_DESIGN_CUSTOM_SELECT)
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
 		// 作業を中止: 解析・進化中の車はそのままガレージへ戻す
 		public void CancelWork()
 		{
