@@ -60,8 +60,7 @@ namespace tests
 				Assert.Matches(@"\(36,170\) テスト走行で", play.Run("wait 2", "key ENTER", "wait 1", "key ENTER", "wait 10"));
 				// The work ends once its step screens are closed: the result screen counts up to the car as built, a tap leaves it to the factory.
 				group.mecTime_ = group.mecMaxTime_;
-				screen = "";
-				for (int i = 0; i < 30 && play.AppData.GetSubForm(67) == null; i++) screen += play.Run("key ENTER", "wait 20");
+				for (int i = 0; i < 30 && play.AppData.GetSubForm(67) == null; i++) play.Run("key ENTER", "wait 20");
 				Assert.Null(play.AppData.GetSubForm(104));
 				screen = play.Run("wait 120");
 				Assert.Contains("マシンの開発結果", screen);

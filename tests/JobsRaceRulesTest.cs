@@ -37,24 +37,24 @@ namespace tests
 				dynamic app = play.AppData;
 				dynamic entry = app.entryData_[0];
 				dynamic car = app.garage_[0];
-				// a road value under 70 (the race-ready's red balloon, rank 0): the driver finds the course hard, or speaks the plain line
-				car.speck_[22 + (int)entry.GetRoad(-1)] = 0;
-				string screen = "";
-				for (int i = 0; i < 20 && !screen.Contains("苦手"); i++)
+				// the estimation talks with the road value set, until the line looked for comes (twenty at most)
+				System.Func<int, string, string> estimate = (road, line) =>
 				{
-					app.ExecRaceEstimationEvent(entry, entry.GetCircuit(-1), car, app.groups_[0]);
-					screen += play.Run("wait 2") + play.CloseTalks(5);
-				}
+					car.speck_[22 + (int)entry.GetRoad(-1)] = road;
+					string talks = "";
+					for (int i = 0; i < 20 && !talks.Contains(line); i++)
+					{
+						app.ExecRaceEstimationEvent(entry, entry.GetCircuit(-1), car, app.groups_[0]);
+						talks += play.Run("wait 2") + play.CloseTalks(5);
+					}
+					return talks;
+				};
+				// a road value under 70 (the race-ready's red balloon, rank 0): the driver finds the course hard, or speaks the plain line
+				string screen = estimate(0, "苦手");
 				Assert.Contains("このコースは苦手かも", screen);
 				Assert.DoesNotContain("相性はばっちり", screen);
 				// 70 to 99 (rank 1, the red balloon too): a poor fit of its own words
-				car.speck_[22 + (int)entry.GetRoad(-1)] = 85;
-				screen = "";
-				for (int i = 0; i < 20 && !screen.Contains("あまり合わない"); i++)
-				{
-					app.ExecRaceEstimationEvent(entry, entry.GetCircuit(-1), car, app.groups_[0]);
-					screen += play.Run("wait 2") + play.CloseTalks(5);
-				}
+				screen = estimate(85, "あまり合わない");
 				Assert.Contains("このコースはあまり合わないな", screen);
 				Assert.DoesNotContain("苦手", screen);
 			}
