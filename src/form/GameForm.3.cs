@@ -359,7 +359,7 @@ namespace form
 					}
 					if (this.state_ == 2 && this.selectCircuit_ == j)
 					{
-						this.apdat_.resCom_.DrawSeb(g, 174f, (float)(26 + 19 * j + 9), 1, this.loopCounter_ % this.apdat_.resCom_.seb[0].GetMaxFrame(), 0);
+						this.apdat_.resCom_.DrawSeb(g, 174f, (float)(26 + 19 * j + 9), 1, this.loopCounter_ % this.apdat_.resCom_.seb[1].GetMaxFrame(), 0);
 					}
 					sprite = this.apdat_.resChart_.seb[2].GetSprite(0, 0);
 					GameView.AddTouch(g, 3, 181, 26 + 19 * j, sprite[4], sprite[5], 1179648 | j);
