@@ -189,6 +189,7 @@ namespace tests
 				Assert.False((bool)site.IsConstructing());
 				int[] first = { (int)site.mapchip_.GetXi(), (int)site.mapchip_.GetYi() };
 				Assert.Contains("どこに移動しますか？", play.Run("tap 150 106", "wait 10"));   // a tap on it picks it again
+				Assert.Equal(1, (int)play.AppData.frmGame_.buildPermissions_[first[1]][first[0]]);   // its own cells stay open to it
 				Place(play, 180, 151);
 				Assert.NotEqual(first, new[] { (int)site.mapchip_.GetXi(), (int)site.mapchip_.GetYi() });
 				Assert.Same(site, play.AppData.mapFactory_.modelBuildings_[202][0]);

@@ -233,7 +233,7 @@ namespace form
 			this.selectTouchObject_ = null;
 			this.buildTouchFrame_ = 0;
 			this.isBuildTrack_ = false;
-			this.UpdateBuildPermissions();
+			this.UpdateBuildPermissions(replace);
 			if (focusCamera)
 			{
 				this.SetBuildCamera();
