@@ -528,8 +528,9 @@ namespace form
 				apdat_.mapFactory_.update_ = false;
 				bool autoSave = false;
 				for (int i = 0; i < apdat_.mapFactory_.buildings_.Size(); ++i) {
+					game.map.Building building = null;
 					try {
-						game.map.Building building = (game.map.Building)apdat_.mapFactory_.buildings_.ElementAt(i);
+						building = (game.map.Building)apdat_.mapFactory_.buildings_.ElementAt(i);
 						bool constructUpgrade = building.isConstruct_ || building.isUpgrade_;
 						bool happeningEvent = building.Update(eventWait_ <= 0);
 						if (happeningEvent == true) {
@@ -540,7 +541,9 @@ namespace form
 						}
 					}
 					catch (System.Exception e) {
-						i--;
+						if (building != null && i < apdat_.mapFactory_.buildings_.Size() && apdat_.mapFactory_.buildings_.ElementAt(i) != building) {
+							i--;
+						}
 					}
 				}
 				if (autoSave) {
@@ -601,10 +604,12 @@ namespace form
 								candidates.AddElement(new JInteger(i));
 							}
 						}
-						int random = main.Util.Random(candidates.Size());
-						data.Character ch2 = apdat_.characters_[((JInteger)candidates.ElementAt(random)).IntValue()];
-						ch2.AddOfferList();
-						nextDriver = false;
+						if (candidates.Size() > 0) {
+							int random = main.Util.Random(candidates.Size());
+							data.Character ch2 = apdat_.characters_[((JInteger)candidates.ElementAt(random)).IntValue()];
+							ch2.AddOfferList();
+							nextDriver = false;
+						}
 					}
 				}
 				if (nextDriver) {
@@ -644,7 +649,7 @@ namespace form
 				int old = selectCircuit_;
 				if (canvas_.CheckKeyRepeat(131072) || canvas_.CheckKeyRepeat(65536)) {
 					selectCircuit_ = (selectCircuit_ - 1 + entryData.circuits_.Length) % entryData.circuits_.Length;
-				} else if (canvas_.CheckKeyRepeat(524288) || canvas_.CheckKeyRepeat(524288)) {
+				} else if (canvas_.CheckKeyRepeat(524288) || canvas_.CheckKeyRepeat(262144)) {
 					selectCircuit_ = (selectCircuit_ + 1 + entryData.circuits_.Length) % entryData.circuits_.Length;
 				}
 				if (old != selectCircuit_) {
