@@ -281,7 +281,7 @@ namespace form {
 										}
 
 										if( num10 == num7 && Util.Random(100) < AppData.ClampMax((list2.Count - 8) * MODE_RESULT_SPONSOR, 50) ) {
-											num7++;
+											num7 = AppData.ClampMax(num7 + 1, list2.Count - 1);
 										}
 									}
 
@@ -733,14 +733,12 @@ namespace form {
 							if( this.apdat_.mapRace_.alwaysLamp_ ) {
 								if( this.apdat_.imgCarLamp_[lamp_] == null ) {
 									string text = "car" + StringUtil.FormatString(string.Empty + lamp_, 2, '0') + ".png";
-									if( !jarInflater.Exist(text) ) {
-										continue;
-									}
-
-									byte[] data = jarInflater.GetData(text);
-									this.apdat_.imgCarLamp_[lamp_] = Image.Load(data, (Image.Format)(-1), (Image.Filter)(-1));
-									if( this.apdat_.imgCarLamp_[lamp_] != null && jarInflater.Exist(Image.GetOptionFile(text)) ) {
-										this.apdat_.imgCarLamp_[lamp_].LoadOptimize(jarInflater.GetData(Image.GetOptionFile(text)), null);
+									if( jarInflater.Exist(text) ) {
+										byte[] data = jarInflater.GetData(text);
+										this.apdat_.imgCarLamp_[lamp_] = Image.Load(data, (Image.Format)(-1), (Image.Filter)(-1));
+										if( this.apdat_.imgCarLamp_[lamp_] != null && jarInflater.Exist(Image.GetOptionFile(text)) ) {
+											this.apdat_.imgCarLamp_[lamp_].LoadOptimize(jarInflater.GetData(Image.GetOptionFile(text)), null);
+										}
 									}
 								}
 
