@@ -286,7 +286,7 @@ namespace form
 			RaceForm.exErrLine_ = 2;
 			if (this.apdat_.IsTopForm(this) && showPopup)
 			{
-				int popupY = this.view_.GetGameWidth() - BOTTOM_INFO_BAR;
+				int popupY = this.view_.GetGameHeight() - BOTTOM_INFO_BAR;
 				this.apdat_.DrawPopupMessage(g, popupY);
 				this.apdat_.DrawPopupMessage(g, popupY, true);
 			}
