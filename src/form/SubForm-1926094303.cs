@@ -347,10 +347,10 @@ namespace form
 			// nothing.
 			if (tempLevel == - 1)
 			{
-				if (chara.GetSkillValue(skillSunny, true) > 0)
-					ary4_.Add(new object[]{skillSunny, skillSunny.name_, - 30});
-				else if (chara.GetSkillValue(skillRain, true) > 0)
+				if (chara.GetSkillValue(skillRain, true) > 0)
 					ary4_.Add(new object[]{skillRain, skillRain.name_, chara.GetSkillValue(skillRain, true)});
+				else if (chara.GetSkillValue(skillSunny, true) > 0)
+					ary4_.Add(new object[]{skillSunny, skillSunny.name_, - 30});
 				else
 					ary4_.Add(new object[]{null, LT("気温が低い"), - 20});
 			}
