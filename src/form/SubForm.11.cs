@@ -122,8 +122,8 @@ namespace form {
 					&& image != null) {
 				// The scale comes from the width and height ratios, then is capped at 0.5. For
 				// example, a 200×120 source at scale 0.5 draws as 100×60, centred in the box.
-				float bairitsu = main.AppData.ClampMin((float)d[3]
-						/ (float)width, (float)d[4] / (float)height);
+				float bairitsu = main.AppData.ClampMin((float)width
+						/ (float)d[3], (float)height / (float)d[4]);
 				if(bairitsu > 0.5f) {
 					bairitsu = 0.5f;
 
