@@ -625,6 +625,7 @@ namespace form
                         {
                             int dx = (int)(op_human.x_ - hu.x_);
                             int dy = (int)(op_human.y_ - hu.y_);
+                            mode = hu.GetDirect(0, 0, dx, dy);
                         }
                     }
                     if (asdf)
