@@ -109,6 +109,10 @@ namespace form
 					{
 						num14 += 2;
 					}
+					if (!aubBonusData.setup_[n])
+					{
+						g.PushBlendMode(3, 0);
+					}
 					g.PushMatrix(Matrix.ScaleTemporary(0.5f, 0.5f, 0f, 0f));
 					if (aubBonusData.setup_[n])
 					{
