@@ -496,7 +496,7 @@ namespace form
 			g.DrawString(LT("実施内容"), (float)x, (float)num);
 			string text = (this.training_ == null) ? "--------" : this.training_.name_;
 			g.SetColor(30, 30, 30);
-			if (this.training_ == null)
+			if (text != null)
 			{
 				g.DrawString((this.training_ == null) ? "--------" : this.training_.name_, (float)(array[7] - 10), (float)num, 4);
 			}
