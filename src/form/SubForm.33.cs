@@ -485,7 +485,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 		if (mode_ == 0 && type_ == TYPE_TRAINING) {
 			// Gain previews are computed only for a real list entry. Entries of -1 in list1_ have
 			// no training data.
-			if (list1_[select_] != -1) {
+			if (select_ < list1_.Length && list1_[select_] != -1) {
 				TrainingData trainingData3 = apdat_.trainingData_[list1_[select_]];
 				upStatus = apdat_.GetTrainingUpStatusTest(trainingData3, chara_);
 			}
