@@ -730,6 +730,7 @@ namespace form
 				if (0 <= list1_[k] && 1 < apdat_.characters_[list1_[k]].GetSkillSlots().Length) {
 					tabs_ = Util.ArrayExpand(tabs_, tabs_.Length + 1);
 					tabs_[tabs_.Length - 1] = 6;
+					break;
 				}
 			}
 			ary3_ = new java.util.Vector();
