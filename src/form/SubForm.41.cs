@@ -226,13 +226,13 @@ namespace form {
 				}
 			} else {
 				// カーソル移動.
-				if (canvas_.CheckKeyRepeat(65536)) {
+				if (this.list1_.Length > 0 && canvas_.CheckKeyRepeat(65536)) {
 					page_ = (page_ + this.list1_.Length - 1) % this.list1_.Length;
-				} else if (canvas_.CheckKeyRepeat(262144)) {
+				} else if (this.list1_.Length > 0 && canvas_.CheckKeyRepeat(262144)) {
 					page_ = (page_ + this.list1_.Length + 1) % this.list1_.Length;
 				}
 				data.EntryData selEntry = null;
-				if (list1_[page_] >= 0) {
+				if (this.list1_.Length > 0 && list1_[page_] >= 0) {
 					selEntry = this.apdat_.entryData_[this.list1_[this.page_]];
 				}
 				// カーソル位置が移動した場合
@@ -244,7 +244,7 @@ namespace form {
 					value1_ = -1;
 					// 格納
 					entry_ = selEntry;
-					if (type_ == TYPE_ENTRY_GRANDPRIX) {
+					if (type_ == TYPE_ENTRY_GRANDPRIX && selEntry != null) {
 						for (int u = imgCircuits_.Length - 1; u >= 0; u--) {
 							for (int i = imgCircuits_[u].Length - 1; i >= 0; i--) {
 								if (imgCircuits_[u][i] != null) {
@@ -322,6 +322,7 @@ namespace form {
 							dialog_.dialogId_ = 110;
 							return base.Push(dialog_);
 						}
+						return true;
 					} else {
 						if (this.list1_[this.page_] >= 0) {
 							// ダイアログ表示
