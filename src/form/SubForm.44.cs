@@ -551,7 +551,7 @@ namespace form
                     return Pop(0);
                 }
 
-                if (dialog_.type_ == TYPE_ENTRY_RACE || dialog_.type_ == TYPE_ENTRY_GRANDPRIX || dialog_.type_ == TYPE_RIVALRACE_ENTRY || type_ == TYPE_LVUP_RACE)
+                if (dialog_.type_ == TYPE_ENTRY_RACE || dialog_.type_ == TYPE_ENTRY_GRANDPRIX || dialog_.type_ == TYPE_RIVALRACE_ENTRY || dialog_.type_ == TYPE_LVUP_RACE)
                 { 
                     scrollListMax = 6;
                     if (dialog_.type_ == TYPE_ENTRY_GRANDPRIX)
@@ -636,7 +636,7 @@ namespace form
                                         if (list1_[r] <= -100 || list1_[r] >= 0 && apdat_.entryData_[list1_[r]].type_ == 6) {
                                             list.Add(list1_[r]);
                                             if (select_ == r) {
-                                                val = r;
+                                                val = list.Count - 1;
                                             }
                                         }
                                     }
