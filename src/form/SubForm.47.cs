@@ -526,7 +526,7 @@ namespace form
 					}
 					return base.Pop();
 				}
-				if (canvas_.CheckKeyPulse(33554432))
+				if (canvas_.CheckKeyPulse(33554432) && ary1_.ElementAt(select_) != null)
 				{
 					game.DataPack dataPack2 = (game.DataPack)ary1_.ElementAt(select_);
 					dialog_ = new SubForm(TYPE_COMPOSE_MATERIAL);
