@@ -202,8 +202,7 @@ namespace form
 
 		/// <summary>
 		/// This overload takes the speaker index directly and parses no header. nextIndex_ is fixed
-		/// at -1, and every tab field is a page. The layout receives the whole text rather than
-		/// only the first page.
+		/// at -1, and every tab field is a page. The layout receives only the first page.
 		/// </summary>
 		public static SubForm MakeTalkForm(int characterIndex, System.String text, System.String arg)
 		{
@@ -227,7 +226,7 @@ namespace form
 			f.textLay_.SetSpeed(3000);
 			f.textLay_.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(7, 7, 7));
 			f.textLay_.SetLineSpace(4);
-			f.textLay_.SetText(text);
+			f.textLay_.SetText(f.textAry_[f.textIdx_]);
 			return f;
 		}
 
