@@ -143,7 +143,7 @@ public partial class Human : kfw.bsp.IBspObject
 						{
 							if (num6 % num4 == num17)
 							{
-								if (num6 % (num4 / 2) == 1)
+								if (num4 / 2 > 0 && num6 % (num4 / 2) == 1)
 								{
 									num14 = 7;
 								}
