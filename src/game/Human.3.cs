@@ -392,7 +392,7 @@ namespace game
                                     else
                                     {
                                         float absDiff = System.Math.Abs(distDiff);
-                                        if (lineDiff < 100f || lineDiff > 100f || absDiff > 50f)
+                                        if (lineDiff > 100f || absDiff > 50f)
                                         {
                                             continue;
                                         }
@@ -791,7 +791,7 @@ namespace game
                 this.dir_ = (this.dir_ + 8) % 8;
             }
             this.smokeFrame_ = (this.smokeFrame_ + 1) % 2147483647;
-            if (this.team_ == 0 && this.car_ != null && !this.car_.IsDevelop() && this.car_.state_ != 5 || this.GetGeology(false) == 7)
+            if (this.car_ != null && (this.team_ == 0 && !this.car_.IsDevelop() && this.car_.state_ != 5 || this.GetGeology(false) == 7))
             {
                 int durabilityRate = 0;
                 if (this.car_.GetSpeck(0, true, true) > 0)
