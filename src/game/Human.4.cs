@@ -1644,7 +1644,7 @@ namespace game
 
                                                 if (dist > nitroVal2)
                                                 {
-                                                    nitroVal2 = op.movingLine_;
+                                                    nitroVal2 = dist;
                                                     nitroHuman2 = op;
                                                 }
                                             }
@@ -1737,7 +1737,7 @@ namespace game
 
                     float beforeRapid = rapid_;
 
-                    if (accelMul > GetBrake())
+                    if (-accelMul > GetBrake())
                     {
                         if (GetH() <= 1)
                         {
