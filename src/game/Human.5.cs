@@ -181,8 +181,7 @@ namespace game
 								}
 								if (cattleMutilation_ >= 35)
 								{
-									fr = cattleMutilation_ - 35;
-									if (fr < apdat_.resCom_.seb[83].GetMaxFrame())
+									if (cattleMutilation_ - 35 < apdat_.resCom_.seb[83].GetMaxFrame())
 									{
 										java.lang.JSystem.Arraycopy(paintInfo_[0], 0, paintInfo_[paintNum], 0, paintInfo_[0].Length);
 										paintInfo_[paintNum][0] = 6;
@@ -343,7 +342,7 @@ namespace game
 						int frame = i *  8          + (int)(nitroFrame_                                 / 1 % 8);
 						if (carData.id_ == 54)
 						{
-							frame = i *  7 + (int)(form.FormManager.GetInstance().loopCounter_ / 1 % 8);
+							frame = i *  7 + (int)(form.FormManager.GetInstance().loopCounter_ / 1 % 7);
 						}
 						java.lang.JSystem.Arraycopy(paintInfo_[0], 0, paintInfo_[paintNum], 0, paintInfo_[0].Length);
 						paintInfo_[paintNum][0] = 4;
