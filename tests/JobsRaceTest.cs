@@ -27,7 +27,7 @@ namespace tests
 				Assert.Contains("公式予選", screen);
 				Assert.Contains("決勝ﾚｰｽ結果", screen);
 				Assert.Contains("経験値の取得", screen);
-				// 2nd: the secretary's talk names the player's team
+				// 3rd: the secretary's talk names the player's team
 				Assert.Contains("ビギナーカップではTest Racin", screen);
 				// an ordinary race grants no licence (only a licence course's race does)
 				Assert.DoesNotContain("ライセンスを取得しました", screen);
@@ -37,9 +37,9 @@ namespace tests
 				Assert.Equal(money + prize, (long)play.AppData.save_.lngs[0]);
 				Assert.Equal(prize, (long)driver.prizeTotal_);
 				Assert.Equal(495, (int)play.AppData.GetFuel());
-				// the driver gets the experience the race added up (112, no level up)
+				// the driver gets the experience the race added up (105, no level up)
 				Assert.Equal(level, (int)driver.level_);
-				Assert.Equal(exp + 112, (int)driver.exp_);
+				Assert.Equal(exp + 105, (int)driver.exp_);
 				Assert.Equal(1, (int)play.AppData.characters_[1].entryCount_);
 				Assert.Equal(1, (int)play.AppData.save_.ints[50]);
 				Assert.Equal(-1, (int)play.AppData.save_.ints[24]);

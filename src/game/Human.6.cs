@@ -638,7 +638,7 @@ namespace game
             }
             if (section == 1)
             {
-                this.targetSectionOutLine_ = AppData.Clamp(targetSectionInLine_, Human.SCR_HEAP_UP * 2, Human.SCR_HEAP_UP * 8);
+                this.targetSectionOutLine_ = AppData.Clamp(targetSectionOutLine_, Human.SCR_HEAP_UP * 2, Human.SCR_HEAP_UP * 8);
             }
 
             // The base copies keep the un-pulled lanes, so the drift pull below is computed from
@@ -690,7 +690,7 @@ namespace game
                 }
                 else
                 {
-                    this.driftSection_ = this.GetThisSection() + 1;
+                    this.driftSection_ = (this.GetThisSection() + 1) % Human.apdat_.mapRace_.course_.Length;
                     this.RemakeRouteInCorner();
                 }
             }
