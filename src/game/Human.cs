@@ -651,6 +651,7 @@ public partial class Human : IBspObject {
 									old[1] += (int)xx;
 									old[2] += (int)yy;
 								}
+								old = scr;
 							}
 						}
 						script_.RemoveElementAt(0); continue;
