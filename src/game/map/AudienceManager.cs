@@ -599,7 +599,7 @@ namespace game.map
     {
       if ((double) begin < (double) spot.position_ && (double) spot.position_ <= (double) end)
         return true;
-      return (double) begin > (double) end && (double) this.apdat_.mapRace_.totalDistance_ - (double) begin + (double) end < (double) this.apdat_.mapRace_.totalDistance_ / 2.0 && (double) spot.position_ <= (double) end;
+      return (double) begin > (double) end && (double) this.apdat_.mapRace_.totalDistance_ - (double) begin + (double) end < (double) this.apdat_.mapRace_.totalDistance_ / 2.0 && ((double) spot.position_ > (double) begin || (double) spot.position_ <= (double) end);
     }
 
     public void AddAttention(Human car, bool focus, float x, float y, float h, AudienceSpot spot)
