@@ -84,6 +84,10 @@ namespace game.ui
 			{
 				this.boxWidth_ = 110;
 			}
+			else
+			{
+				this.boxWidth_ = BOX_W;
+			}
 			long num = JSystem.CurrentTimeMillis() - this.lastTime_;
 			if (num < 0L)
 			{
@@ -1003,7 +1007,7 @@ namespace game.ui
 
 			public int GetKey()
 			{
-				return (int)this.Type << 31 | this.Value;
+				return this.Value * Enum.GetValues(typeof(PopupPanel.PopupType)).Length + (int)this.Type;
 			}
 		}
 
