@@ -245,7 +245,7 @@ namespace game.ui
 				
 				if(drawFrame_ == 0)
 				{
-					scrollValue_ = x + sx + ItemSpace + (firstSelect_ * (ItemWidth + ItemSpace)) + ItemWidth / 2 - (width / 2);
+					scrollValue_ = sx + ItemSpace + (firstSelect_ * (ItemWidth + ItemSpace)) + ItemWidth / 2 - (width / 2);
 					if(scrollValue_ < 0)
 					{
 						scrollValue_ = 0;
@@ -402,7 +402,7 @@ namespace game.ui
 				
 				if(drawFrame_ == 0)
 				{
-					scrollValue_ = y + sy + ItemSpace + (firstSelect_ * (ItemHeight + ItemSpace)) + ItemHeight / 2 - (height / 2);
+					scrollValue_ = sy + ItemSpace + (firstSelect_ * (ItemHeight + ItemSpace)) + ItemHeight / 2 - (height / 2);
 					if(scrollValue_ < 0)
 					{
 						scrollValue_ = 0;
@@ -631,7 +631,7 @@ namespace game.ui
 			{
 				if(decide_ == -1)
 				{
-					if(e.type == 0 || (!scrollEnable_ && e.type == 7 || e.type == 4))
+					if(e.type == 0 || (!scrollEnable_ && (e.type == 7 || e.type == 4)))
 					{
 						this.markDownItem_ = this.markItem_;
 						this.markItem_ = null;
@@ -653,8 +653,8 @@ namespace game.ui
 							foreach(SwipeItem item in items_)
 							{
 								if(item.Enable &&
-								   item.x_ - itemSpaceLeft_ + item.OffsetX <= ex && ex <= item.x_ + itemSpaceRight_ + item.OffsetX + item.Width &&
-								   item.y_ - itemSpaceTop_ + item.OffsetY <= ey && ey <= item.y_ + itemSpaceBottom_ + item.OffsetY + item.height_)
+								   item.x_ - itemSpaceLeft_ <= ex && ex <= item.x_ + itemSpaceRight_ + item.Width &&
+								   item.y_ - itemSpaceTop_ <= ey && ey <= item.y_ + itemSpaceBottom_ + item.height_)
 								{
 									focusItem_ = item;
 								    focusFrame_ = 0;
