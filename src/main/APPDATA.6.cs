@@ -485,7 +485,7 @@ namespace main
 							num44++;
 						}
 						if (num44 < entryData.circuits_.Length) {
-							num43 = ClampMin(entryData.circuits_[entryData.nextCircuit_][4] - (GetTimeMillis() - entryData.lastRaceTime_), 0L);
+							num43 = ClampMin(entryData.circuits_[num44][4] - (GetTimeMillis() - entryData.lastRaceTime_), 0L);
 						}
 					}
 					if (num43 >= 0L) {
