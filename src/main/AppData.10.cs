@@ -282,7 +282,7 @@ namespace main
             }
             foreach (ItemData item in itemData_)
             {
-                if (item == null || item.Check(16L) == false)
+                if (item == null || item.Check(64L) == false)
                 {
                     continue;
                 }
@@ -1138,6 +1138,7 @@ namespace main
                 upParam = upParam + (upParam * boost) / 100;
                 //最大値判定
                 upParam = ClampMin(upParam, -(int)chara.trainingStatus_[targetStatus]);
+                status[targetStatus] = upParam;
             }
             // For characters passing Check(4L), save_.ints[38] counts trainings since the last
             // chance bonus: a bonus resets it, and any other roll increases it.
