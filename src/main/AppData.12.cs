@@ -212,7 +212,7 @@ public partial class AppData : SaveRecorder {
 			if (entry.state_ != 4) {
 				continue;
 			}
-			if (entry.levelupCount_ >= 2) {
+			if (entry.levelupCount_ >= (entry.id_ == 0 ? 3 : 2)) {
 				continue;
 			}
 			int nextRank = entry.levelupCount_;
