@@ -272,12 +272,12 @@ namespace main
 					}
 				}
 				float tmpX = x + sprite[6] + addW;
-				if (drawSeb_tmp[0] < tmpX) {
-					drawSeb_tmp[0] = tmpX;
+				if (nDrawed > 0 && drawSeb_tmp[0] + drawSeb_tmp[2] < tmpX) {
+					drawSeb_tmp[2] = tmpX - drawSeb_tmp[0];
 				}
 				float tmpY = y + sprite[7] + addH;
-				if (drawSeb_tmp[1] < tmpY) {
-					drawSeb_tmp[1] = tmpY;
+				if (nDrawed > 0 && drawSeb_tmp[1] + drawSeb_tmp[3] < tmpY) {
+					drawSeb_tmp[3] = tmpY - drawSeb_tmp[1];
 				}
 				float sebX = x + sprite[6];
 				float sebY = y + sprite[7];
