@@ -648,7 +648,7 @@ namespace main
 			int sh = (largeChange * h) / (maximum + 1);
 			if ((sy + sh) > (y + h))
 			{
-				sh = h - sy;
+				sh = (y + h) - sy;
 			}
 			if (sh <= 0)
 			{
@@ -699,7 +699,7 @@ namespace main
 			int sw = (largeChange * w) / (maximum + 1);
 			if ((sx + sw) > (x + w))
 			{
-				sw = w - sx;
+				sw = (x + w) - sx;
 			}
 			if (sw <= 0)
 			{
