@@ -111,7 +111,7 @@ namespace main
 					// When a rate item is set and ChangeMeasurementSystem succeeds on the
 					// comma-separated text, its output string is drawn instead of the plain
 					// number.
-					if( fuelRate != null && ChangeMeasurementSystem(CommaSeparate(num), out strKmpl, itemData_[3].unit_) )
+					if( fuelRate != null && ChangeMeasurementSystem(CommaSeparate(num), out strKmpl, fuelRate.unit_) )
 					{
 						// 正式な燃費表記「,」は置き換えておかないとバグる（カンマ区切り数値が変換したことで,が数値と誤認識されるため）
 						strKmpl = strKmpl.Replace(",", string.Empty).Replace(".", ";");
