@@ -431,7 +431,7 @@ namespace main
 					}
 				}
 				// 棟梁
-				for (int i = 0 ; i < humans_[Form.MESH_Z_CRAFTWOMAN].Size () ; i++) {
+				for (int i = humans_[Form.MESH_Z_CRAFTWOMAN].Size () - 1 ; i >= 0 ; i--) {
 					Human human = (Human)humans_[Form.MESH_Z_CRAFTWOMAN].ElementAt (i);
 					if(human.carpenterOffice_ == null) {
 						RemoveHuman (human);
