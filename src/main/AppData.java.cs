@@ -934,7 +934,7 @@ namespace main
 					// Finds the score at the deep-percent position of the descending list, moves v
 					// to the last index holding that score, and picks at random from 0..v. With 20
 					// candidates and deep 10, the score at index 2 sets the cut.
-					int v = cnts[(cnts.Length * deep) / 100][1];
+					int v = cnts[Math.Min((cnts.Length * deep) / 100, cnts.Length - 1)][1];
 					for(int k = cnts.Length - 1; k >= 0; k--)
 					{
 						if(cnts[k][1] == v)
@@ -1140,7 +1140,7 @@ namespace main
 				// edge for the given anchor.
 				float width = fanIconWidth + fanIconMarginRight + fanTextWidth + fanTextMarginRight + fanIconMaxWidth + jpMargin + jpWidth;
 				float[] posi = Graphics.GetAnchorPositionF(x, y, width, 0, anchor);
-				DrawNumImage(g, seb, chara.fans_, posi[0], posi[1], 0);
+				DrawNumImage(g, seb, fan, posi[0], posi[1], 0);
 				posi[0] += fanIconWidth + fanIconMarginRight;
 				resCom_.DrawSeb(g, posi[0], posi[1], seb, (int)res.SebFans.FANS_STR);
 				posi[0] += fanTextWidth + fanTextMarginRight;
