@@ -22,7 +22,7 @@ namespace system.tapjoy
 		{
 			//生成してないときだけ生成する
 			if (instance_ == null) {
-				instance_ = new MyTapjoy();
+				instance_ = new GameObject("MyTapjoy").AddComponent<MyTapjoy>();
 			}
 			return (MyTapjoy)instance_;
 		}
