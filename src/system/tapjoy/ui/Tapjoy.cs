@@ -32,6 +32,8 @@ namespace system.tapjoy.ui
     bool initialize_;
     bool backupMute_;
     int balance_;
+    bool spending_;
+    int spendAmount_;
     bool movieOnly_;
     bool log_;
     OfferState offerState_;
@@ -324,7 +326,9 @@ namespace system.tapjoy.ui
     protected virtual void HandleGetCurrencyBalanceResponse(string currencyName, int balance)
     {
       Print("[Tapjoy] HandleGetCurrencyBalanceResponse: currencyName: " + currencyName + ", balance: " + balance);
-      AddBalance(balance);
+      if (spending_) return;
+      spending_ = true;
+      spendAmount_ = balance;
 
       TapjoyUnity.Tapjoy.SpendCurrency(balance);
     }
@@ -337,11 +341,16 @@ namespace system.tapjoy.ui
     protected virtual void HandleSpendCurrencyResponse(string currencyName, int balance)
     {
       Print("[Tapjoy] HandleSpendCurrencyResponse: currencyName: " + currencyName + ", balance: " + balance);
+      if (spending_) {
+        spending_ = false;
+        AddBalance(spendAmount_);
+      }
     }
 
     protected virtual void HandleSpendCurrencyResponseFailure(string error)
     {
       Print("[Tapjoy] HandleSpendCurrencyResponseFailure: " + error);
+      spending_ = false;
     }
 
     protected virtual void HandleEarnedCurrency(string currencyName, int amount)
