@@ -17,15 +17,15 @@ namespace form
 			{
 				return true;
 			}
-			if (canvas_.CheckKeyPulse(65536))
+			if (canvas_.CheckKeyPulse(Canvas.KEY_AROW_LEFT))
 			{
 				offscreenMode_ = (offscreenMode_ + 2) % 3;
 			}
-			else if (canvas_.CheckKeyPulse(262144))
+			else if (canvas_.CheckKeyPulse(Canvas.KEY_AROW_RIGHT))
 			{
 				offscreenMode_ = (offscreenMode_ + 1) % 3;
 			}
-			else if (canvas_.CheckKeyPulse(4) || canvas_.CheckKeyPulse(1048576))
+			else if (canvas_.CheckKeyPulse(4) || canvas_.CheckKeyPulse(Canvas.KEY_ENTER))
 			{
 				apdat_.frmGame_.ResetOffscreen();
 				return Pop();

@@ -584,12 +584,12 @@ namespace form
 				speed = 12;
 				speed2 = 10;
 			}
-			bool left = key && canvas_.CheckKeyState(131072);
-			bool right = key && canvas_.CheckKeyState(524288);
+			bool left = key && canvas_.CheckKeyState(Canvas.KEY_AROW_UP);
+			bool right = key && canvas_.CheckKeyState(Canvas.KEY_AROW_DOWN);
 			
 			
-			bool up = key && canvas_.CheckKeyState(65536);
-			bool down = key && canvas_.CheckKeyState(262144);
+			bool up = key && canvas_.CheckKeyState(Canvas.KEY_AROW_LEFT);
+			bool down = key && canvas_.CheckKeyState(Canvas.KEY_AROW_RIGHT);
 			bool fisrtEdge = false;
 			// With no key held in states 6–9, touching within 24 pixels of a screen edge acts as a
 			// direction. The top edge maps to left, the right edge to down, the bottom edge (22

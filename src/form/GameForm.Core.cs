@@ -413,7 +413,7 @@ namespace form
 						popupPanel_.Close(false);
 					}
 				}
-				else if (canvas_.CheckKeyPulse(1048576) && !shopPanel_.IsOpen() && !popupPanel_.IsOpen())
+				else if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER) && !shopPanel_.IsOpen() && !popupPanel_.IsOpen())
 				{
 					// 決定キーはカーソル位置のタップと同じ
 					object ob = GetTouchObject(apdat_.save_.ints[4], apdat_.save_.ints[5]);
@@ -442,7 +442,7 @@ namespace form
 			}
 			else if (state_ == 2)
 			{
-				if (apdat_.IsPushSoftLabel(3) || canvas_.CheckKeyPulse(4) || canvas_.CheckKeyPulse(1048576))
+				if (apdat_.IsPushSoftLabel(3) || canvas_.CheckKeyPulse(4) || canvas_.CheckKeyPulse(Canvas.KEY_ENTER))
 				{
 					DisposeChart();
 					ChangeState(1);
@@ -471,7 +471,7 @@ namespace form
 						RotateBuildModel();
 					}
 				}
-				else if (canvas_.CheckKeyPulse(1048576))
+				else if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER))
 				{
 					DecideBuild();
 				}

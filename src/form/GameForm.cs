@@ -647,9 +647,9 @@ namespace form
 					entryData = apdat_.entryData_[apdat_.save_.ints[22]];
 				}
 				int old = selectCircuit_;
-				if (canvas_.CheckKeyRepeat(131072) || canvas_.CheckKeyRepeat(65536)) {
+				if (canvas_.CheckKeyRepeat(Canvas.KEY_AROW_UP) || canvas_.CheckKeyRepeat(Canvas.KEY_AROW_LEFT)) {
 					selectCircuit_ = (selectCircuit_ - 1 + entryData.circuits_.Length) % entryData.circuits_.Length;
-				} else if (canvas_.CheckKeyRepeat(524288) || canvas_.CheckKeyRepeat(262144)) {
+				} else if (canvas_.CheckKeyRepeat(Canvas.KEY_AROW_DOWN) || canvas_.CheckKeyRepeat(Canvas.KEY_AROW_RIGHT)) {
 					selectCircuit_ = (selectCircuit_ + 1 + entryData.circuits_.Length) % entryData.circuits_.Length;
 				}
 				if (old != selectCircuit_) {
@@ -668,7 +668,7 @@ namespace form
 					transportFade_++;
 				}
 				if (transportFade_ == 0) {
-					if (transportFrame_ >= 150 || canvas_.CheckKeyPulse(1048576)) {
+					if (transportFrame_ >= 150 || canvas_.CheckKeyPulse(Canvas.KEY_ENTER)) {
 						transportFade_ = 1;
 						surface.GameFront.GetInstance().SetFade(surface.GameFront.Fade.Out, 5);
 					}

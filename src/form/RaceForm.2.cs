@@ -240,11 +240,11 @@ namespace form
 				{
 					if (barState_ == 2)
 					{
-						if (canvas_.CheckKeyRepeat(65536))
+						if (canvas_.CheckKeyRepeat(kairo.unity.ui.Canvas.KEY_AROW_LEFT))
 						{
 							focusIndex_ = (focusIndex_ - 1 + players_.Length) % players_.Length;
 						}
-						else if (canvas_.CheckKeyRepeat(262144))
+						else if (canvas_.CheckKeyRepeat(kairo.unity.ui.Canvas.KEY_AROW_RIGHT))
 						{
 							focusIndex_ = (focusIndex_ + 1) % players_.Length;
 						}
@@ -461,7 +461,7 @@ namespace form
 			// 停められる
 			else if (mode_ == 3)
 			{
-				bool enter = canvas_.CheckKeyPulse(1048576);
+				bool enter = canvas_.CheckKeyPulse(kairo.unity.ui.Canvas.KEY_ENTER);
 				do
 				{
 					modeFrame_++;
@@ -492,7 +492,7 @@ namespace form
 					rac[3] = dialog_.result_;
 					dialog_ = null;
 				}
-				bool enter = canvas_.CheckKeyPulse(1048576);
+				bool enter = canvas_.CheckKeyPulse(kairo.unity.ui.Canvas.KEY_ENTER);
 				do
 				{
 					modeFrame_++;
@@ -559,7 +559,7 @@ namespace form
 			else if (mode_ == 5)
 			{
 				modeFrame_++;
-				if (canvas_.CheckKeyPulse(1048576) || apdat_.IsPushSoftLabel(1))
+				if (canvas_.CheckKeyPulse(kairo.unity.ui.Canvas.KEY_ENTER) || apdat_.IsPushSoftLabel(1))
 				{
 					NextMode();
 				}
@@ -646,7 +646,7 @@ namespace form
 				bool enter = false;
 				if (!zero)
 				{
-					enter = canvas_.CheckKeyPulse(1048576);
+					enter = canvas_.CheckKeyPulse(kairo.unity.ui.Canvas.KEY_ENTER);
 				}
 				do
 				{
@@ -730,7 +730,7 @@ namespace form
 					{
 						enter = false;
 					}
-					if (zero && canvas_.CheckKeyPulse(1048576))
+					if (zero && canvas_.CheckKeyPulse(kairo.unity.ui.Canvas.KEY_ENTER))
 					{
 						NextMode();
 					}
@@ -757,7 +757,7 @@ namespace form
 				if (expAnalyzeMode_ == 1)
 				{
 					expAnalyzeFrame_++;
-					if (canvas_.CheckKeyPulse(1048576))
+					if (canvas_.CheckKeyPulse(kairo.unity.ui.Canvas.KEY_ENTER))
 					{
 						if (expAnalyzeFrame_ < 32)
 						{
@@ -778,7 +778,7 @@ namespace form
 					bool enter = false;
 					if (!zero)
 					{
-						enter = canvas_.CheckKeyPulse(1048576);
+						enter = canvas_.CheckKeyPulse(kairo.unity.ui.Canvas.KEY_ENTER);
 					}
 					do
 					{
@@ -863,7 +863,7 @@ namespace form
 									Push(dialog);
 								}
 							}
-							else if (canvas_.CheckKeyPulse(1048576))
+							else if (canvas_.CheckKeyPulse(kairo.unity.ui.Canvas.KEY_ENTER))
 							{
 								NextMode();
 							}
@@ -875,7 +875,7 @@ namespace form
 			// 賞金受け取り
 			else if (mode_ == 7)
 			{
-				if (canvas_.CheckKeyPulse(1048576))
+				if (canvas_.CheckKeyPulse(kairo.unity.ui.Canvas.KEY_ENTER))
 				{
 					for (int i = 0; i < racerInfo_.Length; i++)
 					{
@@ -897,7 +897,7 @@ namespace form
 				bool zero = false;
 				if (modeFrame_ < 10)
 				{
-					zero = canvas_.CheckKeyPulse(1048576);
+					zero = canvas_.CheckKeyPulse(kairo.unity.ui.Canvas.KEY_ENTER);
 				}
 				do
 				{
@@ -914,7 +914,7 @@ namespace form
 					if (modeFrame_ > 10)
 					{
 						zero = false;
-						if (canvas_.CheckKeyPulse(1048576))
+						if (canvas_.CheckKeyPulse(kairo.unity.ui.Canvas.KEY_ENTER))
 						{
 							NextMode();
 						}
@@ -966,7 +966,7 @@ namespace form
 				bool enter = false;
 				if (!zero)
 				{
-					enter = canvas_.CheckKeyPulse(1048576);
+					enter = canvas_.CheckKeyPulse(kairo.unity.ui.Canvas.KEY_ENTER);
 				}
 				do
 				{
@@ -1011,7 +1011,7 @@ namespace form
 				bool enter = false;
 				if (resultTeams_.Size() < teamInfo_.Length)
 				{
-					enter = canvas_.CheckKeyPulse(1048576);
+					enter = canvas_.CheckKeyPulse(kairo.unity.ui.Canvas.KEY_ENTER);
 				}
 				do
 				{
@@ -1051,7 +1051,7 @@ namespace form
 						if (resultTeams_.Size() >= teamInfo_.Length)
 						{
 							enter = false;
-							if (canvas_.CheckKeyPulse(1048576))
+							if (canvas_.CheckKeyPulse(kairo.unity.ui.Canvas.KEY_ENTER))
 							{
 								if (!gpResultComment_)
 								{

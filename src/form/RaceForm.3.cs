@@ -109,10 +109,10 @@ public partial class RaceForm : MyFormBase {
 			inputSpeed = 10;
 		}
 		
-		bool up = canvas_.CheckKeyState(131072);
-		bool down = canvas_.CheckKeyState(524288);
-		bool left = canvas_.CheckKeyState(65536);
-		bool right = canvas_.CheckKeyState(262144);
+		bool up = canvas_.CheckKeyState(Canvas.KEY_AROW_UP);
+		bool down = canvas_.CheckKeyState(Canvas.KEY_AROW_DOWN);
+		bool left = canvas_.CheckKeyState(Canvas.KEY_AROW_LEFT);
+		bool right = canvas_.CheckKeyState(Canvas.KEY_AROW_RIGHT);
 		// Diagonals move half as far in y as in x, to follow the 2:1 isometric grid. For example,
 		// right+up at speed 8 moves by (8, -4).
 		if (right && up) {

@@ -330,7 +330,7 @@ namespace form
                 if (apdat_.IsPushSoftLabel(7)) {
                     return Push(new SubForm(11));
                 }
-                if (canvas_.CheckKeyPulse(33554432)) {
+                if (canvas_.CheckKeyPulse(Canvas.KEY_EXT2)) {
                     //フォーカス変更.
                     if (selMenu_ == 0) {
                         int nextFocusIndex = -1;
@@ -378,7 +378,7 @@ namespace form
                         if (state_ == 1 || state_ == 2) {
                             // Turning skip off here takes effect next frame; this frame still runs
                             // the skip batch below.
-                            if (canvas_.CheckKeyPulse(1048576)) {
+                            if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER)) {
                                 this.SetSkipMode(false);
                             }
                             long startTime = JSystem.CurrentTimeMillis();

@@ -198,7 +198,7 @@ namespace form {
 					mode_ = 0;
 					frame_ = 0;
 				}
-				if (canvas_.CheckKeyPulse(1048576)) {
+				if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER)) {
 					if (this.type_ == TYPE_MATCHRACE_ENTRY && this.select_ == 1) {
 						// 所持金が足りない場合
 						if (!apdat_.CheckMoney(500)) {
@@ -226,9 +226,9 @@ namespace form {
 				}
 			} else {
 				// カーソル移動.
-				if (this.list1_.Length > 0 && canvas_.CheckKeyRepeat(65536)) {
+				if (this.list1_.Length > 0 && canvas_.CheckKeyRepeat(Canvas.KEY_AROW_LEFT)) {
 					page_ = (page_ + this.list1_.Length - 1) % this.list1_.Length;
-				} else if (this.list1_.Length > 0 && canvas_.CheckKeyRepeat(262144)) {
+				} else if (this.list1_.Length > 0 && canvas_.CheckKeyRepeat(Canvas.KEY_AROW_RIGHT)) {
 					page_ = (page_ + this.list1_.Length + 1) % this.list1_.Length;
 				}
 				data.EntryData selEntry = null;
@@ -283,7 +283,7 @@ namespace form {
 				}
 
 				// 決定.
-				if (canvas_.CheckKeyPulse(1048576)) {
+				if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER)) {
 					if (this.list1_.Length == 0) {
 						return base.Pop();
 					}
@@ -461,9 +461,9 @@ namespace form {
 
 			int old = this.list1_[1];
 			int maxLength = this.qlist1_.Length * 2 + 1;	//ボタン用の1を足している
-			if (canvas_.CheckKeyRepeat(131072)) {
+			if (canvas_.CheckKeyRepeat(Canvas.KEY_AROW_UP)) {
 				list1_[1] = (list1_[1]+maxLength-1) % maxLength;
-			} else if (canvas_.CheckKeyRepeat(524288)) {
+			} else if (canvas_.CheckKeyRepeat(Canvas.KEY_AROW_DOWN)) {
 				list1_[1] = (list1_[1]+maxLength+1) % maxLength;
 			}
 			// もしカーソルが[ドライバー]または[マシン]から[決定]を指していたら、
@@ -480,15 +480,15 @@ namespace form {
 			if (this.list1_[1] < this.qlist1_.Length * 2) {
 				maxLength2++;
 			}
-			if (canvas_.CheckKeyRepeat(65536)) {
+			if (canvas_.CheckKeyRepeat(Canvas.KEY_AROW_LEFT)) {
 				list1_[0] = (list1_[0]+maxLength2-1) % maxLength2;
-			} else if (canvas_.CheckKeyRepeat(262144)) {
+			} else if (canvas_.CheckKeyRepeat(Canvas.KEY_AROW_RIGHT)) {
 				list1_[0] = (list1_[0]+maxLength2+1) % maxLength2;
 			}
 
 			// 決定
 			int ind = -1;
-			if (canvas_.CheckKeyPulse(1048576)) {
+			if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER)) {
 				int sel0 = list1_[0];
 				int sel1 = list1_[1];
 				// カーソルがキャンセル以外を指していたら
@@ -607,7 +607,7 @@ namespace form {
 						}
 					}
 				}
-			} else if (canvas_.CheckKeyPulse(33554432)) {
+			} else if (canvas_.CheckKeyPulse(Canvas.KEY_EXT2)) {
 				if (type_ == 20 || type_ == SubForm.TYPE_RACE_READY_RETRY) {
 					if (this.apdat_.GetFuel() <= 0) {
 						apdat_.ExecEvent(318, null, null);
@@ -729,24 +729,24 @@ namespace form {
 				int sel_max = 3;
 
 				// カーソル移動.
-				if (canvas_.CheckKeyRepeat(131072)) {
+				if (canvas_.CheckKeyRepeat(Canvas.KEY_AROW_UP)) {
 					select_ = (select_+sel_max-1) % sel_max;
 				}
-				if (canvas_.CheckKeyRepeat(524288)) {
+				if (canvas_.CheckKeyRepeat(Canvas.KEY_AROW_DOWN)) {
 					select_ = (select_+sel_max+1) % sel_max;
 				}
 				if (select_ == sel_1) {
 					// 車左右.
-					if (canvas_.CheckKeyRepeat(65536)) {
+					if (canvas_.CheckKeyRepeat(Canvas.KEY_AROW_LEFT)) {
 						value1_ = (value1_+ary1_.Size()-1) % ary1_.Size();
 					}
-					if (canvas_.CheckKeyRepeat(262144)) {
+					if (canvas_.CheckKeyRepeat(Canvas.KEY_AROW_RIGHT)) {
 						value1_ = (value1_+ary1_.Size()+1) % ary1_.Size();
 					}
 				}
 
 				// 決定.
-				if (canvas_.CheckKeyPulse(1048576)) {
+				if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER)) {
 					if (select_ == sel_0) {
 						MainPanel panel = new MainPanel(LT("チームの名前"), text_);
 						panel.Show(this.canvas_, delegate(string name) {
@@ -787,24 +787,24 @@ namespace form {
 				int sel_max = 4;
 
 				// カーソル移動.
-				if (canvas_.CheckKeyRepeat(131072)) {
+				if (canvas_.CheckKeyRepeat(Canvas.KEY_AROW_UP)) {
 					select_ = (select_+sel_max-1) % sel_max;
 				}
-				if (canvas_.CheckKeyRepeat(524288)) {
+				if (canvas_.CheckKeyRepeat(Canvas.KEY_AROW_DOWN)) {
 					select_ = (select_+sel_max+1) % sel_max;
 				}
 				if (select_ == sel_2) {
 					// キャリア選択.
-					if (canvas_.CheckKeyRepeat(65536)) {
+					if (canvas_.CheckKeyRepeat(Canvas.KEY_AROW_LEFT)) {
 						owner_.career_ = (owner_.career_+apdat_.careerData_.Length-1) % apdat_.careerData_.Length;
 					}
-					if (canvas_.CheckKeyRepeat(262144)) {
+					if (canvas_.CheckKeyRepeat(Canvas.KEY_AROW_RIGHT)) {
 						owner_.career_ = (owner_.career_+apdat_.careerData_.Length+1) % apdat_.careerData_.Length;
 					}
 				}
 
 				// 決定.
-				if (canvas_.CheckKeyPulse(1048576)) {
+				if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER)) {
 					if (select_ == sel_1) {
 						dialog_ = new SubForm(TYPE_HEAD_SELECT);
 						dialog_.list1_ = SubForm.OWNER_HEADS[owner_.gender_];

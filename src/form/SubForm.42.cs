@@ -179,9 +179,9 @@ namespace form
 			}
 			
 			int lastPage = page_;
-			if(canvas_.CheckKeyRepeat(65536)){
+			if(canvas_.CheckKeyRepeat(Canvas.KEY_AROW_LEFT)){
 				page_ = (page_-1+list1_.Length) % list1_.Length;
-			} else if(canvas_.CheckKeyRepeat(262144)){
+			} else if(canvas_.CheckKeyRepeat(Canvas.KEY_AROW_RIGHT)){
 				page_ = (page_+1+list1_.Length) % list1_.Length;
 			}
 			
@@ -316,7 +316,7 @@ namespace form
 			}
 			
 			// ワーク中の場合のスキップやキャンセル処理
-			if(canvas_.CheckKeyPulse(1048576)){
+			if(canvas_.CheckKeyPulse(Canvas.KEY_ENTER)){
 				int grp = apdat_.GetWorkCarGroup(car);
 				
 				if(grp != -1){
@@ -327,7 +327,7 @@ namespace form
 						return GroupWorkSelectCancel(group);
 					}
 				}
-			} else if(canvas_.CheckKeyPulse(33554432)){
+			} else if(canvas_.CheckKeyPulse(Canvas.KEY_EXT2)){
 				Parts parts = car.parts_[select2_];
 				if(parts == null && !car.IsPartsChangePossible(select2_)){
 					game.ui.Toast.Add(LT("その箇所に装備出来るパーツを持っていません"));
@@ -352,13 +352,13 @@ namespace form
 			frame_++;
 
 			int n = 2;
-			if(canvas_.CheckKeyRepeat(65536)){
+			if(canvas_.CheckKeyRepeat(Canvas.KEY_AROW_LEFT)){
 				select_ = (select_ - 1 + n) % n;
-			} else if(canvas_.CheckKeyRepeat(262144)){
+			} else if(canvas_.CheckKeyRepeat(Canvas.KEY_AROW_RIGHT)){
 				select_ = (select_ + 1 + n) % n;
 			}
 			
-			if(canvas_.CheckKeyPulse(1048576)){
+			if(canvas_.CheckKeyPulse(Canvas.KEY_ENTER)){
 				if(select_ == 0){
 					if(apdat_.sysSave_.lngs[0] <= 0){
 						return Push(LT("0Pは登録できません。"));
@@ -392,13 +392,13 @@ namespace form
 			
 			bool f = false;
 			
-			if(canvas_.CheckKeyRepeat(65536)){
+			if(canvas_.CheckKeyRepeat(Canvas.KEY_AROW_LEFT)){
 				page_ = (page_-1+pagesNum_) % pagesNum_;
-			} if(canvas_.CheckKeyRepeat(262144)){
+			} if(canvas_.CheckKeyRepeat(Canvas.KEY_AROW_RIGHT)){
 				page_ = (page_+1+pagesNum_) % pagesNum_;
 			}
 			
-			if(canvas_.CheckKeyPulse(1048576) || (kairo.common.cfg.Config.DEBUG_CMD && canvas_.CheckKeyState(64))){
+			if(canvas_.CheckKeyPulse(Canvas.KEY_ENTER) || (kairo.common.cfg.Config.DEBUG_CMD && canvas_.CheckKeyState(64))){
 				page_++;
 				
 				if(page_ >= pagesNum_){
@@ -421,14 +421,14 @@ namespace form
 		// 担当グループ選択
 		private bool TYPE_RACE_GROUP_Update()
 		{
-			if(canvas_.CheckKeyRepeat(65536)){
+			if(canvas_.CheckKeyRepeat(Canvas.KEY_AROW_LEFT)){
 				page_ = (page_-1+list1_.Length) % list1_.Length;
-			} else if(canvas_.CheckKeyRepeat(262144)){
+			} else if(canvas_.CheckKeyRepeat(Canvas.KEY_AROW_RIGHT)){
 				page_ = (page_+1+list1_.Length) % list1_.Length;
 			}
 			
 			Group group = apdat_.groups_[list1_[page_]];
-			if(canvas_.CheckKeyPulse(1048576)){
+			if(canvas_.CheckKeyPulse(Canvas.KEY_ENTER)){
 				if(group.GetMemberNum() == 0){
 					return Push(MakeDialog(LT("メンバーがいません")));
 				}
@@ -464,13 +464,13 @@ namespace form
 			}
 			
 			Group group = apdat_.groups_[page_];
-			if(canvas_.CheckKeyRepeat(65536)){
+			if(canvas_.CheckKeyRepeat(Canvas.KEY_AROW_LEFT)){
 				page_ = (page_-1+apdat_.groups_.Length) % apdat_.groups_.Length;
-			} else if(canvas_.CheckKeyRepeat(262144)){
+			} else if(canvas_.CheckKeyRepeat(Canvas.KEY_AROW_RIGHT)){
 				page_ = (page_+1+apdat_.groups_.Length) % apdat_.groups_.Length;
 			}
 			
-			if(canvas_.CheckKeyPulse(1048576)){
+			if(canvas_.CheckKeyPulse(Canvas.KEY_ENTER)){
 				if(group.GetMemberNum() == 0){
 					return Push(MakeDialog(LT("メンバーがいません")));
 				}
@@ -522,7 +522,7 @@ namespace form
 			
 			ScrollControl(list1_.Length, 6);
 			
-			if(canvas_.CheckKeyPulse(1048576)){
+			if(canvas_.CheckKeyPulse(Canvas.KEY_ENTER)){
 				if(list1_.Length > 0){
 					dialog_ = new SubForm(TYPE_TUNE_MACHINE);
 					dialog_.list1_ = list1_;
@@ -561,9 +561,9 @@ namespace form
 			list3_[page_] = ScrollControl(qlist1_[page_].Length, 6, list3_[page_]);
 				
 			int lastPage = page_;
-			if(canvas_.CheckKeyRepeat(65536)){
+			if(canvas_.CheckKeyRepeat(Canvas.KEY_AROW_LEFT)){
 				page_ = (page_-1+qlist1_.Length) % qlist1_.Length;
-			} else if(canvas_.CheckKeyRepeat(262144)){
+			} else if(canvas_.CheckKeyRepeat(Canvas.KEY_AROW_RIGHT)){
 				page_ = (page_+1+qlist1_.Length) % qlist1_.Length;
 			}
 			
@@ -572,7 +572,7 @@ namespace form
 				scrollValue_ = list4_[page_];
 			}
 			
-			if(canvas_.CheckKeyPulse(1048576)){
+			if(canvas_.CheckKeyPulse(Canvas.KEY_ENTER)){
 				if(qlist1_[page_].Length > 0){
 					dialog_ = new SubForm(TYPE_TUNE_PARTS);
 					dialog_.list1_ = qlist1_[page_];
@@ -628,7 +628,7 @@ namespace form
 			
 			ScrollControl(list1_.Length, 4);
 			
-			if(canvas_.CheckKeyPulse(1048576)){
+			if(canvas_.CheckKeyPulse(Canvas.KEY_ENTER)){
 			
 				if(list1_[select_] == -1){
 					Push(new SubForm(TYPE_TUNE_MACHINE_LIST));
@@ -663,9 +663,9 @@ namespace form
 		private bool TYPE_CIRCUIT_INFO_Update()
 		{
 			if(ltCheck_){
-				if(canvas_.CheckKeyRepeat(65536)){
+				if(canvas_.CheckKeyRepeat(Canvas.KEY_AROW_LEFT)){
 					page_ = (page_-1+list1_.Length) % list1_.Length;
-				} else if(canvas_.CheckKeyRepeat(262144)){
+				} else if(canvas_.CheckKeyRepeat(Canvas.KEY_AROW_RIGHT)){
 					page_ = (page_+1+list1_.Length) % list1_.Length;
 				}
 				
@@ -676,7 +676,7 @@ namespace form
 				}
 			}
 			
-			if(canvas_.CheckKeyPulse(1048576) || apdat_.IsPushSoftLabel(3)){
+			if(canvas_.CheckKeyPulse(Canvas.KEY_ENTER) || apdat_.IsPushSoftLabel(3)){
 				return Pop();
 			}
 		
@@ -697,13 +697,13 @@ namespace form
 				dialog_ = null;
 			}
 			
-			if(canvas_.CheckKeyRepeat(65536)){
+			if(canvas_.CheckKeyRepeat(Canvas.KEY_AROW_LEFT)){
 				page_ = (page_-1+list1_.Length) % list1_.Length;
-			} if(canvas_.CheckKeyRepeat(262144)){
+			} if(canvas_.CheckKeyRepeat(Canvas.KEY_AROW_RIGHT)){
 				page_ = (page_+1+list1_.Length) % list1_.Length;
 			}
 			
-			if(canvas_.CheckKeyPulse(1048576)){
+			if(canvas_.CheckKeyPulse(Canvas.KEY_ENTER)){
 				SponsorData sponsorData = apdat_.sponsorData_[list1_[page_]];
 				
 				if(building_ != null && building_.GetSponsor() != null && building_.GetSponsor().cancelLock_){
@@ -744,13 +744,13 @@ namespace form
 				dialog_ = null;
 			}
 			
-			if(canvas_.CheckKeyRepeat(65536)){
+			if(canvas_.CheckKeyRepeat(Canvas.KEY_AROW_LEFT)){
 				page_ = (page_-1+list1_.Length) % list1_.Length;
-			} if(canvas_.CheckKeyRepeat(262144)){
+			} if(canvas_.CheckKeyRepeat(Canvas.KEY_AROW_RIGHT)){
 				page_ = (page_+1+list1_.Length) % list1_.Length;
 			}
 			
-			if(canvas_.CheckKeyPulse(1048576)){
+			if(canvas_.CheckKeyPulse(Canvas.KEY_ENTER)){
 				SponsorData sponsorData = apdat_.sponsorData_[list1_[page_]];
 				
 				if(building_.GetSponsor() != sponsorData){

@@ -19,7 +19,7 @@ namespace form
         bool TYPE_BUILD_LIST_Update()
         {
             ScrollControl(ary1_.Size(), 7);
-            if (canvas_.CheckKeyPulse(1048576))
+            if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER))
             {
                 SubForm f1 = new SubForm(TYPE_BUILD_INFO);
                 f1.building_ = (game.map.Building)ary1_.ElementAt(select_);
@@ -36,7 +36,7 @@ namespace form
         // ヒントウィンドウ
         bool TYPE_STATUS_HINT_Update()
         {
-            if (canvas_.CheckKeyPulse(1048576))
+            if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER))
             {
                 apdat_.ExecEvent(362 + select_, null, null);
             }
@@ -50,7 +50,7 @@ namespace form
         // カラー設定
         bool TYPE_CAR_COLOR_SELECT_Update()
         {
-            if (canvas_.CheckKeyPulse(1048576))
+            if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER))
             {
                 if (arg1_ == 1)
                 {
@@ -94,23 +94,23 @@ namespace form
                 apdat_.ExecEvent(211, null, null);
                 return true;
             }
-            if (canvas_.CheckKeyRepeat(65536))
+            if (canvas_.CheckKeyRepeat(Canvas.KEY_AROW_LEFT))
             {
                 page_ = (page_ - 1 + list1_.Length) % list1_.Length;
             }
-            else if (canvas_.CheckKeyRepeat(262144))
+            else if (canvas_.CheckKeyRepeat(Canvas.KEY_AROW_RIGHT))
             {
                 page_ = (page_ + 1 + list1_.Length) % list1_.Length;
             }
-            if (canvas_.CheckKeyRepeat(131072))
+            if (canvas_.CheckKeyRepeat(Canvas.KEY_AROW_UP))
             {
                 select_ = (select_ - 1 + 4) % 4;
             }
-            else if (canvas_.CheckKeyRepeat(524288))
+            else if (canvas_.CheckKeyRepeat(Canvas.KEY_AROW_DOWN))
             {
                 select_ = (select_ + 1 + 4) % 4;
             }
-            if (canvas_.CheckKeyPulse(1048576) || apdat_.IsPushSoftLabel(1))
+            if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER) || apdat_.IsPushSoftLabel(1))
             {
                 data.CarData cData = apdat_.carData_[list1_[page_]];
                 if (cData.tuneCount_[select_] < cData.GetTuneMax() && apdat_.GetTuneCarGroup(cData.id_) == -1)
@@ -202,7 +202,7 @@ namespace form
             }
             if (mode_ == 3)
             {
-                if (canvas_.CheckKeyPulse(1048576))
+                if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER))
                 {
                     Vector vec = new Vector();
                     for (int r = 0; r < qlist1_.Length; r++)
@@ -236,7 +236,7 @@ namespace form
             if (frame_ >= 17)
             {
                 apdat_.resCom_.seb[4].Frame();
-                if (canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && canvas_.CheckKeyState(64)))
+                if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER) || (Config.DEBUG_CMD && canvas_.CheckKeyState(64)))
                 {
                     apdat_.save_.ints[TYPE_STORE] = 1;
                     return Pop();
@@ -255,7 +255,7 @@ namespace form
             if (frame_ >= 17)
             {
                 apdat_.resCom_.seb[4].Frame();
-                if (canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && canvas_.CheckKeyState(64)))
+                if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER) || (Config.DEBUG_CMD && canvas_.CheckKeyState(64)))
                 {
                     if (entry_.type_ == 6 && value1_ == 1)
                     {
@@ -281,11 +281,11 @@ namespace form
             {
                 return Pop(0);
             }
-            if (canvas_.CheckKeyRepeat(65536))
+            if (canvas_.CheckKeyRepeat(Canvas.KEY_AROW_LEFT))
             {
                 page_ = (page_ - 1 + 2) % 2;
             }
-            else if (canvas_.CheckKeyRepeat(262144))
+            else if (canvas_.CheckKeyRepeat(Canvas.KEY_AROW_RIGHT))
             {
                 page_ = (page_ + 1 + 2) % 2;
             }
@@ -301,7 +301,7 @@ namespace form
                     requestMatchRanking_ = true;
                 }
                 ScrollControl(ary1_.Size(), 4);
-                if (ary1_.Size() > 0 && canvas_.CheckKeyPulse(33554432))
+                if (ary1_.Size() > 0 && canvas_.CheckKeyPulse(Canvas.KEY_EXT2))
                 {
                     game.multiplay.BattleLog log = (game.multiplay.BattleLog)ary1_.ElementAt(select2_);
                     if (!log.decision_)
@@ -349,11 +349,11 @@ namespace form
                 {
                     int scrollSpeed = 18;
                     int mov = 0;
-                    if (canvas_.CheckKeyRepeat(131072))
+                    if (canvas_.CheckKeyRepeat(Canvas.KEY_AROW_UP))
                     {
                         mov = -scrollSpeed;
                     }
-                    else if (canvas_.CheckKeyRepeat(524288))
+                    else if (canvas_.CheckKeyRepeat(Canvas.KEY_AROW_DOWN))
                     {
                         mov =  scrollSpeed;
                     }
@@ -387,7 +387,7 @@ namespace form
                         }
                     }
                 }
-                if (canvas_.CheckKeyPulse(1048576))
+                if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER))
                 {
                     return Pop();
                 }
@@ -416,7 +416,7 @@ namespace form
             }
             if (mode_ == 0)
             {
-                if (canvas_.CheckKeyPulse(1048576))
+                if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER))
                 {
                     frame2_ = 21;
                 }
@@ -432,7 +432,7 @@ namespace form
             else if (mode_ == 1)
             {
                 int sec = 10;
-                if (canvas_.CheckKeyPulse(1048576))
+                if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER))
                 {
                     value2_ = 0;
                     frame2_ = sec + 1;
@@ -478,7 +478,7 @@ namespace form
             }
             else if (mode_ == 2)
             {
-                if (canvas_.CheckKeyPulse(1048576))
+                if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER))
                 {
                     game.Store store = game.Store.GetInstance();
                     for (int r = 0; r < ary2_.Size(); r++)
@@ -514,15 +514,15 @@ namespace form
                 }
                 dialog_ = null;
             }
-            if (canvas_.CheckKeyRepeat(65536))
+            if (canvas_.CheckKeyRepeat(Canvas.KEY_AROW_LEFT))
             {
                 page_ = (page_ - 1 + list1_.Length) % list1_.Length;
             }
-            else if (canvas_.CheckKeyRepeat(262144))
+            else if (canvas_.CheckKeyRepeat(Canvas.KEY_AROW_RIGHT))
             {
                 page_ = (page_ + 1 + list1_.Length) % list1_.Length;
             }
-            if (canvas_.CheckKeyPulse(1048576))
+            if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER))
             {
                 data.LicenseData lData = apdat_.licenseData_[list1_[page_]];
                 if (lData.state_ == 1)
@@ -569,9 +569,9 @@ namespace form
                 }
                 dialog_ = null;
             }
-            if (canvas_.CheckKeyRepeat(65536)) {
+            if (canvas_.CheckKeyRepeat(Canvas.KEY_AROW_LEFT)) {
                 page_ = (page_ - 1 + tabs_.Length) % tabs_.Length;
-            } else if (canvas_.CheckKeyRepeat(262144)) {
+            } else if (canvas_.CheckKeyRepeat(Canvas.KEY_AROW_RIGHT)) {
                 page_= (page_ + 1 + tabs_.Length) % tabs_.Length;
             }
             if (oldPage_ != page_) {
@@ -595,7 +595,7 @@ namespace form
                 scrollListMax /= 2;
             }
             if (ptabsValue == 3) {
-                if (canvas_.CheckKeyPulse(1048576))
+                if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER))
                 {
                     apdat_.frmGame_.ProgramMode();
                     return Pop();
@@ -609,7 +609,7 @@ namespace form
                     apdat_.ClearTouchGuide(21);
                 }
                 ScrollControl(list1_.Length, scrollListMax);
-                if (canvas_.CheckKeyPulse(1048576)) {
+                if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER)) {
                     if (select_ < list1_.Length) {
                         if (list1_[select_] == -1) {
                             if (thState_ == 0) {
@@ -695,7 +695,7 @@ namespace form
                 if (frame_ >= 17)
                 {
                     apdat_.resCom_.seb[4].Frame();
-                    if (canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && canvas_.CheckKeyState(64)))
+                    if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER) || (Config.DEBUG_CMD && canvas_.CheckKeyState(64)))
                     {
                         apdat_.StartUpdateRankOrTechnology();
                         if (value3_ > 0)
@@ -734,7 +734,7 @@ namespace form
                 if (frame_ >= 17)
                 {
                     apdat_.resCom_.seb[4].Frame();
-                    if (canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && canvas_.CheckKeyState(64)))
+                    if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER) || (Config.DEBUG_CMD && canvas_.CheckKeyState(64)))
                     {
                         apdat_.AddFuel(value3_);
                         apdat_.UpdateOfferList(1);
@@ -764,7 +764,7 @@ namespace form
             if (switch1_)
             {
                 apdat_.resCom_.seb[4].Frame();
-                if (canvas_.CheckKeyPulse(1048576) || (Config.DEBUG_CMD && canvas_.CheckKeyState(64))){
+                if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER) || (Config.DEBUG_CMD && canvas_.CheckKeyState(64))){
                     if (technology_.level_ >= technology_.levelMax_) {
                         apdat_.ExecEvent(312, technology_.name_, null);
                     }
@@ -814,10 +814,10 @@ namespace form
             }
 
             int oldpage_ = page_;
-            if (canvas_.CheckKeyRepeat(65536)) {
+            if (canvas_.CheckKeyRepeat(Canvas.KEY_AROW_LEFT)) {
                 page_ = (page_ - 1 + ary1_.Size()) % ary1_.Size();
             }
-            if (canvas_.CheckKeyRepeat(262144)) {
+            if (canvas_.CheckKeyRepeat(Canvas.KEY_AROW_RIGHT)) {
                 page_ = (page_ + 1 + ary1_.Size()) % ary1_.Size();
             }
             game.Parts parts = (game.Parts)ary1_.ElementAt(page_);
@@ -916,7 +916,7 @@ namespace form
             if (switch1_)
             {
                 apdat_.resCom_.seb[4].Frame();
-                if (canvas_.CheckKeyPulse(1048576))
+                if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER))
                 {
                     value2_ = 1;
                     switch1_ = true;
@@ -936,7 +936,7 @@ namespace form
             {
                 dialog_ = null;
             }
-            if (canvas_.CheckKeyPulse(1048576))
+            if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER))
             {
                 if(select_ < list1_.Length && list1_[select_] != -1)
                 {
@@ -985,7 +985,7 @@ namespace form
             {
                 apdat_.PlayJingle(5, 20);
             }
-            if (canvas_.CheckKeyPulse(1048576))
+            if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER))
             {
                 if (switch1_)
                 {

@@ -39,7 +39,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 		
 		data.ItemData d2 = apdat_.itemData_[200];
 		
-		if (canvas_.CheckKeyPulse(1048576))
+		if (canvas_.CheckKeyPulse(kairo.unity.ui.Canvas.KEY_ENTER))
 		{
 			int id = list1_[select_];
 			if (id != -1)
@@ -68,16 +68,16 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 			int add = car_.GetNitroMax() / 10;
 			
 			int v = 0;
-			if (canvas_.CheckKeyRepeat(65536))
+			if (canvas_.CheckKeyRepeat(kairo.unity.ui.Canvas.KEY_AROW_LEFT))
 				v = -add;
-			if (canvas_.CheckKeyRepeat(262144))
+			if (canvas_.CheckKeyRepeat(kairo.unity.ui.Canvas.KEY_AROW_RIGHT))
 				v = add;
 			
 			value1_ = main.AppData.Clamp(value1_ + v, list1_[0], list1_[1]);
 		}
 		else if (select_ == 1)
 		{
-			if (canvas_.CheckKeyPulse(1048576))
+			if (canvas_.CheckKeyPulse(kairo.unity.ui.Canvas.KEY_ENTER))
 				return Pop(value1_ - car_.nitro_);
 		}
 		
@@ -93,7 +93,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 		bool mechaDesigner = type_ == 104;
 		
 		int level = 1;
-		if (canvas_.CheckKeyState(1048576))
+		if (canvas_.CheckKeyState(kairo.unity.ui.Canvas.KEY_ENTER))
 			level = 5;
 		
 		for (int i = 0; i < level; i++)
@@ -554,7 +554,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 			
 			if (switch1_)
 			{
-				if (canvas_.CheckKeyPulse(1048576))
+				if (canvas_.CheckKeyPulse(kairo.unity.ui.Canvas.KEY_ENTER))
 				{
 					for (int j = 0; j < qlist1_.Length; j++)
 						car_.speck_[j] += qlist1_[j][0];
@@ -585,16 +585,16 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 			return Pop(0);
 		}
 		
-		if (canvas_.CheckKeyRepeat(65536))
+		if (canvas_.CheckKeyRepeat(kairo.unity.ui.Canvas.KEY_AROW_LEFT))
 		{
 			page_ = (page_ - 1 + list1_.Length) % list1_.Length;
 		}
-		else if (canvas_.CheckKeyRepeat(262144))
+		else if (canvas_.CheckKeyRepeat(kairo.unity.ui.Canvas.KEY_AROW_RIGHT))
 		{
 			page_ = (page_ + 1 + list1_.Length) % list1_.Length;
 		}
 		
-		if (canvas_.CheckKeyPulse(1048576))
+		if (canvas_.CheckKeyPulse(kairo.unity.ui.Canvas.KEY_ENTER))
 		{
 			if (type_ == TYPE_DESIGNER_SELECT)
 				dialog_ = new SubForm(100);
@@ -616,7 +616,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 
 		if (apdat_.IsPushSoftLabel(3))
 			return Pop();
-		if (canvas_.CheckKeyPulse(33554432))
+		if (canvas_.CheckKeyPulse(kairo.unity.ui.Canvas.KEY_EXT2))
 		{
 			SubForm f = new SubForm(TYPE_SKILL_INFO);
 			f.chara_ = apdat_.characters_[list1_[page_]];
@@ -766,7 +766,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 			ScrollControl(count, rect);
 		}
 		
-		if (canvas_.CheckKeyPulse(1048576))
+		if (canvas_.CheckKeyPulse(kairo.unity.ui.Canvas.KEY_ENTER))
 		{
 			if (count > 0)
 			{
@@ -926,7 +926,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 			
 			if (mode_ == 1)
 			{
-				if (canvas_.CheckKeyPulse(1048576))
+				if (canvas_.CheckKeyPulse(kairo.unity.ui.Canvas.KEY_ENTER))
 				{
 				}
 				else if (apdat_.IsPushSoftLabel(3))
@@ -988,7 +988,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 			else if (mode_ == 4)
 			{
 				frame_++;
-				if (canvas_.CheckKeyPulse(1048576))
+				if (canvas_.CheckKeyPulse(kairo.unity.ui.Canvas.KEY_ENTER))
 				{
 					apdat_.PlaySe(TYPE_RACE_MACHINE);
 					lotteryRun();
@@ -1016,7 +1016,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 			else if (mode_ == 5)
 			{
 				int level = 1;
-				if (canvas_.CheckKeyState(1048576))
+				if (canvas_.CheckKeyState(kairo.unity.ui.Canvas.KEY_ENTER))
 					level = 5;
 				
 				for (int l = 0; l < level; l++)
@@ -1157,7 +1157,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable
 				frame_++;
 				if (frame_ == 1)
 					apdat_.PlayJingle(TYPE_EMPROY_GROUP, 20);
-				if (switch1_ && canvas_.CheckKeyPulse(1048576))
+				if (switch1_ && canvas_.CheckKeyPulse(kairo.unity.ui.Canvas.KEY_ENTER))
 					e = true;
 			}
 			else if (mode_ == 7)									//くじ当たった後の待機２

@@ -60,7 +60,7 @@ namespace form
                     return this.Push(dialog_);
                 }
             }
-            if (canvas_.CheckKeyPulse(1048576))
+            if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER))
             {
                 apdat_.ExecEvent(276);
                 value1_ = 1;
@@ -71,7 +71,7 @@ namespace form
                 {
                     return this.Pop();
                 }
-                if (canvas_.CheckKeyPulse(33554432))
+                if (canvas_.CheckKeyPulse(Canvas.KEY_EXT2))
                 {
                     apdat_.save_.ints[8] = chara_.id_;
                     apdat_.ExecEvent(274);
@@ -208,11 +208,11 @@ namespace form
                     }
                     frame_ = (frame_ + 1) % 20;
                     int page = page_;
-                    if (canvas_.CheckKeyRepeat(65536))
+                    if (canvas_.CheckKeyRepeat(Canvas.KEY_AROW_LEFT))
                     {
                         page_ = (page_ - 1 + dataTable_.Count) % dataTable_.Count;
                     }
-                    else if (canvas_.CheckKeyRepeat(262144))
+                    else if (canvas_.CheckKeyRepeat(Canvas.KEY_AROW_RIGHT))
                     {
                         page_ = (page_ + 1 + dataTable_.Count) % dataTable_.Count;
                     }
@@ -225,7 +225,7 @@ namespace form
                     if (list.Count > 0)
                     {
                         ScrollControl(list.Count, scrollMax_);
-                        if (canvas_.CheckKeyPulse(1048576))
+                        if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER))
                         {
                             game.DataPack dataPack2 = Enumerable.ElementAt(list, select_);
                             if (dataPack2.type_ == 6 && dataPack2.Get<int>() == 0)
@@ -398,7 +398,7 @@ namespace form
             if (frame_ >= 17)
             {
                 apdat_.resCom_.seb[4].Frame();
-                if (canvas_.CheckKeyPulse(1048576) || (kairo.common.cfg.Config.DEBUG_CMD && canvas_.CheckKeyState(64)))
+                if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER) || (kairo.common.cfg.Config.DEBUG_CMD && canvas_.CheckKeyState(64)))
                 {
                     if (type_ == TYPE_GIFT || type_ == TYPE_WAIRO_GIFT || type_ == TYPE_SPONSOR_REWARDS || type_ == TYPE_MATCH_GIFT || type_ == TYPE_FRIEND_GIFT)
                     {
@@ -486,7 +486,7 @@ namespace form
                 int buildCategory = buildCategory_;
                 int num2 = select_;
                 int num3 = 0;
-                if (canvas_.CheckKeyRepeat(131072))
+                if (canvas_.CheckKeyRepeat(Canvas.KEY_AROW_UP))
                 {
                     if (select_ - 2 >= 0)
                     {
@@ -502,7 +502,7 @@ namespace form
                         }
                     }
                 }
-                if (canvas_.CheckKeyRepeat(524288))
+                if (canvas_.CheckKeyRepeat(Canvas.KEY_AROW_DOWN))
                 {
                     if (select_ + 2 <= num)
                     {
@@ -518,7 +518,7 @@ namespace form
                         }
                     }
                 }
-                if (canvas_.CheckKeyRepeat(65536))
+                if (canvas_.CheckKeyRepeat(Canvas.KEY_AROW_LEFT))
                 {
                     if (select_ % 2 == 1)
                     {
@@ -529,7 +529,7 @@ namespace form
                         num3 = -1;
                     }
                 }
-                if (canvas_.CheckKeyRepeat(262144))
+                if (canvas_.CheckKeyRepeat(Canvas.KEY_AROW_RIGHT))
                 {
                     if (select_ % 2 == 0)
                     {
@@ -563,7 +563,7 @@ namespace form
                 {
                     scrollValue_ = num6;
                 }
-                if (canvas_.CheckKeyPulse(1048576))
+                if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER))
                 {
                     if (select_ < buildList_[buildCategory_].Length)
                     {
@@ -803,7 +803,7 @@ namespace form
                 dataPack = list4[this.select_];
             }
             this.ScrollControl(this.dataTable_[this.page_].List.Count, 6);
-            if (this.canvas_.CheckKeyPulse(1048576) && dataPack != null)
+            if (this.canvas_.CheckKeyPulse(Canvas.KEY_ENTER) && dataPack != null)
             {
                 if (this.type_ == TYPE_EVOLUTION_SELECT)
                 {
@@ -854,7 +854,7 @@ namespace form
                 {
                     return this.Pop();
                 }
-                if (this.canvas_.CheckKeyPulse(33554432) && dataPack != null && dataPack.type_ == 4)
+                if (this.canvas_.CheckKeyPulse(Canvas.KEY_EXT2) && dataPack != null && dataPack.type_ == 4)
                 {
                     ItemData itemData = dataPack.Get<ItemData>();
                     if (itemData.GetStock() > 0 && itemData.IsUsable())

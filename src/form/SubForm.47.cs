@@ -162,18 +162,18 @@ namespace form
 				{
 					return true;
 				}
-				if (canvas_.CheckKeyRepeat(65536))
+				if (canvas_.CheckKeyRepeat(Canvas.KEY_AROW_LEFT))
 				{
 					// Adding list1_.Length before the modulo keeps the index non-negative: with 5
 					// entries, stepping left from 0 gives (0 - 1 + 5) % 5 = 4.
 					page_ = (page_ - 1 + list1_.Length) % list1_.Length;
 				}
-				else if (canvas_.CheckKeyRepeat(262144))
+				else if (canvas_.CheckKeyRepeat(Canvas.KEY_AROW_RIGHT))
 				{
 					page_ = (page_ + 1 + list1_.Length) % list1_.Length;
 				}
 				chipModel_ = apdat_.chipModels_[list1_[page_]];
-				if (canvas_.CheckKeyPulse(1048576))
+				if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER))
 				{
 					// Models with a build time need an idle builder of model 246; models with zero
 					// build time go ahead regardless.
@@ -204,7 +204,7 @@ namespace form
 				// 8388608 flag bit or linkedGate_ is set; the medal skip just below does not
 				// depend on this.
 				bool flag = building_ == null || !building_.Check(8388608L) || building_.linkedGate_;
-				if (canvas_.CheckKeyPulse(1048576))
+				if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER))
 				{
 					// A running construction or lab task turns the decide key into a medal skip.
 					// When a lab task is running, its remaining time sets the cost instead of the
@@ -404,7 +404,7 @@ namespace form
 				}
 				else
 				{
-					if (canvas_.CheckKeyPulse(33554432))
+					if (canvas_.CheckKeyPulse(Canvas.KEY_EXT2))
 					{
 						// During an upgrade this key offers the same medal skip, dialog 104. At
 						// maximum level it does nothing; otherwise it checks money before pushing
@@ -488,7 +488,7 @@ namespace form
 			if (ary1_.Size() > 0)
 			{
 				ScrollControl(ary1_.Size(), 5);
-				if (canvas_.CheckKeyPulse(1048576))
+				if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER))
 				{
 					game.DataPack dataPack = (game.DataPack)ary1_.ElementAt(select_);
 					game.Parts parts = null;
@@ -526,7 +526,7 @@ namespace form
 					}
 					return base.Pop();
 				}
-				if (canvas_.CheckKeyPulse(33554432) && ary1_.ElementAt(select_) != null)
+				if (canvas_.CheckKeyPulse(Canvas.KEY_EXT2) && ary1_.ElementAt(select_) != null)
 				{
 					game.DataPack dataPack2 = (game.DataPack)ary1_.ElementAt(select_);
 					dialog_ = new SubForm(TYPE_COMPOSE_MATERIAL);
@@ -849,7 +849,7 @@ namespace form
 					}
 				}
 			}
-			else if (mode_ == 5 && switch1_ && canvas_.CheckKeyPulse(1048576))
+			else if (mode_ == 5 && switch1_ && canvas_.CheckKeyPulse(Canvas.KEY_ENTER))
 			{
 				return base.Pop();
 			}

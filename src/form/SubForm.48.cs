@@ -190,7 +190,7 @@ namespace form
                 // then flip to removing until none are placed, then flip back. With 2 available
                 // and enough free slots the presses go add, add, remove, remove, add. While ary3_
                 // still holds records the direction may not flip, so such a press does nothing.
-                if (canvas_.CheckKeyPulse(1048576))
+                if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER))
                 {
                     push = true;
                     if (dp.opt_[0] < dp.opt_[1] && ary1_.Contains(null))
@@ -349,7 +349,7 @@ namespace form
             // every slot, empty ones included. Cars and kits of rank 8 or more are counted so the
             // warning about A rank or higher material can be shown. When the sum is zero the key
             // does nothing, and payment happens only after the yes answer handled at the top.
-            if (canvas_.CheckKeyPulse(33554432) && !blank)
+            if (canvas_.CheckKeyPulse(Canvas.KEY_EXT2) && !blank)
             {
                 int cost = 0;
                 int r = 0;
@@ -417,7 +417,7 @@ namespace form
                 dialog_ = null;
             }
             game.Parts dp = ControlPartsTable();
-            if (canvas_.CheckKeyPulse(1048576))
+            if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER))
             {
                 // Only parts whose HasLevel is true can be opened. The chosen part goes in parts_,
                 // so the compose screen takes its no-car path.
@@ -455,7 +455,7 @@ namespace form
             {
                 mode_ = 1;
                 apdat_.resCom_.seb[4].Frame();
-                if (canvas_.CheckKeyPulse(1048576))
+                if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER))
                 {
                     // On confirm the equipped parts go back to store_ before the car is removed.
                     // The car's nitro and the value1_ research points are added, kit_ goes to the
@@ -490,7 +490,7 @@ namespace form
             {
                 mode_ = 1;
                 apdat_.resCom_.seb[4].Frame();
-                if (canvas_.CheckKeyPulse(1048576))
+                if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER))
                 {
                     // Confirming spends the tune bonus of car data arg2_ and counts one more
                     // tune-up of kind arg3_ before saving.
@@ -522,7 +522,7 @@ namespace form
             if (frame_ >= 17)
             {
                 apdat_.resCom_.seb[4].Frame();
-                if (canvas_.CheckKeyPulse(1048576) || (kairo.common.cfg.Config.DEBUG_CMD && canvas_.CheckKeyState(64)))
+                if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER) || (kairo.common.cfg.Config.DEBUG_CMD && canvas_.CheckKeyState(64)))
                 {
                     return Pop();
                 }
@@ -566,7 +566,7 @@ namespace form
             {
                 frame_++;
                 apdat_.resCom_.seb[4].Frame();
-                if (canvas_.CheckKeyPulse(1048576))
+                if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER))
                 {
                     data.CarData cd = car.GetData();
                     for (int i = 0; i < list1_.Length; i++)
@@ -816,15 +816,15 @@ namespace form
         {
             // The left and right repeat keys wrap page_ around the group list. Adding the length
             // before the modulo keeps the result non-negative, so with 4 groups page 0 goes to 3.
-            if (canvas_.CheckKeyRepeat(65536))
+            if (canvas_.CheckKeyRepeat(Canvas.KEY_AROW_LEFT))
             {
                 page_ = (page_ - 1 + apdat_.groups_.Length) % apdat_.groups_.Length;
             }
-            else if (canvas_.CheckKeyRepeat(262144))
+            else if (canvas_.CheckKeyRepeat(Canvas.KEY_AROW_RIGHT))
             {
                 page_ = (page_ + 1 + apdat_.groups_.Length) % apdat_.groups_.Length;
             }
-            if (canvas_.CheckKeyPulse(1048576))
+            if (canvas_.CheckKeyPulse(Canvas.KEY_ENTER))
             {
                 // Confirm returns the shown group index in result_; soft label 3 closes without
                 // setting it.

@@ -580,9 +580,9 @@ namespace form
             int page = page_;
             // The two page keys step page_ with wraparound; with 4 pages, going back from 0 gives
             // (0-1+4)%4 = 3.
-            if (canvas_.CheckKeyRepeat(65536))
+            if (canvas_.CheckKeyRepeat(Canvas.KEY_AROW_LEFT))
                 page_ = (page_ - 1 + ary1_.Size()) % ary1_.Size();
-            if (canvas_.CheckKeyRepeat(262144))
+            if (canvas_.CheckKeyRepeat(Canvas.KEY_AROW_RIGHT))
                 page_ = (page_ + 1 + ary1_.Size()) % ary1_.Size();
             // A page change resets scrolling, and select_ starts at 1 instead of 0 when value4_ is
             // 1.
@@ -597,9 +597,9 @@ namespace form
             Vector rows = (Vector)entry[1];
             Parts Parts = null;
             int step = 0;
-            if (canvas_.CheckKeyRepeat(131072))
+            if (canvas_.CheckKeyRepeat(Canvas.KEY_AROW_UP))
                 step = -1;
-            else if (canvas_.CheckKeyRepeat(524288))
+            else if (canvas_.CheckKeyRepeat(Canvas.KEY_AROW_DOWN))
                 step = 1;
             // Moves select_ one row with wraparound and keeps going past rows whose type_ is not
             // 1, for at most one full cycle, so a page with no such row ends where it began. Rows

@@ -694,24 +694,24 @@ namespace form
 		private bool TYPE_CONFIG_Update()
 		{
 			int n = CONFIG_NAMES.Length;
-			if (canvas_.CheckKeyRepeat(131072))
+			if (canvas_.CheckKeyRepeat(kairo.unity.ui.Canvas.KEY_AROW_UP))
 			{
 				select_ = (select_ - 1 + n) % n;
 			}
-			else if (canvas_.CheckKeyRepeat(524288))
+			else if (canvas_.CheckKeyRepeat(kairo.unity.ui.Canvas.KEY_AROW_DOWN))
 			{
 				select_ = (select_ + 1) % n;
 			}
 			int step = 0;
-			if (canvas_.CheckKeyRepeat(65536))
+			if (canvas_.CheckKeyRepeat(kairo.unity.ui.Canvas.KEY_AROW_LEFT))
 			{
 				step = -1;
 			}
-			else if (canvas_.CheckKeyRepeat(262144))
+			else if (canvas_.CheckKeyRepeat(kairo.unity.ui.Canvas.KEY_AROW_RIGHT))
 			{
 				step = 1;
 			}
-			else if (canvas_.CheckKeyPulse(1048576) && select_ != CONFIG_BGM && select_ != CONFIG_SE)
+			else if (canvas_.CheckKeyPulse(kairo.unity.ui.Canvas.KEY_ENTER) && select_ != CONFIG_BGM && select_ != CONFIG_SE)
 			{
 				step = 1;
 			}
@@ -815,7 +815,7 @@ namespace form
 			if (frame_ >= 17)
 			{
 				apdat_.resCom_.seb[4].Frame();
-				if (canvas_.CheckKeyPulse(1048576))
+				if (canvas_.CheckKeyPulse(kairo.unity.ui.Canvas.KEY_ENTER))
 				{
 					return Pop();
 				}
@@ -853,7 +853,7 @@ namespace form
 				}
 				return true;
 			}
-			if (canvas_.CheckKeyPulse(1048576) || apdat_.IsPushSoftLabel(3))
+			if (canvas_.CheckKeyPulse(kairo.unity.ui.Canvas.KEY_ENTER) || apdat_.IsPushSoftLabel(3))
 			{
 				result_ = select_;
 				return Pop();

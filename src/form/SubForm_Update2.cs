@@ -47,11 +47,11 @@ namespace form
 				ItemData itemDataMedal=apdat_.itemData_[2];
 				ItemData item = apdat_.itemData_[itemIndex];
 				
-				if(canvas_.CheckKeyRepeat(262144)){
+				if(canvas_.CheckKeyRepeat(Canvas.KEY_AROW_RIGHT)){
 					select_=(select_+1)%2;
-				}else if(canvas_.CheckKeyRepeat(65536)){
+				}else if(canvas_.CheckKeyRepeat(Canvas.KEY_AROW_LEFT)){
 					select_=(select_-1+2)%2;
-				}else if(canvas_.CheckKeyPulse(1048576)){
+				}else if(canvas_.CheckKeyPulse(Canvas.KEY_ENTER)){
 					if(value2_==0){
 						if(select_==0){
 							SubForm newForm=new SubForm(TYPE_TREASURE_SHOP);
@@ -87,11 +87,11 @@ namespace form
 				}
 			}
 		
-			else if(canvas_.CheckKeyRepeat(262144)){
+			else if(canvas_.CheckKeyRepeat(Canvas.KEY_AROW_RIGHT)){
 				select_=(select_+1)%selectButtons_.Length;
-			}else if(canvas_.CheckKeyRepeat(65536)){
+			}else if(canvas_.CheckKeyRepeat(Canvas.KEY_AROW_LEFT)){
 				select_=(select_-1+selectButtons_.Length)%selectButtons_.Length;
-			}else if(canvas_.CheckKeyPulse(1048576) || 
+			}else if(canvas_.CheckKeyPulse(Canvas.KEY_ENTER) || 
 					 (Config.DEBUG_CMD && canvas_.CheckKeyState(64))){
 				result_=select_;
 				formMan_.Pop();
@@ -131,9 +131,9 @@ namespace form
 				// トレーニング
 				if( type_==TYPE_TRAINING ){
 					ScrollControl(list1_.Length,5);
-					if(canvas_.CheckKeyRepeat(65536)){
+					if(canvas_.CheckKeyRepeat(Canvas.KEY_AROW_LEFT)){
 						page_=(page_-1+list3_.Length)%list3_.Length;
-					}else if(canvas_.CheckKeyRepeat(262144)){
+					}else if(canvas_.CheckKeyRepeat(Canvas.KEY_AROW_RIGHT)){
 						page_=(page_+1+list3_.Length)%list3_.Length;
 					}
 					
@@ -155,7 +155,7 @@ namespace form
 						}
 					}
 
-					if(canvas_.CheckKeyPulse(1048576)){
+					if(canvas_.CheckKeyPulse(Canvas.KEY_ENTER)){
 						// アイテムを選択した場合
 						if(list1_[select_]!=-1){
 							TrainingData td=apdat_.trainingData_[list1_[select_]];
@@ -285,7 +285,7 @@ namespace form
 					else if( apdat_.IsPushSoftLabel( 32 ) ){
 						return Push( new SubForm( TYPE_STATUS_HINT ) );
 					}
-					else if(canvas_.CheckKeyPulse(33554432))
+					else if(canvas_.CheckKeyPulse(Canvas.KEY_EXT2))
 					{
 						long sec = (chara_.GetEnergyMax() - chara_.energy_) * chara_.GetEnergyHealTime();
 						if(sec > 0)
@@ -309,10 +309,10 @@ namespace form
 			else{
 				frame_++;
 				// ボタンを押した場合は結果見せて終わり
-				if(mode_==1 && frame_<50 && canvas_.CheckKeyPulse(1048576)){
+				if(mode_==1 && frame_<50 && canvas_.CheckKeyPulse(Canvas.KEY_ENTER)){
 					frame_=50;
 				}
-				if(mode_==2 && frame_<69 && canvas_.CheckKeyPulse(1048576)){
+				if(mode_==2 && frame_<69 && canvas_.CheckKeyPulse(Canvas.KEY_ENTER)){
 					frame_=69;
 				}
 				// 演出用機能を外す
@@ -344,7 +344,7 @@ namespace form
 					}
 				}
 				// もう一回
-				if(mode_==2 && 69<frame_ && canvas_.CheckKeyPulse(1048576)){
+				if(mode_==2 && 69<frame_ && canvas_.CheckKeyPulse(Canvas.KEY_ENTER)){
 					if(type_==TYPE_TRAINING){
 						TrainingData td=apdat_.trainingData_[list1_[select_]];
 						apdat_.ProcessReserveTask();
@@ -376,9 +376,9 @@ namespace form
 		{
 			Group g=apdat_.groups_[arg1_];
 			
-			if(canvas_.CheckKeyRepeat(65536)){
+			if(canvas_.CheckKeyRepeat(Canvas.KEY_AROW_LEFT)){
 				page_=(page_-1+list1_.Length)%list1_.Length;
-			}else if(canvas_.CheckKeyRepeat(262144)){
+			}else if(canvas_.CheckKeyRepeat(Canvas.KEY_AROW_RIGHT)){
 				page_=(page_+1+list1_.Length)%list1_.Length;
 			}
 			
@@ -388,7 +388,7 @@ namespace form
 				return Pop();
 			}
 
-			if(canvas_.CheckKeyPulse(1048576)){
+			if(canvas_.CheckKeyPulse(Canvas.KEY_ENTER)){
 				Car repair=apdat_.garage_[list1_[page_]];
 				for(int i=0;i<apdat_.groups_.Length;i++){
 					if(apdat_.groups_[i].repair_==repair){
