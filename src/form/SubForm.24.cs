@@ -498,7 +498,7 @@ namespace form
 			g.SetColor(30, 30, 30);
 			if (text != null)
 			{
-				g.DrawString((this.training_ == null) ? "--------" : this.training_.name_, (float)(array[7] - 10), (float)num, 4);
+				g.DrawString(text, (float)(array[7] - 10), (float)num, 4);
 			}
 			num += num2;
 			g.SetColor(60, 100, 200);
