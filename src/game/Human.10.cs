@@ -102,21 +102,21 @@ public partial class Human : kfw.bsp.IBspObject
 				float brakeAngY = vy_ + AppData.ROTATE8VECTOR[direct][1] * -12f;
 				apdat_.AddEffectNitroBoost(nx, ny, (int)this.GetH(), brakeAngX, brakeAngY, 0f, this.GetDirect());
 			}
-			// Only the car whose data id is 35 fires a burst while boosting. The burst size num4
+			// Only the car whose data id is 35 fires a burst while boosting. burstSize
 			// eases from 1 to 2 with the fill level captured at ignition, and only every fifth
-			// ignition update yields a shot index in num6.
+			// ignition update yields a shotIndex.
 			if (this.car_.GetData().id_ == 35)
 			{
-				int num4 = Graph.Easing(1, 2, 100, this.nitroIgnitionPower_, 0);
+				int burstSize = Graph.Easing(1, 2, 100, this.nitroIgnitionPower_, 0);
 				int num5 = 5;
-				int num6 = -1;
+				int shotIndex = -1;
 				if (this.nitroIgnitionFrame_ % num5 == 0)
 				{
-					num6 = this.nitroIgnitionFrame_ / num5;
+					shotIndex = this.nitroIgnitionFrame_ / num5;
 				}
-				// On other updates num6 stays -1. C# keeps the sign in -1 % num4, so it never
+				// On other updates shotIndex stays -1. C# keeps the sign in -1 % burstSize, so it never
 				// matches a non-negative index and no shot is fired.
-				if (num6 < num4)
+				if (shotIndex < burstSize)
 				{
 					// num7 is the previous speed. The dot product projects that velocity, rescaled
 					// to rapid_, onto the normalised direction vector (x doubled before
@@ -135,15 +135,15 @@ public partial class Human : kfw.bsp.IBspObject
 					int num16 = 0;
 					int num17 = 0;
 					// Sprite entries whose second value is -11 are counted in order. The one whose
-					// count equals num6 modulo num4 fires from its offsets (values 6 and 7),
+					// count equals shotIndex modulo burstSize fires from its offsets (values 6 and 7),
 					// pushed out along the direction vector.
 					foreach (int[] current in this.car_.GetSeb().GetSprites(this.GetDirect()))
 					{
 						if (current[1] == -11)
 						{
-							if (num6 % num4 == num17)
+							if (shotIndex % burstSize == num17)
 							{
-								if (num4 / 2 > 0 && num6 % (num4 / 2) == 1)
+								if (burstSize / 2 > 0 && shotIndex % (burstSize / 2) == 1)
 								{
 									num14 = 7;
 								}
@@ -152,16 +152,16 @@ public partial class Human : kfw.bsp.IBspObject
 								apdat_.frmRace_.ShotBullet(this.team_, this.x_ + (float)num15 + num9 * (float)num13, this.y_ + (float)num16 + num10 * (float)num13, num14, this.GetDirect(), num12 + 10f);
 								// shots_ is reallocated and refilled with -1 whenever the burst
 								// size changes, before the firing slot is set to 0.
-								if (this.shots_ == null || this.shots_.Length != num4)
+								if (this.shots_ == null || this.shots_.Length != burstSize)
 								{
-									this.shots_ = new int[num4];
+									this.shots_ = new int[burstSize];
 									Util.ArrayInit(this.shots_, -1);
 								}
 								this.shots_[num17] = 0;
 								this.PlaySe(75);
 								// The last shot index clears shooting_, which lets GetDirect use a
 								// drift angle again.
-								if (num6 == num4 - 1)
+								if (shotIndex == burstSize - 1)
 								{
 									this.shooting_ = false;
 								}

@@ -1571,8 +1571,8 @@ namespace game
                     {
                         if (GetSkillValue(apdat_.skillData_[(int)SkillData.Script.Tackle]) > 0)
                         {
-                            float nitroVal2 = -1000;
-                            Human nitroHuman2 = null;
+                            float tackleDist = -1000;
+                            Human tackleTarget = null;
                             if (!apdat_.mapRace_.checkPoints_[checkPoint_].IsCorner())
                             {
                                 if (changeLine_ == -1)
@@ -1642,19 +1642,19 @@ namespace game
 
 
 
-                                                if (dist > nitroVal2)
+                                                if (dist > tackleDist)
                                                 {
-                                                    nitroVal2 = dist;
-                                                    nitroHuman2 = op;
+                                                    tackleDist = dist;
+                                                    tackleTarget = op;
                                                 }
                                             }
-                                            if (nitroHuman2 != null)
+                                            if (tackleTarget != null)
                                             {
-                                                float hhLine = nitroHuman2.movingLine_;
+                                                float hhLine = tackleTarget.movingLine_;
                                                 // Moving onto the rival's line with the rival as
                                                 // ChangeLine's third argument starts the tackle. The
                                                 // count is raised so the next chance is lower.
-                                                ChangeLine((int)hhLine, null, nitroHuman2);
+                                                ChangeLine((int)hhLine, null, tackleTarget);
                                                 SetFukidashi(45, 20, 0, (int)SkillData.Script.Tackle);
                                                 tacklePutCount_++;
                                             }
