@@ -29,7 +29,7 @@ namespace tests
 		}
 
 
-		// A race's result runs event 163 (RaceForm.6): now and then a mechanic applies, and fans' presents come.
+		// A race's result runs event 163 (RaceForm.NextModeAndGoal): now and then a mechanic applies, and fans' presents come.
 		private static void RaceResult(Play play) { play.AppData.ExecEvent(163, "4\t0", null); }
 
 		[Fact]
@@ -96,7 +96,7 @@ namespace tests
 			using (Play play = Play.Factory())
 			{
 				dynamic app = play.AppData;
-				// Winning the Japan GP's final: RaceResult (GameForm.9) runs event 446 with its prizes.
+				// Winning the Japan GP's final: RaceResult (GameForm.RaceResult) runs event 446 with its prizes.
 				dynamic gp = app.entryData_[7];
 				int medals = (int)gp.GetPrizeItem(0).opt_[0];
 				app.ExecEvent(446, "ジャパンGP", new int[] { (int)app.PackElements(gp.GetPrizeItem(0)), medals, (int)app.PackElements(gp.GetPrizeItem(1)), 1 });

@@ -8,7 +8,7 @@ namespace kairo.unity.ui
 		public const int KEY_AROW_LEFT = 0x10000, KEY_AROW_UP = 0x20000, KEY_AROW_RIGHT = 0x40000, KEY_AROW_DOWN = 0x80000;
 		public const int KEY_ENTER = 0x100000;
 		public const int KEY_SOFT1 = 0x200000, KEY_SOFT2 = 0x400000, KEY_SOFT3 = 0x800000, KEY_SOFT4 = 0x1000000;
-		// The page's extra key: the touches that click it give 1 << 25 (SubForm.17, 18), the layoff page reads 0x02000000.
+		// The page's extra key: the touches that click it give 1 << 25 (SubForm.OfferDraw, SubForm.MemberListAnalysisAndUpgradeDraw), the layoff page reads 0x02000000.
 		public const int KEY_EXT2 = 0x2000000;
 		public const int KEY_MENU = 0x10000000;
 		public static readonly int[] SOFT_KEYS = { KEY_SOFT1, KEY_SOFT2, KEY_SOFT3, KEY_SOFT4 };
