@@ -20,6 +20,12 @@ namespace tests
 				Assert.Equal(7, (int)app.save_.ints[23]);
 				Assert.Equal(-1, (int)app.save_.ints[24]);
 				dynamic gp = app.entryData_[7];
+				// the race list's programme tab shows the GP's chart; RIGHT, as DOWN, goes to the next round
+				play.EntryList();
+				Assert.Contains("第  1戦", play.Run("key RIGHT", "wait 10", "key ENTER", "wait 20"));
+				Assert.Contains("第  2戦", play.Run("key RIGHT", "wait 10"));
+				Assert.Contains("最終戦", play.Run("key DOWN", "wait 10"));
+				play.Run("tap 210 410", "wait 20");
 				for (int round = 0; round < 3; round++)
 				{
 					// the car comes back fit from the repair (its own job, J15)
