@@ -338,6 +338,13 @@ namespace tests
 				for (int i = 0; i < 4 && ReferenceEquals(forms.GetTopForm(), levelUp); i++) play.Run("key ENTER", "wait 80");
 				for (int i = 0; i < before.Length; i++) Assert.Equal(before[i] + gains[i], (int)driver.status_[i]);
 				Assert.True(gains[0] > 0);
+				// The training skill (トレーニング, 25% at level 5) adds to each gain the screen foresees: 耐久走's 4 becomes 5.
+				dynamic endurance = play.AppData.trainingData_[4];
+				int[] plain = (int[])play.AppData.GetTrainingUpStatusTest(endurance, driver);
+				driver.skillLevels_[5] = 5;
+				int[] boosted = (int[])play.AppData.GetTrainingUpStatusTest(endurance, driver);
+				for (int i = 0; i < plain.Length; i++) Assert.Equal(plain[i] + plain[i] * 25 / 100, boosted[i]);
+				Assert.Equal(5, boosted[4]);
 			}
 		}
 
