@@ -496,10 +496,7 @@ namespace form
 			g.DrawString(LT("実施内容"), (float)x, (float)num);
 			string text = (this.training_ == null) ? "--------" : this.training_.name_;
 			g.SetColor(30, 30, 30);
-			if (text != null)
-			{
-				g.DrawString(text, (float)(array[7] - 10), (float)num, 4);
-			}
+			g.DrawString(text, (float)(array[7] - 10), (float)num, 4);
 			num += num2;
 			g.SetColor(60, 100, 200);
 			g.DrawString(LT("訓練生"), (float)x, (float)num);
