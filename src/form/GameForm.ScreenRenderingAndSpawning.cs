@@ -254,8 +254,6 @@ namespace form
 							int x = selectCursorChip.GetXi() + j - rect[2] / 2;
 							int y = selectCursorChip.GetYi() + i - rect[3] / 2;
 							
-							MapChip chip = apdat_.mapFactory_.mapchips_[y][x][0];
-							
 							// lot_ is read as x, y, width, height, and cells outside that
 							// rectangle, or not set in lotMap_, get no effect tile.
 							if (y < apdat_.mapFactory_.lot_[1] || apdat_.mapFactory_.lot_[1] + apdat_.mapFactory_.lot_[3] - 1 < y || x < apdat_.mapFactory_.lot_[0] || apdat_.mapFactory_.lot_[0] + apdat_.mapFactory_.lot_[2] - 1 < x) {
@@ -264,6 +262,7 @@ namespace form
 							if (!apdat_.mapFactory_.lotMap_[y][x]) {
 								continue;
 							}
+							MapChip chip = apdat_.mapFactory_.mapchips_[y][x][0];
 							
 							// The tile type is the effect strength at this offset inside the
 							// rectangle, and it selects the frame of sprite 53.

@@ -82,8 +82,6 @@ namespace form {
 			apdat_.DrawBox(g, A[9], rY, A[7], A[8]);
 			textLay_.Draw(g, A[9] + 3, rY + 5);
 			textLay_.Frame();
-
-			g.PopClip();
 			if (entryData.new_) {
 				apdat_.resCom_.DrawSeb(g, A[9], A[6] - 1, 16);
 

@@ -155,6 +155,7 @@ public partial class SubForm : MyFormBase , java.lang.JRunnable
 			g.SetColor( Graphics.GetColorOfRGB( 30, 30, 30 ) );
 			g.DrawString( LT( "エントリー出来る大会は" ), 120, top - 14, 2 );
 			g.DrawString( LT( "開催されていません" ), 120, top - 14 + 16, 2 );
+			g.PopFont();
 		}
 		else
 		{

@@ -734,7 +734,7 @@ namespace main
 			// シャドウ
 			if (data != null && data.shadowImage_ != -1)
 			{
-				g.PushMatrix(Matrix.ScaleTemporary(0, 0, data.shadowSX_ / 100f, data.shadowSY_ / 100f));
+				g.PushMatrix(Matrix.ScaleTemporary(data.shadowSX_ / 100f, data.shadowSY_ / 100f, px, py));
 				resCom_.DrawSeb(g, px, py, 70, data.shadowImage_);
 				g.PopMatrix();
 			}
